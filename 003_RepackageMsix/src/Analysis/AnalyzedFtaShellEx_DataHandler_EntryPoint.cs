@@ -1,0 +1,14 @@
+using RepackageMsix.Interfaces;
+using System.Collections.Generic;
+
+namespace RepackageMsix.Analysis
+{
+    /// <summary>
+    /// An entry-point file together with the data handler registrations found for it.
+    /// </summary>
+    public class AnalyzedFtaShellEx_DataHandler_EntryPoint
+    {
+        public string entrypointfile { get; set; }
+        public List<RegistryFTAShellExEntryPoint> RegistryFTAShellExEntryPointList { get; set; } = new List<RegistryFTAShellExEntryPoint>();
+    }
+}

@@ -1,0 +1,10 @@
+namespace RepackageMsix.BlockMapSchema
+    {
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class StaticClass
+        {
+        public StaticClass() { }
+        }
+    }

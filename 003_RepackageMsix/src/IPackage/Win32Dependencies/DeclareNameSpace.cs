@@ -1,0 +1,20 @@
+ 
+
+namespace RepackageMsix.IPackage.Win32Dependencies
+{
+    //***********************************************************************************
+    public static class DeclareNameSpace
+    {
+        public static string uri = "http://schemas.microsoft.com/appx/manifest/externaldependencies";
+
+        /// <summary>
+        /// Upper-case copy of the URI, taken once at type initialization; reassigning uri later
+        /// does not update it.
+        /// </summary>
+        public static string URI = uri.ToUpper ();
+
+        public static string prefix = "win32dependencies";
+    }
+
+    //*****************************************************
+}
