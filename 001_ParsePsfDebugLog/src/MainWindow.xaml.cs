@@ -101,14 +101,13 @@ namespace ParsePsfDebugLog
         private void Button_ViewDetailClick(object sender, RoutedEventArgs e)
         {
 
-            // HighlightForSelect shares storage with HighlightForSearch, so this loop also clears
-            // every search highlight.
             foreach (ProcessLines processLines in TheDisplayClass.ProcessLinesList)
             {
                 processLines.HighlightForSelect = false;
             }
 
-            int index = DetailsListView.SelectedIndex;
+            // The row whose View button was clicked, which need not be the selected row.
+            int index = TheDisplayClass.ProcessLinesList.IndexOf((sender as FrameworkElement)?.DataContext as ProcessLines);
 
             if ((index >= 0) && (index  < TheDisplayClass.ProcessLinesList.Count))
             {
@@ -237,7 +236,7 @@ namespace ParsePsfDebugLog
                     }
                 }
             }
-            SearchCount.Content = TheDisplayClass.ShowingSearchAt.ToString() + "of " + LookingResultCount.ToString();
+            SearchCount.Content = TheDisplayClass.ShowingSearchAt.ToString() + " of " + LookingResultCount.ToString();
 
         }
 

@@ -9,11 +9,7 @@ namespace ParsePsfDebugLog
     {
         public int PID { get; internal set; }
         public bool HighlightForSearch { get; set; }
-        /// <summary>
-        /// Shares storage with HighlightForSearch, so selecting or deselecting also sets or clears
-        /// the search highlight.
-        /// </summary>
-        public bool HighlightForSelect { get { return HighlightForSearch;  } set { HighlightForSearch = value; } }
+        public bool HighlightForSelect { get; set; }
         public List<EventLines> EventLinesList { get; internal set; } = new List<EventLines>();
 
         public ProcessLines(int Pid,
