@@ -6,7 +6,6 @@ using System.Timers;
 using System.Diagnostics.CodeAnalysis;
 using System.Security.Principal;
 using System.Windows;
-using System.Windows.Interop;
 
 namespace PsfJson
 {
@@ -39,6 +38,36 @@ namespace PsfJson
         /// </summary>
         [Description("NotAllowed")]
         NotAllowed = 99,
+
+        [Description("AttachReadOnly")]
+        AttachReadOnly = 100,
+
+        [Description("Redirect")]
+        Redirect = 101,
+
+        [Description("AttachReadWrite")]
+        AttachReadWrite = 102,
+
+        [Description("Merge")]
+        Merge = 103,
+
+        [Description("InsertCallingThreadIdJunction")]
+        InsertCallingThreadIdJunction = 104,
+
+        [Description("DENY_WRITE")]
+        DENY_WRITE = 105,
+
+        [Description("ENABLE")]
+        ENABLE = 106,
+
+        [Description("DENY_ALL_ACCESS")]
+        DENY_ALL_ACCESS = 107,
+
+        [Description("BACK_UP_AND_WRITE")]
+        BACK_UP_AND_WRITE = 108,
+
+        [Description("ALWAYS_ALLOW_WRITE")]
+        ALWAYS_ALLOW_WRITE = 109,
     }
 
     // -JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives-Type-Begions-//
@@ -72,6 +101,21 @@ namespace PsfJson
         /// </summary>
         [Description("HKLM Write Redirection")]
         HKLM2HKCU = 4,
+
+        [Description("remediation")]
+        remediation = 5,
+
+        [Description("exclusion")]
+        exclusion = 6,
+
+        [Description("Action")]
+        Action = 7,
+
+        [Description("TypedFixup")]
+        TypedFixup = 8,
+
+        [Description("LogFilter")]
+        LogFilter = 9,
     }
 
     // -JConfig_TraceMethodValues-Type-Begions-//

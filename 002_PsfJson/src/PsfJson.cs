@@ -36,8 +36,9 @@ namespace PsfJson
         public ReadErrorInfo readErrorInfo;
 
         /// <summary>
-        /// origfile holds the text that was last read, or the empty frame serialized at
-        /// construction. currfile holds the most recent output of WriteCurrFile.
+        /// origfile holds the path of the file that was last read (callers also set it to where a
+        /// new config is saved), or the empty frame serialized at construction. currfile holds the
+        /// most recent output of WriteCurrFile.
         /// </summary>
         private string origfile;
         private string currfile;
@@ -521,11 +522,12 @@ namespace PsfJson
             try
             {
                 System.IO.StreamReader streamReader = new System.IO.StreamReader(path);
-                origfile = streamReader.ReadToEnd();
+                string text = streamReader.ReadToEnd();
                 // The reader is closed before parsing. An exception in ReadToEnd skips this and
                 // leaves closing to finalization.
                 streamReader.Close();
-                bRes = ReadFromString(origfile);
+                origfile = path;
+                bRes = ReadFromString(text);
             }
             catch
             {
@@ -1276,9 +1278,7 @@ namespace PsfJson
                                         {
                                             fixup.config = new JConfig_FixupConfig();
                                             // EnvVar config is read by ReadConfigEnvVar, which
-                                            // returns on the first closing bracket, that of the
-                                            // 'envVars' array. The rest of the config object is
-                                            // then seen here as further tokens.
+                                            // returns on the config object's closing brace.
                                             fixup.config.envvar = ReadConfigEnvVar(reader);
                                         }
                                     }
@@ -1329,25 +1329,25 @@ namespace PsfJson
                             case "waitForDebugger":
                                 reader.Read();
                                 {
-                                    config.waitForDebugger = Convert.ToBoolean(reader.Value as string);
+                                    config.waitForDebugger = Convert.ToBoolean(reader.Value);
                                 }
                                 break;
                             case "traceFunctionEntry":
                                 reader.Read();
                                 {
-                                    config.traceFunctionEntry = Convert.ToBoolean(reader.Value as string);
+                                    config.traceFunctionEntry = Convert.ToBoolean(reader.Value);
                                 }
                                 break;
                             case "traceCallingModule":
                                 reader.Read();
                                 {
-                                    config.traceCallingModule = Convert.ToBoolean(reader.Value as string);
+                                    config.traceCallingModule = Convert.ToBoolean(reader.Value);
                                 }
                                 break;
                             case "ignoreDllLoad":
                                 reader.Read();
                                 {
-                                    config.ignoreDllLoad = Convert.ToBoolean(reader.Value as string);
+                                    config.ignoreDllLoad = Convert.ToBoolean(reader.Value);
                                 }
                                 break;
                             case "traceLevels":
@@ -2563,27 +2563,27 @@ namespace PsfJson
                                     remediation.access = JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.NotAllowed;
                                 }
                                 break;
-                            case "majorversion":
+                            case "majorVersion":
                                 reader.Read();
-                                // JavaBlocker version fields are accepted only as JSON integers. A
-                                // string value leaves the default.
-                                if ((type == JConfig_FixupConfig_RegLegacyFixups_Types.JavaBlocker) && reader.TokenType == Newtonsoft.Json.JsonToken.Integer)
+                                // JavaBlocker version fields are accepted as JSON integers or as
+                                // the strings the writer emits. Other text gives 0.
+                                if ((type == JConfig_FixupConfig_RegLegacyFixups_Types.JavaBlocker) && (reader.TokenType == Newtonsoft.Json.JsonToken.Integer || reader.TokenType == Newtonsoft.Json.JsonToken.String))
                                 {
-                                    remediation.majorVersion = Convert.ToInt32(reader.Value);
+                                    int.TryParse(Convert.ToString(reader.Value), out remediation.majorVersion);
                                 }
                                 break;
-                            case "minorversion":
+                            case "minorVersion":
                                 reader.Read();
-                                if ((type == JConfig_FixupConfig_RegLegacyFixups_Types.JavaBlocker) && reader.TokenType == Newtonsoft.Json.JsonToken.Integer)
+                                if ((type == JConfig_FixupConfig_RegLegacyFixups_Types.JavaBlocker) && (reader.TokenType == Newtonsoft.Json.JsonToken.Integer || reader.TokenType == Newtonsoft.Json.JsonToken.String))
                                 {
-                                    remediation.minorVersion = Convert.ToInt32(reader.Value);
+                                    int.TryParse(Convert.ToString(reader.Value), out remediation.minorVersion);
                                 }
                                 break;
-                            case "updateversion":
+                            case "updateVersion":
                                 reader.Read();
-                                if ((type == JConfig_FixupConfig_RegLegacyFixups_Types.JavaBlocker) && reader.TokenType == Newtonsoft.Json.JsonToken.Integer)
+                                if ((type == JConfig_FixupConfig_RegLegacyFixups_Types.JavaBlocker) && (reader.TokenType == Newtonsoft.Json.JsonToken.Integer || reader.TokenType == Newtonsoft.Json.JsonToken.String))
                                 {
-                                    remediation.updateVersion = Convert.ToInt32(reader.Value);
+                                    int.TryParse(Convert.ToString(reader.Value), out remediation.updateVersion);
                                 }
                                 break;
                             default:
@@ -2633,7 +2633,6 @@ namespace PsfJson
                         break;
 
                     case Newtonsoft.Json.JsonToken.EndArray:
-                        return config;
                         break;
 
                     case Newtonsoft.Json.JsonToken.StartArray:
@@ -2643,6 +2642,7 @@ namespace PsfJson
                         break;
 
                     case Newtonsoft.Json.JsonToken.EndObject:
+                        return config;
                         break;
 
                     default:
