@@ -1,0 +1,57 @@
+using System.IO;
+using System.IO.Compression;
+using RepackageMsix.Statics;
+using Xunit;
+
+namespace ZalsaTia.Tests
+{
+    public class PackTests
+    {
+        private const string Manifest =
+            "<?xml version=\"1.0\" encoding=\"utf-8\"?>" +
+            "<Package xmlns=\"http://schemas.microsoft.com/appx/manifest/foundation/windows10\" xmlns:uap=\"http://schemas.microsoft.com/appx/manifest/uap/windows10\" xmlns:rescap=\"http://schemas.microsoft.com/appx/manifest/foundation/windows10/restrictedcapabilities\" IgnorableNamespaces=\"uap rescap\">" +
+            "<Identity Name=\"Contoso.App\" Publisher=\"CN=Contoso\" Version=\"1.0.0.0\" ProcessorArchitecture=\"x64\" />" +
+            "<Properties><DisplayName>App</DisplayName><PublisherDisplayName>Contoso</PublisherDisplayName><Logo>Assets\\Logo.png</Logo></Properties>" +
+            "<Dependencies><TargetDeviceFamily Name=\"Windows.Desktop\" MinVersion=\"10.0.17763.0\" MaxVersionTested=\"10.0.22621.0\" /></Dependencies>" +
+            "<Resources><Resource Language=\"en-us\" /></Resources>" +
+            "<Applications><Application Id=\"App\" Executable=\"VFS\\ProgramFilesX64\\App\\App.exe\" EntryPoint=\"Windows.FullTrustApplication\">" +
+            "<uap:VisualElements DisplayName=\"App\" Description=\"App\" BackgroundColor=\"transparent\" Square150x150Logo=\"Assets\\Logo.png\" Square44x44Logo=\"Assets\\Logo.png\" /></Application></Applications>" +
+            "<Capabilities><rescap:Capability Name=\"runFullTrust\" /></Capabilities></Package>";
+
+        [Fact]
+        public void Pack_WritesRegistryEditAndAddedFile_AndUnPack2ReadsThemBack()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            VirtualRegistryTests.WriteEmptyRegistryDat(Path.Combine(dir, "Registry.dat"));
+            string source = Path.Combine(dir, "App.msix");
+            using (ZipArchive zip = ZipFile.Open(source, ZipArchiveMode.Create))
+            {
+                using (StreamWriter w = new StreamWriter(zip.CreateEntry("AppxManifest.xml").Open()))
+                {
+                    w.Write(Manifest);
+                }
+                zip.CreateEntry("VFS/ProgramFilesX64/App/App.exe").Open().Dispose();
+                zip.CreateEntryFromFile(Path.Combine(dir, "Registry.dat"), "Registry.dat");
+            }
+
+            RepackageMsix.RepackageMsix package = new RepackageMsix.RepackageMsix(0, "AnalysisReport.xml", false);
+            package.UnPack2(source, 0);
+            Assert.True(package.bIsUnpacked);
+            RepackageMsix.VRegKey key = package.virtualregistry.M_AddOrReturnKey("REGISTRY\\MACHINE\\SOFTWARE\\Contoso", false, false);
+            package.virtualregistry.M_AddOrUpdateItem(key, "Edition", "Packed");
+            File.WriteAllText(Path.Combine(package.GetTempFolder(), "Added.txt"), "added");
+
+            string packed = Path.Combine(dir, "Packed.msix");
+            package.Pack(new RepackageMsix.PackArguments { filename = packed });
+            Assert.False(package.bPackingError, package.DebugSaveLog);
+
+            RepackageMsix.RepackageMsix back = new RepackageMsix.RepackageMsix(0, "AnalysisReport.xml", false);
+            back.UnPack2(packed, 0);
+            Assert.True(back.bIsUnpacked);
+            Assert.NotNull(back.FindIngredient_ByPackageName("Added.txt"));
+            Assert.NotNull(back.FindIngredient_ByPackageName("AppxBlockMap.xml"));
+            Assert.Equal("Packed", back.virtualregistry.FindItem("REGISTRY\\MACHINE\\SOFTWARE\\Contoso", "REGISTRY\\MACHINE\\SOFTWARE\\Contoso\\Edition").Data.Reg_DataArrayToString());
+        }
+    }
+}

@@ -1,0 +1,63 @@
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+using RepackageMsix;
+using RepackageMsix.Statics;
+using Xunit;
+
+namespace ZalsaTia.Tests
+{
+    public class VirtualRegistryTests
+    {
+        [DllImport("Offreg.dll", CharSet = CharSet.Unicode)]
+        private static extern uint ORCreateHive(out IntPtr hive);
+
+        [DllImport("Offreg.dll", CharSet = CharSet.Unicode)]
+        private static extern uint ORCreateKey(IntPtr key, string subKey, string cls, uint options, byte[] sd, out IntPtr result, ref uint disposition);
+
+        [DllImport("Offreg.dll", CharSet = CharSet.Unicode)]
+        private static extern uint ORSaveHive(IntPtr hive, string file, uint osMajor, uint osMinor);
+
+        [DllImport("Offreg.dll", CharSet = CharSet.Unicode)]
+        private static extern uint ORCloseHive(IntPtr hive);
+
+        /// <summary>
+        /// The Registry.dat of a package with no entries yet: REGISTRY\MACHINE and REGISTRY\USER.
+        /// </summary>
+        internal static void WriteEmptyRegistryDat(string file)
+        {
+            uint disposition = 0;
+            Assert.Equal(0u, ORCreateHive(out IntPtr hive));
+            Assert.Equal(0u, ORCreateKey(hive, "REGISTRY\\MACHINE", null, 0, null, out _, ref disposition));
+            Assert.Equal(0u, ORCreateKey(hive, "REGISTRY\\USER", null, 0, null, out _, ref disposition));
+            Assert.Equal(0u, ORSaveHive(hive, file, 6, 1));
+            ORCloseHive(hive);
+        }
+
+        [Fact]
+        public void RegistryDat_EditedThroughVRegClass_IsSavedAndReadBack()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            WriteEmptyRegistryDat(Path.Combine(dir, "Registry.dat"));
+
+            VRegClass reg = new VRegClass();
+            reg.ReadFile(Path.Combine(dir, "Registry.dat"));
+            VRegKey app = reg.M_AddOrReturnKey("REGISTRY\\MACHINE\\SOFTWARE\\Contoso\\App", false, false);
+            reg.M_AddOrUpdateItem(app, "InstallDir", "[{ProgramFilesX64}]\\Contoso");
+            reg.M_AddOrUpdateItem(app, "Level", 4, BitConverter.GetBytes(3), 4);
+            VRegKey old = reg.M_AddOrReturnKey("REGISTRY\\MACHINE\\SOFTWARE\\Contoso\\Old", false, false);
+            reg.M_AddOrUpdateItem(old, "Path", "C:\\Old");
+            reg.M_RenameKey(old, "New");
+            Assert.True(reg.WriteFile(Path.Combine(dir, "Saved.dat")));
+
+            VRegClass back = new VRegClass();
+            back.ReadFile(Path.Combine(dir, "Saved.dat"));
+            string key = "REGISTRY\\MACHINE\\SOFTWARE\\Contoso\\";
+            Assert.Equal("[{ProgramFilesX64}]\\Contoso", back.FindItem(key + "App", key + "App\\InstallDir").Data.Reg_DataArrayToString());
+            Assert.Equal(3, BitConverter.ToInt32(back.FindItem(key + "App", key + "App\\Level").Data, 0));
+            Assert.Equal("C:\\Old", back.FindItem(key + "New", key + "New\\Path").Data.Reg_DataArrayToString());
+            Assert.Null(back.FindKey(key + "Old"));
+        }
+    }
+}
