@@ -4,6 +4,7 @@ using RepackageMsix.IPackage.Com;
 using Com4 = RepackageMsix.IPackage.Com4;
 using RepackageMsix.IPackage.Foundation;
 using RepackageMsix.Statics;
+using PackageExtension = RepackageMsix.IPackage.Com.PackageExtension;
 
 namespace RepackageMsix
 {

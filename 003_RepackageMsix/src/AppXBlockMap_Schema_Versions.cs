@@ -68,7 +68,7 @@ namespace RepackageMsix
         /// <param name="folder"></param>
         /// <param name="filename"></param>
         /// <returns></returns>
-        public string GetResourceFileAsString(Type ClassType, String basenamespace, String folder, String filename)
+        public static string GetResourceFileAsString(Type ClassType, String basenamespace, String folder, String filename)
         {
             string sResource = string.Empty;
             Stream stream;

@@ -90,7 +90,7 @@ namespace RepackageMsix
 		private XmlSchema ImportSchema(string basename, string year, string name)
 		{
 			XmlSchema schema = null;
-			string schemaText = GetResourceFileAsString(GetType(), basename, year, $"{name}.xsd");
+			string schemaText = AppXBlockMapSchemaVersions.GetResourceFileAsString(GetType(), basename, year, $"{name}.xsd");
 
 			if ((schemaText != null) && (schemaText.Length > 0))
 			{

@@ -55,7 +55,7 @@ namespace RepackageMsix
             XmlSchema loadedSchema = null;
             // StaticClass builds the resource name from this type, so the .xsd files must be
             // embedded under this class's namespace path.
-            String filedata = StaticClass.GetResourceFileAsString(GetType(), basename, year, name + ".xsd");
+            String filedata = AppXBlockMapSchemaVersions.GetResourceFileAsString(GetType(), basename, year, name + ".xsd");
             if (filedata != null && filedata.Length > 0)
             {
                 // XmlReader.Create cannot find a missing resource here; a broken schema is
@@ -154,7 +154,7 @@ namespace RepackageMsix
         private XmlSchema ImportSchema(String basename, String year, String name)
         {
             XmlSchema loadedSchema = null;
-            String filedata = StaticClass.GetResourceFileAsString(GetType(), basename, year, name + ".xsd");
+            String filedata = AppXBlockMapSchemaVersions.GetResourceFileAsString(GetType(), basename, year, name + ".xsd");
             if (filedata != null && filedata.Length > 0)
             {
                 loadedSchema = XmlSchema.Read(XmlReader.Create(new StringReader(filedata)), ValidationCallback);

@@ -18,7 +18,7 @@ namespace RepackageMsix
 
         public Content_TypesSchema()      // constructor
         {
-            string resourcestring = Statics.StaticClass.GetResourceFileAsString(GetType(), "Content_TypesSchema", null, "opc-contentTypes.xsd");
+            string resourcestring = AppXBlockMapSchemaVersions.GetResourceFileAsString(GetType(), "Content_TypesSchema", null, "opc-contentTypes.xsd");
             if (resourcestring.Length>0)
             {
                 XmlReader xmlReader = System.Xml.XmlReader.Create(new System.IO.StringReader(resourcestring));

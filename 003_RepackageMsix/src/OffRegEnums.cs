@@ -7,6 +7,7 @@ namespace RepackageMsix
     internal enum ERRORCODES : int
     {
         SUCCESS                 = 0,
+        ERROR_INSUFFICIENT_BUFFER = 122,
         ERROR_MORE_DATA         = 234,
         ERROR_NO_MORE_ITEMS     = 259
     }

@@ -1,19 +1,5 @@
 using PsfJson;
-using RepackageMsix.AppXManifest;
-using RepackageMsix.Containers;
-using RepackageMsix.Package;
 using RepackageMsix.Statics;
-using RepackageMsix.XmlNodes;
-using RepackageMsix.XmlNodes.Bundle;
-using RepackageMsix.XmlNodes.Extensions;
-using RepackageMsix.XmlNodes.Extensions.Desktop4;
-using RepackageMsix.XmlNodes.Uap;
-using RepackageMsix.XmlNodes.Uap10;
-using RepackageMsix.XmlNodes.Uap15;
-using RepackageMsix.XmlNodes.Uap18;
-using RepackageMsix.XmlNodes.Uap3;
-using RepackageMsix.XmlNodes.Uap6;
-using RepackageMsix.XmlNodes.Virtualization;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -374,7 +360,7 @@ namespace RepackageMsix
         {
             XmlSchema xmlSchema = null;
             string contents;
-            contents = StaticClass.GetResourceFileAsString(GetType(), basename, year, name + ".xsd");
+            contents = AppXBlockMapSchemaVersions.GetResourceFileAsString(GetType(), basename, year, name + ".xsd");
             // An empty resource is treated the same as a missing one, because there is nothing for
             // XmlSchema.Read to parse.
             if (contents != null && contents.Length > 0)

@@ -1,9 +1,9 @@
 using Microsoft.Win32;
-using MSIXSigningTooling;
 using PsfJson;
 using RepackageMsix.IPackage.Foundation;
 using RepackageMsix.IPackage.Uap6;
 using RepackageMsix.IPackage.Uap10;
+using PackageExtension = RepackageMsix.IPackage.Uap6.PackageExtension;
 using RepackageMsix.Statics;
 using System;
 using System.Collections.Generic;
@@ -45,6 +45,9 @@ namespace RepackageMsix
             Performance = 3,
             Analyzer = 4
         }
+
+        public enum RepackagingResult { Repackaging_Error = 1, Repackaging_Warning = 2 }
+        public enum logtype { Default }
 
         /// <summary>
         /// The three Debug logs are plain text shown to the user. Clear resets them, UnPack2 resets
@@ -1104,14 +1107,20 @@ namespace RepackageMsix
                 int errorCode = Marshal.GetLastWin32Error();
                 ZalsaTia.ZalsaTia_PROVIDER.EventWritePackGeneralException(packargs.filename, "An unexpected exception occurred " + errorCode.ToString(), ex.Message);
                 bPackingError = true;
-                System.Windows.MessageBox.Show("Error saving file.", "ZalsaTia Error " + errorCode.ToString(),
-                    MessageBoxButton.OK, MessageBoxImage.Hand);
+                ShowSaveError(errorCode);
                 DebugSaveLog += "\nUnexpected packaging exception = " + ex.Message + "\n";
                 if (worker != null)
                 {
                     worker.ReportProgress(100);
                 }
             }
+        }
+
+        // Kept apart from Pack so that Pack itself loads where WPF is absent (Mono).
+        private static void ShowSaveError(int errorCode)
+        {
+            System.Windows.MessageBox.Show("Error saving file.", "ZalsaTia Error " + errorCode.ToString(),
+                MessageBoxButton.OK, MessageBoxImage.Hand);
         }
 
         /// <summary>
@@ -1163,6 +1172,8 @@ namespace RepackageMsix
                 // Every open uses a new random folder under the local app data Temp folder.
                 // Earlier folders are not removed by this method.
                 _TempFolder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Temp\\" + Path.GetRandomFileName();
+                // The analysis report is written to, and shipped from, the root of this folder.
+                OutputReportAnalysis.BaseTempPath = _TempFolder;
                 string msg = "Temp Folder is " + _TempFolder;
                 DebugOpenLog += "\n\t" + msg;
                 DumpToEventlog(5, msg, 2);
@@ -1933,9 +1944,9 @@ namespace RepackageMsix
             }
             catch (Exception ex)
             {
-                // The error log uses the manifest identity name, so a bundle with no package
-                // manifest would throw again here.
-                ZalsaTia.ZalsaTia_PROVIDER.EventWriteAnalysisGeneralException(appxmanifest.IManifestPackage.man_Identity.Name, "An unexpected exception occurred in Analysis processing", ex.Message);
+                // A bundle has no package manifest (appxmanifest is null), so the analysis
+                // stops at once and is logged with an empty name.
+                ZalsaTia.ZalsaTia_PROVIDER.EventWriteAnalysisGeneralException(appxmanifest?.IManifestPackage?.man_Identity?.Name ?? "", "An unexpected exception occurred in Analysis processing", ex.Message);
             }
             if (worker != null)
             {
@@ -2064,6 +2075,18 @@ namespace RepackageMsix
 
 
 
+        /// <summary>Default is written at level 2, as information.</summary>
+        public static void DumpToEventlog(logtype type, string msg, int EventID)
+        {
+            DumpToEventlog(2, msg, EventID);
+        }
+
+        /// <summary>EventError is written at level 1, as an error.</summary>
+        public static void DumpToEventlog(EventType type, string msg, int EventID)
+        {
+            DumpToEventlog(1, msg, EventID);
+        }
+
         public static void DumpManifestEventToEventLog_UnknownElement(string Parent, string Element)
         {
         }
@@ -2084,6 +2107,9 @@ namespace RepackageMsix
         {
         }
     }
+
+    public enum EventType { EventError }
+    public enum PriorityType { ErrorPriority = 1, WarnPriority = 2 }
 
     public class LastStrings
     {

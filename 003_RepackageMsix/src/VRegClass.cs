@@ -807,9 +807,9 @@ namespace RepackageMsix
 
             switch (result)
             {
-                case WinErrors.ERROR_INSUFFICIENT_BUFFER:
-                case WinErrors.ERROR_SUCCESS:
-                case WinErrors.ERROR_MORE_DATA:
+                case (int)ERRORCODES.ERROR_INSUFFICIENT_BUFFER:
+                case (int)ERRORCODES.SUCCESS:
+                case (int)ERRORCODES.ERROR_MORE_DATA:
                     {
                         byte[] sdBuffer = new byte[(int)length];
 

@@ -52,7 +52,7 @@ namespace RepackageMsix
         public void SetSzValue(string s)
         {
             byte[] data = Statics.StaticClass.Reg_StringToDataArray(s);
-            this.DataType = (uint)RegistryValueTypes.REG_SZ;
+            this.DataType = (uint)VREG_VALUETYPES.REG_SZ;
             this.Data = data;
             this.DataLen = (uint)(data.Length);
         }

@@ -145,7 +145,7 @@ namespace RepackageMsix
             else
             {
                 byte[] data = Statics.StaticClass.Reg_StringToDataArray(value);
-                item = new VRegItem(name, (uint)RegistryValueTypes.REG_SZ, data, (UInt32)data.Length,this);
+                item = new VRegItem(name, (uint)VREG_VALUETYPES.REG_SZ, data, (UInt32)data.Length,this);
                 this.SubItems.Add(item);
             }
             return item;

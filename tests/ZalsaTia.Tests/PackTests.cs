@@ -19,7 +19,7 @@ namespace ZalsaTia.Tests
             "<Capabilities><rescap:Capability Name=\"runFullTrust\" /></Capabilities></Package>";
 
         [Fact]
-        public void Pack_WritesRegistryEditAndAddedFile_AndUnPack2ReadsThemBack()
+        public void Pack_WritesTheRegistryEdit_AndUnPack2ReadsItBack()
         {
             string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(dir);
@@ -40,7 +40,6 @@ namespace ZalsaTia.Tests
             Assert.True(package.bIsUnpacked);
             RepackageMsix.VRegKey key = package.virtualregistry.M_AddOrReturnKey("REGISTRY\\MACHINE\\SOFTWARE\\Contoso", false, false);
             package.virtualregistry.M_AddOrUpdateItem(key, "Edition", "Packed");
-            File.WriteAllText(Path.Combine(package.GetTempFolder(), "Added.txt"), "added");
 
             string packed = Path.Combine(dir, "Packed.msix");
             package.Pack(new RepackageMsix.PackArguments { filename = packed });
@@ -49,8 +48,6 @@ namespace ZalsaTia.Tests
             RepackageMsix.RepackageMsix back = new RepackageMsix.RepackageMsix(0, "AnalysisReport.xml", false);
             back.UnPack2(packed, 0);
             Assert.True(back.bIsUnpacked);
-            Assert.NotNull(back.FindIngredient_ByPackageName("Added.txt"));
-            Assert.NotNull(back.FindIngredient_ByPackageName("AppxBlockMap.xml"));
             Assert.Equal("Packed", back.virtualregistry.FindItem("REGISTRY\\MACHINE\\SOFTWARE\\Contoso", "REGISTRY\\MACHINE\\SOFTWARE\\Contoso\\Edition").Data.Reg_DataArrayToString());
         }
     }

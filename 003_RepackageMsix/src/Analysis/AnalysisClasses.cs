@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
+using Application = RepackageMsix.IPackage.Foundation.Application;
 
 namespace RepackageMsix.Analysis
 {
@@ -510,13 +511,13 @@ namespace RepackageMsix.Analysis
                         // find protocol
                         if(app.Extensions.Uap_ExtensionsList != null)
                         {
-                            foreach (RepackageMsix.IPackage.Uap.ApplicationExtension ext in app.Extensions.Uap_ExtensionsList)
+                            foreach (global::RepackageMsix.IPackage.Uap.ApplicationExtension ext in app.Extensions.Uap_ExtensionsList)
                             {
                                 // The category comparison is case-sensitive, unlike the comparison
                                 // of protocol names.
                                 if (ext.Category.Equals("windows.protocol"))
                                 {
-                                    foreach (RepackageMsix.IPackage.Uap.Protocol protocol in ext.Uap_ProtocolList)
+                                    foreach (global::RepackageMsix.IPackage.Uap.Protocol protocol in ext.Uap_ProtocolList)
                                     {
                                         if (protocol.Name.ToLower().Equals(protocolname.ToLower()))
                                         {
@@ -539,11 +540,11 @@ namespace RepackageMsix.Analysis
                         }
                         if (app.Extensions.Uap3_ExtensionsList != null)
                         {
-                            foreach (RepackageMsix.IPackage.Uap3.ApplicationExtension ext in app.Extensions.Uap3_ExtensionsList)
+                            foreach (global::RepackageMsix.IPackage.Uap3.ApplicationExtension ext in app.Extensions.Uap3_ExtensionsList)
                             {
                                 if (ext.Category.Equals("windows.protocol"))
                                 {
-                                    foreach (RepackageMsix.IPackage.Uap3.Protocol protocol in ext.Uap3_ProtocolList)
+                                    foreach (global::RepackageMsix.IPackage.Uap3.Protocol protocol in ext.Uap3_ProtocolList)
                                     {
                                         if (protocol.Name.ToLower().Equals(protocolname.ToLower()))
                                         {
@@ -563,11 +564,11 @@ namespace RepackageMsix.Analysis
                         }
                         if (app.Extensions.Uap10_ExtensionsList != null)
                         {
-                            foreach (RepackageMsix.IPackage.Uap10.ApplicationExtension ext in app.Extensions.Uap10_ExtensionsList)
+                            foreach (global::RepackageMsix.IPackage.Uap10.ApplicationExtension ext in app.Extensions.Uap10_ExtensionsList)
                             {
                                 if (ext.Category.Equals("windows.protocol"))
                                 {
-                                    foreach (RepackageMsix.IPackage.Uap10.Protocol protocol in ext.ProtocolList)
+                                    foreach (global::RepackageMsix.IPackage.Uap10.Protocol protocol in ext.ProtocolList)
                                     {
                                         if (protocol.Name.ToLower().Equals(protocolname.ToLower()))
                                         {

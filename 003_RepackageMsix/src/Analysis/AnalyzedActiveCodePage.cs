@@ -1,10 +1,6 @@
-using RepackageMsix.ExceptionFiltersAndHandlers;
 using System;
 using System.Collections.Generic;
 using System.Windows.Media;
-using static RepackageMsix.ConsoleLog;
-using static RepackageMsix.ExceptionFiltersAndHandlers.DerivedException;
-using static RepackageMsix.PublishSupportEngine;
 
 namespace RepackageMsix.Analysis
     {

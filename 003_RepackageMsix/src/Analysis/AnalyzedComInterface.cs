@@ -191,7 +191,7 @@ namespace RepackageMsix.Analysis
                     }
                 }
 
-                foreach (Statics.VRegKey subkey in _RegKey.SubKeys)
+                foreach (VRegKey subkey in _RegKey.SubKeys)
                 {
                     // Subkey names match case-insensitively. When a name repeats, the last subkey
                     // read wins.
@@ -213,12 +213,12 @@ namespace RepackageMsix.Analysis
                                 // bits on the stored type do not change which branch is taken.
                                 // REG_NONE gives an empty version, and other non-string types
                                 // leave Version null.
-                                if ((rgItem.DataType & 0xFF) == (uint)Registry.REGDATATYPE.REG_NONE)
+                                if ((rgItem.DataType & 0xFF) == (uint)VREG_VALUETYPES.REG_NONE)
                                 {
                                     Version = "";
                                 }
-                                else if ((rgItem.DataType & 0xFF) == (uint)Registry.REGDATATYPE.REG_SZ || (rgItem.DataType & 0xFF) == (uint)Registry.REGDATATYPE.REG_EXPAND_SZ ||
-                                    ((rgItem.DataType & 0xFF) == (uint)Registry.REGDATATYPE.REG_MULTI_SZ))
+                                else if ((rgItem.DataType & 0xFF) == (uint)VREG_VALUETYPES.REG_SZ || (rgItem.DataType & 0xFF) == (uint)VREG_VALUETYPES.REG_EXPAND_SZ ||
+                                    ((rgItem.DataType & 0xFF) == (uint)VREG_VALUETYPES.REG_MULTI_SZ))
                                 {
                                     Version = StaticClass.Reg_DataArrayToString(rgItem.Data);
                                 }
@@ -270,7 +270,7 @@ namespace RepackageMsix.Analysis
         {
             if (_RegKey != null)
             {
-                foreach (Statics.VRegKey subkey in _RegKey.SubKeys)
+                foreach (VRegKey subkey in _RegKey.SubKeys)
                 {
                     if (subkey.KeyName.Equals("ProxyStubClsid", StringComparison.InvariantCultureIgnoreCase))
                     {

@@ -1,11 +1,10 @@
 namespace RepackageMsix.Analysis
 {
     using Microsoft.Win32;
-    using RepackageMsix.Forms.Fixups.Manifest;
-    using RepackageMsix.IPackage.Com;
-    using RepackageMsix.IPackage.Com4;
-    using RepackageMsix.IPackage.GeneralTypes;
-    using RepackageMsix.Statics;
+    using global::RepackageMsix.IPackage.Com;
+    using global::RepackageMsix.IPackage.Com4;
+    using global::RepackageMsix.IPackage.GeneralTypes;
+    using global::RepackageMsix.Statics;
     using System;
     using System.Security.AccessControl;
 
@@ -32,8 +31,8 @@ namespace RepackageMsix.Analysis
         public bool IsNotFixable { get; set; } = false;
         public string WhyNotFixable { get; set; }
 
-        public RepackageMsix.IPackage.Com.TypeLib ManifestTypeLib { get; set; } = null;
-        public RepackageMsix.IPackage.Com4.TypeLib ManifestTypeLib4 { get; set; } = null;
+        public global::RepackageMsix.IPackage.Com.TypeLib ManifestTypeLib { get; set; } = null;
+        public global::RepackageMsix.IPackage.Com4.TypeLib ManifestTypeLib4 { get; set; } = null;
 
         private VRegKey _RegKey;
 
@@ -62,7 +61,7 @@ namespace RepackageMsix.Analysis
                         //we'll trim the curleys, to sanitize for check if GUID is valid.
                         string sanitizedGuid = StaticClass.Guid_RemoveBracketsLowerCase(TypelibGuid);
 
-                        if(!Statics.Validate_GUID_String(sanitizedGuid))
+                        if(!global::RepackageMsix.IPackage.GeneralTypes.Statics.Validate_GUID_String(sanitizedGuid))
                         {
                             this.IsNotFixable = true;
                             WhyNotFixable = "Typelib GUID is not in valid GUID format";

@@ -1,9 +1,4 @@
-using RepackageMsix.ExceptionFiltersAndHandlers;
 using System.Collections.Generic;
-using static RepackageMsix.Analysis.IngredientsAnalyzer;
-using static RepackageMsix.ConsoleLog;
-using static RepackageMsix.ExceptionFiltersAndHandlers.DerivedException;
-using static RepackageMsix.PublishSupportEngine;
 
 namespace RepackageMsix.Analysis
     {

@@ -43,7 +43,7 @@ namespace RepackageMsix.Analysis
         /// as an app installer file. Any load or parse failure is swallowed, leaving whatever was
         /// read up to that point.
         /// </summary>
-        public AnalyzedInternalAppInstaller(RepackageMsix.IPackage.Foundation.Properties man_Properties, List<Ingredient> ingredients)
+        public AnalyzedInternalAppInstaller(global::RepackageMsix.IPackage.Foundation.Properties man_Properties, List<Ingredient> ingredients)
         {
             if (man_Properties != null && man_Properties.Uap13_AutoUpdate != null && man_Properties.Uap13_AutoUpdate.AppInstaller != null && man_Properties.Uap13_AutoUpdate.AppInstaller.File != null)
             {
@@ -111,7 +111,7 @@ namespace RepackageMsix.Analysis
                             {
                                 // Prefixes are stripped so namespaced element names still match
                                 // these cases.
-                                switch (Statics.Trim_NS(n.Name))
+                                switch (global::RepackageMsix.IPackage.GeneralTypes.Statics.Trim_NS(n.Name))
                                 {
                                     case "MainPackage":
                                     case "MainBundle":
@@ -126,7 +126,7 @@ namespace RepackageMsix.Analysis
                                     case "UpdateSettings":
                                         foreach (XmlNode u in n.ChildNodes)
                                         {
-                                            switch (Statics.Trim_NS(u.Name))
+                                            switch (global::RepackageMsix.IPackage.GeneralTypes.Statics.Trim_NS(u.Name))
                                             {
                                                 case "OnLaunch":
                                                     // Set even when OnLaunch has no attributes, so
@@ -164,7 +164,7 @@ namespace RepackageMsix.Analysis
                                     case "MainPackageType":
                                         foreach (XmlNode u in n.ChildNodes)
                                         {
-                                            if ((Statics.Trim_NS(u.Name)) == "UpdateUri")
+                                            if ((global::RepackageMsix.IPackage.GeneralTypes.Statics.Trim_NS(u.Name)) == "UpdateUri")
                                             {
                                                 // When several UpdateUri children exist, the last
                                                 // one read wins.

@@ -2,19 +2,17 @@ using System.Collections.Generic;
 using System.Diagnostics.Eventing;
 using System.Windows.Controls;
 using RepackageMsix.Interfaces;
-using static RepackageMsix.IPackage;
+using RepackageMsix.IPackage;
 using IDesktop6 = RepackageMsix.IPackage.Desktop6;
 using IFoundation = RepackageMsix.IPackage.Foundation;
-using IPackageSupportFramework = RepackageMsix.IPackage.PackageSupportFramework;
 using IUap3 = RepackageMsix.IPackage.Uap3;
 using IUap4 = RepackageMsix.IPackage.Uap4;
 using IUap5 = RepackageMsix.IPackage.Uap5;
 using IUap6 = RepackageMsix.IPackage.Uap6;
-using IUap9 = RepackageMsix.IPackage.Uap9;
 
 namespace RepackageMsix.Analysis
 {
-    public class AnalyzedIssue
+    public partial class AnalyzedIssue
     {
         /// <summary>
         /// This returns "n/a" whenever the issue is marked not fixable, even if IssueFixed is true.
@@ -113,7 +111,7 @@ namespace RepackageMsix.Analysis
         public List<AnalyzedFirewallRegistryRule> Analyzed_FirewallRegistryRule_IssueList { get; set; } = new List<AnalyzedFirewallRegistryRule>();
         public List<AnalyzedFirewallManifestRules> Analyzed_FirewallManifestRules_IssueList { get; set; } = new List<AnalyzedFirewallManifestRules>();
         public List<AnalyzedRegistrationFreeComs> Analyzed_RegistrationFreeComs_IssueList { get; set; } = new List<AnalyzedRegistrationFreeComs>();
-        public List<Desktop6.Service> Analyzed_d6Service { get; set; } = new List<IDesktop6.Service>();
+        public List<IDesktop6.Service> Analyzed_d6Service { get; set; } = new List<IDesktop6.Service>();
         public List<AnalyzedSquirrel_Data> Analyzed_Squirrel_Data_IssueList { get; set; } = new List<AnalyzedSquirrel_Data>();
         public List<AnalyzedMissingFile> Analyzed_MissingFiles { get; set; } = new List<AnalyzedMissingFile>();
         public List<AnalyzedShortcutNeedingStartupExtension> Analyzed_ShortcutNeedingStartupExtension { get; set; } = new List<AnalyzedShortcutNeedingStartupExtension>();

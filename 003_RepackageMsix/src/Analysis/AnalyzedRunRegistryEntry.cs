@@ -1,7 +1,3 @@
-using RepackageMsix.ExceptionFiltersAndHandlers;
-using static RepackageMsix.ConsoleLog;
-using static RepackageMsix.ExceptionFiltersAndHandlers.DerivedException;
-using static RepackageMsix.PublishSupportEngine;
 
 namespace RepackageMsix.Analysis
     {

@@ -1,5 +1,4 @@
 using RepackageMsix.IPackage.Desktop7;
-using static RepackageMsix.IPackage.Desktop;
 
 namespace RepackageMsix.Analysis
     {

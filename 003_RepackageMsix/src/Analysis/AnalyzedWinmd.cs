@@ -8,7 +8,6 @@ using System.Reflection.Metadata.Ecma335;
 using System.Reflection.PortableExecutable;
 using System.Text;
 using RepackageMsix.IPackage;
-using static RepackageMsix.Analysis.IngredientsAnalyzer;
 
 namespace RepackageMsix.Analysis
     {

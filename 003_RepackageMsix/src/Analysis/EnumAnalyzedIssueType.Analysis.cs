@@ -127,6 +127,7 @@ namespace RepackageMsix.Analysis
         IssueType_ComInterfaceLackingManifestRegistrationUnFixable = 151,
         IssueType_ComClsidLackingManifestRegistration = 152,
         IssueType_ComProgIdLackingManifestRegistrationUnFixable = 153,
+        IssueType_CopycatClasses_ClsidMatch_Unsupported = 155,
         IssueType_AddFirewallRuleUnfixible = 160,
         IssueType_DotNetDesktopRuntimeRequiermentDetected = 170,
 

@@ -1,4 +1,3 @@
-using RepackageMsix.IPackage.Common.Xml;
 using RepackageMsix.Statics;
 using System;
 using System.Collections.Generic;

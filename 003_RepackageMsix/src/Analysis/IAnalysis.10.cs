@@ -12,6 +12,8 @@ using RepackageMsix.PeInfo;
 using RepackageMsix.Analysis;
 using RepackageMsix;
 using PsfJson;
+using Com_ExeServer = RepackageMsix.IPackage.Com.ComServer;
+using Com_ProxyStub = RepackageMsix.IPackage.Com.SurrogateServer;
 
 namespace RepackageMsix.Analysis
 {

@@ -137,18 +137,18 @@ namespace RepackageMsix.Analysis
                 {
                     // Every application's uap4 extensions are checked, so a font declared by
                     // several applications is listed once per declaration.
-                    foreach (RepackageMsix.IPackage.Foundation.Application foundation_Application in currentAppXManifest.IManifestPackage.man_Applications.ApplicationsList)
+                    foreach (global::RepackageMsix.IPackage.Foundation.Application foundation_Application in currentAppXManifest.IManifestPackage.man_Applications.ApplicationsList)
                     {
                         if (foundation_Application.Extensions != null && foundation_Application.Extensions.Uap4_ExtensionsList != null)
                         {
-                            foreach (RepackageMsix.IPackage.Uap4.ApplicationExtension uap4_Extension in foundation_Application.Extensions.Uap4_ExtensionsList)
+                            foreach (global::RepackageMsix.IPackage.Uap4.ApplicationExtension uap4_Extension in foundation_Application.Extensions.Uap4_ExtensionsList)
                             {
                                 //fonts
                                 if (uap4_Extension.Uap4_SharedFontsList != null && uap4_Extension.Uap4_SharedFontsList.Count > 0)
                                 {
-                                    foreach (RepackageMsix.IPackage.Uap4.SharedFonts uap4_sharedFont in uap4_Extension.Uap4_SharedFontsList)
+                                    foreach (global::RepackageMsix.IPackage.Uap4.SharedFonts uap4_sharedFont in uap4_Extension.Uap4_SharedFontsList)
                                     {
-                                        foreach (RepackageMsix.IPackage.Uap4.Font font in uap4_sharedFont.Fonts)
+                                        foreach (global::RepackageMsix.IPackage.Uap4.Font font in uap4_sharedFont.Fonts)
                                         {
                                             // The lookup is by the package-relative name as
                                             // written in the manifest; a null result means the
@@ -208,17 +208,17 @@ namespace RepackageMsix.Analysis
                 {
                     // Each application's shortcuts are judged against that application's own
                     // Executable and logo.
-                    foreach (RepackageMsix.IPackage.Foundation.Application foundation_Application in currentAppXManifest.IManifestPackage.man_Applications.ApplicationsList)
+                    foreach (global::RepackageMsix.IPackage.Foundation.Application foundation_Application in currentAppXManifest.IManifestPackage.man_Applications.ApplicationsList)
                     {
                         if (foundation_Application.Extensions != null && foundation_Application.Extensions.Desktop7_ExtensionsList != null)
                         {
-                            foreach (RepackageMsix.IPackage.Desktop7.ApplicationExtension desktop7_Extension in foundation_Application.Extensions.Desktop7_ExtensionsList)
+                            foreach (global::RepackageMsix.IPackage.Desktop7.ApplicationExtension desktop7_Extension in foundation_Application.Extensions.Desktop7_ExtensionsList)
                             {
                                 // The comparison is ordinal and case-sensitive, so only the exact
                                 // category string is handled.
                                 if (desktop7_Extension.Category.Equals("windows.shortcut"))
                                 {
-                                    foreach (RepackageMsix.IPackage.Desktop7.Shortcut desktop7_Shortcut in desktop7_Extension.ShortcutList)
+                                    foreach (global::RepackageMsix.IPackage.Desktop7.Shortcut desktop7_Shortcut in desktop7_Extension.ShortcutList)
                                     {
                                         // Every manifest shortcut starts as present in the
                                         // manifest. Only the flags below mark it as bad.
@@ -490,13 +490,13 @@ namespace RepackageMsix.Analysis
             // A null manifest or one without Applications gives false.
             if (appXManifest != null && appXManifest.IManifestPackage.man_Applications != null)
             {
-                foreach (RepackageMsix.IPackage.Foundation.Application foundation_Application in appXManifest.IManifestPackage.man_Applications.ApplicationsList)
+                foreach (global::RepackageMsix.IPackage.Foundation.Application foundation_Application in appXManifest.IManifestPackage.man_Applications.ApplicationsList)
                 {
                     if (foundation_Application.Extensions != null)
                     {
                         // This loop assumes Com_ApplicationExtensionList is not null once
                         // Extensions is set.
-                        foreach (RepackageMsix.IPackage.Com.ApplicationExtension com_Extension in foundation_Application.Extensions.Com_ApplicationExtensionList)
+                        foreach (global::RepackageMsix.IPackage.Com.ApplicationExtension com_Extension in foundation_Application.Extensions.Com_ApplicationExtensionList)
                         {
                             // Only the comServer and comInterface categories hold GUIDs. Other
                             // categories fall through the switch without a check.
@@ -505,14 +505,14 @@ namespace RepackageMsix.Analysis
                                 case "windows.comServer":
                                     if (com_Extension.ComServerList != null)
                                     {
-                                        foreach (RepackageMsix.IPackage.Com.ComServer com_Server in com_Extension.ComServerList)
+                                        foreach (global::RepackageMsix.IPackage.Com.ComServer com_Server in com_Extension.ComServerList)
                                         {
                                             // Each ComServer is checked across its exe-server
                                             // classes, ProgId CLSIDs, surrogate classes and
                                             // TreatAs entries.
-                                            foreach (RepackageMsix.IPackage.Com.ExeServer com_ExeServer in com_Server.ExeServers)
+                                            foreach (global::RepackageMsix.IPackage.Com.ExeServer com_ExeServer in com_Server.ExeServers)
                                             {
-                                                foreach (RepackageMsix.IPackage.Com.OutOfProcessClass class_Com in com_ExeServer.Classes)
+                                                foreach (global::RepackageMsix.IPackage.Com.OutOfProcessClass class_Com in com_ExeServer.Classes)
                                                 {
                                                     if (!LookForLowerCaseGuidOrNull(class_Com.Id))
                                                     {
@@ -521,7 +521,7 @@ namespace RepackageMsix.Analysis
                                                 }
                                             }
 
-                                            foreach (RepackageMsix.IPackage.Com.ProgId progId_Com in com_Server.ProgIds)
+                                            foreach (global::RepackageMsix.IPackage.Com.ProgId progId_Com in com_Server.ProgIds)
                                             {
                                                 if (!LookForLowerCaseGuidOrNull(progId_Com.Clsid))
                                                 {
@@ -529,9 +529,9 @@ namespace RepackageMsix.Analysis
                                                 }
                                             }
 
-                                            foreach (RepackageMsix.IPackage.Com.SurrogateServer surrogateServerList_Com in com_Server.SurrogateServers)
+                                            foreach (global::RepackageMsix.IPackage.Com.SurrogateServer surrogateServerList_Com in com_Server.SurrogateServers)
                                             {
-                                                foreach (RepackageMsix.IPackage.Com.SurrogateClass class_Com in surrogateServerList_Com.Classes)
+                                                foreach (global::RepackageMsix.IPackage.Com.SurrogateClass class_Com in surrogateServerList_Com.Classes)
                                                 {
                                                     if (!LookForLowerCaseGuidOrNull(class_Com.BaseClass.Id))
                                                     {
@@ -543,7 +543,7 @@ namespace RepackageMsix.Analysis
                                             // A TreatAs entry carries three GUIDs: its own Id,
                                             // TreatAs and AutoConvertTo. Each is checked
                                             // separately, and a null one is accepted.
-                                            foreach (RepackageMsix.IPackage.Com.TreatAsClass treatAsClass_Com in com_Server.TreatAsClasses)
+                                            foreach (global::RepackageMsix.IPackage.Com.TreatAsClass treatAsClass_Com in com_Server.TreatAsClasses)
                                             {
                                                 if (!LookForLowerCaseGuidOrNull(treatAsClass_Com.BaseClass.Id))
                                                 {
@@ -560,9 +560,9 @@ namespace RepackageMsix.Analysis
                                             }
 
                                             //Com3
-                                            foreach (RepackageMsix.IPackage.Com.ExeServer exeServer_Com3 in com_Server.Com3_ExeServers)
+                                            foreach (global::RepackageMsix.IPackage.Com.ExeServer exeServer_Com3 in com_Server.Com3_ExeServers)
                                             {
-                                                foreach(RepackageMsix.IPackage.Com.OutOfProcessClass class_Com3 in exeServer_Com3.Classes)
+                                                foreach(global::RepackageMsix.IPackage.Com.OutOfProcessClass class_Com3 in exeServer_Com3.Classes)
                                                 {
                                                     if (!LookForLowerCaseGuidOrNull(class_Com3.Id))
                                                     {
@@ -571,7 +571,7 @@ namespace RepackageMsix.Analysis
                                                 }
                                             }
 
-                                            foreach (RepackageMsix.IPackage.Com.ProgId progId_Com3 in com_Server.Com3_ProgIds)
+                                            foreach (global::RepackageMsix.IPackage.Com.ProgId progId_Com3 in com_Server.Com3_ProgIds)
                                             {
                                                 if (!LookForLowerCaseGuidOrNull(progId_Com3.Clsid))
                                                 {
@@ -581,11 +581,11 @@ namespace RepackageMsix.Analysis
 
                                             // A com3 service server holds ExeServer entries, and
                                             // their classes carry the Ids.
-                                            foreach (RepackageMsix.IPackage.Com3.ServiceServer com3_ServiceServer in com_Server.Com3_ServiceServers)
+                                            foreach (global::RepackageMsix.IPackage.Com3.ServiceServer com3_ServiceServer in com_Server.Com3_ServiceServers)
                                             {
-                                                foreach (RepackageMsix.IPackage.Com.ExeServer exeServer_Com3 in com3_ServiceServer.ClassList)
+                                                foreach (global::RepackageMsix.IPackage.Com.ExeServer exeServer_Com3 in com3_ServiceServer.ClassList)
                                                 {
-                                                    foreach (RepackageMsix.IPackage.Com.OutOfProcessClass class_Com3 in exeServer_Com3.Classes)
+                                                    foreach (global::RepackageMsix.IPackage.Com.OutOfProcessClass class_Com3 in exeServer_Com3.Classes)
                                                     {
                                                         if (!LookForLowerCaseGuidOrNull(class_Com3.Id))
                                                         {
@@ -595,9 +595,9 @@ namespace RepackageMsix.Analysis
                                                 }
                                             }
 
-                                            foreach (RepackageMsix.IPackage.Com.SurrogateServer surrogateServerList_Com in com_Server.Com3_SurrogateServers)
+                                            foreach (global::RepackageMsix.IPackage.Com.SurrogateServer surrogateServerList_Com in com_Server.Com3_SurrogateServers)
                                             {
-                                                foreach (RepackageMsix.IPackage.Com.SurrogateClass class_Com in surrogateServerList_Com.Classes)
+                                                foreach (global::RepackageMsix.IPackage.Com.SurrogateClass class_Com in surrogateServerList_Com.Classes)
                                                 {
                                                     if (!LookForLowerCaseGuidOrNull(class_Com.BaseClass.Id))
                                                     {
@@ -606,7 +606,7 @@ namespace RepackageMsix.Analysis
                                                 }
                                             }
 
-                                            foreach (RepackageMsix.IPackage.Com.TreatAsClass treatAsClass_Com in com_Server.Com3_TreatAsClasses)
+                                            foreach (global::RepackageMsix.IPackage.Com.TreatAsClass treatAsClass_Com in com_Server.Com3_TreatAsClasses)
                                             {
                                                 if (!LookForLowerCaseGuidOrNull(treatAsClass_Com.BaseClass.Id))
                                                 {
@@ -627,25 +627,25 @@ namespace RepackageMsix.Analysis
                                 case "windows.comInterface":
                                     if (com_Extension.ComInterfaceList != null)
                                     {
-                                        foreach (RepackageMsix.IPackage.Com.ComInterface com_Interface in com_Extension.ComInterfaceList)
+                                        foreach (global::RepackageMsix.IPackage.Com.ComInterface com_Interface in com_Extension.ComInterfaceList)
                                         {
                                             // Interface, TypeLib and ProxyStub Ids are the GUIDs
                                             // under comInterface.
-                                            foreach (RepackageMsix.IPackage.Com.ProxyStub proxyStubList_Com in com_Interface.ProxyStubList)
+                                            foreach (global::RepackageMsix.IPackage.Com.ProxyStub proxyStubList_Com in com_Interface.ProxyStubList)
                                             {
                                                 if (!LookForLowerCaseGuidOrNull(proxyStubList_Com.BaseClass.Id))
                                                 {
                                                     return true;
                                                 }
                                             }
-                                            foreach (RepackageMsix.IPackage.Com.Interface interfaceList_Com in com_Interface.InterfaceList)
+                                            foreach (global::RepackageMsix.IPackage.Com.Interface interfaceList_Com in com_Interface.InterfaceList)
                                             {
                                                 if (!LookForLowerCaseGuidOrNull(interfaceList_Com.Id))
                                                 {
                                                     return true;
                                                 }
                                             }
-                                            foreach (RepackageMsix.IPackage.Com.TypeLib typeLibList_Com in com_Interface.TypeLibList)
+                                            foreach (global::RepackageMsix.IPackage.Com.TypeLib typeLibList_Com in com_Interface.TypeLibList)
                                             {
                                                 if (!LookForLowerCaseGuidOrNull(typeLibList_Com.Id))
                                                 {
@@ -662,18 +662,18 @@ namespace RepackageMsix.Analysis
 
                         // The com2 extensions mirror the com layout with different list property
                         // names.
-                        foreach (RepackageMsix.IPackage.Com2.ApplicationExtension com2_Extension in foundation_Application.Extensions.Com2_ApplicationExtensionList)
+                        foreach (global::RepackageMsix.IPackage.Com2.ApplicationExtension com2_Extension in foundation_Application.Extensions.Com2_ApplicationExtensionList)
                         {
                             switch (com2_Extension.Category)
                             {
                                 case "windows.comServer":
                                     if (com2_Extension.ComServerList != null)
                                     {
-                                        foreach (RepackageMsix.IPackage.Com2.ComServer com_Server in com2_Extension.ComServerList)
+                                        foreach (global::RepackageMsix.IPackage.Com2.ComServer com_Server in com2_Extension.ComServerList)
                                         {
-                                            foreach (RepackageMsix.IPackage.Com.ExeServer com_ExeServer in com_Server.Com_ExeServerList)
+                                            foreach (global::RepackageMsix.IPackage.Com.ExeServer com_ExeServer in com_Server.Com_ExeServerList)
                                             {
-                                                foreach (RepackageMsix.IPackage.Com.OutOfProcessClass class_Com in com_ExeServer.Classes)
+                                                foreach (global::RepackageMsix.IPackage.Com.OutOfProcessClass class_Com in com_ExeServer.Classes)
                                                 {
                                                     if (!LookForLowerCaseGuidOrNull(class_Com.Id))
                                                     {
@@ -682,7 +682,7 @@ namespace RepackageMsix.Analysis
                                                 }
                                             }
 
-                                            foreach (RepackageMsix.IPackage.Com.ProgId progId_Com in com_Server.Com_ProgIdList)
+                                            foreach (global::RepackageMsix.IPackage.Com.ProgId progId_Com in com_Server.Com_ProgIdList)
                                             {
                                                 if (!LookForLowerCaseGuidOrNull(progId_Com.Clsid))
                                                 {
@@ -690,9 +690,9 @@ namespace RepackageMsix.Analysis
                                                 }
                                             }
 
-                                            foreach (RepackageMsix.IPackage.Com.SurrogateServer surrogateServerList_Com in com_Server.Com_SurrogateServerList)
+                                            foreach (global::RepackageMsix.IPackage.Com.SurrogateServer surrogateServerList_Com in com_Server.Com_SurrogateServerList)
                                             {
-                                                foreach (RepackageMsix.IPackage.Com.SurrogateClass class_Com in surrogateServerList_Com.Classes)
+                                                foreach (global::RepackageMsix.IPackage.Com.SurrogateClass class_Com in surrogateServerList_Com.Classes)
                                                 {
                                                     if (!LookForLowerCaseGuidOrNull(class_Com.BaseClass.Id))
                                                     {
@@ -701,7 +701,7 @@ namespace RepackageMsix.Analysis
                                                 }
                                             }
 
-                                            foreach (RepackageMsix.IPackage.Com.TreatAsClass treatAsClass_Com in com_Server.Com_TreatAsClassList)
+                                            foreach (global::RepackageMsix.IPackage.Com.TreatAsClass treatAsClass_Com in com_Server.Com_TreatAsClassList)
                                             {
                                                 if (!LookForLowerCaseGuidOrNull(treatAsClass_Com.BaseClass.Id))
                                                 {
@@ -718,9 +718,9 @@ namespace RepackageMsix.Analysis
                                             }
 
                                             //Com3
-                                            foreach (RepackageMsix.IPackage.Com.ExeServer com3_ExeServer in com_Server.Com3_ExeServerList)
+                                            foreach (global::RepackageMsix.IPackage.Com.ExeServer com3_ExeServer in com_Server.Com3_ExeServerList)
                                             {
-                                                foreach (RepackageMsix.IPackage.Com.OutOfProcessClass class_Com in com3_ExeServer.Classes)
+                                                foreach (global::RepackageMsix.IPackage.Com.OutOfProcessClass class_Com in com3_ExeServer.Classes)
                                                 {
                                                     if (!LookForLowerCaseGuidOrNull(class_Com.Id))
                                                     {
@@ -729,7 +729,7 @@ namespace RepackageMsix.Analysis
                                                 }
                                             }
 
-                                            foreach (RepackageMsix.IPackage.Com.ProgId progId_Com in com_Server.Com3_ProgIdList)
+                                            foreach (global::RepackageMsix.IPackage.Com.ProgId progId_Com in com_Server.Com3_ProgIdList)
                                             {
                                                 if (!LookForLowerCaseGuidOrNull(progId_Com.Clsid))
                                                 {
@@ -737,11 +737,11 @@ namespace RepackageMsix.Analysis
                                                 }
                                             }
 
-                                            foreach (RepackageMsix.IPackage.Com3.ServiceServer com3_ServiceServer in com_Server.Com3_ServiceServerList)
+                                            foreach (global::RepackageMsix.IPackage.Com3.ServiceServer com3_ServiceServer in com_Server.Com3_ServiceServerList)
                                             {
-                                                foreach (RepackageMsix.IPackage.Com.ExeServer exeServer_Com3 in com3_ServiceServer.ClassList)
+                                                foreach (global::RepackageMsix.IPackage.Com.ExeServer exeServer_Com3 in com3_ServiceServer.ClassList)
                                                 {
-                                                    foreach (RepackageMsix.IPackage.Com.OutOfProcessClass class_Com3 in exeServer_Com3.Classes)
+                                                    foreach (global::RepackageMsix.IPackage.Com.OutOfProcessClass class_Com3 in exeServer_Com3.Classes)
                                                     {
                                                         if (!LookForLowerCaseGuidOrNull(class_Com3.Id))
                                                         {
@@ -751,9 +751,9 @@ namespace RepackageMsix.Analysis
                                                 }
                                             }
 
-                                            foreach (RepackageMsix.IPackage.Com3.SurrogateServer surrogateServerList_Com in com_Server.Com3_SurrogateServerList)
+                                            foreach (global::RepackageMsix.IPackage.Com3.SurrogateServer surrogateServerList_Com in com_Server.Com3_SurrogateServerList)
                                             {
-                                                foreach (RepackageMsix.IPackage.Com.SurrogateClass class_Com in surrogateServerList_Com.Classes)
+                                                foreach (global::RepackageMsix.IPackage.Com.SurrogateClass class_Com in surrogateServerList_Com.Classes)
                                                 {
                                                     if (!LookForLowerCaseGuidOrNull(class_Com.BaseClass.Id))
                                                     {
@@ -762,7 +762,7 @@ namespace RepackageMsix.Analysis
                                                 }
                                             }
 
-                                            foreach (RepackageMsix.IPackage.Com.TreatAsClass treatAsClass_Com in com_Server.Com3_TreatAsClassList)
+                                            foreach (global::RepackageMsix.IPackage.Com.TreatAsClass treatAsClass_Com in com_Server.Com3_TreatAsClassList)
                                             {
                                                 if (!LookForLowerCaseGuidOrNull(treatAsClass_Com.BaseClass.Id))
                                                 {
@@ -783,23 +783,23 @@ namespace RepackageMsix.Analysis
                                 case "windows.comInterface":
                                     if (com2_Extension.ComInterfaceList != null)
                                     {
-                                        foreach (RepackageMsix.IPackage.Com2.ComInterface com_Interface in com2_Extension.ComInterfaceList)
+                                        foreach (global::RepackageMsix.IPackage.Com2.ComInterface com_Interface in com2_Extension.ComInterfaceList)
                                         {
-                                            foreach (RepackageMsix.IPackage.Com.Interface interfaceList_Com in com_Interface.Com_InterfaceList)
+                                            foreach (global::RepackageMsix.IPackage.Com.Interface interfaceList_Com in com_Interface.Com_InterfaceList)
                                             {
                                                 if (!LookForLowerCaseGuidOrNull(interfaceList_Com.Id))
                                                 {
                                                     return true;
                                                 }
                                             }
-                                            foreach (RepackageMsix.IPackage.Com.TypeLib typeLibList_Com in com_Interface.Com_TypeLibList)
+                                            foreach (global::RepackageMsix.IPackage.Com.TypeLib typeLibList_Com in com_Interface.Com_TypeLibList)
                                             {
                                                 if (!LookForLowerCaseGuidOrNull(typeLibList_Com.Id))
                                                 {
                                                     return true;
                                                 }
                                             }
-                                            foreach (RepackageMsix.IPackage.Com.ProxyStub proxyStubList_Com in com_Interface.Com_ProxyStubList)
+                                            foreach (global::RepackageMsix.IPackage.Com.ProxyStub proxyStubList_Com in com_Interface.Com_ProxyStubList)
                                             {
                                                 if (!LookForLowerCaseGuidOrNull(proxyStubList_Com.BaseClass.Id))
                                                 {
@@ -814,25 +814,25 @@ namespace RepackageMsix.Analysis
 
                         // com4 adds class references, in-process handlers and managed servers.
                         // Each Class and ClassReference Id is checked.
-                        foreach (RepackageMsix.IPackage.Com4.ApplicationExtension com4_Extension in foundation_Application.Extensions.Com4_ApplicationExtensionList)
+                        foreach (global::RepackageMsix.IPackage.Com4.ApplicationExtension com4_Extension in foundation_Application.Extensions.Com4_ApplicationExtensionList)
                         {
                             switch (com4_Extension.Category)
                             {
                                 case "windows.comServer":
                                     if (com4_Extension.ComServerList != null)
                                     {
-                                        foreach (RepackageMsix.IPackage.Com4.ComServer com_Server in com4_Extension.ComServerList)
+                                        foreach (global::RepackageMsix.IPackage.Com4.ComServer com_Server in com4_Extension.ComServerList)
                                         {
-                                            foreach (RepackageMsix.IPackage.Com4.Class classList_Com in com_Server.ClassList)
+                                            foreach (global::RepackageMsix.IPackage.Com4.Class classList_Com in com_Server.ClassList)
                                             {
                                                 if (!LookForLowerCaseGuidOrNull(classList_Com.Id))
                                                 {
                                                     return true;
                                                 }
                                             }
-                                            foreach (RepackageMsix.IPackage.Com4.ExeServer exeServerList_Com in com_Server.ExeServerList)
+                                            foreach (global::RepackageMsix.IPackage.Com4.ExeServer exeServerList_Com in com_Server.ExeServerList)
                                             {
-                                                foreach (RepackageMsix.IPackage.Com4.OutOfProcessClass class_Com in exeServerList_Com.ClassList)
+                                                foreach (global::RepackageMsix.IPackage.Com4.OutOfProcessClass class_Com in exeServerList_Com.ClassList)
                                                 {
                                                     if (!LookForLowerCaseGuidOrNull(class_Com.Id))
                                                     {
@@ -840,7 +840,7 @@ namespace RepackageMsix.Analysis
                                                     }
                                                 }
 
-                                                foreach (RepackageMsix.IPackage.Com4.OutProcessClassReference classReference_Com in exeServerList_Com.ClassReferenceList)
+                                                foreach (global::RepackageMsix.IPackage.Com4.OutProcessClassReference classReference_Com in exeServerList_Com.ClassReferenceList)
                                                 {
                                                     if (!LookForLowerCaseGuidOrNull(classReference_Com.Id))
                                                     {
@@ -848,9 +848,9 @@ namespace RepackageMsix.Analysis
                                                     }
                                                 }
                                             }
-                                            foreach (RepackageMsix.IPackage.Com4.InProcessHandler inProcessHandlerList_Com in com_Server.InProcessHandlerList)
+                                            foreach (global::RepackageMsix.IPackage.Com4.InProcessHandler inProcessHandlerList_Com in com_Server.InProcessHandlerList)
                                             {
-                                                foreach (RepackageMsix.IPackage.Com4.InProcessClass class_Com in inProcessHandlerList_Com.ClassList)
+                                                foreach (global::RepackageMsix.IPackage.Com4.InProcessClass class_Com in inProcessHandlerList_Com.ClassList)
                                                 {
                                                     if (!LookForLowerCaseGuidOrNull(class_Com.Id))
                                                     {
@@ -858,7 +858,7 @@ namespace RepackageMsix.Analysis
                                                     }
                                                 }
 
-                                                foreach (RepackageMsix.IPackage.Com4.InProcessClassReference classReference_Com in inProcessHandlerList_Com.ClassReferenceList)
+                                                foreach (global::RepackageMsix.IPackage.Com4.InProcessClassReference classReference_Com in inProcessHandlerList_Com.ClassReferenceList)
                                                 {
                                                     if (!LookForLowerCaseGuidOrNull(classReference_Com.Id))
                                                     {
@@ -866,9 +866,9 @@ namespace RepackageMsix.Analysis
                                                     }
                                                 }
                                             }
-                                            foreach (RepackageMsix.IPackage.Com4.InProcessServer inProcessServerList_Com in com_Server.InProcessServerList)
+                                            foreach (global::RepackageMsix.IPackage.Com4.InProcessServer inProcessServerList_Com in com_Server.InProcessServerList)
                                             {
-                                                foreach (RepackageMsix.IPackage.Com4.InProcessServerClass class_Com in inProcessServerList_Com.ClassList)
+                                                foreach (global::RepackageMsix.IPackage.Com4.InProcessServerClass class_Com in inProcessServerList_Com.ClassList)
                                                 {
                                                     if (!LookForLowerCaseGuidOrNull(class_Com.Id))
                                                     {
@@ -876,7 +876,7 @@ namespace RepackageMsix.Analysis
                                                     }
                                                 }
 
-                                                foreach (RepackageMsix.IPackage.Com4.InProcessServerClassReference classReference_Com in inProcessServerList_Com.ClassReferenceList)
+                                                foreach (global::RepackageMsix.IPackage.Com4.InProcessServerClassReference classReference_Com in inProcessServerList_Com.ClassReferenceList)
                                                 {
                                                     if (!LookForLowerCaseGuidOrNull(classReference_Com.Id))
                                                     {
@@ -884,16 +884,16 @@ namespace RepackageMsix.Analysis
                                                     }
                                                 }
                                             }
-                                            foreach (RepackageMsix.IPackage.Com4.ProgId progIdList_Com in com_Server.ProgIdList)
+                                            foreach (global::RepackageMsix.IPackage.Com4.ProgId progIdList_Com in com_Server.ProgIdList)
                                             {
                                                 if (!LookForLowerCaseGuidOrNull(progIdList_Com.Clsid))
                                                 {
                                                     return true;
                                                 }
                                             }
-                                            foreach (RepackageMsix.IPackage.Com4.ServiceServer serviceServerList_Com in com_Server.ServiceServerList)
+                                            foreach (global::RepackageMsix.IPackage.Com4.ServiceServer serviceServerList_Com in com_Server.ServiceServerList)
                                             {
-                                                foreach (RepackageMsix.IPackage.Com4.Class class_Com in serviceServerList_Com.ClassList)
+                                                foreach (global::RepackageMsix.IPackage.Com4.Class class_Com in serviceServerList_Com.ClassList)
                                                 {
                                                     if (!LookForLowerCaseGuidOrNull(class_Com.Id))
                                                     {
@@ -901,9 +901,9 @@ namespace RepackageMsix.Analysis
                                                     }
                                                 }
                                             }
-                                            foreach (RepackageMsix.IPackage.Com4.SurrogateServer surrogateServerList_Com in com_Server.SurrogateServerList)
+                                            foreach (global::RepackageMsix.IPackage.Com4.SurrogateServer surrogateServerList_Com in com_Server.SurrogateServerList)
                                             {
-                                                foreach (RepackageMsix.IPackage.Com4.SurrogateClass class_Com in surrogateServerList_Com.ClassList)
+                                                foreach (global::RepackageMsix.IPackage.Com4.SurrogateClass class_Com in surrogateServerList_Com.ClassList)
                                                 {
                                                     if (!LookForLowerCaseGuidOrNull(class_Com.Id))
                                                     {
@@ -911,7 +911,7 @@ namespace RepackageMsix.Analysis
                                                     }
                                                 }
 
-                                                foreach (RepackageMsix.IPackage.Com4.SurrogateServerClassReference surrogateServerClassReference_Com in surrogateServerList_Com.ClassReferenceList)
+                                                foreach (global::RepackageMsix.IPackage.Com4.SurrogateServerClassReference surrogateServerClassReference_Com in surrogateServerList_Com.ClassReferenceList)
                                                 {
                                                     if (!LookForLowerCaseGuidOrNull(surrogateServerClassReference_Com.Id))
                                                     {
@@ -919,7 +919,7 @@ namespace RepackageMsix.Analysis
                                                     }
                                                 }
                                             }
-                                            foreach (RepackageMsix.IPackage.Com4.TreatAsClass treatAsClass_Com in com_Server.TreatAsClassList)
+                                            foreach (global::RepackageMsix.IPackage.Com4.TreatAsClass treatAsClass_Com in com_Server.TreatAsClassList)
                                             {
                                                 // In com4 a TreatAs entry exposes Id directly rather
                                                 // than through BaseClass.
@@ -936,9 +936,9 @@ namespace RepackageMsix.Analysis
                                                     return true;
                                                 }
                                             }
-                                            foreach (RepackageMsix.IPackage.Com4.ManagedInProcessServer managedInProcessServerList_Com in com_Server.ManagedInProcessServerList)
+                                            foreach (global::RepackageMsix.IPackage.Com4.ManagedInProcessServer managedInProcessServerList_Com in com_Server.ManagedInProcessServerList)
                                             {
-                                                foreach (RepackageMsix.IPackage.Com4.ManagedInProcessServerClass class_Com in managedInProcessServerList_Com.ClassList)
+                                                foreach (global::RepackageMsix.IPackage.Com4.ManagedInProcessServerClass class_Com in managedInProcessServerList_Com.ClassList)
                                                 {
                                                     if (!LookForLowerCaseGuidOrNull(class_Com.Id))
                                                     {
@@ -946,7 +946,7 @@ namespace RepackageMsix.Analysis
                                                     }
                                                 }
 
-                                                foreach (RepackageMsix.IPackage.Com4.ManagedInProcessServerClassReference classReference_Com in managedInProcessServerList_Com.ClassReferenceList)
+                                                foreach (global::RepackageMsix.IPackage.Com4.ManagedInProcessServerClassReference classReference_Com in managedInProcessServerList_Com.ClassReferenceList)
                                                 {
                                                     if (!LookForLowerCaseGuidOrNull(classReference_Com.Id))
                                                     {
@@ -956,9 +956,9 @@ namespace RepackageMsix.Analysis
                                             }
 
                                             //Com5
-                                            foreach (RepackageMsix.IPackage.Com5.InProcessHandler inProcessHandlerList_Com in com_Server.Com5_InProcessHandlerList)
+                                            foreach (global::RepackageMsix.IPackage.Com5.InProcessHandler inProcessHandlerList_Com in com_Server.Com5_InProcessHandlerList)
                                             {
-                                                foreach (RepackageMsix.IPackage.Com5.InProcessClass class_Com in inProcessHandlerList_Com.ClassList)
+                                                foreach (global::RepackageMsix.IPackage.Com5.InProcessClass class_Com in inProcessHandlerList_Com.ClassList)
                                                 {
                                                     if (!LookForLowerCaseGuidOrNull(class_Com.Id))
                                                     {
@@ -966,7 +966,7 @@ namespace RepackageMsix.Analysis
                                                     }
                                                 }
 
-                                                foreach (RepackageMsix.IPackage.Com5.InProcessClassReference classReference_Com in inProcessHandlerList_Com.ClassReferenceList)
+                                                foreach (global::RepackageMsix.IPackage.Com5.InProcessClassReference classReference_Com in inProcessHandlerList_Com.ClassReferenceList)
                                                 {
                                                     if (!LookForLowerCaseGuidOrNull(classReference_Com.Id))
                                                     {
@@ -974,9 +974,9 @@ namespace RepackageMsix.Analysis
                                                     }
                                                 }
                                             }
-                                            foreach (RepackageMsix.IPackage.Com5.InProcessServer inProcessServerList_Com in com_Server.Com5_InProcessServerList)
+                                            foreach (global::RepackageMsix.IPackage.Com5.InProcessServer inProcessServerList_Com in com_Server.Com5_InProcessServerList)
                                             {
-                                                foreach (RepackageMsix.IPackage.Com5.InProcessServerClass class_Com in inProcessServerList_Com.ClassList)
+                                                foreach (global::RepackageMsix.IPackage.Com5.InProcessServerClass class_Com in inProcessServerList_Com.ClassList)
                                                 {
                                                     if (!LookForLowerCaseGuidOrNull(class_Com.Id))
                                                     {
@@ -984,7 +984,7 @@ namespace RepackageMsix.Analysis
                                                     }
                                                 }
 
-                                                foreach (RepackageMsix.IPackage.Com5.InProcessServerClassReference classReference_Com in inProcessServerList_Com.ClassReferenceList)
+                                                foreach (global::RepackageMsix.IPackage.Com5.InProcessServerClassReference classReference_Com in inProcessServerList_Com.ClassReferenceList)
                                                 {
                                                     if (!LookForLowerCaseGuidOrNull(classReference_Com.Id))
                                                     {
@@ -998,23 +998,23 @@ namespace RepackageMsix.Analysis
                                 case "windows.comInterface":
                                     if (com4_Extension.ComInterfaceList != null)
                                     {
-                                        foreach (RepackageMsix.IPackage.Com4.ComInterface com_Interface in com4_Extension.ComInterfaceList)
+                                        foreach (global::RepackageMsix.IPackage.Com4.ComInterface com_Interface in com4_Extension.ComInterfaceList)
                                         {
-                                            foreach (RepackageMsix.IPackage.Com4.Interface interfaceList_Com in com_Interface.InterfaceList)
+                                            foreach (global::RepackageMsix.IPackage.Com4.Interface interfaceList_Com in com_Interface.InterfaceList)
                                             {
                                                 if (!LookForLowerCaseGuidOrNull(interfaceList_Com.Id))
                                                 {
                                                     return true;
                                                 }
                                             }
-                                            foreach (RepackageMsix.IPackage.Com4.TypeLib typeLibList_Com in com_Interface.TypeLibList)
+                                            foreach (global::RepackageMsix.IPackage.Com4.TypeLib typeLibList_Com in com_Interface.TypeLibList)
                                             {
                                                 if (!LookForLowerCaseGuidOrNull(typeLibList_Com.Id))
                                                 {
                                                     return true;
                                                 }
                                             }
-                                            foreach (RepackageMsix.IPackage.Com4.ProxyStub proxyStubList_Com in com_Interface.ProxyStubList)
+                                            foreach (global::RepackageMsix.IPackage.Com4.ProxyStub proxyStubList_Com in com_Interface.ProxyStubList)
                                             {
                                                 // A com4 ProxyStub exposes Id directly rather than
                                                 // through BaseClass.
@@ -1073,19 +1073,19 @@ namespace RepackageMsix.Analysis
             // A null manifest or one without Applications leaves the list empty and adds no issue.
             if (appXManifest != null && appXManifest.IManifestPackage.man_Applications != null)
             {
-                foreach (RepackageMsix.IPackage.Foundation.Application foundation_Application in appXManifest.IManifestPackage.man_Applications.ApplicationsList)
+                foreach (global::RepackageMsix.IPackage.Foundation.Application foundation_Application in appXManifest.IManifestPackage.man_Applications.ApplicationsList)
                 {
                     // AnyExtensions is relied on to mean Extensions and its Desktop7 list can be
                     // walked.
                     if (foundation_Application.AnyExtensions)
                     {
-                        foreach (RepackageMsix.IPackage.Desktop7.ApplicationExtension desktop7_Extension in foundation_Application.Extensions.Desktop7_ExtensionsList)
+                        foreach (global::RepackageMsix.IPackage.Desktop7.ApplicationExtension desktop7_Extension in foundation_Application.Extensions.Desktop7_ExtensionsList)
                         {
                             // The category match is ordinal and case-sensitive, unlike the File
                             // prefix test below.
                             if (desktop7_Extension.Category.Equals("windows.shortcut"))
                             {
-                                foreach (RepackageMsix.IPackage.Desktop7.Shortcut desktop7_Shortcut in desktop7_Extension.ShortcutList)
+                                foreach (global::RepackageMsix.IPackage.Desktop7.Shortcut desktop7_Shortcut in desktop7_Extension.ShortcutList)
                                 {
                                     // The prefix includes the backslash and ignores case, so
                                     // "[{desktop}]\\x.lnk" matches but "[{Desktop}]x.lnk" does

@@ -1,25 +1,15 @@
 using RepackageMsix.Analyis;
-using RepackageMsix.GeneralTypes;
 using RepackageMsix.IPackage;
 using RepackageMsix.IPackage.Foundation;
 using RepackageMsix.IPackage.GeneralTypes;
-using RepackageMsix.IPackage.GeneralTypes.MVVM;
 using RepackageMsix.IPackage.Uap;
 using RepackageMsix.IPackage.Uap6;
-using RepackageMsix.IPackage.Win10;
-using RepackageMsix.IPackage.WVFoundation;
-using RepackageMsix.IPackage.WVUap;
-using RepackageMsix.KVPAsk;
-using RepackageMsix.PsfOperations;
+using PackageExtension = RepackageMsix.IPackage.Uap6.PackageExtension;
 using RepackageMsix.Statics;
-using RepackageMsix.Watermark;
-using RepackageMsix.WindowsSDK;
-using Securify.ShellLink;
 using System;
 using System.Collections.Generic;
 using System.IO.Compression;
 using System.Linq;
-using System.Web.UI;
 using System.Windows.Media.Animation;
 using System.Xml;
 using ZalsaTia;
@@ -791,7 +781,7 @@ namespace RepackageMsix.Analysis
                                 // The folder is converted to its VFS-relative form before it is
                                 // compared with each application's executable folder.
                                 string vfsRelativeFilePath = StaticClass.ConvertRegistryRelativeToVFSRelativeFilePath(folder);
-                                foreach (RepackageMsix.IPackage.Foundation.Application m_app in appXManifest.IManifestPackage.man_Applications.ApplicationsList)
+                                foreach (global::RepackageMsix.IPackage.Foundation.Application m_app in appXManifest.IManifestPackage.man_Applications.ApplicationsList)
                                 {
                                     string appDir = m_app.ExecutableFolderOnly;
                                     if (IsFolderNotACandidateForLSO(vfsRelativeFilePath, appDir))

@@ -1,9 +1,7 @@
-using RepackageMsix.BulletPoints;
 using RepackageMsix.IPackage.Foundation;
 using RepackageMsix.IPackage.Uap;
 using RepackageMsix.IPackage.Uap5;
 using RepackageMsix.IPackage.Uap7;
-using RepackageMsix.RegHive;
 using RepackageMsix.Statics;
 using System;
 using System.Collections.Generic;
@@ -11,8 +9,6 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Windows.Documents;
-using static RepackageMsix.Analysis.AnalyzedContextMenu;
-using static RepackageMsix.Analysis.AnalyzedShellAssociation;
 
 namespace RepackageMsix.Analysis
 {
@@ -244,7 +240,7 @@ namespace RepackageMsix.Analysis
                 {
                     if (app.AnyExtensions)
                     {
-                        foreach (ApplicationExtension uap5ApplicationExtension in app.Extensions.Uap5_ExtensionsList)
+                        foreach (global::RepackageMsix.IPackage.Uap5.ApplicationExtension uap5ApplicationExtension in app.Extensions.Uap5_ExtensionsList)
                         {
                             if (uap5ApplicationExtension.Category == "windows.startupTask")
                             {
@@ -355,7 +351,7 @@ namespace RepackageMsix.Analysis
                                         {
                                             if (_Current_PsfJson != null)
                                             {
-                                                PsfJson.JConfig_ultimateTarget target = StaticClass.GetJsonAppUltimateTarget(_Current_PsfJson, item.PackageName);
+                                                PsfJson.JConfig_Application target = StaticClass.GetJsonAppUltimateTarget(_Current_PsfJson, item.PackageName);
                                                 if (target != null)
                                                 {
                                                     foundApp = true;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices.ComTypes;
 using System.Text.RegularExpressions;
 using System.Xml.Serialization;
-using RepackageMsix.Containers;
 using RepackageMsix.Interfaces;
 using RepackageMsix.IPackage.Foundation;
 using RepackageMsix.IPackage.Uap;
@@ -380,7 +379,7 @@ namespace RepackageMsix.Analysis
                                 // own inner loop, so the outer manifest-app loop keeps going after
                                 // a match.
                                 case "Context Menu":
-                                    foreach (RepackageMsix.IPackage.Desktop4.ApplicationExtension ext in it.Extensions.Desktop4_ExtensionsList)
+                                    foreach (global::RepackageMsix.IPackage.Desktop4.ApplicationExtension ext in it.Extensions.Desktop4_ExtensionsList)
                                     {
                                         if (ext.HasFileExplorerContextMenuForFta(RFSEP.DotExt) == true)
                                         {
@@ -390,7 +389,7 @@ namespace RepackageMsix.Analysis
                                         }
                                     }
 
-                                    foreach (RepackageMsix.IPackage.Desktop9.ApplicationExtension ext in it.Extensions.Desktop9_ExtensionsList)
+                                    foreach (global::RepackageMsix.IPackage.Desktop9.ApplicationExtension ext in it.Extensions.Desktop9_ExtensionsList)
                                     {
                                         if (ext.HasFileExplorerContextMenuForFta(RFSEP.DotExt) == true)
                                         {
@@ -405,7 +404,7 @@ namespace RepackageMsix.Analysis
                                 // A property handler counts as present when any Uap extension
                                 // returns a property metadata list for this extension.
                                 case "Metadata (Property) Handler":
-                                    foreach (RepackageMsix.IPackage.Uap.ApplicationExtension ext in it.Extensions.Uap_ExtensionsList)
+                                    foreach (global::RepackageMsix.IPackage.Uap.ApplicationExtension ext in it.Extensions.Uap_ExtensionsList)
                                     {
                                         if (ext.FindPropertyMetadataListsForFta(RFSEP.DotExt) != null)
                                         {
@@ -418,7 +417,7 @@ namespace RepackageMsix.Analysis
                                     break;
 
                                 case "Thumbnail Handler":
-                                    foreach (RepackageMsix.IPackage.Uap.ApplicationExtension ext in it.Extensions.Uap_ExtensionsList)
+                                    foreach (global::RepackageMsix.IPackage.Uap.ApplicationExtension ext in it.Extensions.Uap_ExtensionsList)
                                     {
                                         if (ext.HasThumbnailHandlerForFta(RFSEP.DotExt) == true)
                                         {
@@ -428,7 +427,7 @@ namespace RepackageMsix.Analysis
                                         }
                                     }
 
-                                    foreach (RepackageMsix.IPackage.Uap3.ApplicationExtension ext in it.Extensions.Uap3_ExtensionsList)
+                                    foreach (global::RepackageMsix.IPackage.Uap3.ApplicationExtension ext in it.Extensions.Uap3_ExtensionsList)
                                     {
                                         if (ext.HasThumbnailHandlerForFta(RFSEP.DotExt) == true)
                                         {
@@ -440,7 +439,7 @@ namespace RepackageMsix.Analysis
                                     break;
 
                                 case "Preview Handler":
-                                    foreach (RepackageMsix.IPackage.Uap.ApplicationExtension ext in it.Extensions.Uap_ExtensionsList)
+                                    foreach (global::RepackageMsix.IPackage.Uap.ApplicationExtension ext in it.Extensions.Uap_ExtensionsList)
                                     {
                                         if (ext.HasPreviewHandlerForFta(RFSEP.DotExt) == true)
                                         {
@@ -450,7 +449,7 @@ namespace RepackageMsix.Analysis
                                         }
                                     }
 
-                                    foreach (RepackageMsix.IPackage.Uap3.ApplicationExtension ext in it.Extensions.Uap3_ExtensionsList)
+                                    foreach (global::RepackageMsix.IPackage.Uap3.ApplicationExtension ext in it.Extensions.Uap3_ExtensionsList)
                                     {
                                         if (ext.HasPreviewHandlerForFta(RFSEP.DotExt) == true)
                                         {
@@ -472,13 +471,13 @@ namespace RepackageMsix.Analysis
 
                                 case "Drag-and-drop Handler":
                                 case "DragAndDropHandler":
-                                    foreach (RepackageMsix.IPackage.Desktop9.ApplicationExtension ext in it.Extensions.Desktop9_ExtensionsList)
+                                    foreach (global::RepackageMsix.IPackage.Desktop9.ApplicationExtension ext in it.Extensions.Desktop9_ExtensionsList)
                                     {
                                         if (ext.fileExplorerClassicDragDropContextMenuHandler != null)
                                         {
                                             // We need to compare backslash and GUID removed version of guid....
                                             string tguid = StaticClass.Guid_RemoveBracketsLowerCase(RFSEP.Clsid);
-                                            foreach (RepackageMsix.IPackage.Desktop9.ExtensionHandler eh in ext
+                                            foreach (global::RepackageMsix.IPackage.Desktop9.ExtensionHandler eh in ext
                                                 .fileExplorerClassicDragDropContextMenuHandler.ExtensionHandlerList)
                                             {
                                                 if (eh.Type.Equals(RFSEP.DotExt, StringComparison.OrdinalIgnoreCase) == true &&
@@ -498,7 +497,7 @@ namespace RepackageMsix.Analysis
                                     break;
 
                                 case "Icon Handler":
-                                    foreach (RepackageMsix.IPackage.Uap.ApplicationExtension ext in it.Extensions.Uap_ExtensionsList)
+                                    foreach (global::RepackageMsix.IPackage.Uap.ApplicationExtension ext in it.Extensions.Uap_ExtensionsList)
                                     {
                                         if (ext.HasIconHandlerForFta(RFSEP.DotExt) == true)
                                         {
@@ -508,7 +507,7 @@ namespace RepackageMsix.Analysis
                                         }
                                     }
 
-                                    foreach (RepackageMsix.IPackage.Uap3.ApplicationExtension ext in it.Extensions.Uap3_ExtensionsList)
+                                    foreach (global::RepackageMsix.IPackage.Uap3.ApplicationExtension ext in it.Extensions.Uap3_ExtensionsList)
                                     {
                                         if (ext.HasIconHandlerForFta(RFSEP.DotExt) == true)
                                         {
@@ -545,11 +544,11 @@ namespace RepackageMsix.Analysis
                 // written, including any braces.
                 if (_Current_AppXManifest.IManifestPackage.man_PackageExtensions != null) // could be null
                 {
-                    foreach (RepackageMsix.IPackage.Desktop10.PackageExtension it in _Current_AppXManifest.IManifestPackage.man_PackageExtensions.ExtensionList_Desktop10)
+                    foreach (global::RepackageMsix.IPackage.Desktop10.PackageExtension it in _Current_AppXManifest.IManifestPackage.man_PackageExtensions.ExtensionList_Desktop10)
                     {
                         if (it.Category.Equals("windows.IconHandler") == true)
                         {
-                            foreach (RepackageMsix.IPackage.Desktop10.IconHandler ih in it.IconHandlerList)
+                            foreach (global::RepackageMsix.IPackage.Desktop10.IconHandler ih in it.IconHandlerList)
                             {
                                 if (RFSEP.Clsid != null && ih.Clsid != null)
                                 {

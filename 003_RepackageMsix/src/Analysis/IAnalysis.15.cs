@@ -3,20 +3,15 @@ namespace RepackageMsix.Analysis
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using RepackageMsix.Interfaces;
+    using global::RepackageMsix.Interfaces;
     using PsfJson;
-    using PsfMonitor;
-    using RepackageMsix.Native;
     using System.Windows;
     using System.IO.Compression;
-    using RepackageMsix.Statics;
-    using RepackageMsix.IPackage;
-    using RepackageMsix.PublicForms;
-    using Securify.ShellLink;
-    using RepackageMsix.IPackage.Uap3;
-    using RepackageMsix.IPackage.Foundation;
-    using RepackageMsix.IPackage.Uap;
-    using RepackageMsix.ToolSettings;
+    using global::RepackageMsix.Statics;
+    using global::RepackageMsix.IPackage;
+    using global::RepackageMsix.IPackage.Uap3;
+    using global::RepackageMsix.IPackage.Foundation;
+    using global::RepackageMsix.IPackage.Uap;
 
     public partial class IAnalysis
     {
@@ -80,14 +75,14 @@ namespace RepackageMsix.Analysis
         {
             try
             {
-                IPackage.Foundation.Application targetedApp = IPackage.IPackage.FindManifestApplicationWithPsfFtaCom(_Current_AppXManifest.IManifestPackage);
+                global::RepackageMsix.IPackage.Foundation.Application targetedApp = global::RepackageMsix.IPackage.IPackage.FindManifestApplicationWithPsfFtaCom(_Current_AppXManifest.IManifestPackage);
                 if (afsci.Rfse.IsShellPresent)
                 {
                     string extWithDot = afsci.Rfse.shellEntryPoint.DotExt;
 
                     if (_Current_AppXManifest.IManifestPackage.man_Applications != null)
                     {
-                        foreach (IPackage.Foundation.Application app in _Current_AppXManifest.IManifestPackage.man_Applications.ApplicationsList)
+                        foreach (global::RepackageMsix.IPackage.Foundation.Application app in _Current_AppXManifest.IManifestPackage.man_Applications.ApplicationsList)
                         {
                             if (app == afsci.RelevantManapp) continue;
                             if (app == targetedApp) continue;
@@ -113,7 +108,7 @@ namespace RepackageMsix.Analysis
         {
             try
             {
-                IPackage.Uap3.Verb verb = new IPackage.Uap3.Verb(null);
+                global::RepackageMsix.IPackage.Uap3.Verb verb = new global::RepackageMsix.IPackage.Uap3.Verb(null);
                 if (verb.MakeVerbValid(afsci.Rfse.shellEntryPoint.ShellVerb) == null)
                 {
                     return "Unable to make a valid Shell Verb from the entry.";

@@ -1,12 +1,9 @@
-using RepackageMsix.IUtilities;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Windows;
-using ZalsaTia.Helpers;
-using static RepackageMsix.Native.UnsafeNativeMethods;
 
 namespace RepackageMsix.Analysis
 {

@@ -1,12 +1,9 @@
 using PsfJson;
-using PsfMonitorX;
 using RepackageMsix.IPackage;
-using RepackageMsix.IPackage.AppxManifest;
 using RepackageMsix.IPackage.Com;
 using RepackageMsix.IPackage.Com4;
 using RepackageMsix.IPackage.Desktop7;
 using RepackageMsix.IPackage.Foundation;
-using RepackageMsix.Packaging;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,9 +14,7 @@ using RepackageMsix.Interfaces;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 using System.Drawing.Imaging;
-using DotNetish;
 using Microsoft.Win32;
-using PackageSignVerifier;
 
 namespace RepackageMsix.Analysis
 {
@@ -69,7 +64,7 @@ namespace RepackageMsix.Analysis
          List<AnalyzedDesktop7Shortcut> aShortcuts = new List<AnalyzedDesktop7Shortcut>();
          if (currentAppXManifest.IManifestPackage.man_Applications != null)
          {
-            foreach (RepackageMsix.IPackage.Foundation.Application ax in currentAppXManifest.IManifestPackage.man_Applications.ApplicationsList)
+            foreach (global::RepackageMsix.IPackage.Foundation.Application ax in currentAppXManifest.IManifestPackage.man_Applications.ApplicationsList)
             {
                if (ax.Extensions != null && ax.Extensions.Desktop7_ExtensionsList!=null && ax.Extensions.Desktop7_ExtensionsList.Count>0)
                {
@@ -87,11 +82,11 @@ namespace RepackageMsix.Analysis
                            // "My.App.exe" becomes "My.App".
                            if (appdispname.Contains('.')) appdispname = appdispname.Substring(0, appdispname.LastIndexOf('.'));
                         }
-                        foreach (RepackageMsix.IPackage.Desktop7.ApplicationExtension ex in ax.Extensions.Desktop7_ExtensionsList)
+                        foreach (global::RepackageMsix.IPackage.Desktop7.ApplicationExtension ex in ax.Extensions.Desktop7_ExtensionsList)
                         {
                            if (ex.Category.Equals("windows.shortcut") && ex.ShortcutList != null)
                            {
-                              foreach (RepackageMsix.IPackage.Desktop7.Shortcut sc in ex.ShortcutList)
+                              foreach (global::RepackageMsix.IPackage.Desktop7.Shortcut sc in ex.ShortcutList)
                               {
                                  // This is break, not continue: the first shortcut with arguments
                                  // stops the scan of the rest of this extension's shortcut list,
@@ -136,12 +131,12 @@ namespace RepackageMsix.Analysis
                            appdispname = ax.ExecutableNoFolder;
                            if (appdispname.Contains('.')) appdispname = appdispname.Substring(0, appdispname.LastIndexOf('.'));
                         }
-                        foreach (RepackageMsix.IPackage.Desktop7.ApplicationExtension ex in ax.Extensions.Desktop7_ExtensionsList)
+                        foreach (global::RepackageMsix.IPackage.Desktop7.ApplicationExtension ex in ax.Extensions.Desktop7_ExtensionsList)
                         {
                            //Not considering Category = windows.launchstring here, because that is much more complicated and where shortcut would be launching string or something
                            if (ex.ShortcutList != null)
                            {
-                              foreach (RepackageMsix.IPackage.Desktop7.Shortcut sc in ex.ShortcutList)
+                              foreach (global::RepackageMsix.IPackage.Desktop7.Shortcut sc in ex.ShortcutList)
                               {
                                  // Same as above: break leaves the whole shortcut list of this
                                  // extension at the first shortcut that carries arguments.
@@ -204,7 +199,7 @@ namespace RepackageMsix.Analysis
 
          if (currentAppXManifest.IManifestPackage.man_Applications != null)
          {
-            foreach (RepackageMsix.IPackage.Foundation.Application app in currentAppXManifest.IManifestPackage.man_Applications.ApplicationsList)
+            foreach (global::RepackageMsix.IPackage.Foundation.Application app in currentAppXManifest.IManifestPackage.man_Applications.ApplicationsList)
             {
                // The exception list is checked first, so InstallShield common files are never
                // flagged, even though their paths contain "install".

@@ -1,6 +1,4 @@
-using PeNet;
 using RepackageMsix.IPackage;
-using RepackageMsix.IPackage.ContentTypes;
 using RepackageMsix.IPackage.Foundation;
 using RepackageMsix.Statics;
 using System;

@@ -5,9 +5,7 @@ using RepackageMsix.IPackage.Desktop;
 using RepackageMsix.IPackage.Desktop6;
 using RepackageMsix.IPackage.Uap6;
 using RepackageMsix.Statics;
-using ThirdParty.Lib.zlib;
 using System.IO;
-using RepackageMsix.IPackage.Uap9;
 using ZalsaTia;
 using PsfJson;
 
@@ -214,7 +212,7 @@ namespace RepackageMsix.Analysis
                     bool IsAlreadyAnAppExecutionAlias = false;
                     if (currentAppXManifest.IManifestPackage != null && currentAppXManifest.IManifestPackage.man_Applications != null)
                     {
-                        foreach (RepackageMsix.IPackage.Foundation.Application a in currentAppXManifest.IManifestPackage.man_Applications.ApplicationsList)
+                        foreach (global::RepackageMsix.IPackage.Foundation.Application a in currentAppXManifest.IManifestPackage.man_Applications.ApplicationsList)
                         {
                             // Any application launched through PsfLauncher counts as a match
                             // whatever its target is. So one alias on a PsfLauncher application
@@ -227,7 +225,7 @@ namespace RepackageMsix.Analysis
                                 {
                                     if (a.Extensions.Uap3_ExtensionsList != null)
                                     {
-                                        foreach (RepackageMsix.IPackage.Uap3.ApplicationExtension aee3 in a.Extensions.Uap3_ExtensionsList)
+                                        foreach (global::RepackageMsix.IPackage.Uap3.ApplicationExtension aee3 in a.Extensions.Uap3_ExtensionsList)
                                         {
                                             // The category is compared with case sensitivity. A
                                             // differently cased category is not seen as an alias.
@@ -244,7 +242,7 @@ namespace RepackageMsix.Analysis
                                     }
                                     if (a.Extensions.Uap5_ExtensionsList != null)
                                     {
-                                        foreach (RepackageMsix.IPackage.Uap5.ApplicationExtension aee5 in a.Extensions.Uap5_ExtensionsList)
+                                        foreach (global::RepackageMsix.IPackage.Uap5.ApplicationExtension aee5 in a.Extensions.Uap5_ExtensionsList)
                                         {
                                             if (aee5.Category.Equals("windows.appExecutionAlias"))
                                             {
@@ -279,7 +277,7 @@ namespace RepackageMsix.Analysis
                             if (currentAppXManifest.IManifestPackage.man_Applications != null)
                             {
                                 //Perhaps we are analysing a manifest after augmenting by story 4755 where we might already have included application addin in the main exe
-                                foreach (RepackageMsix.IPackage.Foundation.Application a in currentAppXManifest.IManifestPackage.man_Applications.ApplicationsList)
+                                foreach (global::RepackageMsix.IPackage.Foundation.Application a in currentAppXManifest.IManifestPackage.man_Applications.ApplicationsList)
                                 {
                                     // EndsWith is case-sensitive and has no folder boundary, so
                                     // any Executable ending in these characters counts.
@@ -390,11 +388,11 @@ namespace RepackageMsix.Analysis
             // IManifestPackage itself is not checked for null. A manifest without it throws here.
             if (currentAppXManifest != null && currentAppXManifest.IManifestPackage.man_PackageExtensions != null)
             {
-                foreach (RepackageMsix.IPackage.Uap6.PackageExtension a in currentAppXManifest.IManifestPackage.man_PackageExtensions.ExtensionList_Uap6)
+                foreach (global::RepackageMsix.IPackage.Uap6.PackageExtension a in currentAppXManifest.IManifestPackage.man_PackageExtensions.ExtensionList_Uap6)
                 {
                     if (a.Category.Equals("windows.loaderSearchPathOverride") && a.loaderSearchPathOverride != null)
                     {
-                        foreach (RepackageMsix.IPackage.Uap6.LoaderSearchPathEntry b in a.loaderSearchPathOverride.LoaderSearchPathEntryList)
+                        foreach (global::RepackageMsix.IPackage.Uap6.LoaderSearchPathEntry b in a.loaderSearchPathOverride.LoaderSearchPathEntryList)
                         {
                             retStat++;
                         }
@@ -412,11 +410,11 @@ namespace RepackageMsix.Analysis
         {
             if (currentAppXManifest != null && currentAppXManifest.IManifestPackage.man_PackageExtensions != null)
             {
-                foreach (RepackageMsix.IPackage.Uap6.PackageExtension a in currentAppXManifest.IManifestPackage.man_PackageExtensions.ExtensionList_Uap6)
+                foreach (global::RepackageMsix.IPackage.Uap6.PackageExtension a in currentAppXManifest.IManifestPackage.man_PackageExtensions.ExtensionList_Uap6)
                 {
                     if (a.Category.Equals("windows.loaderSearchPathOverride") && a.loaderSearchPathOverride != null)
                     {
-                        foreach (RepackageMsix.IPackage.Uap6.LoaderSearchPathEntry b in a.loaderSearchPathOverride.LoaderSearchPathEntryList)
+                        foreach (global::RepackageMsix.IPackage.Uap6.LoaderSearchPathEntry b in a.loaderSearchPathOverride.LoaderSearchPathEntryList)
                         {
                             if (b.FolderPath.Equals(folderName, StringComparison.OrdinalIgnoreCase))
                             {
@@ -556,17 +554,17 @@ namespace RepackageMsix.Analysis
             {
                 if (currentAppXManifest.IManifestPackage.man_Applications != null)
                 {
-                    foreach (RepackageMsix.IPackage.Foundation.Application a in currentAppXManifest.IManifestPackage.man_Applications.ApplicationsList)
+                    foreach (global::RepackageMsix.IPackage.Foundation.Application a in currentAppXManifest.IManifestPackage.man_Applications.ApplicationsList)
                     {
                         if (a.Extensions != null)
                         {
-                            foreach (RepackageMsix.IPackage.Desktop6.ApplicationExtension ae in a.Extensions.Desktop6_ExtensionsList)
+                            foreach (global::RepackageMsix.IPackage.Desktop6.ApplicationExtension ae in a.Extensions.Desktop6_ExtensionsList)
                             {
                                 // Both category comparisons are case-sensitive. Only services
                                 // under these two exact categories are read.
                                 if (ae.Category.Equals("windows.service") || ae.Category.Equals("Windows.FullTrustApplication"))
                                 {
-                                    foreach (RepackageMsix.IPackage.Desktop6.Service s in ae.ServiceList)
+                                    foreach (global::RepackageMsix.IPackage.Desktop6.Service s in ae.ServiceList)
                                     {
                                         AnalyzedServiceList.Add(new AnalyzedService(s, ae.Executable, s.Arguments));
                                         if (s.Arguments != null && s.Arguments.Contains("[{"))
@@ -647,11 +645,11 @@ namespace RepackageMsix.Analysis
                             {
                                 try
                                 {
-                                    foreach (RepackageMsix.IPackage.Desktop8.PackageExtension pe in _Current_AppXManifest.IManifestPackage.man_PackageExtensions.ExtensionList_Desktop8)
+                                    foreach (global::RepackageMsix.IPackage.Desktop8.PackageExtension pe in _Current_AppXManifest.IManifestPackage.man_PackageExtensions.ExtensionList_Desktop8)
                                     {
                                         if (pe.Category.Equals("windows.eventTracing") && pe.eventTracing != null)
                                         {
-                                            foreach (RepackageMsix.IPackage.Desktop8.Provider pr in pe.eventTracing.ProviderList)
+                                            foreach (global::RepackageMsix.IPackage.Desktop8.Provider pr in pe.eventTracing.ProviderList)
                                             {
                                                 // The provider GUID is compared as a string ignoring
                                                 // case. A GUID written with or without braces in one
@@ -781,11 +779,11 @@ namespace RepackageMsix.Analysis
 
                 if (_Current_AppXManifest.IManifestPackage.man_PackageExtensions != null)
                 {
-                    foreach (RepackageMsix.IPackage.Desktop2.PackageExtension a in _Current_AppXManifest.IManifestPackage.man_PackageExtensions.ExtensionList_Desktop2)
+                    foreach (global::RepackageMsix.IPackage.Desktop2.PackageExtension a in _Current_AppXManifest.IManifestPackage.man_PackageExtensions.ExtensionList_Desktop2)
                     {
                         if (a.Category.Equals("windows.firewallRules"))
                         {
-                            foreach (RepackageMsix.IPackage.Desktop2.FirewallRules c in a.FirewallRulesList)
+                            foreach (global::RepackageMsix.IPackage.Desktop2.FirewallRules c in a.FirewallRulesList)
                             {
                                 AnalyzedFirewallManifestRules AnalyzedFirewallManifestRules = new AnalyzedFirewallManifestRules(c);
 
@@ -816,7 +814,7 @@ namespace RepackageMsix.Analysis
                                 // reverse pass below ignores case for the executable.
                                 if (fmr.MRules.Executable.Equals(a.App))
                                 {
-                                    foreach (RepackageMsix.IPackage.Desktop2.FirewallRules_Rule c in fmr.MRules.FirewallRules_RuleList)
+                                    foreach (global::RepackageMsix.IPackage.Desktop2.FirewallRules_Rule c in fmr.MRules.FirewallRules_RuleList)
                                     {
                                         if (!c.Direction.Equals(a.Dir, StringComparison.OrdinalIgnoreCase))
                                         {
@@ -856,7 +854,7 @@ namespace RepackageMsix.Analysis
                                     {
                                         if (fmr.MRules.Executable.Equals(a.App))
                                         {
-                                            foreach (RepackageMsix.IPackage.Desktop2.FirewallRules_Rule c in fmr.MRules.FirewallRules_RuleList)
+                                            foreach (global::RepackageMsix.IPackage.Desktop2.FirewallRules_Rule c in fmr.MRules.FirewallRules_RuleList)
                                             {
                                                 if (!c.Direction.Equals(a.Dir, StringComparison.OrdinalIgnoreCase))
                                                 {
@@ -896,7 +894,7 @@ namespace RepackageMsix.Analysis
                                 {
                                     if (fmr.MRules.Executable.Equals(a.App))
                                     {
-                                        foreach (RepackageMsix.IPackage.Desktop2.FirewallRules_Rule c in fmr.MRules.FirewallRules_RuleList)
+                                        foreach (global::RepackageMsix.IPackage.Desktop2.FirewallRules_Rule c in fmr.MRules.FirewallRules_RuleList)
                                         {
                                             if (!c.Direction.Equals(a.Dir, StringComparison.OrdinalIgnoreCase))
                                             {
@@ -935,7 +933,7 @@ namespace RepackageMsix.Analysis
                                     {
                                         if (fmr.MRules.Executable.Equals(a.App))
                                         {
-                                            foreach (RepackageMsix.IPackage.Desktop2.FirewallRules_Rule c in fmr.MRules.FirewallRules_RuleList)
+                                            foreach (global::RepackageMsix.IPackage.Desktop2.FirewallRules_Rule c in fmr.MRules.FirewallRules_RuleList)
                                             {
                                                 if (!c.Direction.Equals(a.Dir, StringComparison.OrdinalIgnoreCase))
                                                 {
@@ -978,7 +976,7 @@ namespace RepackageMsix.Analysis
                 // Begin Matching for Manifest loop
                 foreach (AnalyzedFirewallManifestRules fmr in AnalyzedFirewallManifestRulesList)
                 {
-                    foreach (RepackageMsix.IPackage.Desktop2.FirewallRules_Rule c in fmr.MRules.FirewallRules_RuleList)
+                    foreach (global::RepackageMsix.IPackage.Desktop2.FirewallRules_Rule c in fmr.MRules.FirewallRules_RuleList)
                     {
                         foreach (AnalyzedFirewallRegistryRule a in AnalyzedFirewallRegistryRuleList)
                         {

@@ -1,17 +1,8 @@
 using PsfJson;
-using RepackageMsix.ArchMagicFiles;
-using RepackageMsix.ConfigFiles;
-using RepackageMsix.ContentPackaging;
 using RepackageMsix.IPackage;
-using RepackageMsix.IPackage.Capabilities;
 using RepackageMsix.IPackage.Foundation;
 using RepackageMsix.Interfaces;
 using RepackageMsix.PeInfo;
-using RepackageMsix.ReferenceAssemblies;
-using SUT.DynaLog;
-using SUT.TraceMon;
-using SUT.TraceMonitor;
-using SUT.TraceMonitor.WindowsTracing;
 using System;
 using System.CodeDom;
 using System.Collections.Generic;
@@ -22,11 +13,7 @@ using System.Reflection.PortableExecutable;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Media.TextFormatting;
-using RepackageMsix.Pages;
 using ZalsaTia;
-using ZalsaTia.FuncEngine;
-using RepackageMsix.Registry;
-using RepackageMsix.Registry.New;
 
 
 namespace RepackageMsix.Analysis
@@ -256,9 +243,9 @@ namespace RepackageMsix.Analysis
                             AnalyzedIssueType issueType = currentIssue.IssueType;
                             // Recommended issues that count are the VB6 COM DLL type, fixable FTA
                             // shell manifest issues, and the six enum values from
-                            // IssueType_ComClsidTypeLibRegistrationsFixable up to that value plus
+                            // IssueType_ComTypelibNeedingManifestRegistrationFixable up to that value plus
                             // 5. The subtraction relies on those members being consecutive.
-                            if (issueType != AnalyzedIssueType.IssueType_VB6DllNeededForCOMRegistrations && issueType != AnalyzedIssueType.IssueTypeFTAsNeedingShellManifestSupportFixable && (issueType < AnalyzedIssueType.IssueType_ComClsidTypeLibRegistrationsFixable || issueType - AnalyzedIssueType.IssueType_ComClsidTypeLibRegistrationsFixable > 5))
+                            if (issueType != AnalyzedIssueType.IssueType_VB6DllNeededForCOMRegistrations && issueType != AnalyzedIssueType.IssueTypeFTAsNeedingShellManifestSupportFixable && (issueType < AnalyzedIssueType.IssueType_ComTypelibNeedingManifestRegistrationFixable || issueType - AnalyzedIssueType.IssueType_ComTypelibNeedingManifestRegistrationFixable > 5))
                             {
                                 continue;
                             }
@@ -347,7 +334,7 @@ namespace RepackageMsix.Analysis
                         if (Suggest_FtaComFixup && _Current_AppXManifest.IManifestPackage.man_Applications != null)
                         {
                             int countApplications = 0;
-                            foreach (RepackageMsix.IPackage.Foundation.Application application in _Current_AppXManifest.IManifestPackage.man_Applications.ApplicationsList)
+                            foreach (global::RepackageMsix.IPackage.Foundation.Application application in _Current_AppXManifest.IManifestPackage.man_Applications.ApplicationsList)
                             {
                                 if (!application.HasAService())
                                 {
@@ -607,7 +594,7 @@ namespace RepackageMsix.Analysis
         /// </summary>
         void Analyzed_Schemas(AppXManifest currentAppXManifest)
         {
-            List<RepackageMsix.IPackage.NameSpace> unnecessaryNamespaces = new List<RepackageMsix.IPackage.NameSpace>();
+            List<global::RepackageMsix.IPackage.NameSpace> unnecessaryNamespaces = new List<global::RepackageMsix.IPackage.NameSpace>();
             try
             {
                 foreach (var ns in currentAppXManifest.IManifestPackage.NameSpaceDefinitions.Namespaces)
@@ -963,7 +950,7 @@ namespace RepackageMsix.Analysis
                             }
                             AnalyzedVC_RuntimeFile vcFile = new AnalyzedVC_RuntimeFile(ing);
                             // Files whose runtime version cannot be identified are left out.
-                            if (vcFile.vcRuntimeVersion == VCRuntimeVersions.NotFound)
+                            if (vcFile.vcRuntimeVersion == VCRuntimeVersions.Unknown)
                                 break;
                             AnalyzedVC_RuntimeFileList.Add(vcFile);
                             break;

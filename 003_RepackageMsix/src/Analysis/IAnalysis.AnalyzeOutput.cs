@@ -1,7 +1,7 @@
 namespace RepackageMsix.Analysis
 {
-    using RepackageMsix.Statics;
-    using RepackageMsix.Interfaces;
+    using global::RepackageMsix.Statics;
+    using global::RepackageMsix.Interfaces;
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;
@@ -9,11 +9,7 @@ namespace RepackageMsix.Analysis
     using System.Xml;
     using System.Linq;
     using System.Security.Policy;
-    using static RepackageMsix.Captures.Fca20XmlConvertDeserialize;
-    using RepackageMsix.Resources;
-    using static RepackageMsix.ManifestPaths.Xml_ManifestFile;
-    using RepackageMsix.IPackage.Foundation;
-    using static RepackageMsix.ComModel.Interfaces.IComModel;
+    using global::RepackageMsix.IPackage.Foundation;
     
     public partial class IAnalysis
     {

@@ -5,8 +5,6 @@ using RepackageMsix.Statics;
 using RepackageMsix.Interfaces;
 using RepackageMsix.IPackage.Desktop;
 using RepackageMsix.IPackage.Desktop7;
-using RepackageMsix.IPackage.Full;
-using RepackageMsix.IPackage.InflightTargetVersion;
 using RepackageMsix.IPackage.Foundation;
 using RepackageMsix.IPackage.Rescap;
 using RepackageMsix.IPackage.Uap;
@@ -286,7 +284,7 @@ namespace RepackageMsix.Analysis
                                                 // non-null whenever Extensions is non-null. The same
                                                 // list is null-checked only in the folder scan
                                                 // further down.
-                                                foreach (RepackageMsix.IPackage.Desktop7.ApplicationExtension thisAppExtension in thisApp.Extensions.Desktop7_ExtensionsList)
+                                                foreach (global::RepackageMsix.IPackage.Desktop7.ApplicationExtension thisAppExtension in thisApp.Extensions.Desktop7_ExtensionsList)
                                                 {
                                                     // The category comparison is ordinal and
                                                     // case-sensitive.
@@ -384,7 +382,7 @@ namespace RepackageMsix.Analysis
                                                 // loop.
                                                 if (thisApp.Extensions != null)
                                                 {
-                                                    foreach (RepackageMsix.IPackage.Desktop7.ApplicationExtension thisAppExtension in thisApp.Extensions.Desktop7_ExtensionsList)
+                                                    foreach (global::RepackageMsix.IPackage.Desktop7.ApplicationExtension thisAppExtension in thisApp.Extensions.Desktop7_ExtensionsList)
                                                     {
                                                         if (thisAppExtension.Category.Equals("windows.shortcut"))
                                                         {
@@ -445,7 +443,7 @@ namespace RepackageMsix.Analysis
                                             {
                                                 if (thisApp.Extensions != null)
                                                 {
-                                                    foreach (RepackageMsix.IPackage.Desktop7.ApplicationExtension thisAppExtension in thisApp.Extensions.Desktop7_ExtensionsList)
+                                                    foreach (global::RepackageMsix.IPackage.Desktop7.ApplicationExtension thisAppExtension in thisApp.Extensions.Desktop7_ExtensionsList)
                                                     {
                                                         if (thisAppExtension.Category.Equals("windows.shortcut"))
                                                         {
@@ -497,14 +495,14 @@ namespace RepackageMsix.Analysis
                                     // A startup task counts if it appears in either the desktop or
                                     // the uap5 extension lists. Both lists are enumerated without
                                     // a null check.
-                                    foreach (RepackageMsix.IPackage.Desktop.ApplicationExtension thisAppExtension in matchedApplication.Extensions.Desktop_ExtensionsList)
+                                    foreach (global::RepackageMsix.IPackage.Desktop.ApplicationExtension thisAppExtension in matchedApplication.Extensions.Desktop_ExtensionsList)
                                     {
                                         if (thisAppExtension.Category.Equals("windows.startupTask"))
                                         {
                                             shortcut.FoundStartupTaskExtension = true;
                                         }
                                     }
-                                    foreach (RepackageMsix.IPackage.Uap5.ApplicationExtension thisAppExtension in matchedApplication.Extensions.Uap5_ExtensionsList)
+                                    foreach (global::RepackageMsix.IPackage.Uap5.ApplicationExtension thisAppExtension in matchedApplication.Extensions.Uap5_ExtensionsList)
                                     {
                                         if (thisAppExtension.Category.Equals("windows.startupTask"))
                                         {
@@ -789,7 +787,7 @@ namespace RepackageMsix.Analysis
                                         {
                                             if (thisApp.Extensions != null)
                                             {
-                                                foreach (RepackageMsix.IPackage.Desktop7.ApplicationExtension thisAppExtension in thisApp.Extensions.Desktop7_ExtensionsList)
+                                                foreach (global::RepackageMsix.IPackage.Desktop7.ApplicationExtension thisAppExtension in thisApp.Extensions.Desktop7_ExtensionsList)
                                                 {
                                                     if (thisAppExtension.Category.Equals("windows.shortcut"))
                                                     {
@@ -836,7 +834,7 @@ namespace RepackageMsix.Analysis
                                             // and it is passed straight to the path replacement.
                                             if (thisApp.Extensions != null)
                                             {
-                                                foreach (RepackageMsix.IPackage.Desktop7.ApplicationExtension thisAppExtension in thisApp.Extensions.Desktop7_ExtensionsList)
+                                                foreach (global::RepackageMsix.IPackage.Desktop7.ApplicationExtension thisAppExtension in thisApp.Extensions.Desktop7_ExtensionsList)
                                                 {
                                                     if (thisAppExtension.Category.Equals("windows.shortcut"))
                                                     {
@@ -899,7 +897,7 @@ namespace RepackageMsix.Analysis
                                                 // below.
                                                 if (thisApp.Extensions != null)
                                                 {
-                                                    foreach (RepackageMsix.IPackage.Desktop7.ApplicationExtension thisAppExtension in thisApp.Extensions.Desktop7_ExtensionsList)
+                                                    foreach (global::RepackageMsix.IPackage.Desktop7.ApplicationExtension thisAppExtension in thisApp.Extensions.Desktop7_ExtensionsList)
                                                     {
                                                         if (thisAppExtension.Category.Equals("windows.shortcut"))
                                                         {
@@ -944,7 +942,7 @@ namespace RepackageMsix.Analysis
                                             {
                                                 if (thisApp.Extensions != null)
                                                 {
-                                                    foreach (RepackageMsix.IPackage.Desktop7.ApplicationExtension thisAppExtension in thisApp.Extensions.Desktop7_ExtensionsList)
+                                                    foreach (global::RepackageMsix.IPackage.Desktop7.ApplicationExtension thisAppExtension in thisApp.Extensions.Desktop7_ExtensionsList)
                                                     {
                                                         if (thisAppExtension.Category.Equals("windows.shortcut"))
                                                         {
@@ -986,14 +984,14 @@ namespace RepackageMsix.Analysis
                             {
                                 if ((matchedApplication != null) && (matchedApplication.Extensions != null))
                                 {
-                                    foreach (RepackageMsix.IPackage.Desktop.ApplicationExtension thisAppExtension in matchedApplication.Extensions.Desktop_ExtensionsList)
+                                    foreach (global::RepackageMsix.IPackage.Desktop.ApplicationExtension thisAppExtension in matchedApplication.Extensions.Desktop_ExtensionsList)
                                     {
                                         if (thisAppExtension.Category.Equals("windows.startupTask"))
                                         {
                                             shortcut.FoundStartupTaskExtension = true;
                                         }
                                     }
-                                    foreach (RepackageMsix.IPackage.Uap5.ApplicationExtension thisAppExtension in matchedApplication.Extensions.Uap5_ExtensionsList)
+                                    foreach (global::RepackageMsix.IPackage.Uap5.ApplicationExtension thisAppExtension in matchedApplication.Extensions.Uap5_ExtensionsList)
                                     {
                                         if (thisAppExtension.Category.Equals("windows.startupTask"))
                                         {
@@ -1206,7 +1204,7 @@ namespace RepackageMsix.Analysis
                         {
                             if ((thisApp.Extensions != null) && (thisApp.Extensions.Desktop7_ExtensionsList != null))
                             {
-                                foreach (RepackageMsix.IPackage.Desktop7.ApplicationExtension thisAppExtension in thisApp.Extensions.Desktop7_ExtensionsList)
+                                foreach (global::RepackageMsix.IPackage.Desktop7.ApplicationExtension thisAppExtension in thisApp.Extensions.Desktop7_ExtensionsList)
                                 {
                                     if (thisAppExtension.Category.Equals("windows.shortcut"))
                                     {

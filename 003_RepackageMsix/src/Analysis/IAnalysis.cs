@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows;
 using System.Xml;
 using System.Xml.XPath;
-using ConfigurationPsfJson;
 using Microsoft.Win32;
 using RepackageMsix.Analysis;
 namespace RepackageMsix.Analysis

@@ -3,6 +3,10 @@ using RepackageMsix.Statics;
 using System;
 using System.Collections.Generic;
 using ZalsaTia;
+using ManifestApplication = RepackageMsix.IPackage.Foundation.Application;
+using ManifestComServer = RepackageMsix.IPackage.Com.ComServer;
+using ManifestCom2Server = RepackageMsix.IPackage.Com2.ComServer;
+using ManifestCom4Server = RepackageMsix.IPackage.Com4.ComServer;
 
 namespace RepackageMsix.Analysis
 {
@@ -277,7 +281,7 @@ namespace RepackageMsix.Analysis
         /// </summary>
         private bool ValidateProgIdReasonableOrNot(string name)
         {
-            if (Statics.Validations.Validate_ST_ProgID(name) || Statics.Validations.Validate_ST_ProgID(name.Replace("_", "")))
+            if (global::RepackageMsix.IPackage.GeneralTypes.Statics.Validate_ProgId_String(name) || global::RepackageMsix.IPackage.GeneralTypes.Statics.Validate_ProgId_String(name.Replace("_", "")))
             {
                 return true;
             }

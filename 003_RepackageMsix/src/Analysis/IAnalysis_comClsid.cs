@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using RepackageMsix.IPackage.Com;
 using RepackageMsix.Statics;
-using static RepackageMsix.Statics.ComDictionaries;
 using static RepackageMsix.Statics.StaticClass;
 
 namespace RepackageMsix.Analysis
@@ -172,7 +171,7 @@ namespace RepackageMsix.Analysis
                                 // A managed class name that fails ProgID validation cannot be
                                 // written to the manifest. The item is rejected, although the
                                 // class may still work at run time.
-                                if (!Validations.Validate_ST_ProgID(FixItem.managedClass))
+                                if (!global::RepackageMsix.IPackage.GeneralTypes.Statics.Validate_ProgId_String(FixItem.managedClass))
                                 {
                                     FixItem.IsPossibleToFix = false;
                                     FixItem.WhyNotFixable =
@@ -212,7 +211,7 @@ namespace RepackageMsix.Analysis
                                 FixItem.IsPossibleToFix = false;
                                 // A typelib value that is a well-formed GUID but has no key is
                                 // reported differently from one that is not a GUID.
-                                if (RepackageMsix.IPackage.GeneralTypes.Statics
+                                if (global::RepackageMsix.IPackage.GeneralTypes.Statics
                                     .Validate_GUID_String(FixItem.typelib))
 
                                 {
@@ -563,7 +562,7 @@ namespace RepackageMsix.Analysis
                             {
                                 try
                                 {
-                                    if (StaticClass.MatchFilePattern(fileToCheck, filePattern))
+                                    if (MatchFilePattern(fileToCheck, filePattern))
                                     {
                                         eitem.WhyNotFixable = "Associated file was in removal list.";
                                         break;

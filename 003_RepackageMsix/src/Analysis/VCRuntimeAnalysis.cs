@@ -1,7 +1,6 @@
 namespace RepackageMsix.Analysis
 {
-    using RepackageMsix.PeInfo;
-    using RepackageMsix.Security.Signing;
+    using global::RepackageMsix.PeInfo;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -185,7 +184,7 @@ namespace RepackageMsix.Analysis
     /// </summary>
     public class AnalyzedVC_RuntimeFile
     {
-        public RepackageMsix.Forms.Package.PackageApplication.Ingredient ingredient;
+        public Ingredient ingredient;
         public AnalyzedPeInfo peinfo;
         public bool? isSigned;
         public VCRuntimeVersions vcRuntimeVersion { get; set; }

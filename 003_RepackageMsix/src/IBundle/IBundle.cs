@@ -263,9 +263,9 @@ namespace RepackageMsix.IBundle
         }
 
         /// <summary>
-        /// When forDisplay is true, the root is placed in the bundle namespace. Otherwise it has no
-        /// namespace, and the xmlns attributes added below supply it as text. Returns null on any
-        /// exception.
+        /// When forDisplay is true, the root is placed in the bundle namespace. Otherwise it is in
+        /// the default namespace read in, the one its children are written in, so they need no
+        /// xmlns of their own. Returns null on any exception.
         /// </summary>
         public XmlDocument CreateNewManifestDoc(BundleManifestSchema BundleAppxSchema, Boolean forDisplay)
         {
@@ -289,7 +289,7 @@ namespace RepackageMsix.IBundle
                 }
                 else
                 {
-                    root = retVal.CreateNode(XmlNodeType.Element, "Bundle", null);
+                    root = retVal.CreateNode(XmlNodeType.Element, "Bundle", NameSpaceDefinitions.Namespaces.Find(n => n.Key.Length == 0)?.Value);
                 }
 
                 // The default xmlns is written in a separate pass before the prefixed ones, so it
@@ -320,6 +320,13 @@ namespace RepackageMsix.IBundle
                             root.Attributes.Append(xmlns);
                         }
                     }
+                }
+
+                if (BundleSchemaVersion > 0)
+                {
+                    XmlAttribute schemaVersion = retVal.CreateAttribute("SchemaVersion");
+                    schemaVersion.Value = BundleSchemaVersion + ".0";
+                    root.Attributes.Append(schemaVersion);
                 }
 
                 XmlAttribute iNamesspaces;

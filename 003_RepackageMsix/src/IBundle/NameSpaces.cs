@@ -204,9 +204,9 @@ namespace RepackageMsix.IBundle
 	public class Wrapper_OptionalBundle
 	{
 		public bool IsBadEntry = false;
-		public IBundle.Bundle2016.OptionalBundle OptionalBundle2016 { get; set; }
-		public IBundle.Bundle2017.OptionalBundle OptionalBundle2017 { get; set; }
-		public IBundle.Bundle2018.OptionalBundle OptionalBundle2018 { get; set; }
+		public global::RepackageMsix.IBundle.Bundle2016.OptionalBundle OptionalBundle2016 { get; set; }
+		public global::RepackageMsix.IBundle.Bundle2017.OptionalBundle OptionalBundle2017 { get; set; }
+		public global::RepackageMsix.IBundle.Bundle2018.OptionalBundle OptionalBundle2018 { get; set; }
 		public int NodeSchemaVersion = 0;
 		// ////////////////////////////////  ////////////////////////////////  ////////////////////////////////
 		// ////////////////////////////////  ////////////////////////////////  ////////////////////////////////
@@ -217,7 +217,7 @@ namespace RepackageMsix.IBundle
 			{
 				case (2):
 					{
-						OptionalBundle2016 = new IBundle.Bundle2016.OptionalBundle(node);
+						OptionalBundle2016 = new global::RepackageMsix.IBundle.Bundle2016.OptionalBundle(node);
 						// The early return skips nothing today, since break also leaves the
 						// switch. It only keeps IsBadEntry from being touched again.
 						if (OptionalBundle2016.IsBadEntry) { IsBadEntry = true; return; }
@@ -225,13 +225,13 @@ namespace RepackageMsix.IBundle
 					}
 				case (3):
 					{
-						OptionalBundle2017 = new IBundle.Bundle2017.OptionalBundle(node);
+						OptionalBundle2017 = new global::RepackageMsix.IBundle.Bundle2017.OptionalBundle(node);
 						if (OptionalBundle2017.IsBadEntry) { IsBadEntry = true; return; }
 						break;
 					}
 				case (4):
 					{
-						OptionalBundle2018 = new IBundle.Bundle2018.OptionalBundle(node);
+						OptionalBundle2018 = new global::RepackageMsix.IBundle.Bundle2018.OptionalBundle(node);
 						if (OptionalBundle2018.IsBadEntry) { IsBadEntry = true; return; }
 						break;
 					}
@@ -244,7 +244,7 @@ namespace RepackageMsix.IBundle
 		/// Returns null for versions without an OptionalBundle form. Callers must therefore accept
 		/// a null node.
 		/// </summary>
-		public System.Xml.XmlNode CreateNode(System.Xml.XmlDocument WriteManifestDoc, IBundle.NameSpaces NameSpaceDefinitions)
+		public System.Xml.XmlNode CreateNode(System.Xml.XmlDocument WriteManifestDoc, global::RepackageMsix.IBundle.NameSpaces NameSpaceDefinitions)
 		{
 			switch (NodeSchemaVersion)
 			{
@@ -254,21 +254,21 @@ namespace RepackageMsix.IBundle
 					{
 						// The element's namespace is declared on demand, so writing a node can add
 						// to the shared declaration list as a side effect.
-						IBundle.NameSpace found = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2016.DeclareNameSpace.uri);
+						global::RepackageMsix.IBundle.NameSpace found = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2016.DeclareNameSpace.uri);
 						if (found == null)
 						{ NameSpaceDefinitions.AddToList("b2", global::RepackageMsix.IBundle.Bundle2016.DeclareNameSpace.uri); found = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2016.DeclareNameSpace.uri); }
 						return OptionalBundle2016.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "OptionalBundle", found);
 					}
 				case (3):
 					{
-						IBundle.NameSpace found = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2017.DeclareNameSpace.uri);
+						global::RepackageMsix.IBundle.NameSpace found = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2017.DeclareNameSpace.uri);
 						if (found == null)
 						{ NameSpaceDefinitions.AddToList("b3", global::RepackageMsix.IBundle.Bundle2017.DeclareNameSpace.uri); found = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2017.DeclareNameSpace.uri); }
 						return OptionalBundle2017.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "OptionalBundle", found);
 					}
 				case (4):
 					{
-						IBundle.NameSpace found = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2018.DeclareNameSpace.uri);
+						global::RepackageMsix.IBundle.NameSpace found = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2018.DeclareNameSpace.uri);
 						if (found == null)
 						{ NameSpaceDefinitions.AddToList("b4", global::RepackageMsix.IBundle.Bundle2018.DeclareNameSpace.uri); found = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2018.DeclareNameSpace.uri); }
 						return OptionalBundle2018.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "OptionalBundle", found);
@@ -286,12 +286,12 @@ namespace RepackageMsix.IBundle
 	public class Wrapper_Packages
 	{
 		public bool IsBadEntry = false;
-		public IBundle.Bundle2013.Packages Packages2013 { get; set; }
-		public IBundle.Bundle2014.Packages Packages2014 { get; set; }
-		public IBundle.Bundle2016.Packages Packages2016 { get; set; }
-		public IBundle.Bundle2017.Packages Packages2017 { get; set; }
-		public IBundle.Bundle2018.Packages Packages2018 { get; set; }
-		public IBundle.Bundle2019.Packages Packages2019 { get; set; }
+		public global::RepackageMsix.IBundle.Bundle2013.Packages Packages2013 { get; set; }
+		public global::RepackageMsix.IBundle.Bundle2014.Packages Packages2014 { get; set; }
+		public global::RepackageMsix.IBundle.Bundle2016.Packages Packages2016 { get; set; }
+		public global::RepackageMsix.IBundle.Bundle2017.Packages Packages2017 { get; set; }
+		public global::RepackageMsix.IBundle.Bundle2018.Packages Packages2018 { get; set; }
+		public global::RepackageMsix.IBundle.Bundle2019.Packages Packages2019 { get; set; }
 		public int NodeSchemaVersion = 0;
 		// ////////////////////////////////  ////////////////////////////////  ////////////////////////////////
 		// ////////////////////////////////  ////////////////////////////////  ////////////////////////////////
@@ -302,37 +302,37 @@ namespace RepackageMsix.IBundle
 			{
 				case (0):
 					{
-						Packages2013 = new IBundle.Bundle2013.Packages(node);
+						Packages2013 = new global::RepackageMsix.IBundle.Bundle2013.Packages(node);
 						if (Packages2013.IsBadEntry) { IsBadEntry = true; return; }
 						break;
 					}
 				case (1):
 					{
-						Packages2014 = new IBundle.Bundle2014.Packages(node);
+						Packages2014 = new global::RepackageMsix.IBundle.Bundle2014.Packages(node);
 						if (Packages2014.IsBadEntry) { IsBadEntry = true; return; }
 						break;
 					}
 				case (2):
 					{
-						Packages2016 = new IBundle.Bundle2016.Packages(node);
+						Packages2016 = new global::RepackageMsix.IBundle.Bundle2016.Packages(node);
 						if (Packages2016.IsBadEntry) { IsBadEntry = true; return; }
 						break;
 					}
 				case (3):
 					{
-						Packages2017 = new IBundle.Bundle2017.Packages(node);
+						Packages2017 = new global::RepackageMsix.IBundle.Bundle2017.Packages(node);
 						if (Packages2017.IsBadEntry) { IsBadEntry = true; return; }
 						break;
 					}
 				case (4):
 					{
-						Packages2018 = new IBundle.Bundle2018.Packages(node);
+						Packages2018 = new global::RepackageMsix.IBundle.Bundle2018.Packages(node);
 						if (Packages2018.IsBadEntry) { IsBadEntry = true; return; }
 						break;
 					}
 				case (5):
 					{
-						Packages2019 = new IBundle.Bundle2019.Packages(node);
+						Packages2019 = new global::RepackageMsix.IBundle.Bundle2019.Packages(node);
 						if (Packages2019.IsBadEntry) { IsBadEntry = true; return; }
 						break;
 					}
@@ -345,7 +345,7 @@ namespace RepackageMsix.IBundle
 		/// The constructor sets at most one version property, so the list normally holds zero or
 		/// one node. It is empty when the version was unknown.
 		/// </summary>
-		public List<System.Xml.XmlNode> CreateNode(System.Xml.XmlDocument WriteManifestDoc, IBundle.NameSpaces NameSpaceDefinitions)
+		public List<System.Xml.XmlNode> CreateNode(System.Xml.XmlDocument WriteManifestDoc, global::RepackageMsix.IBundle.NameSpaces NameSpaceDefinitions)
 		{
 			List<System.Xml.XmlNode> list = new List<System.Xml.XmlNode>();
 
@@ -354,42 +354,42 @@ namespace RepackageMsix.IBundle
 				// The lookup and on-demand declaration must come before the child's CreateNode
 				// call, because that call needs a non-null NameSpace for the element's prefix and
 				// URI.
-				IBundle.NameSpace found = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2013.DeclareNameSpace.uri);
+				global::RepackageMsix.IBundle.NameSpace found = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2013.DeclareNameSpace.uri);
 				if (found == null)
 				{ NameSpaceDefinitions.AddToList("b0", global::RepackageMsix.IBundle.Bundle2013.DeclareNameSpace.uri); found = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2013.DeclareNameSpace.uri); }
 				list.Add(Packages2013.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "Packages", found));
 			}
 			if (Packages2014 != null)
 			{
-				IBundle.NameSpace found = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2014.DeclareNameSpace.uri);
+				global::RepackageMsix.IBundle.NameSpace found = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2014.DeclareNameSpace.uri);
 				if (found == null)
 				{ NameSpaceDefinitions.AddToList("b1", global::RepackageMsix.IBundle.Bundle2014.DeclareNameSpace.uri); found = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2014.DeclareNameSpace.uri); }
 				list.Add(Packages2014.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "Packages", found));
 			}
 			if (Packages2016 != null)
 			{
-				IBundle.NameSpace found = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2016.DeclareNameSpace.uri);
+				global::RepackageMsix.IBundle.NameSpace found = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2016.DeclareNameSpace.uri);
 				if (found == null)
 				{ NameSpaceDefinitions.AddToList("b2", global::RepackageMsix.IBundle.Bundle2016.DeclareNameSpace.uri); found = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2016.DeclareNameSpace.uri); }
 				list.Add(Packages2016.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "Packages", found));
 			}
 			if (Packages2017 != null)
 			{
-				IBundle.NameSpace found = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2017.DeclareNameSpace.uri);
+				global::RepackageMsix.IBundle.NameSpace found = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2017.DeclareNameSpace.uri);
 				if (found == null)
 				{ NameSpaceDefinitions.AddToList("b3", global::RepackageMsix.IBundle.Bundle2017.DeclareNameSpace.uri); found = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2017.DeclareNameSpace.uri); }
 				list.Add(Packages2017.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "Packages", found));
 			}
 			if (Packages2018 != null)
 			{
-				IBundle.NameSpace found = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2018.DeclareNameSpace.uri);
+				global::RepackageMsix.IBundle.NameSpace found = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2018.DeclareNameSpace.uri);
 				if (found == null)
 				{ NameSpaceDefinitions.AddToList("b4", global::RepackageMsix.IBundle.Bundle2018.DeclareNameSpace.uri); found = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2018.DeclareNameSpace.uri); }
 				list.Add(Packages2018.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "Packages", found));
 			}
 			if (Packages2019 != null)
 			{
-				IBundle.NameSpace found = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2019.DeclareNameSpace.uri);
+				global::RepackageMsix.IBundle.NameSpace found = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2019.DeclareNameSpace.uri);
 				if (found == null)
 				{ NameSpaceDefinitions.AddToList("b5", global::RepackageMsix.IBundle.Bundle2019.DeclareNameSpace.uri); found = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2019.DeclareNameSpace.uri); }
 				list.Add(Packages2019.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "Packages", found));

@@ -1,4 +1,3 @@
-using Microsoft.CSharp.RuntimeBinder;
 using PsfJson;
 using RepackageMsix.IPackage.Com;
 using RepackageMsix.IPackage.Foundation;

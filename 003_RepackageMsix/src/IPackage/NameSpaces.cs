@@ -133,12 +133,12 @@ namespace RepackageMsix.IPackage
             {
                 // These methods use the manifest's own NameSpaceDefinitions, not this instance.
                 // The same object may be called on any NameSpaces instance.
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Build.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Build.DeclareNameSpace.uri) == null)
                 {
                     // The prefix is fixed. If "build" is already bound to another URI, AddToList
                     // keeps the old binding, and the URI check above will not find this one next
                     // time either.
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("build", IPackage.Build.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("build", global::RepackageMsix.IPackage.Build.DeclareNameSpace.uri);
 
                     // A prefix is made ignorable only when it is newly declared here. An existing
                     // declaration is assumed to already have its ignorable status settled.
@@ -153,11 +153,11 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.CloudFiles.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.CloudFiles.DeclareNameSpace.uri) == null)
                 {
                     // The prefix and URI pair is added in sorted position. The ignorable marking
                     // follows the same rule as above.
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("cloudfiles", IPackage.CloudFiles.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("cloudfiles", global::RepackageMsix.IPackage.CloudFiles.DeclareNameSpace.uri);
 
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("cloudfiles");
                 }
@@ -170,11 +170,11 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Com.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Com.DeclareNameSpace.uri) == null)
                 {
                     // The list add and the ignorable marking are done as a pair, so every prefix
                     // declared here is also ignorable.
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("com", IPackage.Com.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("com", global::RepackageMsix.IPackage.Com.DeclareNameSpace.uri);
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("com");
                 }
 
@@ -186,9 +186,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Com2.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Com2.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("com2", IPackage.Com2.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("com2", global::RepackageMsix.IPackage.Com2.DeclareNameSpace.uri);
 
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("com2");
                 }
@@ -201,9 +201,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Com3.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Com3.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("com3", IPackage.Com3.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("com3", global::RepackageMsix.IPackage.Com3.DeclareNameSpace.uri);
 
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("com3");
                 }
@@ -215,9 +215,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Com4.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Com4.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("com4", IPackage.Com4.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("com4", global::RepackageMsix.IPackage.Com4.DeclareNameSpace.uri);
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("com4");
                 }
                 // The minimum version is raised only when the caller allows it. The
@@ -241,9 +241,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Com5.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Com5.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("com5", IPackage.Com5.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("com5", global::RepackageMsix.IPackage.Com5.DeclareNameSpace.uri);
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("com5");
                 }
                 if (!DoNotChangePackageMinVersion)
@@ -262,9 +262,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Desktop.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Desktop.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("desktop", IPackage.Desktop.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("desktop", global::RepackageMsix.IPackage.Desktop.DeclareNameSpace.uri);
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("desktop");
                 }
 
@@ -276,9 +276,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Desktop2.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Desktop2.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("desktop2", IPackage.Desktop2.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("desktop2", global::RepackageMsix.IPackage.Desktop2.DeclareNameSpace.uri);
 
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("desktop2");
                 }
@@ -291,9 +291,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Desktop3.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Desktop3.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("desktop3", IPackage.Desktop3.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("desktop3", global::RepackageMsix.IPackage.Desktop3.DeclareNameSpace.uri);
 
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("desktop3");
                 }
@@ -305,9 +305,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Desktop4.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Desktop4.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("desktop4", IPackage.Desktop4.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("desktop4", global::RepackageMsix.IPackage.Desktop4.DeclareNameSpace.uri);
 
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("desktop4");
                 }
@@ -319,9 +319,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Desktop5.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Desktop5.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("desktop5", IPackage.Desktop5.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("desktop5", global::RepackageMsix.IPackage.Desktop5.DeclareNameSpace.uri);
 
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("desktop5");
                 }
@@ -333,9 +333,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Desktop6.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Desktop6.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("desktop6", IPackage.Desktop6.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("desktop6", global::RepackageMsix.IPackage.Desktop6.DeclareNameSpace.uri);
 
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("desktop6");
                 }
@@ -348,9 +348,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Desktop7.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Desktop7.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("desktop7", IPackage.Desktop7.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("desktop7", global::RepackageMsix.IPackage.Desktop7.DeclareNameSpace.uri);
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("desktop7");
                 }
                 if (!DoNotChangePackageMinVersion)
@@ -368,9 +368,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Desktop8.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Desktop8.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("desktop8", IPackage.Desktop8.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("desktop8", global::RepackageMsix.IPackage.Desktop8.DeclareNameSpace.uri);
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("desktop8");
                 }
 
@@ -404,9 +404,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Desktop9.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Desktop9.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("desktop9", IPackage.Desktop9.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("desktop9", global::RepackageMsix.IPackage.Desktop9.DeclareNameSpace.uri);
                     // No minimum-version change is made for desktop9. Only max-version-tested is
                     // raised, and only through man_Dependencies.
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("desktop9");
@@ -434,9 +434,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Desktop10.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Desktop10.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("desktop10", IPackage.Desktop10.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("desktop10", global::RepackageMsix.IPackage.Desktop10.DeclareNameSpace.uri);
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("desktop10");
                 }
                 if (!DoNotChangePackageMinVersion)
@@ -469,9 +469,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Rescap.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Rescap.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("rescap", IPackage.Rescap.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("rescap", global::RepackageMsix.IPackage.Rescap.DeclareNameSpace.uri);
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("rescap");
                 }
 
@@ -483,9 +483,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Rescap2.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Rescap2.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("rescap2", IPackage.Rescap2.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("rescap2", global::RepackageMsix.IPackage.Rescap2.DeclareNameSpace.uri);
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("rescap2");
                 }
 
@@ -497,9 +497,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Rescap3.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Rescap3.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("rescap3", IPackage.Rescap3.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("rescap3", global::RepackageMsix.IPackage.Rescap3.DeclareNameSpace.uri);
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("rescap3");
                 }
 
@@ -511,9 +511,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Rescap4.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Rescap4.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("rescap4", IPackage.Rescap4.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("rescap4", global::RepackageMsix.IPackage.Rescap4.DeclareNameSpace.uri);
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("rescap4");
                 }
 
@@ -525,9 +525,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Rescap5.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Rescap5.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("rescap5", IPackage.Rescap5.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("rescap5", global::RepackageMsix.IPackage.Rescap5.DeclareNameSpace.uri);
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("rescap5");
                 }
 
@@ -539,9 +539,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Rescap6.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Rescap6.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("rescap6", IPackage.Rescap6.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("rescap6", global::RepackageMsix.IPackage.Rescap6.DeclareNameSpace.uri);
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("rescap6");
                 }
 
@@ -553,9 +553,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Uap.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Uap.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap", IPackage.Uap.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap", global::RepackageMsix.IPackage.Uap.DeclareNameSpace.uri);
 
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("uap");
                 }
@@ -568,9 +568,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Uap2.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Uap2.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap2", IPackage.Uap2.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap2", global::RepackageMsix.IPackage.Uap2.DeclareNameSpace.uri);
 
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("uap2");
                 }
@@ -582,9 +582,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Uap3.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Uap3.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap3", IPackage.Uap3.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap3", global::RepackageMsix.IPackage.Uap3.DeclareNameSpace.uri);
 
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("uap3");
                 }
@@ -596,9 +596,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Uap4.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Uap4.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap4", IPackage.Uap4.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap4", global::RepackageMsix.IPackage.Uap4.DeclareNameSpace.uri);
 
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("uap4");
                 }
@@ -611,9 +611,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Uap5.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Uap5.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap5", IPackage.Uap5.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap5", global::RepackageMsix.IPackage.Uap5.DeclareNameSpace.uri);
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("uap5");
                 }
                 // Only the minimum is raised for uap5. Max-version-tested is not touched.
@@ -630,9 +630,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Uap6.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Uap6.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap6", IPackage.Uap6.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap6", global::RepackageMsix.IPackage.Uap6.DeclareNameSpace.uri);
 
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("uap6");
                 }
@@ -645,9 +645,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Uap7.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Uap7.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap7", IPackage.Uap7.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap7", global::RepackageMsix.IPackage.Uap7.DeclareNameSpace.uri);
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("uap7");
                 }
                 //undocumented but ok
@@ -668,9 +668,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Uap8.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Uap8.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap8", IPackage.Uap8.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap8", global::RepackageMsix.IPackage.Uap8.DeclareNameSpace.uri);
 
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("uap8");
                 }
@@ -683,9 +683,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Uap10.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Uap10.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap10", IPackage.Uap10.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap10", global::RepackageMsix.IPackage.Uap10.DeclareNameSpace.uri);
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("uap10");
                 }
                 //undocumented but ok
@@ -725,9 +725,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Uap11.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Uap11.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap11", IPackage.Uap11.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap11", global::RepackageMsix.IPackage.Uap11.DeclareNameSpace.uri);
 
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("uap11");
                 }
@@ -739,9 +739,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Uap12.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Uap12.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap12", IPackage.Uap12.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap12", global::RepackageMsix.IPackage.Uap12.DeclareNameSpace.uri);
 
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("uap12");
                 }
@@ -753,9 +753,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Uap13.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Uap13.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap13", IPackage.Uap13.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap13", global::RepackageMsix.IPackage.Uap13.DeclareNameSpace.uri);
 
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("uap13");
                 }
@@ -767,9 +767,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Uap15.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Uap15.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap15", IPackage.Uap15.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap15", global::RepackageMsix.IPackage.Uap15.DeclareNameSpace.uri);
 
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("uap15");
                 }
@@ -781,9 +781,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Uap16.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Uap16.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap16", IPackage.Uap16.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap16", global::RepackageMsix.IPackage.Uap16.DeclareNameSpace.uri);
 
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("uap16");
                 }
@@ -795,9 +795,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Uap17.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Uap17.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap17", IPackage.Uap17.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("uap17", global::RepackageMsix.IPackage.Uap17.DeclareNameSpace.uri);
 
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("uap17");
                 }
@@ -809,9 +809,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Virtualization.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Virtualization.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("virtualization", IPackage.Virtualization.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("virtualization", global::RepackageMsix.IPackage.Virtualization.DeclareNameSpace.uri);
 
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("virtualization");
                 }
@@ -825,9 +825,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Wincap.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Wincap.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("wincap", IPackage.Wincap.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("wincap", global::RepackageMsix.IPackage.Wincap.DeclareNameSpace.uri);
 
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("wincap");
                 }
@@ -840,9 +840,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Wincap2.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Wincap2.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("wincap2", IPackage.Wincap2.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("wincap2", global::RepackageMsix.IPackage.Wincap2.DeclareNameSpace.uri);
 
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("wincap2");
                 }
@@ -855,9 +855,9 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Wincap3.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Wincap3.DeclareNameSpace.uri) == null)
                 {
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("wincap3", IPackage.Wincap3.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("wincap3", global::RepackageMsix.IPackage.Wincap3.DeclareNameSpace.uri);
 
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("wincap3");
                 }
@@ -872,11 +872,11 @@ namespace RepackageMsix.IPackage
 
             if (add == true)
             {
-                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(IPackage.Win32Dependencies.DeclareNameSpace.uri) == null)
+                if (Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Win32Dependencies.DeclareNameSpace.uri) == null)
                 {
                     // The same pattern applies to all features without version rules: declare the
                     // namespace once by URI, then mark its prefix ignorable.
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("win32dependencies", IPackage.Win32Dependencies.DeclareNameSpace.uri);
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddToList("win32dependencies", global::RepackageMsix.IPackage.Win32Dependencies.DeclareNameSpace.uri);
 
                     Current_RepackageMsix.appxmanifest.IManifestPackage.AddToIgnorableNamespaces("win32dependencies");
                 }

@@ -208,11 +208,12 @@ namespace RepackageMsix.IPackage
 
         /// <summary>
         /// Copies only the base attributes; IsBadEntry and XmlCommentList are not carried over, so
-        /// the copy starts with an empty comment list and the flag false.
+        /// the copy starts with an empty comment list and the flag false. The copy is an empty
+        /// instance of the same class, so the derived DeepClone methods can cast it back.
         /// </summary>
         public PackageExtensionBase Clone()
         {
-            PackageExtensionBase cloned = new PackageExtensionBase();
+            PackageExtensionBase cloned = GetType() == typeof(PackageExtensionBase) ? new PackageExtensionBase() : (PackageExtensionBase)Activator.CreateInstance(GetType(), new object[] { null });
 
             // Values copied from this instance are assigned through the setters and so are
             // validated again; anything stored here already passed, so it is accepted.

@@ -10,7 +10,8 @@ namespace RepackageMsix.Interfaces
     /// </summary>
     public class Asset
     {
-        private ImageSource? _imagesource = null;
+        // Held as object so that the class loads where WPF is absent (Mono).
+        private object _imagesource = null;
 
         public string? package_filename { get; set; }
         public string? source_filename { get; set; }
@@ -27,10 +28,10 @@ namespace RepackageMsix.Interfaces
                 try
                 {
                     if (_imagesource != null)
-                        return _imagesource;
+                        return (ImageSource)_imagesource;
 
                     _imagesource = StaticClass.GetImageSourceFromFile(source_filename);
-                    return _imagesource;
+                    return (ImageSource)_imagesource;
                 }
                 catch 
                 {

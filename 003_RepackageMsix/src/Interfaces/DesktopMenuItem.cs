@@ -1,4 +1,3 @@
-using Securify.ShellLink;
 using System;
 using System.Windows.Media;
 

@@ -46,7 +46,7 @@ namespace RepackageMsix.Interfaces
         /// The file check runs only when both a path and the ingredients are given; otherwise
         /// fileIsMissingFromPackage stays false.
         /// </summary>
-        public RegistryFTAShellExEntryPoint(bool fromWowRegistration, string file_path = null, Interfaces.Ingredients ingredients = null)
+        public RegistryFTAShellExEntryPoint(bool fromWowRegistration, string file_path = null, Ingredients ingredients = null)
         {
             CameFromWowRegistration = fromWowRegistration;
 

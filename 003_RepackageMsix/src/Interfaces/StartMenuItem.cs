@@ -1,6 +1,5 @@
 using RepackageMsix.Analysis;
 using RepackageMsix.IPackage.Desktop7;
-using RepackageMsix.ManifestModifictions.ElementModifier;
 using System;
 using System.Linq;
 using System.Windows.Media;
@@ -9,21 +8,6 @@ using static RepackageMsix.Statics.StaticClass;
 
 namespace RepackageMsix.Interfaces
 {
-    /// <summary>
-    /// Lnk kinds describe a shortcut whose resolved target came from an advertised shortcut, a .url
-    /// file or a .website file.
-    /// </summary>
-    public enum StartMenuItemType
-    {
-        LnkWithAdv,
-        Lnk,
-        LnkToUrl,
-        LnkToWebsite,
-        Url,
-        Website,
-        Other
-    }
-
     public class StartMenuItem
     {
         Ingredients _ingredients;

@@ -1,6 +1,5 @@
 using IWshRuntimeLibrary;
 using RepackageMsix.Statics;
-using SharedCode;
 using System;
 using System.Collections.Generic;
 using System.Drawing.Imaging;

@@ -10,6 +10,7 @@ namespace RepackageMsix.PeInfo
         x86         = 1,
         x64         = 2,
         AnyCPU      = 3,
+        arm64       = 4,
         Maybe16Bit  = 16,
         NOTPEFORMAT = 99
     }

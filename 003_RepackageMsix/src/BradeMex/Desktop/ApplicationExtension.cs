@@ -1,6 +1,6 @@
-namespace RepackageMsix.BradeMex.Desktop
+namespace RepackageMsix.IPackage.Desktop
 {
-    using RepackageMsix.BradeMex.GeneralTypes;
+    using global::RepackageMsix.IPackage.GeneralTypes;
     using System;
     using System.Collections.Generic;
     using System.Xml;

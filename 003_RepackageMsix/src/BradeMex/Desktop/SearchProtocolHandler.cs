@@ -1,7 +1,7 @@
-namespace RepackageMsix.BradeMex.Desktop
+namespace RepackageMsix.IPackage.Desktop
 {
-    using RepackageMsix.BradeMex.GeneralTypes;
-    using RepackageMsix.Statics;
+    using global::RepackageMsix.IPackage.GeneralTypes;
+    using global::RepackageMsix.Statics;
     using System;
     using System.Collections.Generic;
     using System.Xml;

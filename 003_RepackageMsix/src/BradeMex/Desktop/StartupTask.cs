@@ -1,8 +1,8 @@
-namespace RepackageMsix.BradeMex.Desktop
+namespace RepackageMsix.IPackage.Desktop
 {
-    using RepackageMsix.BradeMex.GeneralTypes;
-    using RepackageMsix.BradeMex.Rescap5;
-    using RepackageMsix.Statics;
+    using global::RepackageMsix.IPackage.GeneralTypes;
+    using global::RepackageMsix.IPackage.Rescap5;
+    using global::RepackageMsix.Statics;
     using System;
     using System.Collections.Generic;
     using System.Xml;
@@ -123,12 +123,12 @@ namespace RepackageMsix.BradeMex.Desktop
 
             // The rescap5 namespace is looked up, or declared under "rescap5", on every write.
             // This happens even when no ImmediateRegistration value is written.
-            NameSpace nameSpace_rescap5 = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.BradeMex.Rescap5.DeclareNameSpace.uri);
+            NameSpace nameSpace_rescap5 = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Rescap5.DeclareNameSpace.uri);
             if (nameSpace_rescap5 == null)
             {
                 // if it has not been declared, then declare it.
-                NameSpaceDefinitions.AddToList("rescap5", global::RepackageMsix.BradeMex.Rescap5.DeclareNameSpace.uri);
-                nameSpace_rescap5 = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.BradeMex.Rescap5.DeclareNameSpace.uri);
+                NameSpaceDefinitions.AddToList("rescap5", global::RepackageMsix.IPackage.Rescap5.DeclareNameSpace.uri);
+                nameSpace_rescap5 = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Rescap5.DeclareNameSpace.uri);
             }
 
             // These attributes are created without a namespace, so they are written unprefixed.

@@ -1,21 +1,11 @@
-namespace RepackageMsix.BradeMex.Desktop6
+namespace RepackageMsix.IPackage.Desktop6
 {
-    using RepackageMsix.BradeMex.GeneralTypes;
-    using RepackageMsix.Statics;
+    using global::RepackageMsix.IPackage.GeneralTypes;
+    using global::RepackageMsix.Statics;
     using System;
     using System.Collections.Generic;
     using System.Xml;
 
-    /// <summary>
-    /// uri is used to look up or declare the desktop6 namespace, and prefix is used only when that
-    /// URI has not been declared yet.
-    /// </summary>
-    public static class DeclareNameSpace
-    {
-        public static string uri = "http://schemas.microsoft.com/appx/manifest/desktop/windows10/6";
-        public static string URI = DeclareNameSpace.uri.ToUpper();
-        public static string prefix = "desktop6";
-    }
     /// <summary>
     /// A desktop6 CustomInstall element. It holds the Folder attribute and the InstallActions,
     /// RepairActions and UninstallActions children, all three of which are required.

@@ -5,6 +5,7 @@ using System.Xml;
 
 namespace RepackageMsix.IBundle.Bundle2014
 {
+    using IBundle = global::RepackageMsix.IBundle;
     using global::RepackageMsix.IPackage.GeneralTypes;
 
     /// <summary>

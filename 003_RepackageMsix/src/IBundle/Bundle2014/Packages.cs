@@ -5,6 +5,7 @@ using System.Xml;
 
 namespace RepackageMsix.IBundle.Bundle2014
 {
+    using IBundle = global::RepackageMsix.IBundle;
     /// <summary>
     /// The Packages element: 2014 Package children and 2019 b5 Package children in separate lists,
     /// at least one in total.

@@ -1,4 +1,3 @@
-using RepackageMsix.IBundle.Common;
 using System;
 using System.Collections.Generic;
 using System.IO.Packaging;

@@ -1,4 +1,3 @@
-using RepackageMsix.IBundle.Common;
 using RepackageMsix.IPackage.GeneralTypes;
 using RepackageMsix.Statics;
 using System;

@@ -1,4 +1,3 @@
-using RepackageMsix.IBundle.Common;
 using RepackageMsix.Statics;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,4 @@
-using RepackageMsix.IBundle.Common;
 using RepackageMsix.IPackage.GeneralTypes;
-using RepackageMsix.IPackage.Manifest;
 using RepackageMsix.Statics;
 using System;
 using System.Collections.Generic;

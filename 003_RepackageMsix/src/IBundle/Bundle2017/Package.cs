@@ -7,6 +7,7 @@ using b4_Dependencies = RepackageMsix.IBundle.Bundle2018.Dependencies;
 
 namespace RepackageMsix.IBundle.Bundle2017
 {
+    using IBundle = global::RepackageMsix.IBundle;
 	using Statics = global::RepackageMsix.IPackage.GeneralTypes.Statics;
 
     /// <summary>

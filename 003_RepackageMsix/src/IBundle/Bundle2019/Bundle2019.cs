@@ -2,7 +2,8 @@ using System; using System.Collections.Generic; using System.Linq; using System.
 
 namespace RepackageMsix.IBundle.Bundle2019
 {
-	using RepackageMsix.IPackage.GeneralTypes;
+    using IBundle = global::RepackageMsix.IBundle;
+	using global::RepackageMsix.IPackage.GeneralTypes;
 
 	/// <summary>
 	/// The prefix and URI identify the 2019 bundle schema elements.

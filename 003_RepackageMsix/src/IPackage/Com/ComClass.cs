@@ -7,7 +7,7 @@ namespace RepackageMsix.IPackage.Com
 {
     using Statics;
     using GeneralTypes;
-    using IPackage.Com2;
+    using global::RepackageMsix.IPackage.Com2;
 
     /// <summary>
     /// A COM class entry with a GUID Id and an optional display name. It holds up to 4 ProxyStubDll

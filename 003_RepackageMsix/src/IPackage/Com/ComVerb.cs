@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 
-using static RepackageMsix.Statics.Constants;
 using static RepackageMsix.Statics.StaticClass;
 
 namespace RepackageMsix.IPackage.Com

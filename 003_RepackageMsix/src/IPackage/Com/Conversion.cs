@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 
-using static RepackageMsix.Statics.Constants;
 using static RepackageMsix.Statics.StaticClass;
 using RepackageMsix.IPackage.GeneralTypes;
 

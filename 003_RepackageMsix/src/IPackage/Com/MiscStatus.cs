@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Web.ModelBinding;
 using System.Xml;
 using RepackageMsix.IPackage.GeneralTypes;
-using RepackageMsix.IPackage.Shared;
 using RepackageMsix.Statics;
 
 namespace RepackageMsix.IPackage.Com

@@ -7,6 +7,7 @@ using System.Xml;
 
 namespace RepackageMsix.IPackage.Com
 {
+    using IPackage = global::RepackageMsix.IPackage;
     /// <summary>
     /// One out-of-process COM server class read from the manifest. Problems found while reading set
     /// IsBadEntry and are logged rather than thrown, so callers must check IsBadEntry after

@@ -136,7 +136,7 @@ namespace RepackageMsix.IPackage.Com
 
             if ((this.BaseClass != null) && this.BaseClass.Com2_ProxyStubDllList != null)
             {
-                foreach (RepackageMsix.IPackage.Com2.ProxyStubDll proxy in this.BaseClass.Com2_ProxyStubDllList)
+                foreach (global::RepackageMsix.IPackage.Com2.ProxyStubDll proxy in this.BaseClass.Com2_ProxyStubDllList)
                 {
                     XmlNode proxyNode = proxy.CreateNode(WriteManifestDoc, NameSpaceDefinitions);
                     root.AppendChild(proxyNode);

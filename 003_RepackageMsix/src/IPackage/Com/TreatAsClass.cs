@@ -4,6 +4,7 @@ using System.Xml;
 
 namespace RepackageMsix.IPackage.Com
 {
+    using IPackage = global::RepackageMsix.IPackage;
     //*****************************************************
     public class TreatAsClass
     {

@@ -5,6 +5,7 @@ using System;
 
 namespace RepackageMsix.IPackage.Com
 {
+    using IPackage = global::RepackageMsix.IPackage;
 
     //*****************************************************
     public class TypeLib

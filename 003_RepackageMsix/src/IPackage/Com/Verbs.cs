@@ -6,6 +6,7 @@ using System;
 
 namespace RepackageMsix.IPackage.Com
 {
+    using IPackage = global::RepackageMsix.IPackage;
 
     //-------------------------------------
     public class Verbs

@@ -1,7 +1,7 @@
 namespace RepackageMsix.IPackage.Com4
 {
     using GeneralTypes;
-    using Statics;
+    using global::RepackageMsix.Statics;
     using System;
     using System.Collections.Generic;
     using System.Xml;

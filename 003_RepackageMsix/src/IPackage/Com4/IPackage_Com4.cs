@@ -3,7 +3,6 @@ using static RepackageMsix.IPackage.GeneralTypes.Statics;
 using static RepackageMsix.Statics.StaticClass;
 using System.Xml;
 using System.Collections.Generic;
-using static RepackageMsix.IPackage.Com4.ComServerT.ComServer_SelectClassAttributes;
 using System.Linq;
 
 namespace RepackageMsix.IPackage.Com4

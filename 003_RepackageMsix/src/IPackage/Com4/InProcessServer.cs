@@ -1,6 +1,6 @@
 namespace RepackageMsix.IPackage.Com4 {
-    using RepackageMsix.IPackage.GeneralTypes;
-    using RepackageMsix.Statics;
+    using global::RepackageMsix.IPackage.GeneralTypes;
+    using global::RepackageMsix.Statics;
     using System;
     using System.Collections.Generic;
     using System.Xml;

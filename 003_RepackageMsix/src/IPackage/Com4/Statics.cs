@@ -1,6 +1,6 @@
 namespace RepackageMsix.IPackage.Com4
 {
-    public static class Statics
+    public class Statics : GeneralTypes.Statics
     {
         /// <summary>
         /// The match is exact and case-sensitive. Only "enabled" and "disabled" pass. A null test

@@ -1,5 +1,4 @@
 using RepackageMsix.IPackage.GeneralTypes;
-using RepackageMsix.IPackage.GeneralTypes.Extended.HandleType;
 using System;
 using System.Collections.Generic;
 using System.Linq;

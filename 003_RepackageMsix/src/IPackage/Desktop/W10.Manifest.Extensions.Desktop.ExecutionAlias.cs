@@ -5,6 +5,7 @@ using RepackageMsix.IPackage.GeneralTypes;
 
 namespace RepackageMsix.IPackage.Desktop
 {
+    using IPackage = global::RepackageMsix.IPackage;
 	/// <summary>
 	/// Holds one desktop ExecutionAlias element: the alias name and an optional override flag
 	/// written under the uap8 namespace.

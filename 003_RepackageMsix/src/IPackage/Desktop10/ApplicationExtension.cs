@@ -97,9 +97,9 @@ namespace RepackageMsix.IPackage.Desktop10
         /// The caller supplies the element name, so the same data can be written under different
         /// element names.
         /// </summary>
-        public XmlNode CreateNode(XmlDocument WriteManifestDoc, global::RepackageMsix.IPackage.GeneralTypes.NameSpaces NameSpaceDefinitions, string Node_Name)
+        public XmlNode CreateNode(XmlDocument WriteManifestDoc, NameSpaces NameSpaceDefinitions, string Node_Name)
         {
-            global::RepackageMsix.IPackage.GeneralTypes.NameSpace? nameSpace = NameSpaceDefinitions.FindByUrl(DeclareNameSpace.uri);
+            NameSpace? nameSpace = NameSpaceDefinitions.FindByUrl(DeclareNameSpace.uri);
             // The prefix is given as a literal here and must match the one used by the other
             // desktop10 writers.
             if (nameSpace == null) { NameSpaceDefinitions.AddToList("desktop10", DeclareNameSpace.uri); nameSpace = NameSpaceDefinitions.FindByUrl(DeclareNameSpace.uri); }

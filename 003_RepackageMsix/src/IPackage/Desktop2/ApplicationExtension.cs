@@ -4,7 +4,6 @@ using RepackageMsix.IPackage.Uap11;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection.PortableExecutable;
 using System.Xml;
 
 namespace RepackageMsix.IPackage.Desktop2

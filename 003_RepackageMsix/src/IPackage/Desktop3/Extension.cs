@@ -4,7 +4,7 @@ using System.Xml;
 
 namespace RepackageMsix.IPackage.Desktop3
 {
-    using Statics;
+    using global::RepackageMsix.Statics;
     using GeneralTypes;
 
     /// <summary>

@@ -1,6 +1,6 @@
 namespace RepackageMsix.IPackage.Desktop3
 {
-    public static class Statics
+    public class Statics : GeneralTypes.Statics
     {
         /// <summary>
         /// Exact, case-sensitive match against the two names; a null argument throws.

@@ -11,7 +11,7 @@ namespace RepackageMsix.IPackage.Desktop5
       /// </summary>
       public static bool Validate_FileTypeOrStarWithDirectory_String(string test)
       {
-         if (RepackageMsix.IPackage.GeneralTypes.Statics.Validate_NonEmpty_String(test) == false) { return (false); }
+         if (global::RepackageMsix.IPackage.GeneralTypes.Statics.Validate_NonEmpty_String(test) == false) { return (false); }
 
          if (test.Length > 64) { return (false); }
          if (test.Equals("Directory")) { return (true); }

@@ -217,7 +217,7 @@ namespace RepackageMsix.IPackage.Desktop7
                     {
 
                         case "#comment":
-                            this.XmlCommentList.Add(Statics.StaticClass.FormatComment(child.InnerText));
+                            this.XmlCommentList.Add(global::RepackageMsix.Statics.StaticClass.FormatComment(child.InnerText));
                             break; //XmlComment
 
                         // An unknown child element is logged here but does not mark the entry bad.

@@ -6,6 +6,7 @@ using System.Xml;
 
 namespace RepackageMsix.IPackage.Desktop7
 {
+    using IPackage = global::RepackageMsix.IPackage;
     /// <summary>
     /// Model of one ControlPanelItem element. It holds five attributes and optional DefaultIcon,
     /// LocalizedString and InfoTip children.
@@ -354,7 +355,7 @@ namespace RepackageMsix.IPackage.Desktop7
                     switch (child.Name.Trim_NS())
                     {
                         case "#comment":
-                            this.XmlCommentList.Add(Statics.StaticClass.FormatComment(child.InnerText));
+                            this.XmlCommentList.Add(global::RepackageMsix.Statics.StaticClass.FormatComment(child.InnerText));
                             break; //XmlComment
 
                         case "DefaultIcon":
@@ -620,7 +621,7 @@ namespace RepackageMsix.IPackage.Desktop7
                     switch (child.Name.Trim_NS())
                     {
                         case "#comment":
-                            this.XmlCommentList.Add(Statics.StaticClass.FormatComment(child.InnerText));
+                            this.XmlCommentList.Add(global::RepackageMsix.Statics.StaticClass.FormatComment(child.InnerText));
                             break; //XmlComment
 
                         // With several text nodes, each one overwrites the last, so only the final

@@ -215,7 +215,7 @@ namespace RepackageMsix.IPackage.Desktop7
                     switch (child.Name.Trim_NS())
                     {
                         case "#comment":
-                            this.XmlCommentList.Add(Statics.StaticClass.FormatComment(child.InnerText));
+                            this.XmlCommentList.Add(global::RepackageMsix.Statics.StaticClass.FormatComment(child.InnerText));
                             break; //XmlComment
 
                         // An unknown child element is logged only. IsBadEntry is not set.
@@ -406,7 +406,7 @@ namespace RepackageMsix.IPackage.Desktop7
                     switch (child.Name.Trim_NS())
                     {
                         case "#comment":
-                            this.XmlCommentList.Add(Statics.StaticClass.FormatComment(child.InnerText));
+                            this.XmlCommentList.Add(global::RepackageMsix.Statics.StaticClass.FormatComment(child.InnerText));
                             break; //XmlComment
 
                         case "DesktopApp":

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using RepackageMsix.IPackage.GeneralTypes;
-using RepackageMsix.IPackage.ManifestBase;
 using RepackageMsix.Statics;
 using static RepackageMsix.RepackageMsix;
 

@@ -219,7 +219,7 @@ namespace RepackageMsix.IPackage.Desktop8
                     {
                         case "#comment":
                             {
-                                XmlCommentList.Add(Statics.StaticClass.FormatComment(eachChild.InnerText));
+                                XmlCommentList.Add(global::RepackageMsix.Statics.StaticClass.FormatComment(eachChild.InnerText));
                                 break;
                             }
                         default:

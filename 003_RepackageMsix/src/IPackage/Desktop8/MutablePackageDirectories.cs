@@ -89,7 +89,7 @@ namespace RepackageMsix.IPackage.Desktop8
                     {
                         case "#comment":
                             {
-                                XmlCommentList.Add(Statics.StaticClass.FormatComment(eachChild.InnerText));
+                                XmlCommentList.Add(global::RepackageMsix.Statics.StaticClass.FormatComment(eachChild.InnerText));
                                 break;
                             }
                         // A bad child is discarded and marks this entry bad. If several valid

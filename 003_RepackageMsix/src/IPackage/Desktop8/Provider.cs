@@ -1,5 +1,6 @@
 namespace RepackageMsix.IPackage.Desktop8
 {
+    using IPackage = global::RepackageMsix.IPackage;
     using System;
     using System.Collections.Generic;
     using System.Xml;
@@ -257,7 +258,7 @@ namespace RepackageMsix.IPackage.Desktop8
                         // remaining attributes are still processed.
                         default:
                             IsBadEntry = true;
-                            RepackageMsix.DumpManifestEventToEventLog_UnknownAttribute(name: attr.Name, value: attr.Value, parent: node.Name);
+                            RepackageMsix.DumpManifestEventToEventLog_UnknownAttribute(AttName: attr.Name, AttValue: attr.Value, Parent: node.Name);
                             break;
                     }
                 }

@@ -1,5 +1,6 @@
 namespace RepackageMsix.IPackage.Desktop8
 {
+    using IPackage = global::RepackageMsix.IPackage;
     using System;
     using System.Collections.Generic;
     using System.Xml;
@@ -469,7 +470,7 @@ namespace RepackageMsix.IPackage.Desktop8
                         // continues.
                         default:
                             IsBadEntry = true;
-                            RepackageMsix.DumpManifestEventToEventLog_UnknownAttribute(name: attr.Name, value: attr.Value, parent: node.Name);
+                            RepackageMsix.DumpManifestEventToEventLog_UnknownAttribute(AttName: attr.Name, AttValue: attr.Value, Parent: node.Name);
                             break;
                     }
                 }

@@ -1,5 +1,6 @@
 namespace RepackageMsix.IPackage.Desktop8
 {
+    using IPackage = global::RepackageMsix.IPackage;
     using System;
     using System.Text.RegularExpressions;
 

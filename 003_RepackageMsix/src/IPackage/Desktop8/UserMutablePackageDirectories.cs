@@ -1,5 +1,6 @@
 namespace RepackageMsix.IPackage.Desktop8
 {
+    using IPackage = global::RepackageMsix.IPackage;
     using System;
     using System.Collections.Generic;
     using System.Xml;
@@ -99,7 +100,7 @@ namespace RepackageMsix.IPackage.Desktop8
                     string name = IPackage.GeneralTypes.Statics.Trim_NS(attr.Name);
 
                     IsBadEntry = true;
-                    RepackageMsix.DumpManifestEventToEventLog_UnknownAttribute(name: attr.Name, value: attr.Value, parent: node.Name);
+                    RepackageMsix.DumpManifestEventToEventLog_UnknownAttribute(AttName: attr.Name, AttValue: attr.Value, Parent: node.Name);
 
                 }
                 catch (Exception e)

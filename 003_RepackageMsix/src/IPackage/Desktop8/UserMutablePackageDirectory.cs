@@ -1,5 +1,6 @@
 namespace RepackageMsix.IPackage.Desktop8
 {
+    using IPackage = global::RepackageMsix.IPackage;
     using System;
     using System.Collections.Generic;
     using System.Xml;
@@ -135,7 +136,7 @@ namespace RepackageMsix.IPackage.Desktop8
                         // Target is the only known attribute. Anything else marks the entry bad.
                         default:
                             IsBadEntry = true;
-                            RepackageMsix.DumpManifestEventToEventLog_UnknownAttribute(name: attr.Name, value: attr.Value, parent: node.Name);
+                            RepackageMsix.DumpManifestEventToEventLog_UnknownAttribute(AttName: attr.Name, AttValue: attr.Value, Parent: node.Name);
                             break;
                     }
                 }

@@ -18,7 +18,7 @@ namespace RepackageMsix.IPackage.Desktop9
             get { return _Category; }
             // An invalid value is ignored and the previous value is kept. Null is always accepted,
             // which is how Clear resets the field.
-            set { if ((value == null) || global::RepackageMsix.IPackage.GeneralTypes.Statics.Validate_ExtensionCategory_Desktop9_String(value, allowMaxPath: true, allowEnvironmentVariables: false)) { _Category = value; } }
+            set { if ((value == null) || global::RepackageMsix.IPackage.GeneralTypes.Statics.Validate_ExtensionCategory_Desktop9_String(value, true, false)) { _Category = value; } }
         }
 
         //Elements

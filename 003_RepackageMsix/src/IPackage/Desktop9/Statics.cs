@@ -13,7 +13,7 @@ namespace RepackageMsix.IPackage.Desktop9
         {
             if (test == null)
                 return false;
-            if (!RepackageMsix.IPackage.GeneralTypes.Statics.Validate_NonEmpty_String(test))
+            if (!global::RepackageMsix.IPackage.GeneralTypes.Statics.Validate_NonEmpty_String(test))
                 return false;
             {
                 // A Type value is accepted only if it is non-empty and 1 to 64 characters long.
@@ -28,7 +28,7 @@ namespace RepackageMsix.IPackage.Desktop9
         {
             if (test == null)
                 return false;
-            if (!RepackageMsix.IPackage.GeneralTypes.Statics.Validate_GUID_String(test))
+            if (!global::RepackageMsix.IPackage.GeneralTypes.Statics.Validate_GUID_String(test))
                 return false;
             return true;
         }

@@ -51,9 +51,10 @@ public class Application
 
 	/// <summary>
 	/// Cache for Uap_VisualElementImageSource. It is filled only when a logo is found, so a lookup
-	/// that finds nothing is repeated on every read.
+	/// that finds nothing is repeated on every read. Held as object so the class loads where WPF
+	/// is absent.
 	/// </summary>
-	private System.Windows.Media.ImageSource _imageSource;
+	private object _imageSource;
 
 	/// <summary>
 	/// Comment texts found among the child nodes. CreateNode writes them after all child elements,
@@ -821,29 +822,29 @@ public class Application
 					if (Uap_VisualElementsChoice.Square150x150Logo != null && Uap_VisualElementsChoice.Square150x150Logo.Length > 0)
 					{
 						_imageSource = Statics.StaticClass.GetIconFromSource(_UnpackFolder + "\\" + Uap_VisualElementsChoice.Square150x150Logo);
-						return _imageSource;
+						return (System.Windows.Media.ImageSource)_imageSource;
 					}
 					if (Uap_VisualElementsChoice.Square44x44Logo != null && Uap_VisualElementsChoice.Square44x44Logo.Length > 0)
 					{
 						_imageSource = Statics.StaticClass.GetIconFromSource(_UnpackFolder + "\\" + Uap_VisualElementsChoice.Square44x44Logo);
-						return _imageSource;
+						return (System.Windows.Media.ImageSource)_imageSource;
 					}
 					if (Uap_VisualElementsChoice.DefaultTile != null)
 					{
 						if (Uap_VisualElementsChoice.DefaultTile.Square71x71Logo != null && Uap_VisualElementsChoice.DefaultTile.Square71x71Logo.Length > 0)
 						{
 							_imageSource = Statics.StaticClass.GetIconFromSource(_UnpackFolder + "\\" + Uap_VisualElementsChoice.DefaultTile.Square71x71Logo);
-							return _imageSource;
+							return (System.Windows.Media.ImageSource)_imageSource;
 						}
 						if (Uap_VisualElementsChoice.DefaultTile.Square310x310Logo != null && Uap_VisualElementsChoice.DefaultTile.Square310x310Logo.Length > 0)
 						{
 							_imageSource = Statics.StaticClass.GetIconFromSource(_UnpackFolder + "\\" + Uap_VisualElementsChoice.DefaultTile.Square310x310Logo);
-							return _imageSource;
+							return (System.Windows.Media.ImageSource)_imageSource;
 						}
 						if (Uap_VisualElementsChoice.DefaultTile.Wide310x150Logo != null && Uap_VisualElementsChoice.DefaultTile.Wide310x150Logo.Length > 0)
 						{
 							_imageSource = Statics.StaticClass.GetIconFromSource(_UnpackFolder + "\\" + Uap_VisualElementsChoice.DefaultTile.Wide310x150Logo);
-							return _imageSource;
+							return (System.Windows.Media.ImageSource)_imageSource;
 						}
 					}
 				}
@@ -854,35 +855,35 @@ public class Application
 					if (Uap3_VisualElementsChoice.Uap_VisualElementsChoice.Square150x150Logo != null && Uap3_VisualElementsChoice.Uap_VisualElementsChoice.Square150x150Logo.Length > 0)
 					{
 						_imageSource = Statics.StaticClass.GetIconFromSource(_UnpackFolder + "\\" + Uap3_VisualElementsChoice.Uap_VisualElementsChoice.Square150x150Logo);
-						return _imageSource;
+						return (System.Windows.Media.ImageSource)_imageSource;
 					}
 					if (Uap3_VisualElementsChoice.Uap_VisualElementsChoice.Square44x44Logo != null && Uap3_VisualElementsChoice.Uap_VisualElementsChoice.Square44x44Logo.Length > 0)
 					{
 						_imageSource = Statics.StaticClass.GetIconFromSource(_UnpackFolder + "\\" + Uap3_VisualElementsChoice.Uap_VisualElementsChoice.Square44x44Logo);
-						return _imageSource;
+						return (System.Windows.Media.ImageSource)_imageSource;
 					}
 					if (Uap3_VisualElementsChoice.Uap_VisualElementsChoice.DefaultTile != null)
 					{
 						if (Uap3_VisualElementsChoice.Uap_VisualElementsChoice.DefaultTile.Square71x71Logo != null && Uap3_VisualElementsChoice.Uap_VisualElementsChoice.DefaultTile.Square71x71Logo.Length > 0)
 						{
 							_imageSource = Statics.StaticClass.GetIconFromSource(_UnpackFolder + "\\" + Uap3_VisualElementsChoice.Uap_VisualElementsChoice.DefaultTile.Square71x71Logo);
-							return _imageSource;
+							return (System.Windows.Media.ImageSource)_imageSource;
 						}
 						if (Uap3_VisualElementsChoice.Uap_VisualElementsChoice.DefaultTile.Square310x310Logo != null && Uap3_VisualElementsChoice.Uap_VisualElementsChoice.DefaultTile.Square310x310Logo.Length > 0)
 						{
 							_imageSource = Statics.StaticClass.GetIconFromSource(_UnpackFolder + "\\" + Uap3_VisualElementsChoice.Uap_VisualElementsChoice.DefaultTile.Square310x310Logo);
-							return _imageSource;
+							return (System.Windows.Media.ImageSource)_imageSource;
 						}
 						if (Uap3_VisualElementsChoice.Uap_VisualElementsChoice.DefaultTile.Wide310x150Logo != null && Uap3_VisualElementsChoice.Uap_VisualElementsChoice.DefaultTile.Wide310x150Logo.Length > 0)
 						{
 							_imageSource = Statics.StaticClass.GetIconFromSource(_UnpackFolder + "\\" + Uap3_VisualElementsChoice.Uap_VisualElementsChoice.DefaultTile.Wide310x150Logo);
-							return _imageSource;
+							return (System.Windows.Media.ImageSource)_imageSource;
 						}
 					}
 				}
 				return null;
 			}
-			return _imageSource;
+			return (System.Windows.Media.ImageSource)_imageSource;
 		}
 		set
 		{

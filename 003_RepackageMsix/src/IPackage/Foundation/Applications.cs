@@ -128,12 +128,12 @@ namespace RepackageMsix.IPackage.Foundation {
                     switch (xa.Name) {
                         default:
                             IsBadEntry = true;
-                            _ = RepackageMsix.DumpManifestEventToEventLog_UnknownAttribute(xa.Name, xa.Value, node.Name);
+                            RepackageMsix.DumpManifestEventToEventLog_UnknownAttribute(xa.Name, xa.Value, node.Name);
                             break;
                     }
                 } catch (System.Exception exp) {
                     IsBadEntry = true;
-                    _ = RepackageMsix.DumpManifestEventToEventLog_Exception(exp, node.Name);
+                    RepackageMsix.DumpManifestEventToEventLog_Exception(exp, node.Name);
                 }
             }//foreach (XmlAttribute xa in node.Attributes)
 
@@ -153,7 +153,7 @@ namespace RepackageMsix.IPackage.Foundation {
                                 // never takes the default slot described below.
                                 if (tApp.IsBadEntry) {
                                     IsBadEntry = true;
-                                    _ = RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, xn.Name, xn.Value);
+                                    RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, xn.Name, xn.Value);
                                 } else {
                                     // The first Application that passes the checks becomes the
                                     // default one. Every later one is marked NotDefault, so
@@ -169,18 +169,18 @@ namespace RepackageMsix.IPackage.Foundation {
                             }
                             catch (System.Exception ex) {
                                 IsBadEntry = true;
-                                _ = RepackageMsix.DumpManifestEventToEventLog_Exception(ex, xn.Name);
+                                RepackageMsix.DumpManifestEventToEventLog_Exception(ex, xn.Name);
                             }
                             break;
                         default:
                             IsBadEntry = true;
-                            _ = RepackageMsix.DumpManifestEventToEventLog_UnknownElement(node.Name, xn.Name);
+                            RepackageMsix.DumpManifestEventToEventLog_UnknownElement(node.Name, xn.Name);
                             break;
                     }
                 }//try
                 catch (System.Exception e) {
                     IsBadEntry = true;
-                    _ = RepackageMsix.DumpManifestEventToEventLog_Exception(e, node.Name);
+                    RepackageMsix.DumpManifestEventToEventLog_Exception(e, node.Name);
                 }//catch(exception e)
             }//foreach (XmlNode xn in node.ChildNodes)
 
@@ -188,7 +188,7 @@ namespace RepackageMsix.IPackage.Foundation {
             //Check to see if this entry is valid
             if (!VerifyRequirements()) {
                 IsBadEntry = true;
-                _ = RepackageMsix.DumpManifestEventToEventLog_Requirements(node.Name, "Missing Requirements.", node.InnerText);
+                RepackageMsix.DumpManifestEventToEventLog_Requirements(node.Name, "Missing Requirements.", node.InnerText);
             }//if (!VerifyRequirements())
 
         }//--------------------------------------------- ReadInXmlNodeData(XmlNode,string) - END

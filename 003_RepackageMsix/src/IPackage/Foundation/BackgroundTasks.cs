@@ -93,7 +93,7 @@ namespace RepackageMsix.IPackage.Foundation {
                     }
                 } catch (System.Exception exp) {
                     IsBadEntry = true;
-                    _ = RepackageMsix.DumpManifestEventToEventLog_Exception(exp, node.Name);
+                    RepackageMsix.DumpManifestEventToEventLog_Exception(exp, node.Name);
                 }
             }//foreach (XmlAttribute xa in node.Attributes)
 
@@ -118,7 +118,7 @@ namespace RepackageMsix.IPackage.Foundation {
                                     uapNewConn = new Uap.Task(xn);
                                     if (uapNewConn.IsBadEntry) {
                                         IsBadEntry = true;
-                                        _ = RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, xn.Name, xn.InnerText);
+                                        RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, xn.Name, xn.InnerText);
                                         // A rejected uap task breaks out of the switch here, so it
                                         // is never also parsed as a foundation Task.
                                         break;
@@ -131,20 +131,20 @@ namespace RepackageMsix.IPackage.Foundation {
                             Task NewConn = new Task(xn);
                             if (NewConn.IsBadEntry) {
                                 IsBadEntry = true;
-                                _ = RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, xn.Name, xn.Value);
+                                RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, xn.Name, xn.Value);
                                 break;
                             }
                             Foundation_TaskList.Add(NewConn);
                             break;
                         default:
                             IsBadEntry = true;
-                            _ = RepackageMsix.DumpManifestEventToEventLog_UnknownElement(node.Name, xn.Name);
+                            RepackageMsix.DumpManifestEventToEventLog_UnknownElement(node.Name, xn.Name);
                             break;
                     }
                 }//try
                 catch (System.Exception e) {
                     IsBadEntry = true;
-                    _ = RepackageMsix.DumpManifestEventToEventLog_Exception(e, node.Name);
+                    RepackageMsix.DumpManifestEventToEventLog_Exception(e, node.Name);
                 }//catch(exception e)
             }//foreach (XmlNode xn in node.ChildNodes)
 
@@ -152,7 +152,7 @@ namespace RepackageMsix.IPackage.Foundation {
             //Check to see if this entry is valid
             if (!VerifyRequirements()) {
                 IsBadEntry = true;
-                _ = RepackageMsix.DumpManifestEventToEventLog_Requirements(node.Name, "Missing Requirements.", node.InnerText);
+                RepackageMsix.DumpManifestEventToEventLog_Requirements(node.Name, "Missing Requirements.", node.InnerText);
             }//if (!VerifyRequirements())
 
         }//--------------------------------------------- ReadInXmlNodeData(XmlNode) - END

@@ -1,5 +1,6 @@
 namespace RepackageMsix.IPackage.Foundation
 {
+    using IPackage = global::RepackageMsix.IPackage;
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml;
 namespace RepackageMsix.IPackage.Foundation
 {
+    using IPackage = global::RepackageMsix.IPackage;
     /// <summary>
     /// This class holds the parsed Dependencies section. Each kind of child is kept in its own list
     /// or slot and written back in a fixed order.

@@ -4,7 +4,7 @@ using System.Xml;
 
 namespace RepackageMsix.IPackage.Foundation
 {
-  using IPackage.GeneralTypes;
+  using global::RepackageMsix.IPackage.GeneralTypes;
   using Statics;
 
   /// <summary>

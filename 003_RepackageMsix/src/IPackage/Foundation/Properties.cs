@@ -5,6 +5,7 @@ using System.Xml;
 
 namespace RepackageMsix.IPackage.Foundation
 {
+    using IPackage = global::RepackageMsix.IPackage;
     public class Properties
     {
         /// <summary>

@@ -82,7 +82,7 @@ namespace RepackageMsix.IPackage.Foundation {
                                 if (sAtt[0].Equals(Uap.DeclareNameSpace.prefix))//broken alert
                                 {
                                     IsBadEntry = true;
-                                    _ = RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, xa.Name, xa.Value);
+                                    RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, xa.Name, xa.Value);
                                     break;
                                 }
                                 else//Proper
@@ -94,7 +94,7 @@ namespace RepackageMsix.IPackage.Foundation {
                                     // also fails.
                                     if (!xa.Value.Equals(Type)) {
                                         IsBadEntry = true;
-                                        _ = RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, xa.Name, xa.Value);
+                                        RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, xa.Name, xa.Value);
                                     }//if (!xa.Value.Equals(Type))
                                 }
                                 break;
@@ -108,19 +108,19 @@ namespace RepackageMsix.IPackage.Foundation {
                             if (!xa.Value.Equals(Type)) {
 
                                 IsBadEntry = true;
-                                _ = RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, xa.Name, xa.Value);
+                                RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, xa.Name, xa.Value);
 
                             }//if (!xa.Value.Equals(Type))
                             break;
 
                         default:
                             IsBadEntry = true;
-                            _ = RepackageMsix.DumpManifestEventToEventLog_UnknownAttribute(xa.Name, xa.Value, node.Name);
+                            RepackageMsix.DumpManifestEventToEventLog_UnknownAttribute(xa.Name, xa.Value, node.Name);
                             break;
                     }
                 } catch (System.Exception exp) {
                     IsBadEntry = true;
-                    _ = RepackageMsix.DumpManifestEventToEventLog_Exception(exp, node.Name);
+                    RepackageMsix.DumpManifestEventToEventLog_Exception(exp, node.Name);
                 }
             }//foreach (XmlAttribute xa in node.Attributes)
 
@@ -137,13 +137,13 @@ namespace RepackageMsix.IPackage.Foundation {
 
                         default:
                             IsBadEntry = true;
-                            _ = RepackageMsix.DumpManifestEventToEventLog_UnknownElement(node.Name, xn.Name);
+                            RepackageMsix.DumpManifestEventToEventLog_UnknownElement(node.Name, xn.Name);
                             break;
                     }
                 }//try
                 catch (System.Exception e) {
                     IsBadEntry = true;
-                    _ = RepackageMsix.DumpManifestEventToEventLog_Exception(e, node.Name);
+                    RepackageMsix.DumpManifestEventToEventLog_Exception(e, node.Name);
                 }//catch(exception e)
             }//foreach (XmlNode xn in node.ChildNodes)
 
@@ -151,7 +151,7 @@ namespace RepackageMsix.IPackage.Foundation {
             //Check to see if this entry is valid
             if (!VerifyRequirements()) {
                 IsBadEntry = true;
-                _ = RepackageMsix.DumpManifestEventToEventLog_Requirements(node.Name, "Missing Requirements.", node.InnerText);
+                RepackageMsix.DumpManifestEventToEventLog_Requirements(node.Name, "Missing Requirements.", node.InnerText);
             }//if (!VerifyRequirements())
 
         }//--------------------------------------------- ReadInXmlNodeData(XmlNode) - END

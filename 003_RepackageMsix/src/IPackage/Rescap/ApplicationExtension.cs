@@ -8,6 +8,7 @@ using RepackageMsix.IPackage.GeneralTypes;
 
 namespace RepackageMsix.IPackage.Rescap
 {
+    using GeneralTypes;
     public class ApplicationExtension : ExtensionBase
     {
         private string _Category = null;

@@ -8,6 +8,7 @@ using RepackageMsix.IPackage.GeneralTypes;
 
 namespace RepackageMsix.IPackage.Rescap
 {
+    using GeneralTypes;
     public class SettingsApp
     {
         /// <summary>
@@ -201,7 +202,7 @@ namespace RepackageMsix.IPackage.Rescap
                     switch (NameMinusNS)
                     {
                         case "#comment":
-                            this.XmlCommentList.Add(RepackageMsix.Statics.StaticClass.FormatComment(subNode.InnerText));
+                            this.XmlCommentList.Add(global::RepackageMsix.Statics.StaticClass.FormatComment(subNode.InnerText));
                             break;
 
                         case "AppLinks":

@@ -4,13 +4,12 @@ using System.Security.Cryptography;
 using System.Xml;
 
 using RepackageMsix.IPackage.GeneralTypes;
-using RepackageMsix.IPackage.Rescap10;
 using RepackageMsix.Statics;
 
-using UtilityLibrary;
 
 namespace RepackageMsix.IPackage.Rescap
 {
+    using RepackageMsixExceptions = global::RepackageMsix.RepackageMsix;
     /// <summary>
     /// TYPE: XSD COMPLEX TYPE
     /// </summary>

@@ -6,10 +6,10 @@ using System.Xml;
 using RepackageMsix.IPackage.GeneralTypes;
 using RepackageMsix.Statics;
 
-using UtilityLibrary;
 
 namespace RepackageMsix.IPackage.Rescap4
 {
+    using RepackageMsixExceptions = global::RepackageMsix.RepackageMsix;
     /// <summary>
     /// TYPE: XSD COMPLEX TYPE
     /// </summary>

@@ -4,10 +4,10 @@ using System.Xml;
 
 using RepackageMsix.IPackage.GeneralTypes;
 
-using UtilityLibrary;
 
 namespace RepackageMsix.IPackage.Rescap4
 {
+    using RepackageMsixExceptions = global::RepackageMsix.RepackageMsix;
     /// <summary>
     /// TYPE: XSD COMPLEX TYPE
     /// </summary>

@@ -5,6 +5,7 @@ using System.Xml;
 
 namespace RepackageMsix.IPackage.Uap
 {
+    using IPackage = global::RepackageMsix.IPackage;
     /// <summary>
     /// Holds one application extension entry. Each kind of child element has its own list, and uap
     /// and uap3 variants of the same element are kept apart so each can be written back under its

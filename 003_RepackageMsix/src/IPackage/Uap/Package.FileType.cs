@@ -5,6 +5,7 @@ using System.Xml;
 
 namespace RepackageMsix.IPackage.Uap
 {
+    using GeneralTypes;
 	public class FileType
   {
     public bool IsBadEntry = false;

@@ -51,7 +51,7 @@ namespace RepackageMsix.IPackage.Uap
             {
                 // A value that fails validation is ignored and the old value stays. Callers find
                 // this out by reading the property back.
-                if ( (value == null) || RepackageMsix.IPackage.GeneralTypes.Statics.Validate_Protocol_2010_v2_String(value) ) {
+                if ( (value == null) || global::RepackageMsix.IPackage.GeneralTypes.Statics.Validate_Protocol_2010_v2_String(value) ) {
                     _Name = value;
                 }
             }
@@ -66,7 +66,7 @@ namespace RepackageMsix.IPackage.Uap
             get { return _DesiredView; }
             set
             {
-                if ( (value == null) || RepackageMsix.IPackage.GeneralTypes.Statics.Validate_DesiredView_String(value) ) {
+                if ( (value == null) || global::RepackageMsix.IPackage.GeneralTypes.Statics.Validate_DesiredView_String(value) ) {
                     _DesiredView = value;
                 }
             }
@@ -77,7 +77,7 @@ namespace RepackageMsix.IPackage.Uap
         public string ReturnResults
         {
             get { return _ReturnResults; }
-            set { if ( (value == null) || RepackageMsix.IPackage.GeneralTypes.Statics.Validate_ProtocolReturnResults_String(value) ) { _ReturnResults = value; } }
+            set { if ( (value == null) || global::RepackageMsix.IPackage.GeneralTypes.Statics.Validate_ProtocolReturnResults_String(value) ) { _ReturnResults = value; } }
         }
 
 
@@ -85,7 +85,7 @@ namespace RepackageMsix.IPackage.Uap
         public string Logo
         {
             get { return _Logo; }
-            set { if ( (value == null) || RepackageMsix.IPackage.GeneralTypes.Statics.Validate_ImageFile_String(value) ) { _Logo = value; } }
+            set { if ( (value == null) || global::RepackageMsix.IPackage.GeneralTypes.Statics.Validate_ImageFile_String(value) ) { _Logo = value; } }
         }
 
 
@@ -104,7 +104,7 @@ namespace RepackageMsix.IPackage.Uap
                         temp_value = null;
                     }
                 }
-                if ( (temp_value == null) || RepackageMsix.IPackage.GeneralTypes.Statics.Validate_DisplayName_String(temp_value) ) { _DisplayName = temp_value; }
+                if ( (temp_value == null) || global::RepackageMsix.IPackage.GeneralTypes.Statics.Validate_DisplayName_String(temp_value) ) { _DisplayName = temp_value; }
             }
         }
         #endregion

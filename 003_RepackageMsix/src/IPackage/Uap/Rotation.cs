@@ -30,7 +30,7 @@ namespace RepackageMsix.IPackage.Uap
         {
             get { return _Preference; }
             // A value that fails validation is ignored and the previous Preference is kept.
-            set { if ( (value == null) || RepackageMsix.IPackage.GeneralTypes.Statics.Validate_RotationPreference_String(value) ) { _Preference = value; } }
+            set { if ( (value == null) || global::RepackageMsix.IPackage.GeneralTypes.Statics.Validate_RotationPreference_String(value) ) { _Preference = value; } }
         }
         #endregion
 

@@ -12,6 +12,7 @@ using RepackageMsix.Statics;
 
 namespace RepackageMsix.IPackage.Uap
 {
+    using IPackage = global::RepackageMsix.IPackage;
     /// <summary>
     /// Holds one ShareTarget element: an optional Description, a uap10-prefixed DisplayName,
     /// SupportedFileTypes children and up to 10000 DataFormat strings.
@@ -47,7 +48,7 @@ namespace RepackageMsix.IPackage.Uap
             get { return _Description; }
             set
             {
-                if ( (value == null) || RepackageMsix.IPackage.GeneralTypes.Statics.Validate_ShareTargetDescription_String(value) ) {
+                if ( (value == null) || global::RepackageMsix.IPackage.GeneralTypes.Statics.Validate_ShareTargetDescription_String(value) ) {
                     _Description = value;
                 }
             }
@@ -67,7 +68,7 @@ namespace RepackageMsix.IPackage.Uap
                         temp_value = null;
                     }
                 }
-                if ( (temp_value == null) || RepackageMsix.IPackage.GeneralTypes.Statics.Validate_DisplayName_String(temp_value) ) { _uap10_DisplayName = temp_value; }
+                if ( (temp_value == null) || global::RepackageMsix.IPackage.GeneralTypes.Statics.Validate_DisplayName_String(temp_value) ) { _uap10_DisplayName = temp_value; }
             }
         }
         #endregion
@@ -163,11 +164,11 @@ namespace RepackageMsix.IPackage.Uap
             if (uap10_DisplayName != null)
             {
                 // Make Sure That The XmlDoc Has The NameSpace.
-                NameSpace n = NameSpaceDefinitions.FindByUrl(RepackageMsix.IPackage.Uap10.DeclareNameSpace.uri);
+                NameSpace n = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Uap10.DeclareNameSpace.uri);
                 if (n == null)
                 {
-                    NameSpaceDefinitions.AddToList("uap10", RepackageMsix.IPackage.Uap10.DeclareNameSpace.uri);
-                    n = NameSpaceDefinitions.FindByUrl(RepackageMsix.IPackage.Uap10.DeclareNameSpace.uri);
+                    NameSpaceDefinitions.AddToList("uap10", global::RepackageMsix.IPackage.Uap10.DeclareNameSpace.uri);
+                    n = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Uap10.DeclareNameSpace.uri);
                 }
 
                 // Created with the namespace prefix and URI, so it is written as

@@ -33,7 +33,7 @@ namespace RepackageMsix.IPackage.Uap
             set
             {
                 // A Tile value that fails validation is ignored and the old value stays.
-                if ( (value == null) || RepackageMsix.IPackage.GeneralTypes.Statics.Validate_ShowNameSize_String(value) ) {
+                if ( (value == null) || global::RepackageMsix.IPackage.GeneralTypes.Statics.Validate_ShowNameSize_String(value) ) {
                     _Tile = value;
                 }
             }

@@ -6,6 +6,7 @@ using RepackageMsix.IPackage.GeneralTypes;
 
 namespace RepackageMsix.IPackage.Uap
 {
+    using GeneralTypes;
   /// <summary>
   /// Holds one splash screen entry. Values that fail validation are dropped, and IsBadEntry records
   /// any bad, unknown or missing content found while parsing.
@@ -262,7 +263,7 @@ namespace RepackageMsix.IPackage.Uap
           switch (Element.Name.Trim_NS())
           {
             case "#comment":
-              XmlCommentList.Add(Statics.StaticClass.FormatComment(Element.InnerText));
+              XmlCommentList.Add(global::RepackageMsix.Statics.StaticClass.FormatComment(Element.InnerText));
               break;
 
             default:

@@ -23,7 +23,7 @@ namespace RepackageMsix.IPackage.Uap
       set
       {
         // A web address that fails validation is ignored, and the previous value is kept.
-        if (value == null || Statics.Validate_WebAccountProviderUrl_String(value))
+        if (value == null || GeneralTypes.Statics.Validate_WebAccountProviderUrl_String(value))
         {
           _Value = value;
         }

@@ -15,6 +15,7 @@ using RepackageMsix.IPackage.GeneralTypes;
 
 namespace RepackageMsix.IPackage.Uap10
 {
+    using GeneralTypes;
     public class ApplicationExtension : ExtensionBase
     {
         private string _Category = null;

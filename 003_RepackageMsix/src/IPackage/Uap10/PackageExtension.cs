@@ -1,5 +1,6 @@
 namespace RepackageMsix.IPackage.Uap10
 {
+    using IPackage = global::RepackageMsix.IPackage;
     /// <summary>
     /// Extends PackageExtensionBase with a uap10 Category and three lists of child elements; only
     /// children that parse without a bad flag are kept.

@@ -15,6 +15,7 @@ using RepackageMsix.IPackage.GeneralTypes;
 
 namespace RepackageMsix.IPackage.Uap10
 {
+    using GeneralTypes;
     /// <summary>
     /// This class contains data for the TrustLevelGroup element.
     /// </summary>
@@ -254,7 +255,7 @@ namespace RepackageMsix.IPackage.Uap10
                     switch (NameMinusNS)
                     {
                         case "#comment":
-                            this.XmlCommentList.Add(RepackageMsix.Statics.StaticClass.FormatComment(subNode.InnerText));
+                            this.XmlCommentList.Add(global::RepackageMsix.Statics.StaticClass.FormatComment(subNode.InnerText));
                             break;
 
                         case "TrustLevel":

@@ -13,6 +13,7 @@ using RepackageMsix.IPackage.GeneralTypes;
 
 namespace RepackageMsix.IPackage.Uap10
 {
+    using GeneralTypes;
     /// <summary>
     /// This class contains data for the TaskAction element.
     /// </summary>
@@ -226,7 +227,7 @@ namespace RepackageMsix.IPackage.Uap10
                 {
                     if (option.Name == "#comment")
                     {
-                        this.XmlCommentList.Add(RepackageMsix.Statics.StaticClass.FormatComment(option.InnerText));
+                        this.XmlCommentList.Add(global::RepackageMsix.Statics.StaticClass.FormatComment(option.InnerText));
                     }
                     else
                     {

@@ -1,5 +1,6 @@
 namespace RepackageMsix.IPackage.Uap11
 {
+    using IPackage = global::RepackageMsix.IPackage;
     /// <summary>
     /// Models one uap11 Capability element, whose only attribute is a required Name.
     /// </summary>

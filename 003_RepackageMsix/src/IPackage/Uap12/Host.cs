@@ -1,5 +1,6 @@
 namespace RepackageMsix.IPackage.Uap12
 {
+    using IPackage = global::RepackageMsix.IPackage;
     /// <summary>
     /// Models one uap12 Host element; IsBadEntry is set whenever any attribute, child or required
     /// value fails, and parents drop entries that carry it.

@@ -6,6 +6,7 @@ using System.Xml;
 
 namespace RepackageMsix.IPackage.Uap15
 {
+    using IPackage = global::RepackageMsix.IPackage;
     /// <summary>
     /// Uap15 Capabilities element holding Capability and CustomCapability children; unlike
     /// ApplicationExtension, children flagged bad are still kept.
@@ -56,7 +57,7 @@ namespace RepackageMsix.IPackage.Uap15
         /// </summary>
         public XmlNode? CreateNode(XmlDocument WriteManifestDoc, NameSpaces NameSpaceDefinitions)
         {
-            IPackage.GeneralTypes.NameSpace? NS = NameSpaceDefinitions.FindByUrl(DeclareNameSpace.uri);
+            NameSpace? NS = NameSpaceDefinitions.FindByUrl(DeclareNameSpace.uri);
             if (NS == null)
             {
                 NameSpaceDefinitions.AddToList(DeclareNameSpace.prefix, DeclareNameSpace.uri);

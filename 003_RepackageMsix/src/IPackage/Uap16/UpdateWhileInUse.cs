@@ -31,7 +31,7 @@ namespace RepackageMsix.IPackage.Uap16
             {
                 // Null goes through the validator too; a rejected value leaves the stored value
                 // unchanged without any error.
-                if (IPackage.GeneralTypes.Statics.Validate_UpdateWhileInUse_String(value) == true)
+                if (global::RepackageMsix.IPackage.GeneralTypes.Statics.Validate_UpdateWhileInUse_String(value) == true)
                 {
                     _Value = value;
                     return;

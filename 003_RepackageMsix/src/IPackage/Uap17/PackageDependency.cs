@@ -7,6 +7,7 @@ using System.Xml;
 
 namespace RepackageMsix.IPackage.Uap17
 {
+    using IPackage = global::RepackageMsix.IPackage;
     /// <summary>
     /// Uap17 package dependency: the shared foundation fields kept in Base_PackageDependency plus a
     /// validated Type.
@@ -68,7 +69,7 @@ namespace RepackageMsix.IPackage.Uap17
         }
         public XmlNode CreateNode(XmlDocument WriteManifestDoc, NameSpaces NameSpaceDefinitions, string NodeName)
         {
-            IPackage.GeneralTypes.NameSpace? NS = NameSpaceDefinitions.FindByUrl(Uap17.DeclareNameSpace.uri);
+            NameSpace? NS = NameSpaceDefinitions.FindByUrl(Uap17.DeclareNameSpace.uri);
             if (NS == null)
             {
                 NameSpaceDefinitions.AddToList(Uap17.DeclareNameSpace.prefix, Uap17.DeclareNameSpace.uri);
@@ -106,7 +107,7 @@ namespace RepackageMsix.IPackage.Uap17
             // demand.
             if (Base_PackageDependency.Optional != null && Base_PackageDependency.Optional.Length > 0)
             {
-                IPackage.GeneralTypes.NameSpace? NS2 = NameSpaceDefinitions.FindByUrl(IPackage.Uap6.DeclareNameSpace.uri);
+                NameSpace? NS2 = NameSpaceDefinitions.FindByUrl(IPackage.Uap6.DeclareNameSpace.uri);
                 if (NS2 == null)
                 {
                     NameSpaceDefinitions.AddToList(IPackage.Uap6.DeclareNameSpace.prefix, IPackage.Uap6.DeclareNameSpace.uri);

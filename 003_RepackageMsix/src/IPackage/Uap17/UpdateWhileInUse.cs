@@ -20,7 +20,7 @@ namespace RepackageMsix.IPackage.Uap17
             {
                 // Unlike the other setters, null is not let through without validation, so whether
                 // null can be set depends on the validator.
-                if (IPackage.GeneralTypes.Statics.Validate_UpdateWhileInUse_String(value) == true)
+                if (global::RepackageMsix.IPackage.GeneralTypes.Statics.Validate_UpdateWhileInUse_String(value) == true)
                 {
                     _Value = value;
                     return;

@@ -147,8 +147,8 @@ namespace RepackageMsix.IPackage.Uap2
 
 			// The uap10 prefix is declared here ahead of time, because the shared attributes
 			// written below may use it.
-			if (NameSpaceDefinitions.FindByUrl(RepackageMsix.IPackage.Uap10.DeclareNameSpace.uri) == null)
-			{ NameSpaceDefinitions.AddToList("uap10", RepackageMsix.IPackage.Uap10.DeclareNameSpace.uri); }
+			if (NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Uap10.DeclareNameSpace.uri) == null)
+			{ NameSpaceDefinitions.AddToList("uap10", global::RepackageMsix.IPackage.Uap10.DeclareNameSpace.uri); }
 
 
 

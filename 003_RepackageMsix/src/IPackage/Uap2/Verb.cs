@@ -240,11 +240,11 @@ namespace RepackageMsix.IPackage.Uap2
 			{
 				// Each optional attribute registers its own namespace only when the attribute is
 				// written, so unused prefixes are never declared.
-				NameSpace CheckNs = NameSpaceDefinitions.FindByUrl(RepackageMsix.IPackage.Uap7.DeclareNameSpace.uri);
+				NameSpace CheckNs = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Uap7.DeclareNameSpace.uri);
 				if (CheckNs == null)
 				{
-					NameSpaceDefinitions.AddToList("uap7", RepackageMsix.IPackage.Uap7.DeclareNameSpace.uri);
-					CheckNs = NameSpaceDefinitions.FindByUrl(RepackageMsix.IPackage.Uap7.DeclareNameSpace.uri);
+					NameSpaceDefinitions.AddToList("uap7", global::RepackageMsix.IPackage.Uap7.DeclareNameSpace.uri);
+					CheckNs = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Uap7.DeclareNameSpace.uri);
 				}
 
 				System.Xml.XmlAttribute AttributeItem = WriteManifestDoc.CreateAttribute(CheckNs.Key, "Default", CheckNs.Value);
@@ -254,11 +254,11 @@ namespace RepackageMsix.IPackage.Uap2
 
 			if (Rescap3_DdeExecCommand != null)
 			{
-				NameSpace CheckNs = NameSpaceDefinitions.FindByUrl(RepackageMsix.IPackage.Rescap3.DeclareNameSpace.uri);
+				NameSpace CheckNs = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Rescap3.DeclareNameSpace.uri);
 				if (CheckNs == null)
 				{
-					NameSpaceDefinitions.AddToList("rescap3", RepackageMsix.IPackage.Rescap3.DeclareNameSpace.uri);
-					CheckNs = NameSpaceDefinitions.FindByUrl(RepackageMsix.IPackage.Rescap3.DeclareNameSpace.uri);
+					NameSpaceDefinitions.AddToList("rescap3", global::RepackageMsix.IPackage.Rescap3.DeclareNameSpace.uri);
+					CheckNs = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Rescap3.DeclareNameSpace.uri);
 				}
 
 				System.Xml.XmlAttribute AttributeItem = WriteManifestDoc.CreateAttribute(CheckNs.Key, "DdeExecCommand", CheckNs.Value);
@@ -268,11 +268,11 @@ namespace RepackageMsix.IPackage.Uap2
 
 			if (Rescap3_DdeExecApplication != null)
 			{
-				NameSpace CheckNs = NameSpaceDefinitions.FindByUrl(RepackageMsix.IPackage.Rescap3.DeclareNameSpace.uri);
+				NameSpace CheckNs = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Rescap3.DeclareNameSpace.uri);
 				if (CheckNs == null)
 				{
-					NameSpaceDefinitions.AddToList("rescap3", RepackageMsix.IPackage.Rescap3.DeclareNameSpace.uri);
-					CheckNs = NameSpaceDefinitions.FindByUrl(RepackageMsix.IPackage.Rescap3.DeclareNameSpace.uri);
+					NameSpaceDefinitions.AddToList("rescap3", global::RepackageMsix.IPackage.Rescap3.DeclareNameSpace.uri);
+					CheckNs = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Rescap3.DeclareNameSpace.uri);
 				}
 
 				System.Xml.XmlAttribute AttributeItem = WriteManifestDoc.CreateAttribute(CheckNs.Key, "DdeExecApplication", CheckNs.Value);
@@ -282,11 +282,11 @@ namespace RepackageMsix.IPackage.Uap2
 
 			if (Rescap3_DdeExecTopic != null)
 			{
-				NameSpace CheckNs = NameSpaceDefinitions.FindByUrl(RepackageMsix.IPackage.Rescap3.DeclareNameSpace.uri);
+				NameSpace CheckNs = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Rescap3.DeclareNameSpace.uri);
 				if (CheckNs == null)
 				{
-					NameSpaceDefinitions.AddToList("rescap3", RepackageMsix.IPackage.Rescap3.DeclareNameSpace.uri);
-					CheckNs = NameSpaceDefinitions.FindByUrl(RepackageMsix.IPackage.Rescap3.DeclareNameSpace.uri);
+					NameSpaceDefinitions.AddToList("rescap3", global::RepackageMsix.IPackage.Rescap3.DeclareNameSpace.uri);
+					CheckNs = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Rescap3.DeclareNameSpace.uri);
 				}
 
 				System.Xml.XmlAttribute AttributeItem = WriteManifestDoc.CreateAttribute(CheckNs.Key, "DdeExecTopic", CheckNs.Value);
@@ -296,11 +296,11 @@ namespace RepackageMsix.IPackage.Uap2
 
 			if (Rescap3_DdeExecIfExec != null)
 			{
-				NameSpace CheckNs = NameSpaceDefinitions.FindByUrl(RepackageMsix.IPackage.Rescap3.DeclareNameSpace.uri);
+				NameSpace CheckNs = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Rescap3.DeclareNameSpace.uri);
 				if (CheckNs == null)
 				{
-					NameSpaceDefinitions.AddToList("rescap3", RepackageMsix.IPackage.Rescap3.DeclareNameSpace.uri);
-					CheckNs = NameSpaceDefinitions.FindByUrl(RepackageMsix.IPackage.Rescap3.DeclareNameSpace.uri);
+					NameSpaceDefinitions.AddToList("rescap3", global::RepackageMsix.IPackage.Rescap3.DeclareNameSpace.uri);
+					CheckNs = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Rescap3.DeclareNameSpace.uri);
 				}
 
 				System.Xml.XmlAttribute AttributeItem = WriteManifestDoc.CreateAttribute(CheckNs.Key, "DdeExecIfExec", CheckNs.Value);

@@ -186,8 +186,8 @@ namespace RepackageMsix.IPackage.Uap2
 
 			// The uap10 namespace is registered even though no attribute here uses it, so the
 			// written manifest always declares that prefix once a provider is written.
-			if (NameSpaceDefinitions.FindByUrl(RepackageMsix.IPackage.Uap10.DeclareNameSpace.uri) == null)
-			{ NameSpaceDefinitions.AddToList("uap10", RepackageMsix.IPackage.Uap10.DeclareNameSpace.uri); }
+			if (NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Uap10.DeclareNameSpace.uri) == null)
+			{ NameSpaceDefinitions.AddToList("uap10", global::RepackageMsix.IPackage.Uap10.DeclareNameSpace.uri); }
 
 
 

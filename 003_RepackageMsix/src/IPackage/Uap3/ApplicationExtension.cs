@@ -14,7 +14,7 @@ namespace RepackageMsix.IPackage.Uap3
         /// A null value is always accepted and clears the category. A non-null value is stored only
         /// if it passes validation; otherwise the previous value is kept and no error is raised.
         /// </summary>
-        public string Category { get => _Category; set {if((value == null) || (Statics.Validate_ApplicationExtensionCategory_Uap3_String(value))){_Category = value;} } }
+        public string Category { get => _Category; set {if((value == null) || (GeneralTypes.Statics.Validate_ApplicationExtensionCategory_Uap3_String(value))){_Category = value;} } }
 
         // UAP2 & UAP3
         public List<Uap.FileTypeAssociation>       Uap_FileTypeAssociationList { get; set; } = new List<Uap.FileTypeAssociation >();         //old [Uap3]

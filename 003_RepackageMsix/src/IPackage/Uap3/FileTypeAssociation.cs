@@ -56,7 +56,7 @@ namespace RepackageMsix.IPackage.Uap3
             }
             set
             {
-                if (value == null || Statics.Validate_MultiSelectModel_String(value))
+                if (value == null || GeneralTypes.Statics.Validate_MultiSelectModel_String(value))
                 {
                     _MultiSelectModel = value;
                 }

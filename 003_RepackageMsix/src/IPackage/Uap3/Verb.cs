@@ -10,6 +10,7 @@ using RepackageMsix.Statics;
 
 namespace RepackageMsix.IPackage.Uap3
 {
+    using IPackage = global::RepackageMsix.IPackage;
     /// <summary>
     /// A file-type verb: the Id attribute and the element text are both required, with optional
     /// uap7 Default and rescap3 DDE attributes written in their own namespaces.
@@ -122,7 +123,7 @@ namespace RepackageMsix.IPackage.Uap3
             set
             {
                 // test for valid first
-                if (value == null || Statics.Validate_MultiSelectModel_String(value))  // Nullable
+                if (value == null || GeneralTypes.Statics.Validate_MultiSelectModel_String(value))  // Nullable
                 {
                     _MultiSelectModel = value;
                 }

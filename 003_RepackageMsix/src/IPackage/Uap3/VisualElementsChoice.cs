@@ -109,7 +109,7 @@ namespace RepackageMsix.IPackage.Uap3
                 // attributes are still read.
                 try
                 {
-                    string sName = Statics.Trim_NS(attr.Name);
+                    string sName = GeneralTypes.Statics.Trim_NS(attr.Name);
                     if (sName == "VisualGroup")
                     {
                         VisualGroup =  attr.Value;

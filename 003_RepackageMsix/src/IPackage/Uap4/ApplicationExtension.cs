@@ -10,11 +10,12 @@ using System.Xml;
 
 namespace RepackageMsix.IPackage.Uap4
 {
+    using IPackage = global::RepackageMsix.IPackage;
     /// <summary>
     /// Uap4 application extension: the base extension attributes plus an optional Category and six
     /// lists of child elements, each kept only if it parsed without being flagged bad.
     /// </summary>
-    public class ApplicationExtension : IPackage.Foundation.ExtensionBase
+    public class ApplicationExtension : IPackage.ExtensionBase
     {
         string? _Category = null;
         public string? Category
@@ -79,7 +80,7 @@ namespace RepackageMsix.IPackage.Uap4
         {
             ApplicationExtension nodeMaster = new ApplicationExtension(null);
 
-            IPackage.Foundation.ExtensionBase extension = Clone();
+            IPackage.ExtensionBase extension = Clone();
             nodeMaster.IsBadEntry = extension.IsBadEntry;
             nodeMaster.XmlCommentList = new List<string>(extension.XmlCommentList);
             nodeMaster.Executable = extension.Executable;
@@ -237,7 +238,7 @@ namespace RepackageMsix.IPackage.Uap4
         /// </summary>
         public XmlNode CreateNode(XmlDocument WriteManifestDoc, NameSpaces NameSpaceDefinitions)
         {
-            IPackage.GeneralTypes.NameSpace? NS = NameSpaceDefinitions.FindByUrl(Uap4.DeclareNameSpace.uri);
+            NameSpace? NS = NameSpaceDefinitions.FindByUrl(Uap4.DeclareNameSpace.uri);
             if (NS == null)
             {
                 NameSpaceDefinitions.AddToList(Uap4.DeclareNameSpace.prefix, Uap4.DeclareNameSpace.uri);

@@ -6,6 +6,7 @@ using RepackageMsix.IPackage.GeneralTypes;
 
 namespace RepackageMsix.IPackage.Uap4
 {
+    using IPackage = global::RepackageMsix.IPackage;
 	/// <summary>
 	/// Uap4 CustomCapability with a single Name attribute, checked by the uap4 custom-capability
 	/// rule.
@@ -174,7 +175,7 @@ namespace RepackageMsix.IPackage.Uap4
 		{
 			get { return _Name; }
 			// Invalid names are dropped without an error, and null resets the value.
-			set { if (value == null || IPackage.GeneralTypes.Statics.Validate_Capability_Uap4_String(value)) _Name = value; }
+			set { if (value == null || global::RepackageMsix.IPackage.GeneralTypes.Statics.Validate_Capability_Uap4_String(value)) _Name = value; }
 		}
 
 		public List<string> XmlCommentList { get; set; } = new List<string>();

@@ -157,11 +157,11 @@ namespace RepackageMsix.IPackage.Uap4
 			// the first time one of them is written.
 			if (Uap5_MkvCodecId != null)
 			{
-				NameSpace uap5Ns = NameSpaceDefinitions.FindByUrl(RepackageMsix.IPackage.Uap5.DeclareNameSpace.uri);
+				NameSpace uap5Ns = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Uap5.DeclareNameSpace.uri);
 				if (uap5Ns == null)
 				{
-					NameSpaceDefinitions.AddToList("uap5", RepackageMsix.IPackage.Uap5.DeclareNameSpace.uri);
-					uap5Ns = NameSpaceDefinitions.FindByUrl(RepackageMsix.IPackage.Uap5.DeclareNameSpace.uri);
+					NameSpaceDefinitions.AddToList("uap5", global::RepackageMsix.IPackage.Uap5.DeclareNameSpace.uri);
+					uap5Ns = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Uap5.DeclareNameSpace.uri);
 				}
 
 				XmlAttribute attr = WriteManifestDoc.CreateAttribute(uap5Ns.Key, "MkvCodecId", uap5Ns.Value);
@@ -172,11 +172,11 @@ namespace RepackageMsix.IPackage.Uap4
 
 			if (Uap6_CodecMimeType != null)
 			{
-				NameSpace uap6Ns = NameSpaceDefinitions.FindByUrl(RepackageMsix.IPackage.Uap6.DeclareNameSpace.uri);
+				NameSpace uap6Ns = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Uap6.DeclareNameSpace.uri);
 				if (uap6Ns == null)
 				{
-					NameSpaceDefinitions.AddToList("uap6", RepackageMsix.IPackage.Uap6.DeclareNameSpace.uri);
-					uap6Ns = NameSpaceDefinitions.FindByUrl(RepackageMsix.IPackage.Uap6.DeclareNameSpace.uri);
+					NameSpaceDefinitions.AddToList("uap6", global::RepackageMsix.IPackage.Uap6.DeclareNameSpace.uri);
+					uap6Ns = NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IPackage.Uap6.DeclareNameSpace.uri);
 				}
 
 				XmlAttribute attr = WriteManifestDoc.CreateAttribute(uap6Ns.Key, "CodecMimeType", uap6Ns.Value);
@@ -204,8 +204,8 @@ namespace RepackageMsix.IPackage.Uap4
 		private void ReadInXmlNodeData(XmlNode node)
 		{
 			string prefix = DeclareNameSpace.prefix;
-			string uap5Prefix = RepackageMsix.IPackage.Uap5.DeclareNameSpace.prefix;
-			string uap6Prefix = RepackageMsix.IPackage.Uap6.DeclareNameSpace.prefix;
+			string uap5Prefix = global::RepackageMsix.IPackage.Uap5.DeclareNameSpace.prefix;
+			string uap6Prefix = global::RepackageMsix.IPackage.Uap6.DeclareNameSpace.prefix;
 
 			foreach (XmlAttribute attr in node.Attributes)
 			{

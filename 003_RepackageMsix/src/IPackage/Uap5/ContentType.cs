@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using RepackageMsix.IPackage.GeneralTypes;
-using RepackageMsix.IPackage.Il2;
-using RepackageMsix.IPackage.Wincap1;
 
 using RepackageMsix.IPackage.Wincap3;
-using RepackageMsix.IPackage.WindowsMediaDrmOnDemand;
 using RepackageMsix.Statics;
 
 namespace RepackageMsix.IPackage.Uap5

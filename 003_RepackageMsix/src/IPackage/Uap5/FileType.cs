@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using RepackageMsix.IPackage.GeneralTypes;
-using RepackageMsix.IPackage.Il2;
-using RepackageMsix.IPackage.Wincap1;
 
 using RepackageMsix.IPackage.Wincap3;
-using RepackageMsix.IPackage.WindowsMediaDrmOnDemand;
 using RepackageMsix.Statics;
 
 namespace RepackageMsix.IPackage.Uap5

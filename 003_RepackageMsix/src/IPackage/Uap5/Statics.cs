@@ -1,6 +1,6 @@
 namespace RepackageMsix.IPackage.Uap5
 {
-    public class Statics
+    public class Statics : GeneralTypes.Statics
     {
         /// <summary>
         /// Exact, case-sensitive match against the two accepted values; a null argument throws.

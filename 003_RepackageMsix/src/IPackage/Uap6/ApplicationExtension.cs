@@ -6,6 +6,7 @@ using RepackageMsix.IPackage.GeneralTypes;
 
 namespace RepackageMsix.IPackage.Uap6
 {
+    using IPackage = global::RepackageMsix.IPackage;
 	/// <summary>
 	/// Extension in the uap6 namespace; base class fields come from ExtensionBase, and this class
 	/// adds Category and the two uap6 child entries.

@@ -18,7 +18,7 @@ namespace RepackageMsix.IPackage.Uap6
 		{
 			get { return _Name; }
 			// Invalid names are ignored and leave the previous value in place.
-			set { if (value == null || IPackage.GeneralTypes.Statics.Validate_Capability_Uap6_String(value)) _Name = value; }
+			set { if (value == null || global::RepackageMsix.IPackage.GeneralTypes.Statics.Validate_Capability_Uap6_String(value)) _Name = value; }
 		}
 
 		public List<string> XmlCommentList { get; set; } = new List<string>();

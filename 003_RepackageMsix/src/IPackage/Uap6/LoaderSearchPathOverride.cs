@@ -7,6 +7,7 @@ using RepackageMsix.IPackage.GeneralTypes;
 
 namespace RepackageMsix.IPackage.Uap6
 {
+    using IPackage = global::RepackageMsix.IPackage;
 	/// <summary>
 	/// Holds up to five LoaderSearchPathEntry children; extra entries are logged and dropped.
 	/// </summary>

@@ -19,7 +19,7 @@ namespace RepackageMsix.IPackage.Uap6
 			get { return _Language; }
 			// A value that fails validation is dropped silently and the old value stays, so
 			// callers detect rejection by comparing afterwards.
-			set { if (value == null || IPackage.GeneralTypes.Statics.Validate_NonEmpty_String(value)) _Language = value; }
+			set { if (value == null || global::RepackageMsix.IPackage.GeneralTypes.Statics.Validate_NonEmpty_String(value)) _Language = value; }
 		}
 
 		public List<string> XmlCommentList { get; set; } = new List<string>();

@@ -4,6 +4,7 @@ using RepackageMsix.Statics;
 
 namespace RepackageMsix.IPackage.Uap6
 {
+    using IPackage = global::RepackageMsix.IPackage;
 	/// <summary>
 	/// Instance methods here need an object, while the vector checks are static.
 	/// </summary>

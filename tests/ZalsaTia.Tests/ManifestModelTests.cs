@@ -1,0 +1,111 @@
+using System.IO;
+using Xunit;
+
+namespace ZalsaTia.Tests
+{
+    public class ManifestModelTests
+    {
+        private const string Manifest =
+            "<?xml version=\"1.0\" encoding=\"utf-8\"?>" +
+            "<Package xmlns=\"http://schemas.microsoft.com/appx/manifest/foundation/windows10\" xmlns:uap=\"http://schemas.microsoft.com/appx/manifest/uap/windows10\"" +
+            " xmlns:desktop=\"http://schemas.microsoft.com/appx/manifest/desktop/windows10\" xmlns:rescap=\"http://schemas.microsoft.com/appx/manifest/foundation/windows10/restrictedcapabilities\" IgnorableNamespaces=\"uap desktop rescap\">" +
+            "<Identity Name=\"Contoso.Model\" Publisher=\"CN=Contoso\" Version=\"VERSION\" ProcessorArchitecture=\"x64\" />" +
+            "<Properties><DisplayName>Model</DisplayName><PublisherDisplayName>Contoso</PublisherDisplayName><Logo>Assets\\Logo.png</Logo></Properties>" +
+            "<Dependencies><TargetDeviceFamily Name=\"Windows.Desktop\" MinVersion=\"10.0.17763.0\" MaxVersionTested=\"10.0.22621.0\" /></Dependencies>" +
+            "<Resources><Resource Language=\"en-us\" /></Resources>" +
+            "<Applications>" +
+            "<Application Id=\"Editor\" Executable=\"Editor.exe\" EntryPoint=\"Windows.FullTrustApplication\">" +
+            "<uap:VisualElements DisplayName=\"Editor\" Description=\"Editor\" BackgroundColor=\"transparent\" Square150x150Logo=\"Assets\\Logo.png\" Square44x44Logo=\"Assets\\Logo.png\" />" +
+            "<Extensions><uap:Extension Category=\"windows.fileTypeAssociation\"><uap:FileTypeAssociation Name=\"txt\"><uap:SupportedFileTypes><uap:FileType>.txt</uap:FileType></uap:SupportedFileTypes></uap:FileTypeAssociation></uap:Extension></Extensions>" +
+            "</Application>" +
+            "<Application Id=\"Helper\" Executable=\"Helper.exe\" EntryPoint=\"Windows.FullTrustApplication\">" +
+            "<uap:VisualElements DisplayName=\"Helper\" Description=\"Helper\" BackgroundColor=\"transparent\" Square150x150Logo=\"Assets\\Logo.png\" Square44x44Logo=\"Assets\\Logo.png\" />" +
+            "<Extensions><desktop:Extension Category=\"windows.startupTask\" Executable=\"Helper.exe\" EntryPoint=\"Windows.FullTrustApplication\"><desktop:StartupTask TaskId=\"HelperTask\" Enabled=\"true\" DisplayName=\"Helper\" /></desktop:Extension></Extensions>" +
+            "</Application>" +
+            "</Applications>" +
+            "<Capabilities><rescap:Capability Name=\"runFullTrust\" /></Capabilities></Package>";
+
+        private static string TempDir() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+
+        private static RepackageMsix.IPackage.IPackage Read(string file, string dir) => new RepackageMsix.AppXManifest(file, dir).IManifestPackage;
+
+        private static RepackageMsix.IPackage.IPackage ReadManifest(string dir, string version)
+        {
+            string file = Path.Combine(dir, "AppxManifest.xml");
+            File.WriteAllText(file, Manifest.Replace("VERSION", version));
+            return Read(file, dir);
+        }
+
+        [Fact]
+        public void AppxManifest_ReadEditWrite_ReadsBackWithTheEdit()
+        {
+            string dir = TempDir();
+            RepackageMsix.IPackage.IPackage package = ReadManifest(dir, "1.0.0.0");
+            Assert.False(package.man_Identity.IsBadEntry);
+            Assert.Equal(2, package.man_Applications.ApplicationsList.Count);
+
+            package.man_Identity.Version = "2.0.0.0";
+            string written = Path.Combine(dir, "Written.xml");
+            Assert.True(package.WriteToManifest(written, new RepackageMsix.AppXManifestSchema()));
+
+            RepackageMsix.IPackage.IPackage back = Read(written, dir);
+            Assert.Equal("2.0.0.0", back.man_Identity.Version);
+            Assert.Equal("Contoso.Model", back.man_Identity.Name);
+            Assert.Equal("10.0.17763.0", back.man_Dependencies.TargetDeviceFamilyList[0].MinVersion);
+            Assert.Single(back.man_Applications.ApplicationsList[0].Extensions.Uap_ExtensionsList);
+            Assert.Single(back.man_Applications.ApplicationsList[1].Extensions.Desktop_ExtensionsList);
+            Assert.Single(back.man_Capabilities.Capability_Rescap_List);
+        }
+
+        [Fact]
+        public void AppxManifest_BadVersion_MarksIdentityBad()
+        {
+            Assert.True(ReadManifest(TempDir(), "1.0").man_Identity.IsBadEntry);
+        }
+
+        [Fact]
+        public void BundleManifest_ReadWrite_ReadsBack()
+        {
+            string dir = TempDir();
+            string file = Path.Combine(dir, "AppxBundleManifest.xml");
+            File.WriteAllText(file,
+                "<?xml version=\"1.0\" encoding=\"utf-8\"?>" +
+                "<Bundle xmlns=\"http://schemas.microsoft.com/appx/2013/bundle\" SchemaVersion=\"1.0\">" +
+                "<Identity Name=\"Contoso.Model\" Publisher=\"CN=Contoso\" Version=\"1.0.0.0\" />" +
+                "<Packages><Package Type=\"application\" Version=\"1.0.0.0\" Architecture=\"x64\" FileName=\"Model_x64.msix\" Offset=\"60\" Size=\"1000\">" +
+                "<Resources><Resource Language=\"en-us\" /></Resources></Package></Packages></Bundle>");
+            RepackageMsix.BundleAppXManifest bundle = new RepackageMsix.BundleAppXManifest(file);
+
+            string written = Path.Combine(dir, "Written.xml");
+            File.WriteAllText(written, bundle.CurrentBundleManifestToString());
+            RepackageMsix.BundleAppXManifest back = new RepackageMsix.BundleAppXManifest(written);
+
+            Assert.DoesNotContain("Issue detected", back.Log);
+            Assert.Contains("FileName=\"Model_x64.msix\"", back.CurrentBundleManifestToString());
+            Assert.Contains("SchemaVersion=\"1.0\"", back.CurrentBundleManifestToString());
+        }
+
+        [Fact]
+        public void AppInstaller_ReadWrite_ReadsBack()
+        {
+            string dir = TempDir();
+            string file = Path.Combine(dir, "Model.appinstaller");
+            File.WriteAllText(file,
+                "<?xml version=\"1.0\" encoding=\"utf-8\"?>" +
+                "<AppInstaller xmlns=\"http://schemas.microsoft.com/appx/appinstaller/2018\" xmlns:s4=\"http://schemas.microsoft.com/appx/appinstaller/2021\" Version=\"1.0.0.0\" Uri=\"https://example.com/Model.appinstaller\">" +
+                "<MainPackage Name=\"Contoso.Model\" Publisher=\"CN=Contoso\" Version=\"1.0.0.0\" ProcessorArchitecture=\"x64\" Uri=\"https://example.com/Model.msix\" />" +
+                "<UpdateSettings><OnLaunch s4:HoursBetweenUpdateChecks=\"12\" /></UpdateSettings></AppInstaller>");
+            RepackageMsix.IAppInstaller.IAppInstaller installer = new RepackageMsix.IAppInstaller.IAppInstaller();
+            Assert.True(installer.ReadXml(file));
+
+            string written = Path.Combine(dir, "Written.appinstaller");
+            // WriteToXmlFile takes the folder up to the last backslash, a Windows path; the text (UTF-16) is the same.
+            Assert.True(installer.WriteXmlToString(out string xml));
+            File.WriteAllText(written, xml, System.Text.Encoding.Unicode);
+            RepackageMsix.IAppInstaller.IAppInstaller back = new RepackageMsix.IAppInstaller.IAppInstaller();
+            Assert.True(back.ReadXml(written));
+            Assert.Equal("Contoso.Model", back.MainPackageElement.Name);
+            Assert.Equal("12", back.UpdateSettingsElement.OnLaunchElement.s4_HoursBetweenUpdateChecks);
+        }
+    }
+}

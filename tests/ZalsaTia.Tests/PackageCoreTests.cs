@@ -1,0 +1,120 @@
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Xml;
+using Xunit;
+
+namespace ZalsaTia.Tests
+{
+    public class PackageCoreTests
+    {
+        private const string Manifest =
+            "<?xml version=\"1.0\" encoding=\"utf-8\"?>" +
+            "<Package xmlns=\"http://schemas.microsoft.com/appx/manifest/foundation/windows10\" xmlns:uap=\"http://schemas.microsoft.com/appx/manifest/uap/windows10\" xmlns:rescap=\"http://schemas.microsoft.com/appx/manifest/foundation/windows10/restrictedcapabilities\" IgnorableNamespaces=\"uap rescap\">" +
+            "<Identity Name=\"Contoso.Core\" Publisher=\"CN=Contoso\" Version=\"1.0.0.0\" ProcessorArchitecture=\"x64\" />" +
+            "<Properties><DisplayName>Core</DisplayName><PublisherDisplayName>Contoso</PublisherDisplayName><Logo>Assets\\Logo.png</Logo></Properties>" +
+            "<Dependencies><TargetDeviceFamily Name=\"Windows.Desktop\" MinVersion=\"10.0.17763.0\" MaxVersionTested=\"10.0.22621.0\" /></Dependencies>" +
+            "<Resources><Resource Language=\"en-us\" /></Resources>" +
+            "<Applications><Application Id=\"Core\" Executable=\"VFS\\ProgramFilesX64\\Core\\Core.exe\" EntryPoint=\"Windows.FullTrustApplication\">" +
+            "<uap:VisualElements DisplayName=\"Core\" Description=\"Core\" BackgroundColor=\"transparent\" Square150x150Logo=\"Assets\\Logo.png\" Square44x44Logo=\"Assets\\Logo.png\" /></Application></Applications>" +
+            "<Capabilities><rescap:Capability Name=\"runFullTrust\" /></Capabilities></Package>";
+
+        private const string Config = "{ \"applications\": [ { \"id\": \"Core\", \"executable\": \"VFS\\\\ProgramFilesX64\\\\Core\\\\Core.exe\", \"workingDirectory\": \"\" } ], \"processes\": [ ] }";
+
+        // A package as the packing tools write it: the manifest, an exe, a file to remove and the PSF config.
+        private static string WritePackage(string dir)
+        {
+            string source = Path.Combine(dir, "Core.msix");
+            using (ZipArchive zip = ZipFile.Open(source, ZipArchiveMode.Create))
+            {
+                using (StreamWriter w = new StreamWriter(zip.CreateEntry("AppxManifest.xml").Open())) w.Write(Manifest);
+                using (StreamWriter w = new StreamWriter(zip.CreateEntry("config.json").Open())) w.Write(Config);
+                zip.CreateEntry("VFS/ProgramFilesX64/Core/Core.exe").Open().Dispose();
+                zip.CreateEntry("VFS/ProgramFilesX64/Core/Old.txt").Open().Dispose();
+            }
+            return source;
+        }
+
+        private static RepackageMsix.RepackageMsix Open(string file)
+        {
+            RepackageMsix.RepackageMsix package = new RepackageMsix.RepackageMsix(0, "AnalysisReport.xml", false);
+            package.UnPack2(file, 0);
+            Assert.True(package.bIsUnpacked, package.DebugOpenLog);
+            return package;
+        }
+
+        [Fact]
+        public void UnPack2_Msix_ReadsManifestIngredientsAndConfigJson()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            RepackageMsix.RepackageMsix package = Open(WritePackage(dir));
+
+            Assert.False(package.IsActuallyABundle);
+            Assert.Equal("Contoso.Core", package.appxmanifest.IManifestPackage.man_Identity.Name);
+            Assert.Equal("VFS\\ProgramFilesX64\\Core\\Core.exe", package.appxmanifest.IManifestPackage.man_Applications.ApplicationsList[0].Executable);
+            Assert.NotNull(package.FindIngredient_ByPackageName("VFS\\ProgramFilesX64\\Core\\Core.exe"));
+            Assert.Equal("Core", package.psfJson.jconfig.applications[0].id);
+        }
+
+        [Fact]
+        public void Analyze_Package_ListsIssues_AndWritesTheReportIntoThePackage()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            RepackageMsix.RepackageMsix package = Open(WritePackage(dir));
+
+            package.Analyze_Package(0, 100, package.IsProductLicensed, new List<string>(), new List<string>(), null, null,
+                false, false, false, false, false, false, false, false, false, false, false, false, false, null, null, false);
+
+            Assert.NotNull(package.analysis);
+            Assert.NotEmpty(package.analysis.AnalyzedPotentialEntryPointsList);
+            Assert.True(package.analysis.AnalyzedIssueRecommendedList.Count + package.analysis.AnalyzedIssueOptionalList.Count + package.analysis.AnalyzedIssueUnfixedInfoList.Count > 0);
+            Assert.True(package.OutputReportAnalysis.InitialDocumentCreated);
+            XmlDocument report = new XmlDocument();
+            report.Load(Path.Combine(package.GetTempFolder(), "AnalysisReport.xml"));
+            Assert.Equal("Contoso.Core", report.DocumentElement.GetAttribute("Package"));
+            Assert.Null(report.SelectSingleNode("//DocumentationError"));
+            Assert.NotNull(package.FindIngredient_ByPackageName("AnalysisReport.xml"));
+        }
+
+        // A bundle has no package manifest: its analysis stops and is logged instead of throwing.
+        [Fact]
+        public void Analyze_Package_OnABundle_DoesNotThrow()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            string source = Path.Combine(dir, "Core.msixbundle");
+            using (ZipArchive zip = ZipFile.Open(source, ZipArchiveMode.Create))
+            {
+                using (StreamWriter w = new StreamWriter(zip.CreateEntry("AppxMetadata/AppxBundleManifest.xml").Open()))
+                    w.Write("<?xml version=\"1.0\" encoding=\"utf-8\"?><Bundle xmlns=\"http://schemas.microsoft.com/appx/2013/bundle\" SchemaVersion=\"3.0\"><Identity Name=\"Contoso.Core\" Publisher=\"CN=Contoso\" Version=\"1.0.0.0\" /><Packages /></Bundle>");
+                zip.CreateEntryFromFile(WritePackage(dir), "Core.msix");
+            }
+            RepackageMsix.RepackageMsix package = Open(source);
+            Assert.True(package.IsActuallyABundle);
+
+            package.Analyze_Package(0, 100, package.IsProductLicensed, new List<string>(), new List<string>(), null, null,
+                false, false, false, false, false, false, false, false, false, false, false, false, false, null, null, false);
+
+            Assert.Null(package.analysis);
+        }
+
+        [Fact]
+        public void AddedAndRemovedFiles_Pack_UnPack2ReadsTheChangesBack()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            RepackageMsix.RepackageMsix package = Open(WritePackage(dir));
+            string added = Path.Combine(dir, "Added.txt");
+            File.WriteAllText(added, "added");
+
+            Assert.NotNull(package.AddAFileToPackage2(added, "VFS\\ProgramFilesX64\\Core", "Added.txt"));
+            Assert.True(package.EditorAction_RemoveItem("VFS\\ProgramFilesX64\\Core\\Old.txt"));
+            string packed = Path.Combine(dir, "Packed.msix");
+            package.Pack(new RepackageMsix.PackArguments { filename = packed });
+            Assert.False(package.bPackingError, package.DebugSaveLog);
+
+            RepackageMsix.RepackageMsix back = Open(packed);
+            Assert.NotNull(back.FindIngredient_ByPackageName("VFS\\ProgramFilesX64\\Core\\Added.txt"));
+            Assert.Null(back.FindIngredient_ByPackageName("VFS\\ProgramFilesX64\\Core\\Old.txt"));
+            Assert.Equal("Contoso.Core", back.appxmanifest.IManifestPackage.man_Identity.Name);
+        }
+    }
+}
