@@ -94,6 +94,7 @@ namespace PsfJson
 
         public bool IsEnvVarPresent => HasFixup("envvarfixup");
         public bool IsDynLibPresent => HasFixup("dynamiclibraryfixup");
+        public bool IsMfrPresent => HasFixup("mfrfixup");
 
         private bool HasFixup(string name)
         {

@@ -333,9 +333,7 @@ namespace PsfJson
                 {
                     foreach (JConfig_Application xApp in jconfig.applications)
                     {
-                        // arguments is dereferenced without a null check here, so an entry read
-                        // without 'arguments' throws when it is reached.
-                        if (xApp.arguments.ToUpper().Contains(argFilename.ToUpper()))
+                        if (xApp.arguments != null && xApp.arguments.ToUpper().Contains(argFilename.ToUpper()))
                         {
                             return xApp;
                         }

@@ -1,7 +1,6 @@
 using RepackageMsix;
 using RepackageMsix.IPackage.Foundation;
 using RepackageMsix.IPackage.Uap10;
-using RepackageMsix.Miscellaneous;
 using Standard;
 using System;
 using System.Collections.Generic;
@@ -9,8 +8,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Management;
-using System.Management.Automation;
-using System.Management.Automation.Runspaces;
 using System.Runtime.ExceptionServices;
 using System.Runtime.Remoting.Metadata;
 using System.Runtime.Serialization.Json;
@@ -444,9 +441,9 @@ namespace ZalsaTia
             {
                 // Each signing method takes its subject from a different configuration value. A
                 // method not listed here leaves the publisher untouched.
-                switch (this.mainConfiguration.SigningMethod)
+                switch ((MainConfiguration.SigningMethods)this.mainConfiguration.SigningMethod)
                 {
-                    case SigningMethod.SignTool:
+                    case MainConfiguration.SigningMethods.SignTool:
                         if (this.mainConfiguration.SignToolCertificateFileName != null && this.mainConfiguration.SignToolCertificateFileName.Length > 0)
                         {
                             try
@@ -495,7 +492,7 @@ namespace ZalsaTia
                             }
                         }
                         break;
-                    case SigningMethod.KeyLockerTool:
+                    case MainConfiguration.SigningMethods.KeyLocker:
                         try
                         {
                             // Unlike the other branches, this one has no empty check and records
@@ -518,7 +515,7 @@ namespace ZalsaTia
                             DisplayIdentity_PackagePublisher.Foreground = scbProblem;
                         }
                         break;
-                    case SigningMethod.SignTool_TokenSubject:
+                    case MainConfiguration.SigningMethods.Token:
                         if (this.mainConfiguration.SignToolTokenSubject != null && this.mainConfiguration.SignToolTokenSubject.Length > 0)
                         {
                             try
@@ -551,10 +548,7 @@ namespace ZalsaTia
                             }
                         }
                         break;
-                    // Not signing shares the custom subject name, so the publisher is still set
-                    // when CustomSigningSubjectName is non-empty.
-                    case SigningMethod.NotSigning:
-                    case SigningMethod.CustomSigning:
+                    case MainConfiguration.SigningMethods.CustomString:
                         if (this.mainConfiguration.CustomSigningSubjectName != null && this.mainConfiguration.CustomSigningSubjectName.Length > 0)
                         {
                             try

@@ -1,6 +1,5 @@
 using DiffPlex;
 using Microsoft.Win32;
-using Microsoft.Xaml.Behaviors.Core;
 using RepackageMsix;
 using System.Data;
 using System.IO.Compression;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Management.Automation;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
@@ -13,9 +12,10 @@ using System.Windows.Media;
 using System.Xml;
 using ZalsaTia.Windows;
 using RepackageMsix;
+using PeInfo = RepackageMsix.PeInfo;
 using RepackageMsix.Analysis;
-using RepackageMsix.HelperClasses;
 using RepackageMsix.Statics;
+using StaticClass = RepackageMsix.Statics.StaticClass;
 using RepackageMsix.IAppInstaller;
 using RepackageMsix.IPackage;
 using RepackageMsix.Interfaces;
@@ -176,13 +176,13 @@ namespace ZalsaTia
                                     // Files with no bitness or a PE read error are left in the
                                     // package; continue skips them, so they are not kept in the
                                     // resulting list either.
-                                    case PeInfo.ExeBitType.Nobit:
+                                    case PeInfo.ExeBitType.Unknown:
                                         continue;
 
-                                    case PeInfo.ExeBitType.PeError:
+                                    case PeInfo.ExeBitType.NOTPEFORMAT:
                                         continue;
 
-                                    case PeInfo.ExeBitType.Is32Bit:
+                                    case PeInfo.ExeBitType.x86:
                                         // When a PSF DynamicLibraryFixup is present, its mapping
                                         // for this file must go first, so the fixup config does
                                         // not keep pointing at a file that is about to be deleted.
@@ -207,7 +207,7 @@ namespace ZalsaTia
                                         }
                                         break;
 
-                                    case PeInfo.ExeBitType.Is64Bit:
+                                    case PeInfo.ExeBitType.x64:
                                         if (isDynLibPresent)
                                         {
                                             RemoveFromJsonDynamicLibrary(avrf.GetPackageFilePath);
@@ -227,7 +227,7 @@ namespace ZalsaTia
                                         }
                                         break;
 
-                                    case PeInfo.ExeBitType.Both32_64:
+                                    case PeInfo.ExeBitType.AnyCPU:
                                         if (isDynLibPresent)
                                         {
                                             RemoveFromJsonDynamicLibrary(avrf.GetPackageFilePath);
@@ -330,13 +330,13 @@ namespace ZalsaTia
                             {
                                 switch (avrf.peinfo.bitwin.exebittype)
                                 {
-                                    case PeInfo.ExeBitType.Nobit:
+                                    case PeInfo.ExeBitType.Unknown:
                                         continue;
 
-                                    case PeInfo.ExeBitType.PeError:
+                                    case PeInfo.ExeBitType.NOTPEFORMAT:
                                         continue;
 
-                                    case PeInfo.ExeBitType.Is32Bit:
+                                    case PeInfo.ExeBitType.x86:
                                         if (isDynLibPresent)
                                         {
                                             RemoveFromJsonDynamicLibrary(avrf.GetPackageFilePath);
@@ -361,7 +361,7 @@ namespace ZalsaTia
                                         }
                                         break;
 
-                                    case PeInfo.ExeBitType.Is64Bit:
+                                    case PeInfo.ExeBitType.x64:
                                         if (isDynLibPresent)
                                         {
                                             RemoveFromJsonDynamicLibrary(avrf.GetPackageFilePath);
@@ -383,7 +383,7 @@ namespace ZalsaTia
                                         }
                                         break;
 
-                                    case PeInfo.ExeBitType.Both32_64:
+                                    case PeInfo.ExeBitType.AnyCPU:
                                         if (isDynLibPresent)
                                         {
                                             RemoveFromJsonDynamicLibrary(avrf.GetPackageFilePath);
@@ -490,7 +490,7 @@ namespace ZalsaTia
                     {
                         foreach (PsfJson.JConfigFixup jfixup in jproc.fixups)
                         {
-                            if (jfixup.dll.Equals("DynamicLibraryFixup"))
+                            if (jfixup.dll.StartsWith("DynamicLibraryFixup", StringComparison.OrdinalIgnoreCase))
                             {
                                 PsfJson.JConfig_FixupConfig_DynamicLibraries dynlib = jfixup.config.dynlib;
 

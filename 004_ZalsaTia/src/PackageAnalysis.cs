@@ -1,7 +1,5 @@
 using RepackageMsix;
-using RepackageMsix.CommonUtilities;
 using System.Collections.Generic;
-using System.Management.Automation;
 using System.Security.Principal;
 using System.Threading;
 

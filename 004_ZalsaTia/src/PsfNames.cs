@@ -13,6 +13,7 @@ using Microsoft.Win32;
 using DiffPlex.DiffBuilder.Model;
 using System.Deployment.Internal;
 using System.Web;
+using RepackageMsix.Statics;
 
 namespace ZalsaTia
 {

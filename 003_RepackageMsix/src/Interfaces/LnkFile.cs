@@ -18,6 +18,7 @@ namespace RepackageMsix.Interfaces
         public string TargetArguments { get; set; }
         public string WorkingDirectory { get; set; }
         public string IconLocation { get; set; }
+        public string Description { get; set; }
         public bool IsAdvertized { get; set; }
         public bool IsLinkToUrl { get; set; }
         public bool TargetOfLnkWasUrlFile { get; set; }
@@ -49,6 +50,7 @@ namespace RepackageMsix.Interfaces
                 TargetPath = target ?? "";
                 TargetArguments = ShellLink.StringData?.CommandLineArguments;
                 WorkingDirectory = ShellLink.StringData?.WorkingDir;
+                Description = ShellLink.StringData?.NameString;
                 IconLocation = ShellLink.ExtraData.IconEnvironmentDataBlock?.TargetUnicode ?? ShellLink.StringData?.IconLocation;
                 IsAdvertized = ShellLink.ExtraData.DarwinDataBlock != null;
                 IsLinkToUrl = TargetPath.StartsWith("http:", StringComparison.OrdinalIgnoreCase) || TargetPath.StartsWith("https:", StringComparison.OrdinalIgnoreCase);

@@ -7,6 +7,7 @@ using System.Windows.Data;
 using System.Windows.Documents;
 using PsfJson;
 using RepackageMsix;
+using RepackageMsix.Statics;
 using SWC = System.Windows.Controls;
 using SWCD = System.Windows.Controls.Primitives;
 
@@ -22,12 +23,12 @@ namespace ZalsaTia.UserControls
             {
                 _type = value;
                 // Only the type setter applies this rule; setting access later can still move a
-                // FakeDelete item away from NotApp.
+                // FakeDelete item away from NotAllowed.
                 if (_type == JConfig_FixupConfig_RegLegacyFixups_Types.FakeDelete)
                 {
-                    // Choosing FakeDelete forces access to NotApp through the backing field, so
+                    // Choosing FakeDelete forces access to NotAllowed through the backing field, so
                     // the access setter is bypassed. Other types leave access as it was.
-                    _access = JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.NotApp;
+                    _access = JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.NotAllowed;
                 }
             }
         }
@@ -36,7 +37,7 @@ namespace ZalsaTia.UserControls
             { JConfig_FixupConfig_RegLegacyFixups_Types.ModifyKeyAccess, "ModifyKeyAccess" },
             { JConfig_FixupConfig_RegLegacyFixups_Types.FakeDelete, "FakeDelete" },
             { JConfig_FixupConfig_RegLegacyFixups_Types.DeletionMarker, "DeletionMarker" },
-            { JConfig_FixupConfig_RegLegacyFixups_Types.Hklm2Hkcu, "Hklm2Hkcu" },
+            { JConfig_FixupConfig_RegLegacyFixups_Types.HKLM2HKCU, "Hklm2Hkcu" },
         };
 
         private JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives _hive;
@@ -59,7 +60,7 @@ namespace ZalsaTia.UserControls
             { JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.Full2MaxAllowed, "Full2MaxAllowed" },
             { JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.RW2R, "RW2R" },
             { JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.RW2MaxAllowed, "RW2MaxAllowed" },
-            { JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.NotApp, "Not applicable" },
+            { JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.NotAllowed, "Not applicable" },
         };
 
         public RegLegacyItem()
@@ -209,9 +210,9 @@ namespace ZalsaTia.UserControls
             RegLegacyItem ri = new RegLegacyItem();
             // Added rules start as Hklm2Hkcu on HKLM with access not applicable and an empty
             // pattern, unlike the constructor defaults.
-            ri.type = JConfig_FixupConfig_RegLegacyFixups_Types.Hklm2Hkcu;
+            ri.type = JConfig_FixupConfig_RegLegacyFixups_Types.HKLM2HKCU;
             ri.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.HKLM;
-            ri.access = JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.NotApp;
+            ri.access = JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.NotAllowed;
             ri.pattern = "";
             ConfigItems.Add(ri);
             // ConfigItems is a plain List with no change notification, so the ItemsSource is set

@@ -320,20 +320,20 @@ public partial class UC_AnalyzedIssues : UserControl, IComponentConnector, IStyl
         // is offered for those issue types whether or not they are already marked fixed.
         foreach (RepackageMsix.Analysis.AnalyzedIssue PrePsfItem in Current_RepackageMsix.analysis.AnalyzedPrePsfList)
 		{
-            if (PrePsfItem.IssueType == RepackageMsix.Analysis.AnalyzedIssueType.AnalyzedPackageCrap)
+            if (PrePsfItem.IssueType == RepackageMsix.Analysis.AnalyzedIssueType.IssueType_UnnecessaryFiles_ForRemoval)
 			{
 				showAppPackageCrapCleanup = true;
 			}
-            if (PrePsfItem.IssueType == RepackageMsix.Analysis.AnalyzedIssueType.AnalyzedCheckFoundries)
+            if (PrePsfItem.IssueType == RepackageMsix.Analysis.AnalyzedIssueType.IssueType_UnnecessaryRegistry_ForRemoval)
 			{
 				showRegistryCrapCleanup = true;
 			}
-            if (PrePsfItem.IssueType == RepackageMsix.Analysis.AnalyzedIssueType.AnalyzedSquirrelDetected
+            if (PrePsfItem.IssueType == RepackageMsix.Analysis.AnalyzedIssueType.IssueType_Squirrel
                 && PrePsfItem.IssueFixed == false)
             {
                 disableSquirrel = true;
             }
-            if (PrePsfItem.IssueType == RepackageMsix.Analysis.AnalyzedIssueType.AnalyzedStartMenuFolderCheck
+            if (PrePsfItem.IssueType == RepackageMsix.Analysis.AnalyzedIssueType.IssueType_AppUsedFoldersInStartMenu
                 && PrePsfItem.IssueFixed == false)
             {
                 fixStartMenuFolders = true;
@@ -401,7 +401,7 @@ public partial class UC_AnalyzedIssues : UserControl, IComponentConnector, IStyl
             // second one.
             if (Current_RepackageMsix.analysis.AnalyzedIssueRecommendedList.Count == 0)
 			{
-                RepackageMsix.Analysis.AnalyzedIssue aiNoIssueFound = new(RepackageMsix.Analysis.AnalyzedIssueType.GeneralNoIssueFound)
+                RepackageMsix.Analysis.AnalyzedIssue aiNoIssueFound = new(RepackageMsix.Analysis.AnalyzedIssueType.IssueType_PlaceholderForNoIssues)
                 {
                     IssueFixed = true
                 };
@@ -421,7 +421,7 @@ public partial class UC_AnalyzedIssues : UserControl, IComponentConnector, IStyl
         {
             if (Current_RepackageMsix.analysis.AnalyzedIssueOptionalList.Count == 0)
             {
-                RepackageMsix.Analysis.AnalyzedIssue aiNoIssueFound = new(RepackageMsix.Analysis.AnalyzedIssueType.GeneralNoIssueFound)
+                RepackageMsix.Analysis.AnalyzedIssue aiNoIssueFound = new(RepackageMsix.Analysis.AnalyzedIssueType.IssueType_PlaceholderForNoIssues)
                 {
                     IssueFixed = true
                 };
@@ -438,7 +438,7 @@ public partial class UC_AnalyzedIssues : UserControl, IComponentConnector, IStyl
         {
             if (Current_RepackageMsix.analysis.AnalyzedIssueUnfixedInfoList.Count == 0)
             {
-                RepackageMsix.Analysis.AnalyzedIssue aiNoIssueFound = new(RepackageMsix.Analysis.AnalyzedIssueType.GeneralNoIssueFound)
+                RepackageMsix.Analysis.AnalyzedIssue aiNoIssueFound = new(RepackageMsix.Analysis.AnalyzedIssueType.IssueType_PlaceholderForNoIssues)
                 {
                     IssueFixed = true
                 };
@@ -590,7 +590,7 @@ public partial class UC_AnalyzedIssues : UserControl, IComponentConnector, IStyl
     {
         if (boundItem != null && boundItem.IssueFixed == false)
         {
-            if (boundItem.IssueType == RepackageMsix.Analysis.AnalyzedIssueType.AnalyzedShortcutToDesktopInManifest
+            if (boundItem.IssueType == RepackageMsix.Analysis.AnalyzedIssueType.IssueType_Fix_RemoveShortcutsToDesktopFromAppXManifest
                 && boundItem.AnalyzedShortcutToDesktopInManifest_IssueList.Count > 0)
             {
                 // One report entry is created per call, even if no matching shortcut is found

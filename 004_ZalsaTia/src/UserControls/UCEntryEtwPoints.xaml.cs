@@ -3,8 +3,6 @@ using RepackageMsix.IPackage.Foundation;
 using RepackageMsix.IPackage.Uap3;
 using System.Windows;
 using System.Windows.Controls;
-using ZalsaTia.Bridges;
-using ZalsaTia.Common;
 
 namespace ZalsaTia.UserControls
 {

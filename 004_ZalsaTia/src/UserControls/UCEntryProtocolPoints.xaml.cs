@@ -3,8 +3,6 @@ using RepackageMsix.IPackage.Rescap;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using ZalsaTia.Bridges;
-using ZalsaTia.Common;
 
 namespace ZalsaTia.UserControls
 {

@@ -7,8 +7,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Linq;
-using ZalsaTia.Bridges;
-using ZalsaTia.Common;
 
 namespace ZalsaTia.UserControls
 {

@@ -4,8 +4,6 @@ using RepackageMsix.IPackage.Rescap;
 using RepackageMsix.IPackage.Uap;
 using System.Windows;
 using System.Windows.Controls;
-using ZalsaTia.Bridges;
-using ZalsaTia.Common;
 
 namespace ZalsaTia.UserControls
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using RepackageMsix;
+using RepackageMsix.Statics;
 using RepackageMsix.IPackage.Foundation;
 using RepackageMsix.IPackage.Uap;
 using RepackageMsix.Analysis;

@@ -1,13 +1,9 @@
 using RepackageMsix;
-using RepackageMsix.AppxManifest;
 using RepackageMsix.Analysis;
 using RepackageMsix.IPackage;
 using RepackageMsix.IPackage.Com;
 using RepackageMsix.IPackage.Com4;
 using RepackageMsix.IPackage.Foundation;
-using RepackageMsix.IPackage.Importers;
-using RepackageMsix.IPackage.Sparse;
-using RepackageMsix.Rpx;
 using RepackageMsix.Statics;
 using System;
 using System.Collections.Generic;
@@ -18,7 +14,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Windows;
 using System.Windows.Controls;
 using static System.Net.Mime.MediaTypeNames;
-using static ZalsaTia.UserControls.UC_AppXMgr;
 
 namespace ZalsaTia.UserControls
 {

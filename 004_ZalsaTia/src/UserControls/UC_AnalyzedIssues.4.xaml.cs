@@ -148,7 +148,7 @@ namespace ZalsaTia.UserControls
             if (!boundItem.IssueFixed)
             {
 
-                if (boundItem.IssueType == AnalyzedIssueType.DummyApplicationNeedsCom4ClsidOrCom5Activatable)
+                if (boundItem.IssueType == AnalyzedIssueType.IssueType_ComClsidNeedingManifestRegistration)
                 {
                     // This caps the loop at 9999 entries. After that, any remaining CLSIDs are
                     // skipped silently, yet the issue is still marked fixed.
@@ -231,7 +231,7 @@ namespace ZalsaTia.UserControls
             if (!boundItem.IssueFixed)
             {
 
-                if (boundItem.IssueType == AnalyzedIssueType.DummyApplicationNeedsCom4ClsidForRemediation)
+                if (boundItem.IssueType == AnalyzedIssueType.IssueType_ComClsidTypeLibNeedingAntiDisregardation)
                 {
 
                     XmlElement el_multifix = this.Current_RepackageMsix.analysis.AnalysisReport_AddToFixesApplied("ComClsidAndTypeLibAntiDisregardation", "The following COM CLSID and TypeLib entries were added");

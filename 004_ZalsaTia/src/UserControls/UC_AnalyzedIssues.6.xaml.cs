@@ -1,6 +1,5 @@
 using RepackageMsix;
 using RepackageMsix.Analysis;
-using RepackageMsix.Ingredient;
 using RepackageMsix.IPackage.Foundation;
 using RepackageMsix.Statics;
 using System;
@@ -157,20 +156,20 @@ namespace ZalsaTia.UserControls
                 
                     needCOM4Namespace = true;
 
-                    finalAppExt = new RepackageMsix.IPackage.Com4.ApplicationExtension();
+                    finalAppExt = new RepackageMsix.IPackage.Com4.ApplicationExtension(null);
                     finalAppExt.Category = "windows.comServer";
-                    finalCom4server = new RepackageMsix.IPackage.Com4.ComServer();
+                    finalCom4server = new RepackageMsix.IPackage.Com4.ComServer(null);
 
                     if (!is_com5)
                     {
-                        finalCom4InprocServer = new RepackageMsix.IPackage.Com4.InProcessServer();
+                        finalCom4InprocServer = new RepackageMsix.IPackage.Com4.InProcessServer(null);
 
-                        RepackageMsix.IPackage.Com4.InProcessServerClass newClassInprocServer = new RepackageMsix.IPackage.Com4.InProcessServerClass();
+                        RepackageMsix.IPackage.Com4.InProcessServerClass newClassInprocServer = new RepackageMsix.IPackage.Com4.InProcessServerClass(null);
                         newClassInprocServer.Id = clsidGuid;
                         newClassInprocServer.ThreadingModel = clsidIssue.threadingModel;
                         if (clsidIssue.typelibKey != null && clsidIssue.typelib != null)
                         {
-                            RepackageMsix.IPackage.Com4.TypeLib typelibForInprocServer = new RepackageMsix.IPackage.Com4.TypeLib();
+                            RepackageMsix.IPackage.Com4.TypeLib typelibForInprocServer = new RepackageMsix.IPackage.Com4.TypeLib(null);
                             typelibForInprocServer.Id = RepackageMsix.Statics.StaticClass.Guid_RemoveBracketsLowerCase(clsidIssue.typelib);
                             // Validate that the interface and typelib are defined
                             RepackageMsix.IPackage.Com.Interface? finalComInterface = RepackageMsix.IPackage.IPackage.FindComInterfaceByIid(Current_RepackageMsix.appxmanifest.IManifestPackage, typelibForInprocServer.Id);
@@ -198,15 +197,15 @@ namespace ZalsaTia.UserControls
                     }
                     else
                     {
-                        finalCom5InprocServer = new RepackageMsix.IPackage.Com5.InProcessServer();
+                        finalCom5InprocServer = new RepackageMsix.IPackage.Com5.InProcessServer(null);
                         finalCom5InprocServer.Path = swapSystemFilePath;
 
-                        RepackageMsix.IPackage.Com5.InProcessServerClass newClassInprocServer = new RepackageMsix.IPackage.Com5.InProcessServerClass();
+                        RepackageMsix.IPackage.Com5.InProcessServerClass newClassInprocServer = new RepackageMsix.IPackage.Com5.InProcessServerClass(null);
                         newClassInprocServer.Id = clsidGuid;
                         newClassInprocServer.ThreadingModel = clsidIssue.threadingModel;
                         if (clsidIssue.typelibKey != null && clsidIssue.typelib != null)
                         {
-                            RepackageMsix.IPackage.Com5.TypeLib typelibForInprocServer = new RepackageMsix.IPackage.Com5.TypeLib();
+                            RepackageMsix.IPackage.Com5.TypeLib typelibForInprocServer = new RepackageMsix.IPackage.Com5.TypeLib(null);
                             typelibForInprocServer.Id = RepackageMsix.Statics.StaticClass.Guid_RemoveBracketsLowerCase(clsidIssue.typelib);
                             // Validate that the interface and typelib are defined
                             RepackageMsix.IPackage.Com.Interface? finalComInterface = RepackageMsix.IPackage.IPackage.FindComInterfaceByIid(Current_RepackageMsix.appxmanifest.IManifestPackage, typelibForInprocServer.Id);
@@ -252,7 +251,7 @@ namespace ZalsaTia.UserControls
                         // We need to add an com interface extension and add that typelib as well inside that...
                         if (Current_RepackageMsix.appxmanifest.IManifestPackage.man_PackageExtensions == null)
                         {
-                            Current_RepackageMsix.appxmanifest.IManifestPackage.man_PackageExtensions = new RepackageMsix.IPackage.Foundation.PackageExtensions();
+                            Current_RepackageMsix.appxmanifest.IManifestPackage.man_PackageExtensions = new RepackageMsix.IPackage.Foundation.PackageExtensions(null);
                             Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(el_multifix,"AppXManifest", "Added Package-level extensions element to AppXManifest");
                         }
 
@@ -270,7 +269,7 @@ namespace ZalsaTia.UserControls
 
                         if (com_interface_pkg_extensions == null)
                         {
-                            com_interface_pkg_extensions = new RepackageMsix.IPackage.Com.PackageExtension();
+                            com_interface_pkg_extensions = new RepackageMsix.IPackage.Com.PackageExtension(null);
                             com_interface_pkg_extensions.Category = "windows.comInterface";
                             Current_RepackageMsix.appxmanifest.IManifestPackage.man_PackageExtensions.ExtensionList_Com.Add(com_interface_pkg_extensions);
                             haveAddedCom = true;
@@ -284,7 +283,7 @@ namespace ZalsaTia.UserControls
                         // that extension has none.
                         if (com_interface_pkg_extensions.ComInterfaces.Count == 0)
                         { 
-                            archi_interfac = new RepackageMsix.IPackage.Com.ComInterface();
+                            archi_interfac = new RepackageMsix.IPackage.Com.ComInterface(null);
                             com_interface_pkg_extensions.ComInterfaces.Add(archi_interfac);
                             Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(el_multifix,"AppXManifest", "Added Com.ComInterface for typelib to " + swapSystemFilePath);
                         } else
@@ -293,7 +292,7 @@ namespace ZalsaTia.UserControls
                         }
 
 
-                        RepackageMsix.IPackage.Com.TypeLib typelibForInprocServer = new RepackageMsix.IPackage.Com.TypeLib();
+                        RepackageMsix.IPackage.Com.TypeLib typelibForInprocServer = new RepackageMsix.IPackage.Com.TypeLib(null);
                         typelibForInprocServer.Id = RepackageMsix.Statics.StaticClass.Guid_RemoveBracketsLowerCase(clsidIssue.typelib);
 
                         if (clsidIssue.typelibKey != null)
@@ -302,7 +301,7 @@ namespace ZalsaTia.UserControls
                             // default value becomes the version DisplayName.
                             foreach (RepackageMsix.VRegKey verMajorKey in clsidIssue.typelibKey.SubKeys)
                             {
-                                RepackageMsix.IPackage.Com.ComTypeLibVersion versionInstance = new RepackageMsix.IPackage.Com.ComTypeLibVersion();
+                                RepackageMsix.IPackage.Com.ComTypeLibVersion versionInstance = new RepackageMsix.IPackage.Com.ComTypeLibVersion(null);
                                 versionInstance.VersionNumber = verMajorKey.KeyName;
 
 
@@ -327,13 +326,13 @@ namespace ZalsaTia.UserControls
                                     {
                                         if (langKey.KeyName.Equals("Win32"))
                                         {
-                                            RepackageMsix.IPackage.Com.TypelibPath newWin32Path = new RepackageMsix.IPackage.Com.TypelibPath();
+                                            RepackageMsix.IPackage.Com.TypelibPath newWin32Path = new RepackageMsix.IPackage.Com.TypelibPath(null);
                                             string valueDLLPath = langKey.DefaultValueString;
                                             newWin32Path.Path = SwapSystemX64ForSystem(valueDLLPath);
                                             versionInstance.Win32Path = newWin32Path;
                                         } else if (langKey.KeyName.Equals("Win64"))
                                         {
-                                            RepackageMsix.IPackage.Com.TypelibPath newWin64Path = new RepackageMsix.IPackage.Com.TypelibPath();
+                                            RepackageMsix.IPackage.Com.TypelibPath newWin64Path = new RepackageMsix.IPackage.Com.TypelibPath(null);
                                             string valueDLLPath = langKey.DefaultValueString;
                                             newWin64Path.Path = SwapSystemX64ForSystem(valueDLLPath);
                                             versionInstance.Win64Path = newWin64Path;
@@ -349,7 +348,7 @@ namespace ZalsaTia.UserControls
                         }
                         else if (clsidIssue.typelib != null)
                         {
-                            RepackageMsix.IPackage.Com.ComTypeLibVersion versionInstance = new RepackageMsix.IPackage.Com.ComTypeLibVersion();
+                            RepackageMsix.IPackage.Com.ComTypeLibVersion versionInstance = new RepackageMsix.IPackage.Com.ComTypeLibVersion(null);
                             // Without a typelib key, a single version is made from the CLSID
                             // itself. A missing or empty version falls back to "0.0", and the COM
                             // file is used as the Win32 path.
@@ -360,7 +359,7 @@ namespace ZalsaTia.UserControls
                             {
                                 versionInstance.VersionNumber = clsidIssue.version;
                             }
-                            RepackageMsix.IPackage.Com.TypelibPath newWin32Path = new RepackageMsix.IPackage.Com.TypelibPath();
+                            RepackageMsix.IPackage.Com.TypelibPath newWin32Path = new RepackageMsix.IPackage.Com.TypelibPath(null);
                             newWin32Path.Path = swapSystemFilePath;
                             versionInstance.Win32Path = newWin32Path;
                             versionInstance.DisplayName = clsidIssue.display_name;
@@ -384,12 +383,12 @@ namespace ZalsaTia.UserControls
 
                     if (finalCom4InprocServer != null)
                     {
-                        RepackageMsix.IPackage.Com4.InProcessServerClass newClassInprocServer = new RepackageMsix.IPackage.Com4.InProcessServerClass();
+                        RepackageMsix.IPackage.Com4.InProcessServerClass newClassInprocServer = new RepackageMsix.IPackage.Com4.InProcessServerClass(null);
                         newClassInprocServer.Id = clsidGuid;
                         newClassInprocServer.ThreadingModel = clsidIssue.threadingModel;
                         if (clsidIssue.typelibKey != null && clsidIssue.typelib != null)
                         {
-                            RepackageMsix.IPackage.Com4.TypeLib typelibForInprocServer = new RepackageMsix.IPackage.Com4.TypeLib();
+                            RepackageMsix.IPackage.Com4.TypeLib typelibForInprocServer = new RepackageMsix.IPackage.Com4.TypeLib(null);
                             typelibForInprocServer.Id = RepackageMsix.Statics.StaticClass.Guid_RemoveBracketsLowerCase(clsidIssue.typelib);
                             // Validate that the interface and typelib are defined
                             RepackageMsix.IPackage.Com.Interface? finalComInterface = RepackageMsix.IPackage.IPackage.FindComInterfaceByIid(Current_RepackageMsix.appxmanifest.IManifestPackage, typelibForInprocServer.Id);
@@ -414,12 +413,12 @@ namespace ZalsaTia.UserControls
                     }
                     else if (finalCom5InprocServer != null)
                     {
-                        RepackageMsix.IPackage.Com5.InProcessServerClass newClassInprocServer = new RepackageMsix.IPackage.Com5.InProcessServerClass();
+                        RepackageMsix.IPackage.Com5.InProcessServerClass newClassInprocServer = new RepackageMsix.IPackage.Com5.InProcessServerClass(null);
                         newClassInprocServer.Id = clsidGuid;
                         newClassInprocServer.ThreadingModel = clsidIssue.threadingModel;
                         if (clsidIssue.typelibKey != null && clsidIssue.typelib != null)
                         {
-                            RepackageMsix.IPackage.Com5.TypeLib typelibForInprocServer = new RepackageMsix.IPackage.Com5.TypeLib();
+                            RepackageMsix.IPackage.Com5.TypeLib typelibForInprocServer = new RepackageMsix.IPackage.Com5.TypeLib(null);
                             typelibForInprocServer.Id = RepackageMsix.Statics.StaticClass.Guid_RemoveBracketsLowerCase(clsidIssue.typelib);
                             // Validate that the interface and typelib are defined
                             RepackageMsix.IPackage.Com.Interface? finalComInterface = RepackageMsix.IPackage.IPackage.FindComInterfaceByIid(Current_RepackageMsix.appxmanifest.IManifestPackage, typelibForInprocServer.Id);
@@ -493,7 +492,7 @@ namespace ZalsaTia.UserControls
                     {
                         if (swapSystemFilePath.ToLower().EndsWith(".dll"))
                         {
-                            RepackageMsix.IPackage.Com4.InProcessServerDll newInProcDLLGuid = new RepackageMsix.IPackage.Com4.InProcessServerDll();
+                            RepackageMsix.IPackage.Com4.InProcessServerDll newInProcDLLGuid = new RepackageMsix.IPackage.Com4.InProcessServerDll(null);
                             newInProcDLLGuid.Path = swapSystemFilePath;
 
                             if (clsidIssue.isWow)
@@ -509,7 +508,7 @@ namespace ZalsaTia.UserControls
                         }
                         else if (swapSystemFilePath.ToLower().EndsWith("ocx"))
                         {
-                            RepackageMsix.IPackage.Com5.InProcessServerDll newInProcDLLGuid = new RepackageMsix.IPackage.Com5.InProcessServerDll();
+                            RepackageMsix.IPackage.Com5.InProcessServerDll newInProcDLLGuid = new RepackageMsix.IPackage.Com5.InProcessServerDll(null);
                             newInProcDLLGuid.Path = swapSystemFilePath;
 
                             if (clsidIssue.isWow)
@@ -535,7 +534,7 @@ namespace ZalsaTia.UserControls
                     {
                         if (swapSystemFilePath.ToLower().EndsWith(".dll") || swapSystemFilePath.ToLower().EndsWith("ocx"))
                         {
-                            RepackageMsix.IPackage.Com5.InProcessServerDll newInProcDLLGuid = new RepackageMsix.IPackage.Com5.InProcessServerDll();
+                            RepackageMsix.IPackage.Com5.InProcessServerDll newInProcDLLGuid = new RepackageMsix.IPackage.Com5.InProcessServerDll(null);
                             newInProcDLLGuid.Path = swapSystemFilePath;
 
                             if (clsidIssue.isWow)
@@ -565,7 +564,7 @@ namespace ZalsaTia.UserControls
                         {
                             if (finalCom4InprocServer.InProcessServerDllList.Count == 0)
                             {
-                                RepackageMsix.IPackage.Com4.InProcessServerDll newInProcDLLGuid = new RepackageMsix.IPackage.Com4.InProcessServerDll();
+                                RepackageMsix.IPackage.Com4.InProcessServerDll newInProcDLLGuid = new RepackageMsix.IPackage.Com4.InProcessServerDll(null);
                                 newInProcDLLGuid.Path = swapSystemFilePath;
 
                                 if (clsidIssue.isWow)
@@ -591,7 +590,7 @@ namespace ZalsaTia.UserControls
                         {
                             if (finalCom5InprocServer.InProcessServerDllList.Count == 0)
                             {
-                                RepackageMsix.IPackage.Com5.InProcessServerDll newInProcDLLGuid = new RepackageMsix.IPackage.Com5.InProcessServerDll();
+                                RepackageMsix.IPackage.Com5.InProcessServerDll newInProcDLLGuid = new RepackageMsix.IPackage.Com5.InProcessServerDll(null);
                                 newInProcDLLGuid.Path = swapSystemFilePath;
 
                                 if (clsidIssue.isWow)
@@ -640,7 +639,7 @@ namespace ZalsaTia.UserControls
                                 // Versioned PROGID:  clsidIssue.version
                                 if (IsSupportable_ProgId(version_specific_progid) && IsSupportable_ProgId(updateProgId))
                                 {
-                                    RepackageMsix.IPackage.Com4.ProgId versionedProgIdOfClsid = new RepackageMsix.IPackage.Com4.ProgId();
+                                    RepackageMsix.IPackage.Com4.ProgId versionedProgIdOfClsid = new RepackageMsix.IPackage.Com4.ProgId(null);
                                     versionedProgIdOfClsid.Id = version_specific_progid;
                                     versionedProgIdOfClsid.CurrentVersion = updateProgId;
                                     versionedProgIdOfClsid.Clsid = clsidIssue.clsid_guid.ToLower();
@@ -653,7 +652,7 @@ namespace ZalsaTia.UserControls
                                         needMinOsForLongProgId = true;
                                     }
 
-                                    RepackageMsix.IPackage.Com4.ProgId independentProgIdOfClsid = new RepackageMsix.IPackage.Com4.ProgId();
+                                    RepackageMsix.IPackage.Com4.ProgId independentProgIdOfClsid = new RepackageMsix.IPackage.Com4.ProgId(null);
                                     independentProgIdOfClsid.Id = updateProgId;
                                     independentProgIdOfClsid.CurrentVersion = updateProgId;
                                     independentProgIdOfClsid.Clsid = clsidIssue.clsid_guid.ToLower();
@@ -816,7 +815,7 @@ namespace ZalsaTia.UserControls
                     RepackageMsix.IPackage.Com.ComServer? existing = Current_RepackageMsix.appxmanifest.IManifestPackage.FindComServerWithClsid(clsidGuid);
                     if (existing != null && !existing.HasProgIdDefinition(clsidIssue.progId))
                     {
-                        RepackageMsix.IPackage.Com.ProgId newCProgId_Definition = new RepackageMsix.IPackage.Com.ProgId();
+                        RepackageMsix.IPackage.Com.ProgId newCProgId_Definition = new RepackageMsix.IPackage.Com.ProgId(null);
                         newCProgId_Definition.Id = clsidIssue.progId;
                         newCProgId_Definition.Clsid = clsidGuid.ToLower();
                         existing.ProgIds.Add(newCProgId_Definition);
@@ -867,14 +866,14 @@ namespace ZalsaTia.UserControls
                 string returnVFS = RepackageMsix.Statics.StaticClass.ConvertRegistryRelativeToVFSRelativeFilePath(comFilePath);
                 if (returnVFS.StartsWith("VFS\\System\\", StringComparison.InvariantCultureIgnoreCase))
                 {
-                    LengthIngredient? lengthIngredient_found = Current_RepackageMsix.ingredients.FindIngredientByPackageNameNoSystemSwap(returnVFS);
+                    Ingredient? lengthIngredient_found = Current_RepackageMsix.ingredients.FindIngredientByPackageNameNoSystemSwap(returnVFS);
                     if (lengthIngredient_found == null)
                     {
                         // Replace is case-sensitive and changes every occurrence of "System" in
                         // the string, not only the folder segment. For example, VFS\System\foo.dll
                         // becomes VFS\SystemX64\foo.dll.
                         string swappedVFS = (returnVFS.Replace("System", "SystemX64"));
-                        LengthIngredient? lengthIngredient_maybe_found = Current_RepackageMsix.ingredients.FindIngredientByPackageNameNoSystemSwap(swappedVFS);
+                        Ingredient? lengthIngredient_maybe_found = Current_RepackageMsix.ingredients.FindIngredientByPackageNameNoSystemSwap(swappedVFS);
                         if (lengthIngredient_maybe_found != null)
                         {
                             returnVFS = swappedVFS;

@@ -1,5 +1,3 @@
-using Microsoft.Xaml.Behaviors.Media;
-using Microsoft.Xaml.Behaviors;
 using RepackageMsix;
 using RepackageMsix.Analysis;
 using RepackageMsix.IPackage;
@@ -12,11 +10,8 @@ using System.Windows.Threading;
 using System;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using ZalsaTia.Interfaces;
 using ZalsaTia.Windows;
-using static ZalsaTia.Yaml.MainConfigYaml;
 using System.Windows;
-using ZalsaTia.Yaml;
 using System.Windows.Interop;
 using Microsoft.Win32;
 using System.Xml;

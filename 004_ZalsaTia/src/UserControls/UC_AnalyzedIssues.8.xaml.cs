@@ -14,18 +14,15 @@ using ApplicationExtension = RepackageMsix.IPackage.Uap.ApplicationExtension;
 using ApplicationExtensions = RepackageMsix.IPackage.Foundation.ApplicationExtensions;
 using ComApplicationExtension = RepackageMsix.IPackage.Com.ApplicationExtension;
 using ComComServerInstance = RepackageMsix.IPackage.Com.ComServer;
-using DesktopHandlerBase = RepackageMsix.IPackage.Desktop.HandlerBase;
 using DesktopPreviewHandler = RepackageMsix.IPackage.Desktop2.DesktopPreviewHandler;
 using ExeServer = RepackageMsix.IPackage.Com.ExeServer;
 using FileTypeAssociation = RepackageMsix.IPackage.Uap.FileTypeAssociation;
-using Object = RepackageMsix.IPackage.Object;
 using RepackageMsix.Analysis;
 using RepackageMsix.Statics;
 using SurrogateServer = RepackageMsix.IPackage.Com.SurrogateServer;
 using UapFileTypeAssociation = RepackageMsix.IPackage.Uap.FileTypeAssociation;
 using Uap3ApplicationExtension = RepackageMsix.IPackage.Uap3.ApplicationExtension;
 using Uap3FileTypeAssociation = RepackageMsix.IPackage.Uap3.FileTypeAssociation;
-using User = RepackageMsix.IPackage.Foundation.User;
 using Thread = System.Threading.Thread;
 
 namespace ZalsaTia.UserControls

@@ -1,17 +1,12 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using ZalsaTia.CustomControls;
-using ZalsaTia.Dialogs;
 using RepackageMsix.Analysis;
 using RepackageMsix.IPackage.Desktop7;
-using ZalsaTia.DataAccess;
 using RepackageMsix.Statics;
 using RepackageMsix;
-using RepackageMsix.Analysis.Desktop;
 using PsfJson;
 using RepackageMsix.IPackage.Com;
-using ZalsaTia.ViewModels;
 using System.Collections.Generic;
 using IPackage = RepackageMsix.IPackage;
 

@@ -208,7 +208,7 @@ namespace ZalsaTia.UserControls
                                 AppToUse = FindOrMakeDummyApp();
                             }
 
-                            var ComExe = CreateComExeServer(AppToUse, analyzedClsid);
+                            var ComExe = CreateComExeServer(AppToUse, new RepackageMsix.Interfaces.RegistryFTAShellExEntryPoint(analyzedClsid.isWow) { Clsid = analyzedClsid.clsid_guid, filepathtoexe = analyzedClsid.filepath, DisplayName = analyzedClsid.display_name });
                             if (ComExe != null && ComExe.Length > 0)
                             {
                                 Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(FixReport, "AppXManifest", ComExe);
@@ -521,35 +521,35 @@ namespace ZalsaTia.UserControls
                 {
                     var action_0 = new RegLegacyItem();
                     action_0.type = JConfig_FixupConfig_RegLegacyFixups_Types.Action;
-                    action_0.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.Local_Machine;
+                    action_0.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.HKLM;
                     action_0.pattern = ".*";
                     action_0.access = JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.DENY_WRITE;
                     PsfEditor.UC_RegLegacyConfigInstance.ConfigItems.Add(action_0);
 
                     var action_1 = new RegLegacyItem();
                     action_1.type = JConfig_FixupConfig_RegLegacyFixups_Types.Action;
-                    action_1.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.Local_Machine;
+                    action_1.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.HKLM;
                     action_1.pattern = ".*";
                     action_1.access = JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.ENABLE;
                     PsfEditor.UC_RegLegacyConfigInstance.ConfigItems.Add(action_1);
 
                     var action_2 = new RegLegacyItem();
                     action_2.type = JConfig_FixupConfig_RegLegacyFixups_Types.Action;
-                    action_2.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.Current_User;
+                    action_2.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.HKCU;
                     action_2.pattern = ".*";
                     action_2.access = JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.DENY_ALL_ACCESS;
                     PsfEditor.UC_RegLegacyConfigInstance.ConfigItems.Add(action_2);
 
                     var action_3 = new RegLegacyItem();
                     action_3.type = JConfig_FixupConfig_RegLegacyFixups_Types.Action;
-                    action_3.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.Current_User;
+                    action_3.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.HKCU;
                     action_3.pattern = ".*";
                     action_3.access = JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.BACK_UP_AND_WRITE;
                     PsfEditor.UC_RegLegacyConfigInstance.ConfigItems.Add(action_3);
 
                     var typed_1 = new RegLegacyItem();
                     typed_1.type = JConfig_FixupConfig_RegLegacyFixups_Types.TypedFixup;
-                    typed_1.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.Local_Machine;
+                    typed_1.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.HKLM;
                     typed_1.pattern = ".*";
                     typed_1.access = JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.ALWAYS_ALLOW_WRITE;
                     PsfEditor.UC_RegLegacyConfigInstance.ConfigItems.Add(typed_1);
@@ -564,7 +564,7 @@ namespace ZalsaTia.UserControls
                 {
                     var log = new RegLegacyItem();
                     log.type = JConfig_FixupConfig_RegLegacyFixups_Types.LogFilter;
-                    log.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.Current_User;
+                    log.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.HKCU;
                     PsfEditor.UC_RegLegacyConfigInstance.ConfigItems.Add(log);
                 }
                 if (AnalyzedJavaVersion != null)

@@ -2,10 +2,8 @@ using Microsoft.Win32;
 using Standard;
 using System.Collections.Generic;
 using System.ComponentModel.Design;
-using System.Management.Automation;
 using System.Windows;
 using System.Windows.Controls;
-using ZalsaTia.Yaml.Psf;
 
 namespace ZalsaTia.UserControls
 {
@@ -32,7 +30,7 @@ namespace ZalsaTia.UserControls
             // refresh the affected tabs in place.
             switch (boundItem.IssueType)
             {
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_Use_MasterPackager:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_Fix_MasterPackager:
                     ret.ret = ProcessIssueMasterPackager(boundItem);
                     UpdateDisplay();
                     ((MainWindow)Application.Current.MainWindow).Display_Tab_Manifest();
@@ -40,7 +38,7 @@ namespace ZalsaTia.UserControls
 
                 // This case always re-runs the analysis, even when the fix routine reports
                 // failure.
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_MustConvert_AdvancedInstaller:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_Fix_AdvancedInstaller:
                     ret.ret = ProcessIssueAdvancedInstaller(boundItem);
                     // The analyzer buttons are disabled before the re-run is started so no further
                     // fix can be applied against the issue list that is about to be replaced.
@@ -51,20 +49,20 @@ namespace ZalsaTia.UserControls
                     break;
 
                 // VFS Mapping
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_FileSystem_VFS_mapping:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_IncorrectVFSMappings:
                     // No tab is refreshed for this case.
                     ret.ret = ProcessVFSMappingIssue(boundItem);
 
                     break;
 
                 // ShortCut To Desktop in Manifest_List
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_Desktop_Shortcut_In_Manifest_List:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_Fix_RemoveShortcutsToDesktopFromAppXManifest:
                     ret.ret = ProcessAnalyzedShortcutToDesktopInManifestList(boundItem);
                     break;
 
                 // Start menu changes affect applications, entry points and the manifest, so all
                 // three tabs are redrawn after UpdateDisplay.
-                case RepackageMsix.Analysis.AnalyzedIssueType.Suggest_Use_Of_Folders_In_StartMenu:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_AppUsedFoldersInStartMenu:
                     ret.ret = ProcessAppUsedFoldersInStartMenu(boundItem);
                     UpdateDisplay();
                     {
@@ -77,7 +75,7 @@ namespace ZalsaTia.UserControls
 
                 // Removing files changes both the file list and the set of analyzed executables,
                 // so both tabs are refreshed.
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_Unnecessary_Files_Are_Packaged:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_UnnecessaryFiles_ForRemoval:
                     {
                         ret.ret = ProcessUnnecessaryFiles_Issues(boundItem);
                         MainWindow mainWindow = (MainWindow)Application.Current.MainWindow;
@@ -86,14 +84,14 @@ namespace ZalsaTia.UserControls
                     }
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_Unnecessary_Registries_Are_Packaged:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_UnnecessaryRegistry_ForRemoval:
                     ret.ret = ProcessUnnecessaryRegistry_Issues(boundItem);
                     ((MainWindow)Application.Current.MainWindow).Display_Tab_Registry();
                     break;
 
                 // Uninstallers are executables, so removing them also refreshes the analyzed
                 // executables tab along with the files tab.
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_Uninstallers_Should_Not_Be_Packaged:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_RemoveUninstallers:
                     {
                         ret.ret = ProcessRemoveUninstallers_Issues(boundItem);
                         MainWindow mainWindow = (MainWindow)Application.Current.MainWindow;
@@ -102,7 +100,7 @@ namespace ZalsaTia.UserControls
                     }
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Single_StartMenu_Has_Folder:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_SingleStartMenuHasFolder:
                     {
                         ret.ret = ProcessSingleStartMenuHasFolder(boundItem);
                         UpdateDisplay();
@@ -113,7 +111,7 @@ namespace ZalsaTia.UserControls
                     }
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Multiple_StartMenu_Needs_Folder_Organization:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_MultipleStartMenuShortcutsNeedFolderOrganization:
                     {
                         ret.ret = ProcessMultipleStartMenuShortcutsNeedFolderOrganization(boundItem);
                         UpdateDisplay();
@@ -124,13 +122,13 @@ namespace ZalsaTia.UserControls
                     }
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_Font_Detected:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueTypeFontsNeedingManifestSupport:
                     ret.ret = ProcessFontIssue(boundItem);
                     ((MainWindow)Application.Current.MainWindow).Display_Tab_Manifest();
                     break;
 
                 //Issue_FTA_Shell
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_FTA_Shell:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueTypeFTAsNeedingShellManifestSupportFixable:
 
                     // The FTA shell fix always re-runs the analysis, whatever ret holds.
                     ret.ret = ProcessFtaShellIssue(boundItem);
@@ -140,7 +138,7 @@ namespace ZalsaTia.UserControls
                     break;
 
                 //Issue_FTA_Shell_Wrong
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_FTA_Shell_Wrong:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_IncorrectFTADefault:
 
                     ret.ret = ProcessFtaShellInCorrectlySetIssue(boundItem);
                     UpdateDisplay();
@@ -148,7 +146,7 @@ namespace ZalsaTia.UserControls
                     break;
 
                 //Issue_FTA_Shell_com_Suggested
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_FTA_Shell_com_Suggested:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueTypeShellEx_ContextMenu_NeedingManifestSupportFixable:
                     // For this and the other shell-extension cases below, the analysis is re-run
                     // only when the item is marked fixed and the routine also returned true.
                     // Otherwise only the manifest tab is redrawn, so a declined or partial fix
@@ -165,7 +163,7 @@ namespace ZalsaTia.UserControls
                     break;
 
                 //Issue_FTA_Shell_com_Advanced
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_FTA_Shell_com_Advanced:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueTypeShellEx_PropertyHandler_NeedingManifestSupportFixable:
                     ret.ret = ProcessFtaShellEx_PropertyHandler_Issue(boundItem);
                     if (boundItem.IssueFixed == true && ret.ret == true)
                     {
@@ -178,7 +176,7 @@ namespace ZalsaTia.UserControls
                     break;
 
                 //Issue_FTA_Shell_com_Extended_Advanced_Transparent_IconHandler_Handlers
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_FTA_Shell_com_Extended_Advanced_Transparent_IconHandler_Handlers:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueTypeShellEx_ThumbnailHandler_NeedingManifestSupportFixable:
                     ret.ret = ProcessFtaShellEx_ThumbnailHandler_Issue(boundItem);
                     if (boundItem.IssueFixed == true && ret.ret == true)
                     {
@@ -191,7 +189,7 @@ namespace ZalsaTia.UserControls
                     break;
 
                 //Issue_FTA_Shell_com_Extended_Advanced_Transparent_PreviewHandler_Handlers
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_FTA_Shell_com_Extended_Advanced_Transparent_PreviewHandler_Handlers:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueTypeShellEx_PreviewHandler_NeedingManifestSupportFixable:
                     ret.ret = ProcessFtaShellEx_PreviewHandler_Issue(boundItem);
                     if (boundItem.IssueFixed == true && ret.ret == true)
                     {
@@ -204,7 +202,7 @@ namespace ZalsaTia.UserControls
                     break;
 
                 //Issue_FTA_Shell_com_Extended_Advanced_Transparent_DragDropHandlers
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_FTA_Shell_com_Extended_Advanced_Transparent_DragDropHandlers:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueTypeShellEx_DragAndDropHandler_NeedingManifestSupportFixable:
                     ret.ret = ProcessFtaShellEx_DragDropHandler_Issue(boundItem);
                     if (boundItem.IssueFixed == true && ret.ret == true)
                     {
@@ -216,7 +214,7 @@ namespace ZalsaTia.UserControls
                         ((MainWindow)Application.Current.MainWindow).Display_Tab_Manifest();
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_FTA_Shell_com_Extended_Advanced_Transparent_PropertyMetadataHandler:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_PropertyMetaDataHandler_NeedingManifestSupportFixable:
                     ret.ret = Process_PropertyMetadataHandler_Issue(boundItem);
                     if (boundItem.IssueFixed == true && ret.ret == true)
                     {
@@ -229,7 +227,7 @@ namespace ZalsaTia.UserControls
 
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_FTA_Shell_com_Extended_Advanced_IconHandler_Handler:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueTypeShellEx_IconHandler_NeedingManifestSupportFixable:
                     ret.ret = Process_IconHandler_Issues(boundItem);
                     if (boundItem.IssueFixed == true && ret.ret == true)
                     {
@@ -241,7 +239,7 @@ namespace ZalsaTia.UserControls
                         ((MainWindow)Application.Current.MainWindow).Display_Tab_Manifest();
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.ControlPanelApplet_Issues:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_ControlPanelApplet_NeedingManifestSupportFixable:
                     ret.ret = Process_ControlPanelApplet_Issues(boundItem);
                     if (boundItem.IssueFixed == true && ret.ret == true)
                     {
@@ -254,7 +252,7 @@ namespace ZalsaTia.UserControls
 
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.CopyHookHandler_Issues:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueTypeShellEx_CopyhookHandler_NeedingManifestSupportUnFixable:
                     ret.ret = Process_CopyHookHandler_Issues(boundItem);
                     if (boundItem.IssueFixed == true && ret.ret == true)
                     {
@@ -268,7 +266,7 @@ namespace ZalsaTia.UserControls
                     break;
 
                 // Issue_FTA_Shell_com_Suggested_Advanced_Transparent_Protocol_Handlers
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_FTA_Shell_com_Suggested_Advanced_Transparent_Protocol_Handlers:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_Protocol_NeedingManifestSupport:
                     ret.ret = ProcessFtaShellEx_Protocol_Issue(boundItem);
                     // Protocol handlers update the shell-extension part of the analysis in place
                     // and do not re-run the whole analysis.
@@ -277,13 +275,13 @@ namespace ZalsaTia.UserControls
                     break;
 
                 // Issue_Unnecessary_Schema_Folder
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_Unnecessary_Schema_Folder:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_UnnecessarySchemas_ForRemoval:
                     ret.ret = ProcessUnnecessarySchema_Issues(boundItem);
                     ((MainWindow)Application.Current.MainWindow).Display_Tab_Manifest();
                     break;
 
                 // Issue_FTA_Context_Menu_Path_To_Loader_Search_Order
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_FTA_Context_Menu_Path_To_Loader_Search_Order:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_PathToLoaderSearchOrderFixable:
                     ret.ret = ProcessPathToLoaderSearchOrder_Issues(boundItem);
                     if (boundItem.IssueFixed == true && ret.ret == true)
                     {
@@ -295,7 +293,7 @@ namespace ZalsaTia.UserControls
                         ((MainWindow)Application.Current.MainWindow).Display_Tab_Manifest();
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_FTA_Context_Menu_Candidate_Loader_Search_Order:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_CandidateLoaderSearchOrder:
                     ret.ret = ProcessCandidateLoaderSearchOrder_Issues(boundItem);
                     if (boundItem.IssueFixed == true && ret.ret == true)
                     {
@@ -307,12 +305,12 @@ namespace ZalsaTia.UserControls
                         ((MainWindow)Application.Current.MainWindow).Display_Tab_Manifest();
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_CodeMarker_Same_Candidate_Folder_Rebase_Path_Present:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_AppPaths_Needing_LoaderSearchOrderFixable:
                     ret.ret = ProcessAppPath_Dll_Issues(boundItem);
                     ((MainWindow)Application.Current.MainWindow).Display_Tab_Manifest();
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_CodeMarker_Same_Candidate_Folder_Rebase_Path_Present_Exe:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_AppPaths_Needing_ExecutionAliasFixable:
                     // The exe variant always re-runs the analysis, while the dll variant above
                     // only refreshes the manifest tab.
                     ret.ret = ProcessAppPath_Exe_Issues(boundItem);
@@ -321,43 +319,43 @@ namespace ZalsaTia.UserControls
                     ret.startedReAnalysis = true;
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Suggest_apppaths_for_Exes:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_HasCandidateExesFor_ExecutionAlias:
                     ret.ret = ProcessCandidateExesFor_ExecutionAlias(boundItem);
                     ((MainWindow)Application.Current.MainWindow).Display_Tab_Manifest();
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.ETWProvider_Issues:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_EventProvider_NeedingManifestSupport:
                     ret.ret = ProcessETW_Issues(boundItem);
                     ((MainWindow)Application.Current.MainWindow).Display_Tab_Manifest();
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Firewall_AddToPackage:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_AddFirewallRulesToManifest:
                     ret.ret = ProcessAddFirewall_Issue(boundItem);
                     EnableDisableAnalyzerButtons(false);
                     ((MainWindow)Application.Current.MainWindow).ReRunAnalysis(false, true, CurrentAutoFixStage);
                     ret.startedReAnalysis = true;
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Firewall_RemoveFromPackage:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_RemoveFirewallRulesFromManifest:
                     ret.ret = ProcessRemoveFirewall_Issue(boundItem);
                     EnableDisableAnalyzerButtons(false);
                     ((MainWindow)Application.Current.MainWindow).ReRunAnalysis(false, true, CurrentAutoFixStage);
                     ret.startedReAnalysis = true;
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.SplashScreens_Issues:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_AddSplashScreen:
                     ret.ret = ProcessSplashScreens_Issue(boundItem);
                     ((MainWindow)Application.Current.MainWindow).Display_Tab_Manifest();
                     break;
 
                 // Registration Free Com issue
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_Registration_Free_Com:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_RegistrationFreeCom_NeedingManifestSupport:
                     ret.ret = ProcessRegistrationFreeCom_Issue(boundItem);
                     ((MainWindow)Application.Current.MainWindow).Display_Tab_Manifest();
                     break;
 
                 // Issue_Runs_Internal_AppInstaller_To_Update
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_Runs_Internal_AppInstaller_To_Update:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_HasInternalAppInstallerSetting:
                     // When this fix does not complete, no tab is refreshed.
                     ret.ret = ProcessInternalAppInstaller_Issue(boundItem);
                     if (boundItem.IssueFixed == true && ret.ret == true)
@@ -369,7 +367,7 @@ namespace ZalsaTia.UserControls
                     break;
 
                 // Issue_AddUpdateWhile_InUse
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_AddUpdateWhile_InUse:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_AddUpdateWhileInUse:
                     ret.ret = ProcessIssueType_AddUpdateWhileInUse_Issue(boundItem);
                     ((MainWindow)Application.Current.MainWindow).Display_Tab_Manifest();
 
@@ -377,7 +375,7 @@ namespace ZalsaTia.UserControls
                     break;
 
                 // Issue_Service_With_Bad_Argument_In_Path
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_Service_With_Bad_Argument_In_Path:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_HasServiceWithFilePathBasedArgument_NeedingAdjustment:
                     ret.ret = ProcessServiceWithBadArgument(boundItem);
                     if (boundItem.IssueFixed == true && ret.ret == true)
                     {
@@ -390,19 +388,19 @@ namespace ZalsaTia.UserControls
                     break;
 
                 // Issue_Missing_StartupExtension
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_Missing_StartupExtension:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_MissingStartupExtension:
                     ret.ret = ProcessMissingStartupExtension(boundItem);
                     ((MainWindow)Application.Current.MainWindow).Display_Tab_Manifest();
                     break;
 
                 // Issue_Typelibs_Needing_Manifest_Reg
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_Typelibs_Needing_Manifest_Reg:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_ComTypelibNeedingManifestRegistrationFixable:
                     ret.ret = ProcessTypelibNeedingManifestRegistration(boundItem);
                     ((MainWindow)Application.Current.MainWindow).Display_Tab_Manifest();
                     break;
 
                 // Issue_ComInterface_Needing_Manifest_Registration
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_ComInterface_Needing_Manifest_Registration:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_ComInterfaceNeedingManifestRegistrationFixable:
                     ret.ret = ProcessComInterfaceNeedingManifestRegistration(boundItem);
                     if (boundItem.IssueFixed == true && ret.ret == true)
                     {
@@ -415,7 +413,7 @@ namespace ZalsaTia.UserControls
                     break;
 
                 // Issue_ComProgId_Needing_Manifest_Registration
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_ComProgId_Needing_Manifest_Registration:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_ComProgIdNeedingManifestRegistrationFixable:
                     ret.ret = ProcessComProgId_Issues(boundItem);
                     if (boundItem.IssueFixed == true && ret.ret == true)
                     {
@@ -428,13 +426,13 @@ namespace ZalsaTia.UserControls
                     break;
 
                 // Webview 2 Required Dependency
-                case RepackageMsix.Analysis.AnalyzedIssueType.ToBeDetermined_Webview2_Required_Dependency:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_WebView2RequiementDetected:
                     // After the WebView2 fix, any pending internetClient suggestion is dropped
                     // from both the recommended and the optional lists.
                     ret.ret = ProcessWebView2RequiredIssue(boundItem);
                     foreach (var recCap in Current_RepackageMsix.analysis.AnalyzedIssueRecommendedList)
                     {
-                        if (recCap.IssueType == RepackageMsix.Analysis.AnalyzedIssueType.CapabilityDec_InternetClient)
+                        if (recCap.IssueType == RepackageMsix.Analysis.AnalyzedIssueType.IssueType_AddCapability_InternetClient)
                         {
                             // Removing an item while enumerating the list would fail on the next
                             // step of the foreach. The break right after Remove leaves the loop
@@ -446,7 +444,7 @@ namespace ZalsaTia.UserControls
 
                     foreach (var optCap in Current_RepackageMsix.analysis.AnalyzedIssueOptionalList)
                     {
-                        if (optCap.IssueType == RepackageMsix.Analysis.AnalyzedIssueType.CapabilityDec_InternetClient)
+                        if (optCap.IssueType == RepackageMsix.Analysis.AnalyzedIssueType.IssueType_AddCapability_InternetClient)
                         {
                             // The same remove-then-break rule applies here; only the first
                             // internetClient entry in the optional list is removed.
@@ -465,7 +463,7 @@ namespace ZalsaTia.UserControls
                     break;
 
                 // Issue_NET_Desktop_Runtime_Dependency
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_NET_Desktop_Runtime_Dependency:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_DotNetDesktopRuntimeRequiermentDetected:
                     ret.ret = ProcessDotNetDesktopRuntimeIssue(boundItem);
 
                     ((MainWindow)Application.Current.MainWindow).Display_Tab_Manifest();
@@ -473,7 +471,7 @@ namespace ZalsaTia.UserControls
                     break;
 
                 // Issue_WINDOWS_ACP_Active_Code_Page_Utf8_Dependency
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_WINDOWS_ACP_Active_Code_Page_Utf8_Dependency:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_ActiveCodePageNeedDetected:
                     ret.ret = ProcessActiveCodePageIssue(boundItem);
 
                     ((MainWindow)Application.Current.MainWindow).Display_Tab_Manifest();
@@ -481,21 +479,21 @@ namespace ZalsaTia.UserControls
                     break;
 
                 //  Issue_InstalledLocation_Virtualization
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_InstalledLocation_Virtualization:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_IsCandidateFor_InstalledLocationVirtualization:
                     ret.ret = ProcessCandidateFor_InstalledLocationVirtualization(boundItem);
                     ((MainWindow)Application.Current.MainWindow).Display_Tab_Manifest();
 
                     break;
 
                 //  Issue_packageWriteRedirectionCompatibilityShim
-                case RepackageMsix.Analysis.AnalyzedIssueType.CapabilityDec_PackageWriteRedirectionCompatibilityShim:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_IsCandidateFor_packageWriteRedirectionCompatibilityShim:
                     ret.ret = ProcessCandidateFor_packageWriteRedirectionCompatibilityShim(boundItem);
                     ((MainWindow)Application.Current.MainWindow).Display_Tab_Manifest();
 
                     break;
 
                 //  Copy Dlls to system folders
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_CopyDllsToSystemFolders:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_IsCandidateFor_CopyDllsToSystemFolders:
                     // This always re-runs the analysis after copying, and logs the start of the
                     // re-run.
                     ret.ret = ProcessCandidateFor_CopyDllsToSystemFolders(boundItem);
@@ -506,7 +504,7 @@ namespace ZalsaTia.UserControls
                     break;
 
                 //  Copy Dlls to pkgroot
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_CopyDllsToPkgRoot:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_IsCandidateFor_CopyDllsToPkgRoot:
                     ret.ret = ProcessCandidateFor_CopyDllsToPkgRoot(boundItem);
                     ZalsaTia_PROVIDER.EventWriteOtherInfo("Apply (copy dlls to pkgroot).", "Re-run analysis start.");
                     EnableDisableAnalyzerButtons(false);
@@ -517,7 +515,7 @@ namespace ZalsaTia.UserControls
                     AnalyzedIssuesOptionalView.Items.Refresh();
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.CapabilityDec_AllowElevation:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_IsCandidateFor_AllowElevation_Capability:
                     // The capabilities block may be absent from the manifest, so an empty one is
                     // created before it is searched or added to.
                     if (Current_RepackageMsix.appxmanifest.IManifestPackage.man_Capabilities == null)
@@ -540,7 +538,7 @@ namespace ZalsaTia.UserControls
                     }
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.CapabilityDec_InternetClient:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_AddCapability_InternetClient:
                     // The same null-then-find guard applies as for allowElevation.
                     if (Current_RepackageMsix.appxmanifest.IManifestPackage.man_Capabilities == null)
                         Current_RepackageMsix.appxmanifest.IManifestPackage.man_Capabilities = new RepackageMsix.IPackage.Foundation.Capabilities(null);
@@ -555,7 +553,7 @@ namespace ZalsaTia.UserControls
                         // most one entry per list is removed.
                         foreach (var recCap in Current_RepackageMsix.analysis.AnalyzedIssueRecommendedList)
                         {
-                            if (recCap.IssueType == RepackageMsix.Analysis.AnalyzedIssueType.CapabilityDec_InternetClient)
+                            if (recCap.IssueType == RepackageMsix.Analysis.AnalyzedIssueType.IssueType_AddCapability_InternetClient)
                             {
                                 Current_RepackageMsix.analysis.AnalyzedIssueRecommendedList.Remove(recCap);
                                 break;
@@ -563,7 +561,7 @@ namespace ZalsaTia.UserControls
                         }
                         foreach (var optCap in Current_RepackageMsix.analysis.AnalyzedIssueOptionalList)
                         {
-                            if (optCap.IssueType == RepackageMsix.Analysis.AnalyzedIssueType.CapabilityDec_InternetClient)
+                            if (optCap.IssueType == RepackageMsix.Analysis.AnalyzedIssueType.IssueType_AddCapability_InternetClient)
                             {
                                 Current_RepackageMsix.analysis.AnalyzedIssueOptionalList.Remove(optCap);
                                 break;
@@ -578,7 +576,7 @@ namespace ZalsaTia.UserControls
                     }
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.CapabilityDec_InternetClientServer:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_AddCapability_InternetClientServer:
                     // The same null-then-find guard applies; the capability is added only if it is
                     // missing.
                     if (Current_RepackageMsix.appxmanifest.IManifestPackage.man_Capabilities == null)
@@ -597,7 +595,7 @@ namespace ZalsaTia.UserControls
                     }
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_Squirrel:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_Squirrel:
                     ret.ret = ProcessSquirrelIssue(boundItem);
 
                     UpdateDisplay();
@@ -609,7 +607,7 @@ namespace ZalsaTia.UserControls
 
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_Electron:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_IsCandidateFor_DisableElectronSandbox:
                     ret.ret = ProcessElectronIssue(boundItem);
 
                     UpdateDisplay();
@@ -617,7 +615,7 @@ namespace ZalsaTia.UserControls
 
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_Electron_LoggingEnabled:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_EnablePsfRuntimeDebugging:
                     // The two logging cases differ only in the value passed to
                     // ProcessPsfDebuggingIssue, here 4 and below 2.
                     ret.ret = ProcessPsfDebuggingIssue(boundItem, 4);
@@ -628,13 +626,13 @@ namespace ZalsaTia.UserControls
 
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_Squirrel_LoggingEnabled:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_DisablePsfRuntimeDebugging:
                     ret.ret = ProcessPsfDebuggingIssue(boundItem, 2);
                     UpdateDisplay();
                     ((MainWindow)Application.Current.MainWindow).Display_Tab_Psf();
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Missing_file_or_folder:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_MissingFile:
                     ret.ret = ProcessMissingFileIssue(boundItem);
                     UpdateDisplay();
                     {
@@ -644,25 +642,25 @@ namespace ZalsaTia.UserControls
                     }
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Suggested_Bad_Desktop7_Shortcut:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_BadLnk_Desktop7Shortcut:
                     ret.ret = ProcessBadDesktop7Shortcut(boundItem);
                     UpdateDisplay();
                     ((MainWindow)Application.Current.MainWindow).Display_Tab_Manifest();
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Suggested_Shortcut_Duplication:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_ShortcutDuplication:
                     ret.ret = ProcessShortcutDuplication(boundItem);
                     UpdateDisplay();
                     ((MainWindow)Application.Current.MainWindow).Display_Tab_Manifest();
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.AppVirt_Missing_Folders_List:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_MissingAppVEmptyFolders:
                     // Only UpdateDisplay is called here; no individual tab is redrawn.
                     ret.ret = ProcessMissingAppVFoldersList(boundItem);
                     UpdateDisplay();
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Com_ShortName_FixupIssue:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_Fix_ShortNamesInCom:
                     // This case re-runs the analysis only on a confirmed fix. Otherwise it
                     // refreshes nothing.
                     ret.ret = ProcessComShortNameFixup(boundItem);
@@ -674,7 +672,7 @@ namespace ZalsaTia.UserControls
                     }
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_VB6_Dlls_Needed_For_COMRegistrations:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_VB6DllNeededForCOMRegistrations:
                     ret.ret = ProcessVB6DllNeededForCOMRegistrations(boundItem);
                     if (boundItem.IssueFixed == true && ret.ret == true)
                     {
@@ -684,7 +682,7 @@ namespace ZalsaTia.UserControls
                     }
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_CLSID_Extension_Requirement:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_ComClsidNeedingManifestRegistration:
                     // This case always re-runs the analysis, whatever ret holds.
                     ret.ret = ProcessComClsidNeedingManifestRegistration(boundItem);
 
@@ -693,14 +691,14 @@ namespace ZalsaTia.UserControls
                     ret.startedReAnalysis = true;
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_ProductRemediation_ComClasses_Candidate_ComRegistration:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_ComClsidTypeLibNeedingAntiDisregardation:
                     ret.ret = ProcessComClsidNeedingManifestRegistrationRemediation(boundItem);
                     EnableDisableAnalyzerButtons(false);
                     ((MainWindow)Application.Current.MainWindow).ReRunAnalysis(false, true, CurrentAutoFixStage);
                     ret.startedReAnalysis = true;
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_CLSID_Exe_Via_InProcServer_For_UWP_Activator:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_ComClsidExeRegisteredViaInprocServer:
                     // When there is no confirmed fix, the display and the manifest tab are
                     // refreshed instead of re-running the analysis.
                     ret.ret = ProcessComClsidExeViaInProcNeedingManifestRegistration(boundItem);
@@ -717,12 +715,12 @@ namespace ZalsaTia.UserControls
                     }
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.UIAccess_Detected:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_UiAccessDetected:
                     // No display refresh follows this fix.
                     ret.ret = ProcessUiAccessDetected(boundItem);
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.VCRuntimeInstrumentationDetected:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueTypeVCRuntime:
                     // This case always re-runs the analysis after the VC runtime fix.
                     ret.ret = ProcessVCRuntimeDetected(boundItem);
                     EnableDisableAnalyzerButtons(false);
@@ -730,19 +728,19 @@ namespace ZalsaTia.UserControls
                     ret.startedReAnalysis = true;
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_DisableMultipleInstancesDetected:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_DisableMultipleInstancesOnApps:
                     ret.ret = ProcessIssue_DisableMultipleInstancesOnApps(boundItem);
                     UpdateDisplay();
                     ((MainWindow)Application.Current.MainWindow).Display_Tab_Psf();
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_TerminateChildrenDetected:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_TerminateChildren:
                     ret.ret = ProcessIssue_TerminateChildrenOnApps(boundItem);
                     UpdateDisplay();
                     ((MainWindow)Application.Current.MainWindow).Display_Tab_Psf();
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_RunKeys_Core:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueTypeRunRegistryEntryNotFixed:
                     ret.ret = ProcessIssue_RunKeys(boundItem);
                     UpdateDisplay();
                     {
@@ -752,7 +750,7 @@ namespace ZalsaTia.UserControls
                     }
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_AddFileSystemWriteVirtualization:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_AddFileSystemWriteVirtualization:
                     ret.ret = ProcessIssueAddFileSystemWriteVirtualization(boundItem);
                     UpdateDisplay();
                     {
@@ -762,7 +760,7 @@ namespace ZalsaTia.UserControls
                     }
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Issue_AddRegistryWriteVirtualization:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_AddRegistryWriteVirtualization:
                     ret.ret = ProcessIssueAddRegistryWriteVirtualization(boundItem);
                     UpdateDisplay();
                     {
@@ -774,21 +772,14 @@ namespace ZalsaTia.UserControls
 
                 // These issue types have no automatic fix. The item is left untouched and ret
                 // keeps its initial value.
-                case RepackageMsix.Analysis.AnalyzedIssueType.CapabilityDec_RunFullTrust:
-                case RepackageMsix.Analysis.AnalyzedIssueType.ColumnHandler_Issues:
-                case RepackageMsix.Analysis.AnalyzedIssueType.InfoTipHandler_Issues:
-                case RepackageMsix.Analysis.AnalyzedIssueType.IconOverlayHandler_Issues:
-                case RepackageMsix.Analysis.AnalyzedIssueType.DataHandler_Issues:
-                case RepackageMsix.Analysis.AnalyzedIssueType.DropTargetHandler_Issues:
-                case RepackageMsix.Analysis.AnalyzedIssueType.PropertySheetHandler_Issues:
-                case RepackageMsix.Analysis.AnalyzedIssueType.SearchHandler_Issues:
-                case RepackageMsix.Analysis.AnalyzedIssueType.FilterHandler_Issues:
-                case RepackageMsix.Analysis.AnalyzedIssueType.ToolbarHandler_Issues:
-                case RepackageMsix.Analysis.AnalyzedIssueType.BrowserHelperObject_Issues:
-                case RepackageMsix.Analysis.AnalyzedIssueType.DeskBand_Issues:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueTypeShellEx_ColumnHandler_NeedingManifestSupportUnFixable:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueTypeShellEx_InfoHandler_NeedingManifestSupportUnFixable:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueTypeShellEx_DataHandler_NeedingManifestSupportUnFixable:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueTypeShellEx_DropHandler_NeedingManifestSupportUnFixable:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueTypeShellEx_PropertySheetHandler_NeedingManifestSupportUnFixable:
                     break;
 
-                case RepackageMsix.Analysis.AnalyzedIssueType.Informational_Notice:
+                case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_PlaceholderForNoIssues:
                     // A notice needs no change, so it is reported as handled without doing
                     // anything.
                     ret.ret = true;

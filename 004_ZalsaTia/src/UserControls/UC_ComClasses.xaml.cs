@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using RepackageMsix.Analysis;
 using RepackageMsix;
 using System.Runtime.InteropServices;
-using Microsoft.PowerShell.Commands;
 
 namespace ZalsaTia.UserControls;
 

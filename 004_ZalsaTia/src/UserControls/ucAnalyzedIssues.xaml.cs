@@ -5,7 +5,6 @@ using RepackageMsix.IPackage;
 using RepackageMsix.IPackage.Com;
 using RepackageMsix.IPackage.Com4;
 using RepackageMsix.IPackage.Foundation;
-using RepackageMsix.IPackage.Psf;
 using RepackageMsix.Statics;
 using System;
 using System.ComponentModel;

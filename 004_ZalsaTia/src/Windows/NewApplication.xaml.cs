@@ -21,6 +21,7 @@ using System.Windows.Input;
 using Brushes = System.Windows.Media.Brushes;
 using Color = System.Drawing.Color;
 using Image = System.Drawing.Image;
+using Resource = Vestris.ResourceLib.Resource;
 
 namespace ZalsaTia.Windows
 {
@@ -413,7 +414,7 @@ namespace ZalsaTia.Windows
 				// A 32-bit target gets PsfLauncher32. 64-bit and Any targets get PsfLauncher64.
 				// Any other bitness returns false, and the Add sequence stops before the manifest
 				// is touched.
-				if (anapeinfo.bitwin.exebittype == ExeBitType.X32)
+				if (anapeinfo.bitwin.exebittype == ExeBitType.x86)
 				{
 					//Find PsfLauncher32
 					string SourceString = FormPsfSourceFilename(AppDomain.CurrentDomain.BaseDirectory, false, "PsfLauncher32.exe");
@@ -439,7 +440,7 @@ namespace ZalsaTia.Windows
 
 					return true;
 				}
-				else if (anapeinfo.bitwin.exebittype == ExeBitType.X64 || anapeinfo.bitwin.exebittype == ExeBitType.Any)
+				else if (anapeinfo.bitwin.exebittype == ExeBitType.x64 || anapeinfo.bitwin.exebittype == ExeBitType.AnyCPU)
 				{
 					//Find PsfLauncher64
 					string SourceString = FormPsfSourceFilename(AppDomain.CurrentDomain.BaseDirectory, false, "PsfLauncher64.exe");
@@ -1189,7 +1190,7 @@ namespace ZalsaTia.Windows
 				return false;
 			}
 
-			if (!Validations.Validate_ST_DisplayString(this.TB_DisplayName.Text))
+			if (!this.TB_DisplayName.Text.Validate_DisplayName_String())
 			{
 				this.TB_DisplayName.BorderBrush = Brushes.Red;
 				return false;

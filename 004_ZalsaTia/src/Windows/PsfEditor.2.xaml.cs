@@ -1,5 +1,6 @@
 using PsfJson;
 using RepackageMsix;
+using PeInfo = RepackageMsix.PeInfo;
 using RepackageMsix.Analysis;
 using RepackageMsix.IPackage.Foundation;
 using RepackageMsix.Interfaces;
@@ -632,7 +633,7 @@ namespace ZalsaTia.Windows
                                             {
                                                 if (ae.ingredient.PackageName.Contains(pt))
                                                 {
-                                                    if (ae.peinfo != null && ae.peinfo.AnalyzedExeManifest.ManifestType == PeInfo.ManifestTypes.HasInformation
+                                                    if (ae.peinfo != null && ae.peinfo.AnalyzedExeManifest.ManifestType == PeInfo.ManifestTypes.Internal
                                                         && (ae.peinfo.AnalyzedExeManifest.ManifestHasElevation == PeInfo.ManifestRunLevels.RequireAdministrator || ae.peinfo.AnalyzedExeManifest.ManifestHasElevation == PeInfo.ManifestRunLevels.HighestAvailable))
                                                     {
                                                         //we need to create external manifest file with same content and relaunch with that manifest
@@ -1226,7 +1227,7 @@ namespace ZalsaTia.Windows
                                             {
                                                 if (ae.ingredient.PackageName.Contains(pt))
                                                 {
-                                                    if (ae.peinfo != null && ae.peinfo.AnalyzedExeManifest.ManifestType == PeInfo.ManifestTypes.HasInformation
+                                                    if (ae.peinfo != null && ae.peinfo.AnalyzedExeManifest.ManifestType == PeInfo.ManifestTypes.Internal
                                                         && (ae.peinfo.AnalyzedExeManifest.ManifestHasElevation == PeInfo.ManifestRunLevels.RequireAdministrator || ae.peinfo.AnalyzedExeManifest.ManifestHasElevation == PeInfo.ManifestRunLevels.HighestAvailable))
                                                     {
                                                         //we need to create external manifest file with same content and relaunch with that manifest
@@ -1379,11 +1380,11 @@ namespace ZalsaTia.Windows
                                 PsfNames thisPsf;
                                 if (peinfo != null)
                                 {
-                                    // Bits64, Bits32Plus and BitsAny executables get the PsfNames
+                                    // x64 and AnyCPU executables get the PsfNames
                                     // built with true. Every other bitness, or an unreadable PE,
                                     // gets false, and that choice decides which launcher build is
                                     // copied.
-                                    if (peinfo.bitwin.exebittype == PeInfo.ExeBitType.Bits64 || peinfo.bitwin.exebittype == PeInfo.ExeBitType.Bits32Plus || peinfo.bitwin.exebittype == PeInfo.ExeBitType.BitsAny)
+                                    if (peinfo.bitwin.exebittype == PeInfo.ExeBitType.x64 || peinfo.bitwin.exebittype == PeInfo.ExeBitType.AnyCPU)
                                     {
                                         thisPsf = new PsfNames(_Current_RepackageMsix, folderForPsf, _UseDebug, psfIndex, true);
                                     }
@@ -1465,7 +1466,7 @@ namespace ZalsaTia.Windows
                                             psfIndex++;
                                             if (peinfo != null)
                                             {
-                                                if (peinfo.bitwin.exebittype == PeInfo.ExeBitType.Bits64 || peinfo.bitwin.exebittype == PeInfo.ExeBitType.Bits32Plus || peinfo.bitwin.exebittype == PeInfo.ExeBitType.BitsAny)
+                                                if (peinfo.bitwin.exebittype == PeInfo.ExeBitType.x64 || peinfo.bitwin.exebittype == PeInfo.ExeBitType.AnyCPU)
                                                 {
                                                     thisPsf = new PsfNames(_Current_RepackageMsix, folderForPsf, _UseDebug, psfIndex, true);
                                                 }

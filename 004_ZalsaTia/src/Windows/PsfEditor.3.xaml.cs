@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Management.Automation;
-using System.Management.Automation.Runspaces;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -11,6 +9,7 @@ using System.Xml;
 using PsfJson;
 using RepackageMsix;
 using ZalsaTia.UserControls;
+using RepackageMsix.Statics;
 using static RepackageMsix.Statics.StaticClass;
 
 namespace ZalsaTia.Windows
@@ -42,8 +41,8 @@ namespace ZalsaTia.Windows
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
-                                    NodeName: "FileInjection",
-                                    InnerValue: x_0
+                                    detailElementName: "FileInjection",
+                                    fixDetail: x_0
                                     );
                 }
 
@@ -52,8 +51,8 @@ namespace ZalsaTia.Windows
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
-                                    NodeName: "FileInjection",
-                                    InnerValue: x_6
+                                    detailElementName: "FileInjection",
+                                    fixDetail: x_6
                                     );
                 }
 
@@ -62,8 +61,8 @@ namespace ZalsaTia.Windows
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
-                                    NodeName: "FileInjection",
-                                    InnerValue: x_8
+                                    detailElementName: "FileInjection",
+                                    fixDetail: x_8
                                     );
                 }
 
@@ -72,8 +71,8 @@ namespace ZalsaTia.Windows
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
-                                    NodeName: "FileInjection",
-                                    InnerValue: x_2
+                                    detailElementName: "FileInjection",
+                                    fixDetail: x_2
                                     );
                 }
 
@@ -82,8 +81,8 @@ namespace ZalsaTia.Windows
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
-                                    NodeName: "FileInjection",
-                                    InnerValue: x_4
+                                    detailElementName: "FileInjection",
+                                    fixDetail: x_4
                                     );
                 }
 
@@ -93,8 +92,8 @@ namespace ZalsaTia.Windows
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
-                                    NodeName: "FileInjection",
-                                    InnerValue: x_1
+                                    detailElementName: "FileInjection",
+                                    fixDetail: x_1
                                     );
                 }
 
@@ -103,8 +102,8 @@ namespace ZalsaTia.Windows
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
-                                    NodeName: "FileInjection",
-                                    InnerValue: x_7
+                                    detailElementName: "FileInjection",
+                                    fixDetail: x_7
                                     );
                 }
 
@@ -113,8 +112,8 @@ namespace ZalsaTia.Windows
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
-                                    NodeName: "FileInjection",
-                                    InnerValue: x_9
+                                    detailElementName: "FileInjection",
+                                    fixDetail: x_9
                                     );
                 }
 
@@ -123,8 +122,8 @@ namespace ZalsaTia.Windows
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
-                                    NodeName: "FileInjection",
-                                    InnerValue: x_3
+                                    detailElementName: "FileInjection",
+                                    fixDetail: x_3
                                     );
                 }
 
@@ -133,8 +132,8 @@ namespace ZalsaTia.Windows
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
-                                    NodeName: "FileInjection",
-                                    InnerValue: x_10
+                                    detailElementName: "FileInjection",
+                                    fixDetail: x_10
                                     );
                 }
 
@@ -143,8 +142,8 @@ namespace ZalsaTia.Windows
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
-                                    NodeName: "FileInjection",
-                                    InnerValue: x_5
+                                    detailElementName: "FileInjection",
+                                    fixDetail: x_5
                                     );
                 }
 
@@ -163,8 +162,8 @@ namespace ZalsaTia.Windows
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
-                                    NodeName: "FileInjection",
-                                    InnerValue: x_0
+                                    detailElementName: "FileInjection",
+                                    fixDetail: x_0
                                     );
                 }
 
@@ -173,8 +172,8 @@ namespace ZalsaTia.Windows
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
-                                    NodeName: "FileInjection",
-                                    InnerValue: x_6
+                                    detailElementName: "FileInjection",
+                                    fixDetail: x_6
                                     );
                 }
 
@@ -183,8 +182,8 @@ namespace ZalsaTia.Windows
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
-                                    NodeName: "FileInjection",
-                                    InnerValue: x_8
+                                    detailElementName: "FileInjection",
+                                    fixDetail: x_8
                                     );
                 }
 
@@ -193,8 +192,8 @@ namespace ZalsaTia.Windows
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
-                                    NodeName: "FileInjection",
-                                    InnerValue: x_2
+                                    detailElementName: "FileInjection",
+                                    fixDetail: x_2
                                     );
                 }
 
@@ -205,8 +204,8 @@ namespace ZalsaTia.Windows
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
-                                    NodeName: "FileInjection",
-                                    InnerValue: x_1
+                                    detailElementName: "FileInjection",
+                                    fixDetail: x_1
                                     );
                 }
 
@@ -215,8 +214,8 @@ namespace ZalsaTia.Windows
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
-                                    NodeName: "FileInjection",
-                                    InnerValue: x_7
+                                    detailElementName: "FileInjection",
+                                    fixDetail: x_7
                                     );
                 }
 
@@ -225,8 +224,8 @@ namespace ZalsaTia.Windows
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
-                                    NodeName: "FileInjection",
-                                    InnerValue: x_9
+                                    detailElementName: "FileInjection",
+                                    fixDetail: x_9
                                     );
                 }
 
@@ -235,8 +234,8 @@ namespace ZalsaTia.Windows
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
-                                    NodeName: "FileInjection",
-                                    InnerValue: x_3
+                                    detailElementName: "FileInjection",
+                                    fixDetail: x_3
                                     );
                 }
 
@@ -247,8 +246,8 @@ namespace ZalsaTia.Windows
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
-                                    NodeName: "FileInjection",
-                                    InnerValue: x_10
+                                    detailElementName: "FileInjection",
+                                    fixDetail: x_10
                                     );
                 }
 
@@ -291,8 +290,8 @@ namespace ZalsaTia.Windows
             {
                 _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                 el_Fix: el_Fix,
-                                NodeName: "FileInjection",
-                                InnerValue: x_0
+                                detailElementName: "FileInjection",
+                                fixDetail: x_0
                                 );
             }
 
@@ -302,8 +301,8 @@ namespace ZalsaTia.Windows
             {
                 _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                 el_Fix: el_Fix,
-                                NodeName: "FileInjection",
-                                InnerValue: x_1
+                                detailElementName: "FileInjection",
+                                fixDetail: x_1
                                 );
             }
 
@@ -313,8 +312,8 @@ namespace ZalsaTia.Windows
             {
                 _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                 el_Fix: el_Fix,
-                                NodeName: "FileInjection",
-                                InnerValue: x_2
+                                detailElementName: "FileInjection",
+                                fixDetail: x_2
                                 );
             }
 
@@ -324,8 +323,8 @@ namespace ZalsaTia.Windows
             {
                 _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                 el_Fix: el_Fix,
-                                NodeName: "FileInjection",
-                                InnerValue: x_3
+                                detailElementName: "FileInjection",
+                                fixDetail: x_3
                                 );
             }
 
@@ -335,8 +334,8 @@ namespace ZalsaTia.Windows
             {
                 _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                 el_Fix: el_Fix,
-                                NodeName: "FileInjection",
-                                InnerValue: x_4
+                                detailElementName: "FileInjection",
+                                fixDetail: x_4
                                 );
             }
 
@@ -346,8 +345,8 @@ namespace ZalsaTia.Windows
             {
                 _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                 el_Fix: el_Fix,
-                                NodeName: "FileInjection",
-                                InnerValue: x_5
+                                detailElementName: "FileInjection",
+                                fixDetail: x_5
                                 );
             }
 
@@ -357,8 +356,8 @@ namespace ZalsaTia.Windows
             {
                 _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                 el_Fix: el_Fix,
-                                NodeName: "FileInjection",
-                                InnerValue: x_6
+                                detailElementName: "FileInjection",
+                                fixDetail: x_6
                                 );
             }
 
@@ -368,8 +367,8 @@ namespace ZalsaTia.Windows
             {
                 _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                 el_Fix: el_Fix,
-                                NodeName: "FileInjection",
-                                InnerValue: x_7
+                                detailElementName: "FileInjection",
+                                fixDetail: x_7
                                 );
             }
 
@@ -565,7 +564,7 @@ namespace ZalsaTia.Windows
                 _Current_RepackageMsix.ingredients.AddToList(newIngredient);
             }
 
-            RepackageMsix.IPackage.Foundation.Application destManApp = new RepackageMsix.IPackage.Foundation.Application(manPackageDocument: null, SetTempFolder: _Current_RepackageMsix.GetTempFolder());
+            RepackageMsix.IPackage.Foundation.Application destManApp = new RepackageMsix.IPackage.Foundation.Application(null, _Current_RepackageMsix.GetTempFolder());
             destManApp.EntryPoint = "Windows.FullTrustApplication";
             destManApp.Executable = destJsonFilename;
             destManApp.Id = PsfJson.PsfJson.ConvertNameToJsonID(destJsonFilename);
@@ -590,10 +589,10 @@ namespace ZalsaTia.Windows
                 // minimal visual elements that point both logos at Assets\\StoreLogo.png.
                 if (_Current_RepackageMsix.appxmanifest.IManifestPackage.man_Applications == null)
                 {
-                    _Current_RepackageMsix.appxmanifest.IManifestPackage.man_Applications = new RepackageMsix.IPackage.Foundation.Applications(manPackageDocument: null, SetTempFolder: _Current_RepackageMsix.GetTempFolder());
+                    _Current_RepackageMsix.appxmanifest.IManifestPackage.man_Applications = new RepackageMsix.IPackage.Foundation.Applications(null, _Current_RepackageMsix.GetTempFolder());
                 }
 
-                destManApp.Uap_VisualElementsChoice = new RepackageMsix.IPackage.Uap.VisualElementsChoice(elem: null);
+                destManApp.Uap_VisualElementsChoice = new RepackageMsix.IPackage.Uap.VisualElementsChoice(null);
                 destManApp.Uap_VisualElementsChoice.BackgroundColor = "transparent";
                 destManApp.Uap_VisualElementsChoice.Square150x150Logo = "Assets\\StoreLogo.png";
                 destManApp.Uap_VisualElementsChoice.Square44x44Logo = "Assets\\StoreLogo.png";
@@ -677,17 +676,17 @@ namespace ZalsaTia.Windows
                         // same call.
                         if (appExtension.Category.Equals("windows.fileTypeAssociation"))
                         {
-                            RepackageMsix.IPackage.Uap3.ApplicationExtension newAppExtension = new RepackageMsix.IPackage.Uap3.ApplicationExtension(elem: null);
+                            RepackageMsix.IPackage.Uap3.ApplicationExtension newAppExtension = new RepackageMsix.IPackage.Uap3.ApplicationExtension(null);
                             newAppExtension.Category = appExtension.Category;
                             foreach (RepackageMsix.IPackage.Uap.FileTypeAssociation fileTypeAssociation in appExtension.Uap_FileTypeAssociationList.ToList())
                             {
-                                RepackageMsix.IPackage.Uap3.FileTypeAssociation newFileTypeAssociation = new RepackageMsix.IPackage.Uap3.FileTypeAssociation(elem: null);
+                                RepackageMsix.IPackage.Uap3.FileTypeAssociation newFileTypeAssociation = new RepackageMsix.IPackage.Uap3.FileTypeAssociation(null);
 
                                 if (fileTypeAssociation.Uap2_SupportedVerbs != null)
                                 {
                                     foreach (RepackageMsix.IPackage.Uap2.Verb verb in fileTypeAssociation.Uap2_SupportedVerbs.Uap2_Verbs)
                                     {
-                                        RepackageMsix.IPackage.Uap3.Verb newVerb = new RepackageMsix.IPackage.Uap3.Verb(elem: null);
+                                        RepackageMsix.IPackage.Uap3.Verb newVerb = new RepackageMsix.IPackage.Uap3.Verb(null);
                                         newVerb.Id = verb.Id;
                                         // Parameters start empty; the quoted executable is
                                         // prefixed in the uap3 pass below.
@@ -725,13 +724,13 @@ namespace ZalsaTia.Windows
                             {
                                 foreach (RepackageMsix.IPackage.Uap.FileTypeAssociation fileTypeAssociation in appExtension.Uap_FileTypeAssociationList.ToList())
                                 {
-                                    RepackageMsix.IPackage.Uap3.FileTypeAssociation newFileTypeAssociation = new RepackageMsix.IPackage.Uap3.FileTypeAssociation(elem: null);
+                                    RepackageMsix.IPackage.Uap3.FileTypeAssociation newFileTypeAssociation = new RepackageMsix.IPackage.Uap3.FileTypeAssociation(null);
 
                                     if (fileTypeAssociation.Uap2_SupportedVerbs != null)
                                     {
                                         foreach (RepackageMsix.IPackage.Uap2.Verb verb in fileTypeAssociation.Uap2_SupportedVerbs.Uap2_Verbs)
                                         {
-                                            RepackageMsix.IPackage.Uap3.Verb newVerb = new RepackageMsix.IPackage.Uap3.Verb(elem: null);
+                                            RepackageMsix.IPackage.Uap3.Verb newVerb = new RepackageMsix.IPackage.Uap3.Verb(null);
                                             newVerb.Id = verb.Id;
                                             newVerb.Parameters = "";
                                             newFileTypeAssociation.BaseUAP_FileAssociation.Uap2_SupportedVerbs.Uap3_Verbs.Add(newVerb);
@@ -894,7 +893,7 @@ namespace ZalsaTia.Windows
                 //HKLM - 32 - AttachReadOnly
                 RegLegacyItem item1 = new RegLegacyItem();
                 item1.type = JConfig_FixupConfig_RegLegacyFixups_Types.remediation;
-                item1.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.hklm;
+                item1.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.HKLM;
                 item1.pattern = ".*";
                 item1.access = JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.AttachReadOnly;
                 UC_RegLegacyConfigInstance.ConfigItems.Add(item1);
@@ -902,7 +901,7 @@ namespace ZalsaTia.Windows
                 //HKLM - 32 - Redirect (use this to get permissions set right on the external registry hives)
                 RegLegacyItem item2 = new RegLegacyItem();
                 item2.type = JConfig_FixupConfig_RegLegacyFixups_Types.remediation;
-                item2.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.hklm;
+                item2.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.HKLM;
                 item2.pattern = ".*";
                 item2.access = JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.Redirect;
                 UC_RegLegacyConfigInstance.ConfigItems.Add(item2);
@@ -910,7 +909,7 @@ namespace ZalsaTia.Windows
                 //HKCU - 64 - AttachReadWrite
                 RegLegacyItem item3 = new RegLegacyItem();
                 item3.type = JConfig_FixupConfig_RegLegacyFixups_Types.remediation;
-                item3.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.hkcu;
+                item3.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.HKCU;
                 item3.pattern = ".*";
                 item3.access = JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.AttachReadWrite;
                 UC_RegLegacyConfigInstance.ConfigItems.Add(item3);
@@ -918,7 +917,7 @@ namespace ZalsaTia.Windows
                 //HKCU - 64 - Merge
                 RegLegacyItem item4 = new RegLegacyItem();
                 item4.type = JConfig_FixupConfig_RegLegacyFixups_Types.remediation;
-                item4.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.hkcu;
+                item4.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.HKCU;
                 item4.pattern = ".*";
                 item4.access = JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.Merge;
                 UC_RegLegacyConfigInstance.ConfigItems.Add(item4);
@@ -930,7 +929,7 @@ namespace ZalsaTia.Windows
                 // This entry is typed as an exclusion rather than a remediation, and it uses the
                 // InsertCallingThreadIdJunction access.
                 item5.type = JConfig_FixupConfig_RegLegacyFixups_Types.exclusion;
-                item5.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.hklm;
+                item5.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.HKLM;
                 item5.pattern = ".*";
                 item5.access = JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.InsertCallingThreadIdJunction;
                 UC_RegLegacyConfigInstance.ConfigItems.Add(item5);

@@ -8,10 +8,10 @@ using PsfJson;
 using System.Threading;
 using System.Diagnostics;
 using RepackageMsix;
+using PeInfo = RepackageMsix.PeInfo;
 using RepackageMsix.Statics;
 using RepackageMsix.Interfaces;
 using static RepackageMsix.VRegKey;
-using static RepackageMsix.VRegKey.RegNode;
 using System.Linq.Expressions;
 using System.Windows.Media.Effects;
 using System.Windows.Markup;
@@ -308,10 +308,40 @@ namespace ZalsaTia.Windows
 
         private void Generate_StartScript_Click(object sender, RoutedEventArgs e)
         {
+            GenerateScript("StartingScript.ps1", "start", ScriptPath_StartScript, Check_StartScript);
         }
 
         private void Generate_EndScript_Click(object sender, RoutedEventArgs e)
         {
+            GenerateScript("EndingScript.ps1", "end", ScriptPath_EndScript, Check_EndScript);
+        }
+
+        /// <summary>
+        /// Writes a PowerShell template into the package root and makes the script box point at
+        /// it. An existing script of that name is only replaced after the user agrees.
+        /// </summary>
+        private void GenerateScript(string name, string when, TextBox scriptPath, CheckBox useScript)
+        {
+            RepackageMsix.Ingredient existing = _Current_RepackageMsix.ingredients.FindIngredientByPackageName(name);
+            if (existing != null && MessageBox.Show("The package already has " + name + ". Replace it with a new template?", "ZalsaTia Confirmation Required", MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK)
+            {
+                return;
+            }
+            string template = "# " + name + ": run by the PSF launcher at the " + when + " of the application." + Environment.NewLine
+                + "# The package root is $PSScriptRoot; add the commands the application needs here." + Environment.NewLine;
+            if (existing != null)
+            {
+                File.WriteAllText(existing.SourceName, template);
+            }
+            else
+            {
+                string source = Path.Combine(Path.GetTempPath(), name);
+                File.WriteAllText(source, template);
+                InjectThis(name, source);
+                File.Delete(source);
+            }
+            scriptPath.Text = @"%MsixPackageRoot%\" + name;
+            useScript.IsChecked = true;
         }
 
         /// <summary>
@@ -518,13 +548,13 @@ namespace ZalsaTia.Windows
                             {
                                 switch (pef.bitwin.exebittype)
                                 {
-                                    case PeInfo.ExeBitType.Is32Bit:
+                                    case PeInfo.ExeBitType.x86:
                                         platform = "x86";
                                         break;
-                                    case PeInfo.ExeBitType.Is64Bit:
+                                    case PeInfo.ExeBitType.x64:
                                         platform = "x64";
                                         break;
-                                    case PeInfo.ExeBitType.IsAnyCpu:
+                                    case PeInfo.ExeBitType.AnyCPU:
                                         platform = "anyCPU";
                                         break;
                                 }

@@ -3,14 +3,12 @@ using PsfJson;
 using RepackageMsix;
 using RepackageMsix.Analysis;
 using RepackageMsix.PeInfo;
-using RepackageMsix.Packages;
 using RepackageMsix.Statics;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows;
 using System.Xml;
-using ZalsaTia.Windows.Common;
 using ZalsaTia.UserControls;
 
 namespace ZalsaTia.Windows
@@ -54,7 +52,7 @@ namespace ZalsaTia.Windows
                     // exes get no entry, so they fall through to ".*".
                     foreach (RepackageMsix.Analysis.AnalyzedExe exe in _Current_RepackageMsix.analysis.AnalyzedExeList)
                     {
-                        if (exe.peinfo.bitwin.exewintype == RepackageMsix.PeInfo.ExeWinType.Windows_GUI)
+                        if (exe.peinfo.bitwin.exewintype == RepackageMsix.PeInfo.ExeWinType.Gui)
                         {
                             PsfJson.JConfig_Process pExcludeWindowsExe = new JConfig_Process();
                             // The file name is inserted without regex escaping, so the "." before
@@ -120,12 +118,12 @@ namespace ZalsaTia.Windows
                     }
                     else
                     {
-                        fixup.config.trace.traceMethod = PsfJson.JConfig_TraceMethodValues.outputdebugstring;
+                        fixup.config.trace.traceMethod = PsfJson.JConfig_TraceMethodValues.outputDebugString;
                     }
 
 
                     fixup.config.trace.tracelevels = new PsfJson.JConfig_TraceLevel();
-                    fixup.config.trace.tracelevels.Sdefault = PsfJson.JConfig_TraceValues.Sdefault;
+                    fixup.config.trace.tracelevels.Sdefault = PsfJson.JConfig_TraceValues.NOTSPECIFIED;
 
 
                     if (Wait4Debugger.IsChecked.GetValueOrDefault())
@@ -470,7 +468,7 @@ namespace ZalsaTia.Windows
                     if (UC_RegLegacyConfigInstance.EnableJavaBlocker.IsChecked.GetValueOrDefault())
                     {
                         JConfig_FixupConfig_RegLegacyFixups_Remediation rdd = new JConfig_FixupConfig_RegLegacyFixups_Remediation();
-                        rdd.type = JConfig_FixupConfig_RegLegacyFixups_Types.default_java_add;
+                        rdd.type = JConfig_FixupConfig_RegLegacyFixups_Types.JavaBlocker;
                         rdd.majorVersion = UC_RegLegacyConfigInstance._MajorVersion;
                         rdd.minorVersion = UC_RegLegacyConfigInstance._MinorVersion;
                         rdd.updateVersion = UC_RegLegacyConfigInstance._UpdateVersion;

@@ -15,8 +15,6 @@ using Path = System.IO.Path;
 using System.Runtime.Versioning;
 using System.Windows.Controls.Primitives;
 using System.IO.Compression;
-using ZalsaTia.Base;
-using ZalsaTia.Helpers;
 
 
 

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using RepackageMsix.Statics;
 
 namespace ZalsaTia.Windows
 {

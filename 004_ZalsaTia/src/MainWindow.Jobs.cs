@@ -1,0 +1,644 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Xml;
+using RepackageMsix;
+using ZalsaTia.UserControls;
+using ZalsaTia.Windows;
+
+namespace ZalsaTia
+{
+    /// <summary>
+    /// The main window's jobs: open, analyse, show each tab, edit the manifest and save.
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        /// <summary>Package-relative name of the analysis report that the unpack step asks for.</summary>
+        private const string RelativeAnalysisReportFile = "\\AnalysisReport.xml";
+
+        private bool HasPackage => Current_RepackageMsix != null && Current_RepackageMsix.analysis != null && Current_RepackageMsix.appxmanifest != null;
+
+        #region Open package
+        private void But_OpenEdit_Click(object sender, RoutedEventArgs e)
+        {
+            Microsoft.Win32.OpenFileDialog op = new Microsoft.Win32.OpenFileDialog
+            {
+                Title = "Select the package to open.",
+                Filter = "Packages|*.msix;*.appx;*.msixbundle;*.appxbundle|All Files|*.*",
+                Multiselect = false
+            };
+            if (op.ShowDialog() == true)
+            {
+                OpenPackage(op.FileName);
+            }
+        }
+
+        /// <summary>
+        /// Unpacks the package on a worker (UnPack2 reports 0..14000), then analyses it, then shows
+        /// every tab. No licence is computed anywhere, so the package is opened unlicensed.
+        /// </summary>
+        private void OpenPackage(string filename)
+        {
+            ClearPackageUI();
+            TB_PackageName.Text = filename;
+            BundleSelectionGrid.Visibility = Visibility.Collapsed;
+            FinalOpenInformation.Text = "";
+            Progress_Read.Maximum = 14000; Progress_Read.Value = 0;
+            Progress_Analyze.Maximum = 100; Progress_Analyze.Value = 0;
+            But_OpenEdit.IsEnabled = false;
+            string report = mainConfiguration.CfgCreateAnalysisReport == true ? RelativeAnalysisReportFile : null;
+            RepackageMsix.RepackageMsix pkg = new RepackageMsix.RepackageMsix(mainConfiguration.DebugLevel, RelativeAnalysisReportFile.TrimStart('\\'), false);
+            BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true };
+            worker.DoWork += (s, a) =>
+            {
+                UnpackArgumentsClass args = (UnpackArgumentsClass)a.Argument;
+                pkg.UnPack2(args.Filename, mainConfiguration.DebugLevel, s as BackgroundWorker);
+                a.Result = pkg;
+            };
+            worker.ProgressChanged += (s, a) =>
+            {
+                Progress_Read.Value = Math.Min(a.ProgressPercentage, Progress_Read.Maximum);
+                LastExtractProgressDetail.Text = pkg.LastStrings.LastExtractProcessedFile;
+            };
+            worker.RunWorkerCompleted += (s, a) =>
+            {
+                But_OpenEdit.IsEnabled = true;
+                if (a.Error != null || !pkg.bIsUnpacked)
+                {
+                    FinalOpenInformation.Text = "Unable to open the package: " + a.Error?.Message;
+                    return;
+                }
+                Current_RepackageMsix = (RepackageMsix.RepackageMsix)a.Result;
+                Progress_Read.Value = Progress_Read.Maximum;
+                Text_Progress_Read.Text = "Done.";
+                if (Current_RepackageMsix.IsActuallyABundle)
+                {
+                    ShowBundle();
+                }
+                else if (Current_RepackageMsix.appxmanifest == null)
+                {
+                    FinalOpenInformation.Text = "No AppXManifest.xml found in the package.";
+                }
+                else
+                {
+                    ReRunAnalysis(true, false, AutoFixStage.None, report);
+                }
+            };
+            worker.RunWorkerAsync(new UnpackArgumentsClass { Filename = filename, RelativeAnalysisReportFilename = report });
+        }
+
+        /// <summary>
+        /// A bundle shows its manifest and lists the packages inside it; picking one opens it.
+        /// </summary>
+        private void ShowBundle()
+        {
+            Display_Tab_BundleManifest();
+            TabBundleManifest.Visibility = Visibility.Visible;
+            BundleListBox.ItemsSource = Current_RepackageMsix.ingredients.IngredientList
+                .Where(i => i.PackageName.EndsWith(".msix", StringComparison.OrdinalIgnoreCase) || i.PackageName.EndsWith(".appx", StringComparison.OrdinalIgnoreCase))
+                .Select(i => i.PackageName).ToList();
+            BundleListBox.SelectionChanged -= BundleListBox_SelectionChanged;
+            BundleListBox.SelectionChanged += BundleListBox_SelectionChanged;
+            BundleSelectionGrid.Visibility = Visibility.Visible;
+            FinalOpenInformation.Text = "This is a bundle; select a package in it to open that package.";
+        }
+
+        private void BundleListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (BundleListBox.SelectedItem is string packageName && Current_RepackageMsix != null)
+            {
+                Ingredient inner = Current_RepackageMsix.ingredients.FindIngredientByPackageName(packageName);
+                if (inner != null) OpenPackage(inner.SourceName);
+            }
+        }
+
+        /// <summary>
+        /// Runs PackageAnalysis on a worker and redraws every tab when it ends. The first argument
+        /// asks for progress, the second says no file changed since the last analysis.
+        /// </summary>
+        public void ReRunAnalysis(bool ReportProgress, bool NoFilesHaveChanged, AutoFixStage OnStage = AutoFixStage.None)
+        {
+            ReRunAnalysis(ReportProgress, NoFilesHaveChanged, OnStage, null);
+        }
+
+        private void ReRunAnalysis(bool ReportProgress, bool NoFilesHaveChanged, AutoFixStage OnStage, string relativeReportFile)
+        {
+            if (Current_RepackageMsix == null) return;
+            PackageAnalysis packageAnalysis = new PackageAnalysis(Current_RepackageMsix, mainConfiguration, MainConfigOperationalRequests, ReportProgress, NoFilesHaveChanged, OnStage, relativeReportFile);
+            BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true };
+            worker.DoWork += packageAnalysis.Analyze_DoWork;
+            worker.ProgressChanged += (s, a) =>
+            {
+                Progress_Analyze.Value = Math.Min(a.ProgressPercentage, 100);
+                Progress_Analyze2.Value = Math.Min(a.ProgressPercentage, 100);
+                LastAnalyzeProgressDetail.Text = Current_RepackageMsix.LastStrings.LastAnalyzeProcessedFile;
+            };
+            worker.RunWorkerCompleted += (s, a) =>
+            {
+                Progress_Analyze.Value = 100;
+                Progress_Analyze2.Value = 100;
+                if (Current_RepackageMsix.analysis != null) DisplayPackageTabs();
+                else FinalOpenInformation.Text = "The analysis of the package failed.";
+            };
+            Progress_Analyze2.Maximum = 100;
+            worker.RunWorkerAsync();
+        }
+
+        private void ReRunAnalysis_Click(object sender, RoutedEventArgs e)
+        {
+            ReRunAnalysis(true, false);
+        }
+
+        /// <summary>Shows every tab for the analysed package.</summary>
+        private void DisplayPackageTabs()
+        {
+            Display_Tab_AnalyzedIssues();
+            Display_Tab_Properties();
+            Display_Tab_CapsDecs();
+            Display_Tab_Files();
+            if (Current_RepackageMsix.virtualregistry != null) Display_Tab_Registry();
+            Display_Tab_Assets();
+            Display_Tab_Applications();
+            Display_Tab_EntryPoints();
+            Display_Tab_AnalyzedExes();
+            Display_Tab_AnalyzedDlls();
+            Display_Tab_AnalyzedDependencies();
+            Display_Tab_Psf();
+            Display_Tab_Manifest();
+            Progress_Display.Value = Progress_Display.Maximum;
+            FinalOpenInformation.Text = "Package opened: " + Current_RepackageMsix.SourcePackageFilePath;
+            Tab_AnalyzedIssues.IsEnabled = true;
+            Tab_AnalyzedIssues.IsSelected = true;
+        }
+
+        /// <summary>Empties every package tab, so a newly opened package starts clean.</summary>
+        private void ClearPackageUI()
+        {
+            AnalyzedIssuesHolder.Children.Clear();
+            Clearout_PackageUI_Tab_Applications();
+            Clearout_PackageUI_Tab_Registry();
+            Clearout_PackageUI_Tab_CapsDecs();
+            Clearout_PackageUI_Tab_AnalyzedDependencies();
+            Clearout_PackageUI_Tab_Psf();
+            Clearout_PackageUI_Tab_BundleManifest();
+            FilesHolder.Children.Clear();
+            AnalyzedExesHolder.Children.Clear();
+            AnalyzedDllsHolder.Children.Clear();
+            foreach (Grid g in EntryPointHolders()) g.Children.Clear();
+            DisplayedManifest.Text = "";
+        }
+        #endregion Open package
+
+        #region Tabs
+        private static void ShowIn(Grid holder, UserControl uc)
+        {
+            holder.Children.Clear();
+            Grid.SetRow(uc, 0);
+            holder.Children.Add(uc);
+        }
+
+        public void Display_Tab_AnalyzedIssues()
+        {
+            ShowIn(AnalyzedIssuesHolder, new UC_AnalyzedIssues(Current_RepackageMsix, MainConfigOperationalRequests, mainConfiguration.AddSplashFileName, Current_RepackageMsix.IsProductLicensed));
+        }
+
+        public void Display_Tab_Properties()
+        {
+            TabProperties.IsEnabled = true;
+            var pkg = Current_RepackageMsix.appxmanifest.IManifestPackage;
+            DisplayIdentity_PackageName.Text = pkg.man_Identity.Name;
+            DisplayIdentity_PackageArchitecture.Text = pkg.man_Identity.ProcessorArchitecture;
+            DisplayIdentity_PackageVersion.Text = pkg.man_Identity.Version;
+            DisplayIdentity_PackagePublisher.Text = pkg.man_Identity.Publisher;
+            DisplayIdentity_PackageResourceId.Text = pkg.man_Identity.ResourceId;
+            if (pkg.man_Properties != null)
+            {
+                DisplayProperty_PackageDescription.Text = pkg.man_Properties.Description;
+                DisplayProperty_PackageDisplayName.Text = pkg.man_Properties.DisplayName;
+                DisplayProperty_PublisherDisplayName.Text = pkg.man_Properties.PublisherDisplayName;
+                DisplayProperty_SupportedUsers.Text = pkg.man_Properties.Uap_SupportedUsers;
+                DisplayProperty_PackageIsFramework.IsChecked = pkg.man_Properties.Framework;
+                DisplayProperty_PackageIsModificationPackage.IsChecked = pkg.man_Properties.ResCap6_ModificationPackage;
+                DisplayProperty_AllowExecution.IsChecked = pkg.man_Properties.Uap6_AllowExecution;
+                DisplayProperty_AllowExternalContent.IsChecked = pkg.man_Properties.Uap10_AllowExternalContent;
+                DisplayProperty_FileVirtualization.IsChecked = pkg.man_Properties.Desktop6_FileSystemWriteVirtualization == null ? (bool?)null : pkg.man_Properties.Desktop6_FileSystemWriteVirtualization == "enabled";
+                DisplayProperty_RegistryVirtualization.IsChecked = pkg.man_Properties.Desktop6_RegistryWriteVirtualization == null ? (bool?)null : pkg.man_Properties.Desktop6_RegistryWriteVirtualization == "enabled";
+            }
+            var tdf = pkg.man_Dependencies?.TargetDeviceFamilyList.FirstOrDefault(t => t.Name == "Windows.Desktop");
+            DisplayDependency_MinVersion.Text = tdf?.MinVersion ?? "";
+            DisplayDependency_MaxTestedVersion.Text = tdf?.MaxVersionTested ?? "";
+            Property_AddBranding.IsChecked = Current_RepackageMsix.ingredients.FindIngredientByPackageName(AppInstallerUX_PackageRelativeName) != null;
+        }
+
+        public void Display_Tab_Files()
+        {
+            TabFiles.IsEnabled = true;
+            ShowIn(FilesHolder, new UCFiles(mainConfiguration, Current_RepackageMsix));
+        }
+
+        public void Display_Tab_AnalyzedExes()
+        {
+            TabAnalyzedExes.IsEnabled = true;
+            ShowIn(AnalyzedExesHolder, new UCExes(Current_RepackageMsix));
+        }
+
+        public void Display_Tab_AnalyzedDlls()
+        {
+            TabAnalyzedDlls.IsEnabled = true;
+            ShowIn(AnalyzedDllsHolder, new UCDlls(Current_RepackageMsix));
+        }
+
+        public void Clearout_PackageUI_Tab_AnalyzedDependencies()
+        {
+            AnalyzedVCRuntimesHolder.Children.Clear();
+            AnalyzedAppInstallerHolder.Children.Clear();
+            AnalyzedPackagedDependenciesHolder.Children.Clear();
+            AnalyzedOtherDependenciesHolder.Children.Clear();
+        }
+
+        private Grid[] EntryPointHolders() => new[] { EntryPointsExeHolder, EntryPointsShellHolder, EntryPointsDllHolder, EntryPointsProtocolHolder, EntryPointsServiceHolder, EntryPointsComClassesHolder, EntryPointControlPanelAppletHolder, EntryPointsFirewallHolder, EntryPointsEtwHolder };
+
+        public void Display_Tab_EntryPoints()
+        {
+            TabEntryPoints.IsEnabled = true;
+            ShowIn(EntryPointsExeHolder, new UCEntryExePoints(Current_RepackageMsix));
+            ShowIn(EntryPointsShellHolder, new UCEntryShellPoints(Current_RepackageMsix));
+            ShowIn(EntryPointsDllHolder, new UCEntryDllPoints(Current_RepackageMsix));
+            ShowIn(EntryPointsProtocolHolder, new UCEntryProtocolPoints(Current_RepackageMsix));
+            ShowIn(EntryPointsServiceHolder, new UCEntryServicePoints(Current_RepackageMsix));
+            ShowIn(EntryPointsComClassesHolder, new UC_ComClasses(Current_RepackageMsix));
+            ShowIn(EntryPointControlPanelAppletHolder, new UCEntryControlPanelApplets(Current_RepackageMsix));
+            ShowIn(EntryPointsFirewallHolder, new UCPitonFirewallRules(Current_RepackageMsix));
+            ShowIn(EntryPointsEtwHolder, new UCEntryEtwPoints(Current_RepackageMsix));
+        }
+
+        public void Display_Tab_Manifest()
+        {
+            TabManifest.IsEnabled = true;
+            DisplayedManifest.Text = Current_RepackageMsix.appxmanifest.CurrentManifestToPrettyString();
+            // Setting the text raised DisplayedManifest_TextChanged, so the unsaved marks are reset after it.
+            Warning_TabManifest_NeedsSave.Visibility = Visibility.Collapsed;
+            UndoManifestEdits.Visibility = Visibility.Hidden;
+            ValidateSaveManifestEdits.IsEnabled = false;
+        }
+
+        /// <summary>Tab selection refreshes that tab from the model, once a package is analysed.
+        /// Selected bubbles up from inner tabs, so only the tab's own event counts.</summary>
+        private bool IsOwnSelection(object sender, RoutedEventArgs e) => e.OriginalSource == sender && HasPackage;
+
+        private void TabFile_Selected(object sender, RoutedEventArgs e) { if (e.OriginalSource == sender && !ConfigurationNeedsSaving) Display_Configuration(); }
+        private void TabCapsDecs_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) Display_Tab_CapsDecs(); }
+        private void TabFiles_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e) && FilesHolder.Children.Count == 0) Display_Tab_Files(); }
+        private void TabRegistry_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e) && RegistryHolder.Children.Count == 0 && Current_RepackageMsix.virtualregistry != null) Display_Tab_Registry(); }
+        private void TabApplications_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) Display_Tab_Applications(); }
+        private void TabPitons_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e) && EntryPointsExeHolder.Children.Count == 0) Display_Tab_EntryPoints(); }
+        private void TabPitons_Exe_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) ShowIn(EntryPointsExeHolder, new UCEntryExePoints(Current_RepackageMsix)); }
+        private void TabPitons_Shell_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) ShowIn(EntryPointsShellHolder, new UCEntryShellPoints(Current_RepackageMsix)); }
+        private void TabPitons_Dll_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) ShowIn(EntryPointsDllHolder, new UCEntryDllPoints(Current_RepackageMsix)); }
+        private void TabPitons_Protocol_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) ShowIn(EntryPointsProtocolHolder, new UCEntryProtocolPoints(Current_RepackageMsix)); }
+        private void TabPitons_Service_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) ShowIn(EntryPointsServiceHolder, new UCEntryServicePoints(Current_RepackageMsix)); }
+        private void TabPitons_ComClasses_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) ShowIn(EntryPointsComClassesHolder, new UC_ComClasses(Current_RepackageMsix)); }
+        private void TabPitons_ControlPanelApplet_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) ShowIn(EntryPointControlPanelAppletHolder, new UCEntryControlPanelApplets(Current_RepackageMsix)); }
+        private void TabPitons_Firewall_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) ShowIn(EntryPointsFirewallHolder, new UCPitonFirewallRules(Current_RepackageMsix)); }
+        private void TabPitons_Etw_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) ShowIn(EntryPointsEtwHolder, new UCEntryEtwPoints(Current_RepackageMsix)); }
+        private void TabAnalyzedExes_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) Display_Tab_AnalyzedExes(); }
+        private void TabAnalyzedDlls_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) Display_Tab_AnalyzedDlls(); }
+        private void TabAnalyzedDependencies_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) Display_Tab_AnalyzedDependencies(); }
+        private void TabManifest_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e) && !ValidateSaveManifestEdits.IsEnabled) Display_Tab_Manifest(); }
+        private void TabBundleManifest_Selected(object sender, RoutedEventArgs e) { if (e.OriginalSource == sender && Current_RepackageMsix?.bundleappxmanifest != null && !ValidateSaveBundleManifestEdits.IsEnabled) Display_Tab_BundleManifest(); }
+        #endregion Tabs
+
+        #region Manifest text
+        private void UndoManifestEdits_Click(object sender, RoutedEventArgs e)
+        {
+            Display_Tab_Manifest();
+        }
+
+        /// <summary>
+        /// Parses the edited text into the manifest model; a failure puts the previous manifest
+        /// back. The analysis is re-run because every tab reads the manifest model.
+        /// </summary>
+        private void SaveManifestEdits_Click(object sender, RoutedEventArgs e)
+        {
+            string restore = Current_RepackageMsix.appxmanifest.CurrentManifestToPrettyString();
+            if (Current_RepackageMsix.appxmanifest.UpdateManifestFromString(DisplayedManifest.Text))
+            {
+                Current_RepackageMsix.analysis.AnalysisReport_AddToFixesApplied("Manifest edit", "The AppXManifest was edited by hand.");
+                Display_Tab_Manifest();
+                ReRunAnalysis(false, true);
+            }
+            else
+            {
+                MessageBox.Show("Manifest Validation Error. Changes will be undone. " + Current_RepackageMsix.appxmanifest.Log);
+                Current_RepackageMsix.appxmanifest.UpdateManifestFromString(restore);
+                Display_Tab_Manifest();
+            }
+        }
+
+        private void DisplayedManifest_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            Warning_TabManifest_NeedsSave.Visibility = Visibility.Visible;
+            UndoManifestEdits.Visibility = Visibility.Visible;
+            ValidateSaveManifestEdits.IsEnabled = true;
+            ShowCaretLine(DisplayedManifest, TabManifest_EditLine);
+        }
+
+        private void DisplayManifest_KeyUp(object sender, KeyEventArgs e) => ShowCaretLine(DisplayedManifest, TabManifest_EditLine);
+        private void DisplayManifest_MouseDown(object sender, MouseButtonEventArgs e) => ShowCaretLine(DisplayedManifest, TabManifest_EditLine);
+
+        private static void ShowCaretLine(TextBox textBox, TextBlock where)
+        {
+            int line = textBox.GetLineIndexFromCharacterIndex(textBox.CaretIndex);
+            if (line >= 0) where.Text = "Line:Col " + line + ":" + (textBox.CaretIndex - textBox.GetCharacterIndexFromLineIndex(line));
+        }
+
+        private void ManifestFindButton_Click(object sender, RoutedEventArgs e) => FindInText(DisplayedManifest, ManifestFindInput.Text, ManifestFindResults);
+        private void ManifestFindInput_KeyUp(object sender, KeyEventArgs e) { if (e.Key == Key.Enter) FindInText(DisplayedManifest, ManifestFindInput.Text, ManifestFindResults); }
+        private void BundleManifestFindButton_Click(object sender, RoutedEventArgs e) => FindInText(DisplayedBundleManifest, BundleManifestFindInput.Text, BundleManifestFindResults);
+        private void BundleManifestFindInput_KeyUp(object sender, KeyEventArgs e) { if (e.Key == Key.Enter) FindInText(DisplayedBundleManifest, BundleManifestFindInput.Text, BundleManifestFindResults); }
+
+        /// <summary>Selects the next match after the caret, wrapping to the top; case is ignored.</summary>
+        private static void FindInText(TextBox box, string what, TextBlock results)
+        {
+            if (string.IsNullOrEmpty(what)) { results.Text = ""; return; }
+            int start = box.SelectionLength > 0 ? box.SelectionStart + 1 : box.CaretIndex;
+            int at = box.Text.IndexOf(what, Math.Min(start, box.Text.Length), StringComparison.OrdinalIgnoreCase);
+            if (at < 0) at = box.Text.IndexOf(what, StringComparison.OrdinalIgnoreCase);
+            if (at < 0) { results.Text = "Not found."; return; }
+            box.Focus();
+            box.Select(at, what.Length);
+            box.ScrollToLine(box.GetLineIndexFromCharacterIndex(at));
+            results.Text = "Found on line " + box.GetLineIndexFromCharacterIndex(at);
+        }
+        #endregion Manifest text
+
+        #region Identity
+        private void SetIdentityField(TextBox box, Action<RepackageMsix.IPackage.Foundation.Identity, string> set, Func<RepackageMsix.IPackage.Foundation.Identity, string> get)
+        {
+            try
+            {
+                if (box.Text.Length == 0 || Current_RepackageMsix?.appxmanifest?.IManifestPackage?.man_Identity == null) return;
+                var identity = Current_RepackageMsix.appxmanifest.IManifestPackage.man_Identity;
+                set(identity, box.Text);
+                // The setter rejects invalid text, so a read-back that differs marks the field.
+                box.Foreground = box.Text.Equals(get(identity)) ? scbNormal : scbProblem;
+            }
+            catch
+            {
+                box.Foreground = scbProblem;
+            }
+        }
+
+        private void DisplayIdentity_PackageName_TextChanged(object sender, TextChangedEventArgs e) => SetIdentityField(DisplayIdentity_PackageName, (i, v) => i.Name = v, i => i.Name);
+        private void DisplayIdentity_PackageArchitecture_TextChanged(object sender, TextChangedEventArgs e) => SetIdentityField(DisplayIdentity_PackageArchitecture, (i, v) => i.ProcessorArchitecture = v, i => i.ProcessorArchitecture);
+        private void DisplayIdentity_PackageVersion_TextChanged(object sender, TextChangedEventArgs e) => SetIdentityField(DisplayIdentity_PackageVersion, (i, v) => i.Version = v, i => i.Version);
+        private void DisplayIdentity_PackagePublisher_TextChanged(object sender, TextChangedEventArgs e) => SetIdentityField(DisplayIdentity_PackagePublisher, (i, v) => i.Publisher = v, i => i.Publisher);
+        private void DisplayIdentity_PackageResourceId_TextChanged(object sender, TextChangedEventArgs e) => SetIdentityField(DisplayIdentity_PackageResourceId, (i, v) => i.ResourceId = v, i => i.ResourceId);
+        #endregion Identity
+
+        #region Branding
+        /// <summary>
+        /// Writes the App Installer branding file (company, logo, disclaimer, colours from the
+        /// settings) into the package under Msix.AppInstaller.Data.
+        /// </summary>
+        private void CallForBranding()
+        {
+            string target = Path.Combine(Current_RepackageMsix.GetTempFolder(), AppInstallerUX_PackageRelativeName);
+            Directory.CreateDirectory(Path.GetDirectoryName(target));
+            XmlDocument doc = new XmlDocument();
+            doc.AppendChild(doc.CreateXmlDeclaration("1.0", "utf-8", null));
+            XmlElement root = (XmlElement)doc.AppendChild(doc.CreateElement("MsixAppInstallerData"));
+            XmlElement enterprise = (XmlElement)root.AppendChild(doc.CreateElement("Enterprise"));
+            enterprise.AppendChild(doc.CreateElement("Logo")).InnerText = GetAppLogoString();
+            enterprise.AppendChild(doc.CreateElement("Name")).InnerText = mainConfiguration.BrandPackageCompanyName;
+            XmlElement support = (XmlElement)enterprise.AppendChild(doc.CreateElement("Support"));
+            support.SetAttribute("Url", mainConfiguration.BrandPackageDisclaimerUrl);
+            support.InnerText = mainConfiguration.BrandPackageDisclaimerLabel;
+            XmlElement colors = (XmlElement)root.AppendChild(doc.CreateElement("Colors"));
+            colors.SetAttribute("Background", mainConfiguration.BrandBackgroundColor);
+            colors.SetAttribute("Accent", mainConfiguration.BrandAccentColor);
+            doc.Save(target);
+            if (Current_RepackageMsix.ingredients.FindIngredientByPackageName(AppInstallerUX_PackageRelativeName) == null)
+            {
+                Current_RepackageMsix.ingredients.AddToList(new Ingredient(target, AppInstallerUX_PackageRelativeName));
+            }
+            Current_RepackageMsix.analysis?.AnalysisReport_AddToFixesApplied("Branding", "Added " + AppInstallerUX_PackageRelativeName + " to the package.");
+        }
+
+        /// <summary>
+        /// Returns the package path of the logo itself or of its first scaled variant present in
+        /// the package, or "" when none is an ingredient.
+        /// </summary>
+        private string GetScaledLogoString(string logo)
+        {
+            if (string.IsNullOrEmpty(logo)) return "";
+            if (Current_RepackageMsix.ingredients.FindIngredientByPackageName(logo) != null) return logo;
+            Ingredient scaled = Current_RepackageMsix.ingredients.FindIngredientByPackageNameWithScale(logo);
+            return scaled != null ? scaled.PackageName : "";
+        }
+        #endregion Branding
+
+        #region Save, validate, compare, convert
+        private void But_SaveMsix_Click(object sender, RoutedEventArgs e)
+        {
+            if (!HasPackage) return;
+            Microsoft.Win32.SaveFileDialog sd = new Microsoft.Win32.SaveFileDialog
+            {
+                Title = "Save the package as",
+                Filter = "MSIX|*.msix|APPX|*.appx",
+                FileName = Path.GetFileName(Current_RepackageMsix.SourcePackageFilePath)
+            };
+            if (sd.ShowDialog() != true) return;
+            var identity = Current_RepackageMsix.appxmanifest.IManifestPackage.man_Identity;
+            if (mainConfiguration.AutoUpdateVersionOnSave && !Current_RepackageMsix.HasBeenSaved)
+            {
+                // The third field is raised when the last must stay zero, otherwise the fourth.
+                string[] v = identity.Version.Split('.');
+                int field = mainConfiguration.KeepPackageVersionFieldLastAsZero ? 2 : 3;
+                if (v.Length == 4 && int.TryParse(v[field], out int n)) { v[field] = (n + 1).ToString(); identity.Version = string.Join(".", v); }
+                DisplayIdentity_PackageVersion.Text = identity.Version;
+            }
+            if (mainConfiguration.SignPackageOnSave && mainConfiguration.UpdatePackagePublisherBeforeSave) UpdatePublisherFromCert();
+            if (mainConfiguration.BrandPackageOnSave) CallForBranding();
+            PackArguments args = new PackArguments
+            {
+                filename = sd.FileName,
+                DoSign = mainConfiguration.SignPackageOnSave,
+                SigningMethod = mainConfiguration.SigningMethod,
+                SignShowWindow = mainConfiguration.SignShowWindow,
+                signtoolcertfilename = mainConfiguration.SignToolCertificateFileName,
+                signtoolcertpassword = mainConfiguration.SignToolCertificatePassword,
+                signtooltimestamp = mainConfiguration.SignToolTimestamp,
+                keylockercertsubjectname = mainConfiguration.KeyLockerCertificateSubjectName,
+                keylockerkeypair = mainConfiguration.KeyLockerKeyPair,
+                tokensubject = mainConfiguration.SignToolTokenSubject,
+                tokenthumbprint = mainConfiguration.SignToolTokenThumbprint,
+                tokentimestamp = mainConfiguration.SignToolTokenTimestamp,
+                customSigningString = mainConfiguration.CustomSigningString,
+                VersionCommentForManifest = "Updated by ZalsaTia " + DateTime.Now.ToString("yyyy-MM-dd HH:mm"),
+                HasUtf16Paths = Current_RepackageMsix.analysis.HasUtf16Paths
+            };
+            ButtonSaveMsix.IsEnabled = false;
+            Progress_SaveFile.Maximum = 100; Progress_SaveFile.Value = 0;
+            BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true };
+            worker.DoWork += (s, a) => Current_RepackageMsix.Pack(args, s as BackgroundWorker);
+            worker.ProgressChanged += (s, a) => Progress_SaveFile.Value = a.ProgressPercentage;
+            worker.RunWorkerCompleted += (s, a) =>
+            {
+                ButtonSaveMsix.IsEnabled = true;
+                Current_RepackageMsix.HasBeenSaved = !Current_RepackageMsix.bPackingError;
+                Text_Progress_SaveStage.Text = Current_RepackageMsix.bPackingError ? "Packing failed." : Current_RepackageMsix.bTimestampingError ? "Saved, but signing failed." : "Saved.";
+                Savings_Text.Text = Current_RepackageMsix.DebugSaveLog;
+            };
+            worker.RunWorkerAsync();
+        }
+
+        /// <summary>Reloads the manifest text through the schema-validating reader and reports the result.</summary>
+        private void But_Save_ValidateManifest(object sender, RoutedEventArgs e)
+        {
+            if (!HasPackage) return;
+            Current_RepackageMsix.appxmanifest.Log = "";
+            bool ok = Current_RepackageMsix.appxmanifest.UpdateManifestFromString(Current_RepackageMsix.appxmanifest.CurrentManifestToPrettyString());
+            Informative_ForSave.Text = ok && Current_RepackageMsix.appxmanifest.Log.Length == 0 ? "The updated manifest is valid." : "Manifest validation: " + Current_RepackageMsix.appxmanifest.Log;
+        }
+
+        /// <summary>Original manifest (the backup once saved, else the unpacked file) against the current one.</summary>
+        private void But_Save_CompareManifests(object sender, RoutedEventArgs e)
+        {
+            if (!HasPackage) return;
+            Ingredient man = Current_RepackageMsix.FindIngredient_ByPackageName("AppXManifest.xml");
+            string backup = man.SourceName.Substring(0, man.SourceName.LastIndexOf('\\')) + ".Backup\\" + man.PackageName + ".bak";
+            string original = File.ReadAllText(File.Exists(backup) ? backup : man.SourceName);
+            new CompareFiles(Current_RepackageMsix.appxmanifest.CurrentManifestToPrettyString(), PrettyXml(original)).Show();
+        }
+
+        private void But_Save_CompareJsons(object sender, RoutedEventArgs e)
+        {
+            if (Current_RepackageMsix?.psfJson == null) { Informative_ForSave.Text = "There is no config.json in this package."; return; }
+            string backup = Current_RepackageMsix.ingredients.BaseLocalTempFolder + ".Backup\\config.json.bak";
+            string original = File.Exists(backup) ? File.ReadAllText(backup) : File.Exists(Current_RepackageMsix.psfJson.OrigFile) ? File.ReadAllText(Current_RepackageMsix.psfJson.OrigFile) : "";
+            PsfJson.PsfJson old = new PsfJson.PsfJson();
+            try { old.ReadFromString(original); original = old.GetUpdatedFormat; } catch { }
+            new CompareFiles(Current_RepackageMsix.psfJson.GetUpdatedFormat, original).Show();
+        }
+
+        private static string PrettyXml(string xml)
+        {
+            try
+            {
+                XmlDocument doc = new XmlDocument();
+                doc.LoadXml(xml);
+                StringWriter sw = new StringWriter();
+                using (XmlWriter xw = XmlWriter.Create(sw, new XmlWriterSettings { Indent = true, OmitXmlDeclaration = true })) doc.Save(xw);
+                return sw.ToString();
+            }
+            catch { return xml; }
+        }
+
+        private void But_CnvBrowse_Click(object sender, RoutedEventArgs e)
+        {
+            Microsoft.Win32.OpenFileDialog op = new Microsoft.Win32.OpenFileDialog { Title = "Select the package to convert.", Filter = "Packages|*.msix;*.appx|All Files|*.*" };
+            if (op.ShowDialog() == true) TB_CnvPackageName.Text = op.FileName;
+        }
+
+        /// <summary>
+        /// No part of the toolset names a VHD, VHDX or CIM converter (Pack skips building when
+        /// UseCim or UseVHDx is set), so the request is reported as not available.
+        /// </summary>
+        private void ConvertNotAvailable(string kind)
+        {
+            Conversion_Warning_Text.Text = "Conversion of " + TB_CnvPackageName.Text + " to " + kind + " needs an external conversion tool that ZalsaTia does not include; nothing was converted.";
+        }
+        private void But_ConvertVHD_Click(object sender, RoutedEventArgs e) => ConvertNotAvailable("VHD");
+        private void But_ConvertVHDX_Click(object sender, RoutedEventArgs e) => ConvertNotAvailable("VHDX");
+        private void But_ConvertCIM_Click(object sender, RoutedEventArgs e) => ConvertNotAvailable("CIM");
+        #endregion Save, validate, compare, convert
+
+        #region Help
+        private void ShowAbout(string rtf, string regarding)
+        {
+            RichTextBox aboutRTB = new RichTextBox { FontFamily = RtfFontFamily, FontSize = RtfFontSize, Foreground = RtfColor, AcceptsReturn = false, AcceptsTab = false, AllowDrop = false, IsReadOnly = true };
+            aboutRTB.Document = FD_FromEmbedded(assname, rtf);
+            abt = new RtfAbout("SellaLor: About ZalsaTia", regarding, aboutRTB);
+            abt.ShowDialog();
+        }
+        private void AnalyzedIssues_Info_Click(object sender, RoutedEventArgs e)
+        {
+            ShowAbout("rtf/About_AnalyzedIssues.xaml", "Regarding ZalsaTia Analyzed Issues tab.");
+            mainConfiguration.HaveSeenAnalysisHelp = true;
+        }
+        private void CFiles_Info_Click(object sender, RoutedEventArgs e) => ShowAbout("rtf/About_CFiles.xaml", "Regarding ZalsaTia C.Files tab.");
+        private void Dlls_Info_Click(object sender, RoutedEventArgs e) => ShowAbout("rtf/About_Dlls.xaml", "Regarding ZalsaTia Dlls tab.");
+        private void EntryPoints_Info_Click(object sender, RoutedEventArgs e) => ShowAbout("rtf/About_EntryPoints.xaml", "Regarding ZalsaTia Entry Points tab.");
+        private void Exes_Info_Click(object sender, RoutedEventArgs e) => ShowAbout("rtf/About_Exes.xaml", "Regarding ZalsaTia Exes tab.");
+        private void File_Info_Click(object sender, RoutedEventArgs e) => ShowAbout("rtf/About_File.xaml", "Regarding ZalsaTia File tab.");
+        private void Manifest_InfoButton_Click(object sender, RoutedEventArgs e) => ShowAbout("rtf/About_Manifest.xaml", "Regarding ZalsaTia Manifest tab.");
+        #endregion Help
+
+        #region Registration, new version, temp, closing
+        /// <summary>
+        /// Nothing in the toolset computes a licence, so the product always shows as not
+        /// registered; no key is made and the trial behaviour stays in force.
+        /// </summary>
+        private void ShowRegistrationState()
+        {
+            RegistrationState.Content = "Not registered (trial mode).";
+        }
+        private void ToolConfig_Register_Click(object sender, RoutedEventArgs e)
+        {
+            ShowRegistrationState();
+            MessageBox.Show("Registration is not available in this build. ZalsaTia runs in trial mode.", "ZalsaTia Registration");
+        }
+        private void ToolConfig_RegisterUpdate_Click(object sender, RoutedEventArgs e) => ToolConfig_Register_Click(sender, e);
+        private void ToolConfig_ClearRegister_Click(object sender, RoutedEventArgs e) => ShowRegistrationState();
+        private void ToolConfig_RegistrationInfo_Click(object sender, RoutedEventArgs e)
+        {
+            ShowRegistrationState();
+            MessageBox.Show("Registration state: not registered.\nSome features are randomly enabled or disabled in trial mode.", "ZalsaTia Registration");
+        }
+
+        private void NewVersion_VisitSite_Click(object sender, RoutedEventArgs e) => OpenLink(ZalsaTia_Current_Site_Link.Text);
+        private void NewVersion_Download_Click(object sender, RoutedEventArgs e) => OpenLink(ZalsaTia_Latest_Download_Link.Text);
+        private static void OpenLink(string link)
+        {
+            if (Uri.TryCreate(link, UriKind.Absolute, out Uri uri) && (uri.Scheme == Uri.UriSchemeHttps || uri.Scheme == Uri.UriSchemeHttp))
+                System.Diagnostics.Process.Start(uri.AbsoluteUri);
+        }
+
+        /// <summary>Deletes the unpacked folder of the open package and its backup folder, then empties the UI.</summary>
+        private void But_ClearTemp_Click(object sender, RoutedEventArgs e)
+        {
+            ClearTemp();
+            ClearPackageUI();
+            ClearUI_Text.Text = "Temporary files removed.";
+        }
+
+        private void ClearTemp()
+        {
+            if (Current_RepackageMsix == null) return;
+            string temp = Current_RepackageMsix.GetTempFolder();
+            Current_RepackageMsix.Clear();
+            Current_RepackageMsix = null;
+            foreach (string dir in new[] { temp, temp + ".Backup" })
+            {
+                try { if (dir != null && Directory.Exists(dir)) Directory.Delete(dir, true); } catch { }
+            }
+        }
+
+        private void Window_Closing(object sender, CancelEventArgs e)
+        {
+            if (ConfigurationNeedsSaving)
+            {
+                MessageBoxResult r = MessageBox.Show("The settings have changed. Save them?", "ZalsaTia", MessageBoxButton.YesNoCancel);
+                if (r == MessageBoxResult.Cancel) { e.Cancel = true; return; }
+                if (r == MessageBoxResult.Yes) Button_ApplyConfig_Click(sender, null);
+            }
+            if (mainConfiguration.ClearTempOnExit) ClearTemp();
+        }
+        #endregion Registration, new version, temp, closing
+    }
+}

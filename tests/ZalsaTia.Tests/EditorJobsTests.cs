@@ -1,0 +1,53 @@
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Threading;
+using RepackageMsix.Analysis;
+using Xunit;
+
+namespace ZalsaTia.Tests
+{
+    public class EditorJobsTests
+    {
+        private const string Manifest =
+            "<?xml version=\"1.0\" encoding=\"utf-8\"?>" +
+            "<Package xmlns=\"http://schemas.microsoft.com/appx/manifest/foundation/windows10\" xmlns:uap=\"http://schemas.microsoft.com/appx/manifest/uap/windows10\" xmlns:rescap=\"http://schemas.microsoft.com/appx/manifest/foundation/windows10/restrictedcapabilities\" IgnorableNamespaces=\"uap rescap\">" +
+            "<Identity Name=\"Contoso.App\" Publisher=\"CN=Contoso\" Version=\"1.0.0.0\" ProcessorArchitecture=\"x64\" />" +
+            "<Properties><DisplayName>App</DisplayName><PublisherDisplayName>Contoso</PublisherDisplayName><Logo>Assets\\Logo.png</Logo></Properties>" +
+            "<Dependencies><TargetDeviceFamily Name=\"Windows.Desktop\" MinVersion=\"10.0.17763.0\" MaxVersionTested=\"10.0.22621.0\" /></Dependencies>" +
+            "<Resources><Resource Language=\"en-us\" /></Resources>" +
+            "<Applications><Application Id=\"App\" Executable=\"VFS\\ProgramFilesX64\\App\\App.exe\" EntryPoint=\"Windows.FullTrustApplication\">" +
+            "<uap:VisualElements DisplayName=\"App\" Description=\"App\" BackgroundColor=\"transparent\" Square150x150Logo=\"Assets\\Logo.png\" Square44x44Logo=\"Assets\\Logo.png\" /></Application></Applications>" +
+            "<Capabilities><rescap:Capability Name=\"runFullTrust\" /></Capabilities></Package>";
+
+        // The re-analysis job: the settings' file filters reach the analysis, which offers the
+        // matching file for removal before the PSF.
+        [Fact]
+        public void PackageAnalysis_WithSettingsFileFilter_OffersMatchingFileForRemoval()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            string source = Path.Combine(dir, "App.msix");
+            using (ZipArchive zip = ZipFile.Open(source, ZipArchiveMode.Create))
+            {
+                using (StreamWriter w = new StreamWriter(zip.CreateEntry("AppxManifest.xml").Open())) w.Write(Manifest);
+                zip.CreateEntry("VFS/ProgramFilesX64/App/App.exe").Open().Dispose();
+                zip.CreateEntry("VFS/AppVSystem32LogFiles/setup.log").Open().Dispose();
+            }
+            RepackageMsix.RepackageMsix package = new RepackageMsix.RepackageMsix(0, "AnalysisReport.xml", false);
+            package.UnPack2(source, 0);
+            MainConfiguration settings = new MainConfiguration { FileFilters = new List<string> { "VFS\\AppVSystem32LogFiles" } };
+
+            PackageAnalysis analysis = new PackageAnalysis(package, settings, new MainConfigOperationalRequests(), false);
+            // Analyze_DoWork names its thread, as a BackgroundWorker thread would be.
+            Thread worker = new Thread(() => analysis.Analyze_DoWork(null, null));
+            worker.Start();
+            worker.Join();
+
+            AnalyzedIssue removal = package.analysis.AnalyzedPrePsfList.Single(i => i.IssueType == AnalyzedIssueType.IssueType_UnnecessaryFiles_ForRemoval);
+            Assert.Contains(removal.AnalyzedFilesForRemoval, f => f.PackageName.EndsWith("setup.log"));
+            Assert.DoesNotContain(removal.AnalyzedFilesForRemoval, f => f.PackageName.EndsWith("App.exe"));
+        }
+    }
+}
