@@ -725,7 +725,6 @@ namespace ZalsaTia.UserControls
                 {
                     Current_RepackageMsix.appxmanifest.IManifestPackage.man_Applications = new Applications(null, Current_RepackageMsix.GetTempFolder());
                     RepackageMsix.IPackage.Foundation.Application dmyApp = FindOrMakeDummyApp();
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.man_Applications.ApplicationsList.Add(dmyApp);
                 }
 
                 RepackageMsix.IPackage.Foundation.Application? finalManifestApp = RepackageMsix.IPackage.IPackage.FindManifestApplicationWithPsfFtaCom(Current_RepackageMsix.appxmanifest.IManifestPackage);
