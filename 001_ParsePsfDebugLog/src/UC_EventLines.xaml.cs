@@ -31,6 +31,8 @@ namespace ParsePsfDebugLog
             TB_Intercept.Text = _EventLines.Intercept;
             TB_FirstLine.Text = _EventLines.FirstDetail;
             TB_LastLine.Text = _EventLines.LastDetail;
+            // Shows the marks the main window's search left on this event.
+            Refresh();
         }
 
         /// <summary>

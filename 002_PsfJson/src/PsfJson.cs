@@ -3132,15 +3132,16 @@ namespace PsfJson
                                     writer.WriteValue(xFixup.dll);
                                 }
                                 // The config block is chosen by the same case-insensitive
-                                // substring tests, in the same order, as ReadFixup. The matching
-                                // config member must be non-null or this throws and ends the
-                                // write.
+                                // substring tests, in the same order, as ReadFixup. A Trace or
+                                // FileRedirection fixup read without a config gets an empty one;
+                                // for the others the matching config member must be non-null or
+                                // this throws and ends the write.
                                 if (xFixup.dll.ToUpper().Contains("TRACEFIXUP"))
                                 {
                                     writer.WritePropertyName("config");
                                     writer.WriteStartObject();
 
-                                    if (xFixup.config.trace != null)
+                                    if (xFixup.config?.trace != null)
                                     {
                                         if (xFixup.config.trace.traceMethod != null)
                                         {
@@ -3200,7 +3201,7 @@ namespace PsfJson
                                     writer.WritePropertyName("redirectedPaths");
                                     writer.WriteStartObject();
 
-                                    if (xFixup.config.frf != null)
+                                    if (xFixup.config?.frf != null)
                                     {
                                         if (xFixup.config.frf.packageRelative != null)
                                         {

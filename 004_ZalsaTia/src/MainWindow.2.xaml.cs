@@ -309,8 +309,8 @@ namespace ZalsaTia
                 {
                     if (this.Current_RepackageMsix != null && this.Current_RepackageMsix.appxmanifest != null && this.Current_RepackageMsix.appxmanifest.IManifestPackage != null && this.Current_RepackageMsix.appxmanifest.IManifestPackage.man_Properties != null)
                     {
-                        this.Current_RepackageMsix.appxmanifest.IManifestPackage.man_Properties.PublisherDisplayName = idName;
-                        if (idName.Equals(this.Current_RepackageMsix.appxmanifest.IManifestPackage.man_Properties.PublisherDisplayName) == false)
+                        this.Current_RepackageMsix.appxmanifest.IManifestPackage.man_Properties.Uap_SupportedUsers = idName;
+                        if (idName.Equals(this.Current_RepackageMsix.appxmanifest.IManifestPackage.man_Properties.Uap_SupportedUsers) == false)
                         {
                             (sender as TextBox).Foreground = scbProblem;
                         }
@@ -672,9 +672,12 @@ namespace ZalsaTia
 
         private void UndoJsonEdits_Click(object sender, RoutedEventArgs e)
         {
-            // Reassigning Text raises JsonDisplay_TextChanged, so after an undo the warning and
-            // the undo button remain visible and save stays enabled.
+            // Reassigning Text raises JsonDisplay_TextChanged, so the warning, undo and save
+            // state are reset after it, as in SaveJsonEdits_Click.
             JsonDisplay.Text = this.Current_RepackageMsix.psfJson.GetUpdatedFormat;
+            Warning_TabPsfJson_NeedsSave.Visibility = Visibility.Hidden;
+            UndoJsonEdits.Visibility = Visibility.Hidden;
+            SaveJsonEdits.IsEnabled = false;
         }
 
         private void SaveJsonEdits_Click(object sender, RoutedEventArgs e)

@@ -101,6 +101,8 @@ namespace ZalsaTia
             MainConfigOperationalRequests.CfgDoNotChangePackageMinVersion = mainConfiguration.CfgDoNotChangePackageMinVersion == true;
             MainConfigOperationalRequests.CfgCreateAnalysisReport = mainConfiguration.CfgCreateAnalysisReport == true;
             MainConfigOperationalRequests.AutoFixFonts = mainConfiguration.CfgFixAllFontsAsRecommended == true;
+            MainConfigOperationalRequests.AutoFixVcRuntimes = mainConfiguration.CfgUseVcFix == true;
+            MainConfigOperationalRequests.AutoFixCPAs = mainConfiguration.CfgUseControlPanelAppletsFix == true;
         }
 
         private void ShowSigningGrid()

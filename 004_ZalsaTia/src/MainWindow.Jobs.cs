@@ -185,6 +185,7 @@ namespace ZalsaTia
             Clearout_PackageUI_Tab_AnalyzedDependencies();
             Clearout_PackageUI_Tab_Psf();
             Clearout_PackageUI_Tab_BundleManifest();
+            TabBundleManifest.Visibility = Visibility.Collapsed;
             FilesHolder.Children.Clear();
             AnalyzedExesHolder.Children.Clear();
             AnalyzedDllsHolder.Children.Clear();
@@ -203,7 +204,9 @@ namespace ZalsaTia
 
         public void Display_Tab_AnalyzedIssues()
         {
-            ShowIn(AnalyzedIssuesHolder, new UC_AnalyzedIssues(Current_RepackageMsix, MainConfigOperationalRequests, mainConfiguration.AddSplashFileName, Current_RepackageMsix.IsProductLicensed));
+            // One issues view per opened package (ClearPackageUI drops it): a re-analysis redraws it, so its trial state is decided once.
+            if (AnalyzedIssuesHolder.Children.Count == 1 && AnalyzedIssuesHolder.Children[0] is UC_AnalyzedIssues shown) shown.UpdateDisplay();
+            else ShowIn(AnalyzedIssuesHolder, new UC_AnalyzedIssues(Current_RepackageMsix, MainConfigOperationalRequests, mainConfiguration.AddSplashFileName, Current_RepackageMsix.IsProductLicensed));
         }
 
         public void Display_Tab_Properties()

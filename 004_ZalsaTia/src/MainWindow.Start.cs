@@ -48,6 +48,8 @@ namespace ZalsaTia
             OneTimeInitialization_Tab_Psf();
             OneTimeInitialization_Tab_Registry();
             OneTimeInitialization_Tab_CapsDecs();
+            // The help buttons of tabs without a OneTimeInitialization get the info icon here.
+            File_Info_Icon.Source = Analysis_Info_Icon.Source = PropertiesInfoButtonContent.Source = CFiles_InfoButtonImage.Source = Image_ExesInfo_ButtonImage.Source = Image_DllsInfo_ButtonImage.Source = Image_VCRuntimesInfo_ButtonImage.Source = Image_Manifest_InfoButton.Source = ImageSourceInfo24;
 
             // The settings tab shows what was read, and the run-time requests follow it.
             Display_Configuration();

@@ -840,7 +840,7 @@ namespace ZalsaTia
 
         public void OneTimeInitialization_Tab_BundleManifest()
         {
-            TabManifest.IsEnabled = false;
+            TabBundleManifest.IsEnabled = false;
             Image i = new Image();
             i.Source = ImageSourceInfo24;
             BundleManifest_InfoButton.Content = i;

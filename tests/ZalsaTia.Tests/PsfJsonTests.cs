@@ -7,6 +7,7 @@ namespace ZalsaTia.Tests
     public class PsfJsonTests
     {
         // Two applications and two processes; the EnvVarFixup comes first so that what follows it must survive.
+        // The last TraceFixup has no config, which PSF allows.
         private const string Config = @"{
   ""debugLevel"": 2,
   ""applications"": [
@@ -26,7 +27,8 @@ namespace ZalsaTia.Tests
           { ""type"": ""ModifyKeyAccess"", ""hive"": ""HKCU"", ""patterns"": [ "".*"" ], ""access"": ""Full2MaxAllowed"" },
           { ""type"": ""JavaBlocker"", ""majorVersion"": 1, ""minorVersion"": 8, ""updateVersion"": 151 } ] } ] },
       { ""dll"": ""MFRFixup.dll"", ""config"": { ""ilvAware"": ""true"", ""overrideCOW"": ""default"" } },
-      { ""dll"": ""DynamicLibraryFixup.dll"", ""config"": { ""forcePackageDllUse"": true, ""relativeDllPaths"": [ { ""name"": ""a.dll"", ""filepath"": ""bin\\a.dll"" } ] } } ] }
+      { ""dll"": ""DynamicLibraryFixup.dll"", ""config"": { ""forcePackageDllUse"": true, ""relativeDllPaths"": [ { ""name"": ""a.dll"", ""filepath"": ""bin\\a.dll"" } ] } },
+      { ""dll"": ""TraceFixup.dll"" } ] }
   ]
 }";
 

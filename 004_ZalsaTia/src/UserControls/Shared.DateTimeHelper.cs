@@ -386,10 +386,14 @@ public partial class UC_AnalyzedIssues : UserControl, IComponentConnector, IStyl
 
 	    // The label is left unchanged when none of the four flags is set.
 	    AnalyzedPrePsfView.ItemsSource = Current_RepackageMsix.analysis.AnalyzedPrePsfList;
-		// Here the cleanup button is only ever collapsed, never made visible.
+		// The view is redrawn after each re-analysis, so the cleanup button is shown again when cleanup is wanted.
 		if (analysisCleanupDesired == false )
 		{
 			Button_AllPrePsfAdjustmentArea.Visibility = Visibility.Collapsed;
+		}
+		else
+		{
+			Button_AllPrePsfAdjustmentArea.Visibility = Visibility.Visible;
 		}
         #endregion Pre-Psf Analysis
 

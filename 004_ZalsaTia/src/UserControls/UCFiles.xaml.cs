@@ -1364,8 +1364,7 @@ namespace ZalsaTia.UserControls
         /// expanded, and the view jumps to the first hit (forward) or the last hit (backward). With
         /// unchanged text it steps by one and wraps. Example with 5 hits: at 5 forward gives 1, and
         /// at 1 backward gives 5. The options are read only when the text changes, so toggling an
-        /// option alone does not refresh. The Match Case option is never copied into
-        /// Highlight_MatchCase.
+        /// option alone does not refresh.
         /// </summary>
         private void FindNow(int PlusMinus)
         {
@@ -1376,6 +1375,7 @@ namespace ZalsaTia.UserControls
                 {
                     this.Highlight_String = this.FilterInput.Text;
                     this.Highlight_FullPath = this.CM_Path.IsChecked;
+                    this.Highlight_MatchCase = this.CM_MatchCase.IsChecked;
                     this.Highlight_FolderNames = this.CM_FolderName.IsChecked;
                     this.Highlight_FileNames = this.CM_FileName.IsChecked;
                     this.Highlight_FileContents = this.CM_FileContents.IsChecked;

@@ -98,7 +98,7 @@ namespace ZalsaTia.UserControls
                 na.Executable = "NonApplication_" + (nacount + 1).ToString() + ".exe";
                 // The Id is rebuilt from the numbered executable only when it equals this exact
                 // literal. A caller-given appname that matches it is also rebuilt.
-                if (na.Id.Equals("NonAppliation"))
+                if (na.Id.Equals("NonApplication"))
                 {
                     na.Id = PsfJson.PsfJson.ConvertNameToJsonID(na.Executable);
                 }

@@ -352,9 +352,8 @@ namespace ZalsaTia.UserControls
         /// Adds a windows.comServer ManagedInProcessServer for a managed in-process CLSID, together
         /// with its TypeLib and ProgIds, to the PSF/FTA/COM application, or to a dummy application
         /// if there is none. Only a pure in-process server, one that does not also have an exe, is
-        /// handled. Every other server kind returns false. As written, the handled path also
-        /// returns false, because retval is never set to true. Callers therefore report even a
-        /// successful entry as not fixable.
+        /// handled, and returns true once its entries are added. Every other server kind returns
+        /// false.
         /// </summary>
         private bool ProcessManagedComClsidNeedingExternalManifestRegistration(AnalyzedClsid clsidIssue, XmlElement el_multifix)
         {
@@ -792,6 +791,7 @@ namespace ZalsaTia.UserControls
                     }
 
                 }
+                retval = true;
             }
             else if (clsidIssue.isInProcess32 && clsidIssue.isInProcess32WithExe)
             {

@@ -41,6 +41,15 @@ namespace ZalsaTia.UserControls
             }
         }
 
+        /// <summary>The pre-PSF "Clean up" button: fixes each open pre-PSF item, then re-analyses, as Label_CleanupArea says.</summary>
+        private void Button_AllPrePsfAdjustmentArea_Click(object sender, RoutedEventArgs e)
+        {
+            foreach (AnalyzedIssue item in Current_RepackageMsix!.analysis.AnalyzedPrePsfList.Where(i => !i.IssueFixed && !i.IssueNotFixableAtCurrent).ToList())
+                if (ProcessBoundItem(item, false).startedReAnalysis) return;
+            EnableDisableAnalyzerButtons(false);
+            ((MainWindow)System.Windows.Application.Current.MainWindow).ReRunAnalysis(false, false, CurrentAutoFixStage);
+        }
+
         private void AddConfigurePsfButton(object sender, RoutedEventArgs e)
         {
             AnalyzedIssue java = Current_RepackageMsix!.analysis.AnalyzedIssueRecommendedList.Concat(Current_RepackageMsix.analysis.AnalyzedIssueOptionalList)
