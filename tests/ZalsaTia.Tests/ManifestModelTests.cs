@@ -8,7 +8,7 @@ namespace ZalsaTia.Tests
         private const string Manifest =
             "<?xml version=\"1.0\" encoding=\"utf-8\"?>" +
             "<Package xmlns=\"http://schemas.microsoft.com/appx/manifest/foundation/windows10\" xmlns:uap=\"http://schemas.microsoft.com/appx/manifest/uap/windows10\"" +
-            " xmlns:desktop=\"http://schemas.microsoft.com/appx/manifest/desktop/windows10\" xmlns:rescap=\"http://schemas.microsoft.com/appx/manifest/foundation/windows10/restrictedcapabilities\" IgnorableNamespaces=\"uap desktop rescap\">" +
+            " xmlns:com=\"http://schemas.microsoft.com/appx/manifest/com/windows10\" xmlns:desktop=\"http://schemas.microsoft.com/appx/manifest/desktop/windows10\" xmlns:rescap=\"http://schemas.microsoft.com/appx/manifest/foundation/windows10/restrictedcapabilities\" IgnorableNamespaces=\"uap desktop rescap\">" +
             "<Identity Name=\"Contoso.Model\" Publisher=\"CN=Contoso\" Version=\"VERSION\" ProcessorArchitecture=\"x64\" />" +
             "<Properties><DisplayName>Model</DisplayName><PublisherDisplayName>Contoso</PublisherDisplayName><Logo>Assets\\Logo.png</Logo></Properties>" +
             "<Dependencies><TargetDeviceFamily Name=\"Windows.Desktop\" MinVersion=\"10.0.17763.0\" MaxVersionTested=\"10.0.22621.0\" /></Dependencies>" +
@@ -16,14 +16,15 @@ namespace ZalsaTia.Tests
             "<Applications>" +
             "<Application Id=\"Editor\" Executable=\"Editor.exe\" EntryPoint=\"Windows.FullTrustApplication\">" +
             "<uap:VisualElements DisplayName=\"Editor\" Description=\"Editor\" BackgroundColor=\"transparent\" Square150x150Logo=\"Assets\\Logo.png\" Square44x44Logo=\"Assets\\Logo.png\" />" +
-            "<Extensions><uap:Extension Category=\"windows.fileTypeAssociation\"><uap:FileTypeAssociation Name=\"txt\"><uap:SupportedFileTypes><uap:FileType>.txt</uap:FileType></uap:SupportedFileTypes></uap:FileTypeAssociation></uap:Extension></Extensions>" +
+            "<Extensions><uap:Extension Category=\"windows.fileTypeAssociation\"><uap:FileTypeAssociation Name=\"txt\"><uap:SupportedFileTypes><uap:FileType ContentType=\"text/plain\">.txt</uap:FileType></uap:SupportedFileTypes></uap:FileTypeAssociation></uap:Extension></Extensions>" +
             "</Application>" +
             "<Application Id=\"Helper\" Executable=\"Helper.exe\" EntryPoint=\"Windows.FullTrustApplication\">" +
-            "<uap:VisualElements DisplayName=\"Helper\" Description=\"Helper\" BackgroundColor=\"transparent\" Square150x150Logo=\"Assets\\Logo.png\" Square44x44Logo=\"Assets\\Logo.png\" />" +
+            "<uap:VisualElements DisplayName=\"Helper\" Description=\"Helper\" BackgroundColor=\"transparent\" Square150x150Logo=\"Assets\\Logo.png\" Square44x44Logo=\"Assets\\Logo.png\" AppListEntry=\"none\" />" +
             "<Extensions><desktop:Extension Category=\"windows.startupTask\" Executable=\"Helper.exe\" EntryPoint=\"Windows.FullTrustApplication\"><desktop:StartupTask TaskId=\"HelperTask\" Enabled=\"true\" DisplayName=\"Helper\" /></desktop:Extension></Extensions>" +
             "</Application>" +
             "</Applications>" +
-            "<Capabilities><rescap:Capability Name=\"runFullTrust\" /></Capabilities></Package>";
+            "<Capabilities><rescap:Capability Name=\"runFullTrust\" /></Capabilities>" +
+            "<Extensions><com:Extension Category=\"windows.comInterface\"><com:ComInterface><com:TypeLib Id=\"51111111-2222-3333-4444-555555555555\"><com:Version VersionNumber=\"1.0\" LocaleId=\"0\" LibraryFlag=\"0\"><com:Win32Path Path=\"a.tlb\" /></com:Version></com:TypeLib></com:ComInterface></com:Extension></Extensions></Package>";
 
         private static string TempDir() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
 
@@ -54,7 +55,10 @@ namespace ZalsaTia.Tests
             Assert.Equal("10.0.17763.0", back.man_Dependencies.TargetDeviceFamilyList[0].MinVersion);
             Assert.Single(back.man_Applications.ApplicationsList[0].Extensions.Uap_ExtensionsList);
             Assert.Single(back.man_Applications.ApplicationsList[1].Extensions.Desktop_ExtensionsList);
+            Assert.Equal("none", back.man_Applications.ApplicationsList[1].Uap_VisualElementsChoice.AppListEntry);
             Assert.Single(back.man_Capabilities.Capability_Rescap_List);
+            Assert.Single(back.man_PackageExtensions.ExtensionList_Com);
+            Assert.Equal("text/plain", back.man_Applications.ApplicationsList[0].Extensions.Uap_ExtensionsList[0].Uap_FileTypeAssociationList[0].SupportedFileTypesList.FileTypes[0].ContentType);
         }
 
         [Fact]
@@ -94,7 +98,7 @@ namespace ZalsaTia.Tests
                 "<?xml version=\"1.0\" encoding=\"utf-8\"?>" +
                 "<AppInstaller xmlns=\"http://schemas.microsoft.com/appx/appinstaller/2018\" xmlns:s4=\"http://schemas.microsoft.com/appx/appinstaller/2021\" Version=\"1.0.0.0\" Uri=\"https://example.com/Model.appinstaller\">" +
                 "<MainPackage Name=\"Contoso.Model\" Publisher=\"CN=Contoso\" Version=\"1.0.0.0\" ProcessorArchitecture=\"x64\" Uri=\"https://example.com/Model.msix\" />" +
-                "<UpdateSettings><OnLaunch s4:HoursBetweenUpdateChecks=\"12\" /></UpdateSettings></AppInstaller>");
+                "<UpdateSettings><OnLaunch HoursBetweenUpdateChecks=\"12\" /><AutomaticBackgroundTask /></UpdateSettings></AppInstaller>");
             RepackageMsix.IAppInstaller.IAppInstaller installer = new RepackageMsix.IAppInstaller.IAppInstaller();
             Assert.True(installer.ReadXml(file));
 
@@ -106,6 +110,7 @@ namespace ZalsaTia.Tests
             Assert.True(back.ReadXml(written));
             Assert.Equal("Contoso.Model", back.MainPackageElement.Name);
             Assert.Equal("12", back.UpdateSettingsElement.OnLaunchElement.s4_HoursBetweenUpdateChecks);
+            Assert.NotNull(back.UpdateSettingsElement.s4_AutomaticBackgroundTaskElement);
         }
     }
 }

@@ -164,9 +164,8 @@ namespace RepackageMsix.IAppInstaller
                             bool rtn0 = true;
                             try
                             {
-                                // The "s4:" cases match the literal prefix written in the file.
-                                // The same elements under a different prefix are treated as
-                                // unknown.
+                                // The "s4:" cases match the literal prefix written in the file, or
+                                // none; under a different prefix they are treated as unknown.
                                 switch (xmlNode.Name.ToLower())
                                 {
                                     case "mainpackage":
@@ -195,10 +194,12 @@ namespace RepackageMsix.IAppInstaller
                                         UpdateSettingsElement = new UpdateSettings();
                                         rtn0 = UpdateSettingsElement.ReadXml(xmlNode);
                                         break;
+                                    case "updateuris":
                                     case "s4:updateuris":
                                         S4_UpdateUrisElement = new S4_UpdateUris();
                                         rtn0 = S4_UpdateUrisElement.ReadXml(xmlNode);
                                         break;
+                                    case "repairuris":
                                     case "s4:repairuris":
                                         S4_RepairUrisElement = new S4_RepairUris();
                                         rtn0 = S4_RepairUrisElement.ReadXml(xmlNode);

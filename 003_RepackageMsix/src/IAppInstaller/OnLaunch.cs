@@ -4,7 +4,7 @@ using System.Xml;
 namespace RepackageMsix.IAppInstaller
 {
     /// <summary>
-    /// The OnLaunch element, which holds only s4-prefixed attributes. A null property means the
+    /// The OnLaunch element; its attributes are read plain or s4-prefixed. A null property means the
     /// attribute is left out when writing.
     /// </summary>
     public class OnLaunch
@@ -41,15 +41,18 @@ namespace RepackageMsix.IAppInstaller
                 {
                     switch (attr.Name.ToLower())
                     {
+                        case "hoursbetweenupdatechecks":
                         case "s4:hoursbetweenupdatechecks":
                             s4_HoursBetweenUpdateChecks = attr.Value;
                             break;
+                        case "showprompt":
                         case "s4:showprompt":
                             // Convert.ToBoolean accepts only "True" or "False", in any case and
                             // with surrounding whitespace. "1" or "0" throw and fail the read.
                             try { s4_ShowPrompt = Convert.ToBoolean(attr.Value); }
                             catch { rtn = false; }
                             break;
+                        case "updateblocksactivation":
                         case "s4:updateblocksactivation":
                             try { s4_UpdateBlocksActivation = Convert.ToBoolean(attr.Value); }
                             catch { rtn = false; }

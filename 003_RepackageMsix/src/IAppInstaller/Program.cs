@@ -45,7 +45,7 @@ namespace RepackageMsix.IAppInstaller
 
         public XmlNode WriteToXml(XmlDocument xDoc)
         {
-            var xmlElement = xDoc.CreateElement("ForceUpdateFromAnyVersion", "s4");
+            var xmlElement = xDoc.CreateElement("s4", "ForceUpdateFromAnyVersion", @"http://schemas.microsoft.com/appx/appinstaller/2021");
             xmlElement.InnerText = Value;
             return xmlElement;
         }

@@ -27,9 +27,7 @@ namespace RepackageMsix.IAppInstaller
 
         public XmlNode WriteToXml(XmlDocument xDoc)
         {
-            // The second argument is the namespace URI, not a prefix. The element is written as
-            // AutomaticBackgroundTask with namespace "s4".
-            XmlNode rootNode = xDoc.CreateElement("AutomaticBackgroundTask", "s4");
+            XmlNode rootNode = xDoc.CreateElement("s4", "AutomaticBackgroundTask", @"http://schemas.microsoft.com/appx/appinstaller/2021");
 
             return rootNode;
         }

@@ -48,8 +48,7 @@ namespace RepackageMsix.IAppInstaller
 
         public XmlNode WriteToXml(XmlDocument xDoc)
         {
-            // As in AutomaticBackgroundTask, "s4" here is the namespace URI, not the prefix.
-            XmlNode rootNode = xDoc.CreateElement("RepairUris", "s4");
+            XmlNode rootNode = xDoc.CreateElement("s4", "RepairUris", @"http://schemas.microsoft.com/appx/appinstaller/2021");
 
             if (S4_RepairUriElement != null)
             {

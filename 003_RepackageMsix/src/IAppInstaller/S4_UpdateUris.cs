@@ -63,9 +63,7 @@ namespace RepackageMsix.IAppInstaller
 
         public XmlNode WriteToXml(XmlDocument xDoc)
             {
-            // The second argument of CreateElement is the namespace URI, so the element is written
-            // in the namespace "s4" with no prefix.
-            XmlNode xn_UpdateUris = xDoc.CreateElement("UpdateUris", "s4");
+            XmlNode xn_UpdateUris = xDoc.CreateElement("s4", "UpdateUris", @"http://schemas.microsoft.com/appx/appinstaller/2021");
             if (S4_UpdateUriElement != null)
                 {
                 XmlNode UpdateUriElement = S4_UpdateUriElement.WriteToXml(xDoc);

@@ -56,8 +56,7 @@ namespace RepackageMsix.IAppInstaller
 
                 try
                     {
-                    // OnLaunch is matched only without a prefix, while the other two elements are
-                    // matched only with the s4 prefix.
+                    // OnLaunch is matched only without a prefix, the other two with or without s4.
                     switch (node.Name.ToLower())
                         {
                         case "onlaunch":
@@ -65,11 +64,13 @@ namespace RepackageMsix.IAppInstaller
                             localValid &= OnLaunchElement.ReadXml(node);
                             break;
 
+                        case "automaticbackgroundtask":
                         case "s4:automaticbackgroundtask":
                             s4_AutomaticBackgroundTaskElement = new S4_AutomaticBackgroundTask();
                             localValid &= s4_AutomaticBackgroundTaskElement.ReadXml(node);
                             break;
 
+                        case "forceupdatefromanyversion":
                         case "s4:forceupdatefromanyversion":
                             s4_ForceUpdateFromAnyVersionElement = new S4_ForceUpdateFromAnyVersion();
                             localValid &= s4_ForceUpdateFromAnyVersionElement.ReadXml(node);

@@ -121,7 +121,7 @@ namespace RepackageMsix.IPackage.Com
         //-------------------------------------
         public TypeLib DeepClone ()
         {
-            // The clone keeps only the four GUID strings; versions and comments are not copied.
+            // The clone keeps the four GUID strings and the versions; comments are not copied.
             TypeLib newOne = new TypeLib (null);
 
             if (this._Id != null) {
@@ -138,6 +138,10 @@ namespace RepackageMsix.IPackage.Com
 
             if (this._AsynchronousInterface != null) {
                 newOne.AsynchronousInterface = (string)this._AsynchronousInterface.Clone ();
+            }
+
+            foreach (ComTypeLibVersion v in ComVersionList) {
+                newOne.ComVersionList.Add (v.DeepClone ());
             }
 
             return newOne;

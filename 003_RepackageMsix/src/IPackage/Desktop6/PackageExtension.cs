@@ -80,9 +80,7 @@ namespace RepackageMsix.IPackage.Desktop6
             var Main = WriteManifestDoc.CreateNode(XmlNodeType.Element, thisNs.Key, "Extension", thisNs.Value);
             if (Category != null)
             {
-                // Category is written with the namespace prefix, unlike the unprefixed attributes
-                // on child elements.
-                XmlAttribute attrCategory = WriteManifestDoc.CreateAttribute(thisNs.Key, "Category", thisNs.Value);
+                XmlAttribute attrCategory = WriteManifestDoc.CreateAttribute("Category");
                 attrCategory.Value = Category;
                 Main.Attributes.Append(attrCategory);
             }

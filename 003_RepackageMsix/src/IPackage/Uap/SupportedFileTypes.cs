@@ -117,6 +117,11 @@ namespace RepackageMsix.IPackage.Uap
             // Create Inner Value
             R_Subnode1.InnerXml = Item.FileTypeValue;
           }
+          if (Item.ContentType != null)
+          {
+            XmlAttribute R_ContentType = WriteManifestDoc.CreateAttribute("ContentType");
+            R_ContentType.Value = Item.ContentType; R_Subnode1.Attributes.Append(R_ContentType);
+          }
 
           if (Item.Uap4_ShellNewFileName != null)
           {

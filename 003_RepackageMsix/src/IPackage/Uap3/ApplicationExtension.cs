@@ -133,6 +133,7 @@ namespace RepackageMsix.IPackage.Uap3
             foreach (FileTypeAssociation element in Uap3_FileTypeAssociationList) { newApplExt.Uap3_FileTypeAssociationList.Add(element.DeepClone()); }
 
             foreach (Uap.Protocol element in Uap_ProtocolList) { newApplExt.Uap_ProtocolList.Add(element.DeepClone()); }
+            foreach (Protocol element in Uap3_ProtocolList) { newApplExt.Uap3_ProtocolList.Add(element.DeepClone()); }
 
             foreach (Uap.AppService element in Uap_AppServiceList) { newApplExt.Uap_AppServiceList.Add(element.DeepClone()); }
             foreach (AppService element in Uap3_AppServiceList) { newApplExt.Uap3_AppServiceList.Add(element.DeepClone()); }
