@@ -1,4 +1,5 @@
 using System.IO;
+using System.Xml;
 using Xunit;
 
 namespace ZalsaTia.Tests
@@ -111,6 +112,29 @@ namespace ZalsaTia.Tests
             Assert.Equal("Contoso.Model", back.MainPackageElement.Name);
             Assert.Equal("12", back.UpdateSettingsElement.OnLaunchElement.s4_HoursBetweenUpdateChecks);
             Assert.NotNull(back.UpdateSettingsElement.s4_AutomaticBackgroundTaskElement);
+        }
+
+        // Identity values are checked against the schema's types as they are read; a rejected one marks the entry bad.
+        [Theory]
+        [InlineData("Contoso.Model", "CN=Contoso, O=Contoso", "65535.0.0.1", "x64", false)]
+        [InlineData("Console.Model", "CN=Contoso", "1.0.0.0", "neutral", false)]
+        [InlineData("con.Model", "CN=Contoso", "1.0.0.0", "x64", true)]
+        [InlineData("Co", "CN=Contoso", "1.0.0.0", "x64", true)]
+        [InlineData("Contoso_Model", "CN=Contoso", "1.0.0.0", "x64", true)]
+        [InlineData("Contoso.Model", "Contoso", "1.0.0.0", "x64", true)]
+        [InlineData("Contoso.Model", "CN=Contoso", "1.0.0.65536", "x64", true)]
+        [InlineData("Contoso.Model", "CN=Contoso", "1.01.0.0", "x64", true)]
+        [InlineData("Contoso.Model", "CN=Contoso", "1.0.0.0", "X64", true)]
+        public void Identity_Read_MarksBadValues(string name, string publisher, string version, string architecture, bool bad)
+        {
+            XmlDocument doc = new XmlDocument();
+            XmlElement node = doc.CreateElement("Identity");
+            node.SetAttribute("Name", name);
+            node.SetAttribute("Publisher", publisher);
+            node.SetAttribute("Version", version);
+            node.SetAttribute("ProcessorArchitecture", architecture);
+
+            Assert.Equal(bad, new RepackageMsix.IPackage.Foundation.Identity(node).IsBadEntry);
         }
     }
 }

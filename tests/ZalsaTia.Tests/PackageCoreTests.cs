@@ -116,5 +116,47 @@ namespace ZalsaTia.Tests
             Assert.Null(back.FindIngredient_ByPackageName("VFS\\ProgramFilesX64\\Core\\Old.txt"));
             Assert.Equal("Contoso.Core", back.appxmanifest.IManifestPackage.man_Identity.Name);
         }
+
+        // A file that is not a package is not unpacked, and opening it does not throw.
+        [Fact]
+        public void UnPack2_NotAPackage_IsNotUnpacked()
+        {
+            string file = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName, "Notes.msix");
+            File.WriteAllText(file, "not a package");
+            RepackageMsix.RepackageMsix package = new RepackageMsix.RepackageMsix(0, "AnalysisReport.xml", false);
+
+            package.UnPack2(file, 0);
+
+            Assert.False(package.bIsUnpacked);
+            Assert.Null(package.appxmanifest);
+        }
+
+        // A command line from the registry or a shortcut splits into its package-relative file and its arguments.
+        [Theory]
+        [InlineData("\"[{ProgramFilesX86}]\\App\\app.exe\" /s", "VFS\\ProgramFilesX86\\App\\app.exe", "/s")]
+        [InlineData("[{AppVPackageRoot}]\\bin\\app.exe %1", "bin\\app.exe", "%1")]
+        [InlineData("C:\\Program Files\\Common Files\\App\\svc.exe -k run", "VFS\\ProgramFilesCommonX64\\App\\svc.exe", "-k run")]
+        [InlineData("%ProgramFiles(x86)%\\App\\tool.exe", "VFS\\ProgramFilesX86\\App\\tool.exe", "")]
+        [InlineData("C:\\Windows\\System32\\rundll32.exe shell32.dll,Control_RunDLL", "VFS\\SystemX64\\rundll32.exe", "shell32.dll,Control_RunDLL")]
+        public void SplitFilePathAndArguments_GivesPackageRelativeFileAndArguments(string commandLine, string file, string arguments)
+        {
+            RepackageMsix.SplitFilePathAndArguments split = new RepackageMsix.SplitFilePathAndArguments(commandLine);
+            Assert.Equal(file, split.FilePath);
+            Assert.Equal(arguments, split.Arguments);
+        }
+
+        // Native folders and the package's VFS folders map both ways; a folder whose name starts like another is not taken for it.
+        [Theory]
+        [InlineData("C:\\Program Files (x86)\\App\\app.exe", "VFS\\ProgramFilesX86\\App\\app.exe")]
+        [InlineData("C:\\Windows\\System32\\catroot2\\a.cat", "VFS\\AppVSystem32Catroot2\\a.cat")]
+        [InlineData("C:\\Windows\\SysWOW64", "VFS\\SystemX86")]
+        [InlineData("C:\\ProgramData\\App", "VFS\\Common AppData\\App")]
+        [InlineData("C:\\Program FilesX\\App", "C:\\Program FilesX\\App")]
+        [InlineData("VFS\\FontsX\\a.ttf", "VFS\\FontsX\\a.ttf")]
+        public void NativeAndVfsPaths_MapBothWays(string native, string vfs)
+        {
+            Assert.Equal(vfs, RepackageMsix.Statics.StaticClass.ReplaceNativePathWithPackageRelativeVFSPath(native));
+            Assert.Equal(native, RepackageMsix.Statics.StaticClass.ReplacePackageRelativeVFSPathWithNativePath(vfs));
+        }
     }
 }

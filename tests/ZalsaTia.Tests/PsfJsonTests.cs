@@ -86,5 +86,26 @@ namespace ZalsaTia.Tests
                 File.Delete(path);
             }
         }
+
+        // The application Id the editor gives a launcher: ".exe" dropped, '-', '_' and '+' removed, digits spelled out.
+        [Theory]
+        [InlineData("My-App_2.exe", "MyAppTwo")]
+        [InlineData("Setup64.EXE", "SetupSixFour")]
+        [InlineData("C++Edit.v1", "CEdit.vOne")]
+        public void ConvertNameToJsonID_GivesTheApplicationId(string name, string id)
+        {
+            Assert.Equal(id, PsfJson.PsfJson.ConvertNameToJsonID(name));
+        }
+
+        // The shortcut analysis looks up the application whose arguments name the shortcut; one without arguments is passed over.
+        [Fact]
+        public void FindApplicationByTargetArgumentName_SkipsApplicationWithoutArguments()
+        {
+            PsfJson.PsfJson psf = new PsfJson.PsfJson();
+            psf.AddApplication(new JConfig_Application(null) { id = "App", executable = "app.exe" });
+            psf.AddApplication(new JConfig_Application(null) { id = "Doc", executable = "PsfLauncher.exe", arguments = "\"C:\\Users\\Public\\Desktop\\Doc.lnk\"" });
+
+            Assert.Equal("Doc", psf.FindApplicationByTargetArgumentName("desktop\\doc.lnk").id);
+        }
     }
 }

@@ -59,5 +59,21 @@ namespace ZalsaTia.Tests
             Assert.Equal("C:\\Old", back.FindItem(key + "New", key + "New\\Path").Data.Reg_DataArrayToString());
             Assert.Null(back.FindKey(key + "Old"));
         }
+
+        // A key's default value, as the analysis reads ProgIDs, icons and servers: string types give their text
+        // without the terminating null, REG_NONE gives "", other types give null.
+        [Theory]
+        [InlineData(1u, "[{ProgramFilesX64}]\\App\\app.exe\0", "[{ProgramFilesX64}]\\App\\app.exe")]
+        [InlineData(2u, "%ProgramFiles%\\App\0", "%ProgramFiles%\\App")]
+        [InlineData(4u, "\u0003\0", null)]
+        [InlineData(0u, "", "")]
+        public void DefaultValueString_ByDataType(uint type, string data, string expected)
+        {
+            VRegKey key = new VRegKey("App", 0, null);
+            byte[] bytes = System.Text.Encoding.Unicode.GetBytes(data);
+            key.AddOrUpdateSubItem("@", type, bytes, (uint)bytes.Length);
+
+            Assert.Equal(expected, key.DefaultValueString);
+        }
     }
 }
