@@ -4,6 +4,9 @@ using System.IO.Compression;
 using System.Xml;
 using Xunit;
 
+// Under Mono 6.8 the test host was seen to crash while test classes loaded assemblies in parallel.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ZalsaTia.Tests
 {
     public class PackageCoreTests
