@@ -20,7 +20,6 @@ namespace PsfJson
     {
         public string Message;
         public int LineNumber;
-        public int LinePosition;
 
         public ReadErrorInfo(JsonTextReader reader, string message)
         {
@@ -28,7 +27,6 @@ namespace PsfJson
             if (reader != null)
             {
                 LineNumber = reader.LineNumber;
-                LinePosition = reader.LinePosition;
             }
         }
     }

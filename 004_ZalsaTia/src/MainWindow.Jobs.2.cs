@@ -119,7 +119,6 @@ namespace ZalsaTia
             // Loading the window sets control values before the settings exist.
             if (mainConfiguration == null || Apply_Save_Configuration == null) return;
             ConfigurationNeedsSaving = true;
-            mainConfiguration.NeedToApplyChanges = true;
             Warning_Configuration_NeedsSave.Visibility = Visibility.Visible;
             Apply_Save_Configuration.IsEnabled = true;
         }

@@ -120,12 +120,7 @@ namespace ZalsaTia
         /// Runs PackageAnalysis on a worker and redraws every tab when it ends. The first argument
         /// asks for progress, the second says no file changed since the last analysis.
         /// </summary>
-        public void ReRunAnalysis(bool ReportProgress, bool NoFilesHaveChanged, AutoFixStage OnStage = AutoFixStage.None)
-        {
-            ReRunAnalysis(ReportProgress, NoFilesHaveChanged, OnStage, null);
-        }
-
-        private void ReRunAnalysis(bool ReportProgress, bool NoFilesHaveChanged, AutoFixStage OnStage, string relativeReportFile)
+        public void ReRunAnalysis(bool ReportProgress, bool NoFilesHaveChanged, AutoFixStage OnStage = AutoFixStage.None, string relativeReportFile = null)
         {
             if (Current_RepackageMsix == null) return;
             PackageAnalysis packageAnalysis = new PackageAnalysis(Current_RepackageMsix, mainConfiguration, MainConfigOperationalRequests, ReportProgress, NoFilesHaveChanged, OnStage, relativeReportFile);
@@ -347,17 +342,11 @@ namespace ZalsaTia
             Warning_TabManifest_NeedsSave.Visibility = Visibility.Visible;
             UndoManifestEdits.Visibility = Visibility.Visible;
             ValidateSaveManifestEdits.IsEnabled = true;
-            ShowCaretLine(DisplayedManifest, TabManifest_EditLine);
+            Update_DisplayBundleManifestPosition(DisplayedManifest, TabManifest_EditLine);
         }
 
-        private void DisplayManifest_KeyUp(object sender, KeyEventArgs e) => ShowCaretLine(DisplayedManifest, TabManifest_EditLine);
-        private void DisplayManifest_MouseDown(object sender, MouseButtonEventArgs e) => ShowCaretLine(DisplayedManifest, TabManifest_EditLine);
-
-        private static void ShowCaretLine(TextBox textBox, TextBlock where)
-        {
-            int line = textBox.GetLineIndexFromCharacterIndex(textBox.CaretIndex);
-            if (line >= 0) where.Text = "Line:Col " + line + ":" + (textBox.CaretIndex - textBox.GetCharacterIndexFromLineIndex(line));
-        }
+        private void DisplayManifest_KeyUp(object sender, KeyEventArgs e) => Update_DisplayBundleManifestPosition(DisplayedManifest, TabManifest_EditLine);
+        private void DisplayManifest_MouseDown(object sender, MouseButtonEventArgs e) => Update_DisplayBundleManifestPosition(DisplayedManifest, TabManifest_EditLine);
 
         private void ManifestFindButton_Click(object sender, RoutedEventArgs e) => FindInText(DisplayedManifest, ManifestFindInput.Text, ManifestFindResults);
         private void ManifestFindInput_KeyUp(object sender, KeyEventArgs e) { if (e.Key == Key.Enter) FindInText(DisplayedManifest, ManifestFindInput.Text, ManifestFindResults); }
@@ -515,8 +504,10 @@ namespace ZalsaTia
             if (!HasPackage) return;
             Ingredient man = Current_RepackageMsix.FindIngredient_ByPackageName("AppXManifest.xml");
             string backup = man.SourceName.Substring(0, man.SourceName.LastIndexOf('\\')) + ".Backup\\" + man.PackageName + ".bak";
-            string original = File.ReadAllText(File.Exists(backup) ? backup : man.SourceName);
-            new CompareFiles(Current_RepackageMsix.appxmanifest.CurrentManifestToPrettyString(), PrettyXml(original)).Show();
+            XmlDocument original = new XmlDocument();
+            original.Load(File.Exists(backup) ? backup : man.SourceName);
+            // Both sides go through the same pretty printer, so only real changes differ.
+            new CompareFiles(Current_RepackageMsix.appxmanifest.CurrentManifestToPrettyString(), Current_RepackageMsix.appxmanifest.ManifestDocToPrettyString(original)).Show();
         }
 
         private void But_Save_CompareJsons(object sender, RoutedEventArgs e)
@@ -527,19 +518,6 @@ namespace ZalsaTia
             PsfJson.PsfJson old = new PsfJson.PsfJson();
             try { old.ReadFromString(original); original = old.GetUpdatedFormat; } catch { }
             new CompareFiles(Current_RepackageMsix.psfJson.GetUpdatedFormat, original).Show();
-        }
-
-        private static string PrettyXml(string xml)
-        {
-            try
-            {
-                XmlDocument doc = new XmlDocument();
-                doc.LoadXml(xml);
-                StringWriter sw = new StringWriter();
-                using (XmlWriter xw = XmlWriter.Create(sw, new XmlWriterSettings { Indent = true, OmitXmlDeclaration = true })) doc.Save(xw);
-                return sw.ToString();
-            }
-            catch { return xml; }
         }
 
         private void But_CnvBrowse_Click(object sender, RoutedEventArgs e)

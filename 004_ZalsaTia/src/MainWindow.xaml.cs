@@ -955,7 +955,8 @@ namespace ZalsaTia
             Update_DisplayBundleManifestPosition((TextBox)sender);
         }
 
-        private void Update_DisplayBundleManifestPosition(TextBox textBox)
+        /// <summary>Shows the caret's line and column in editLine, by default the bundle manifest tab's.</summary>
+        private void Update_DisplayBundleManifestPosition(TextBox textBox, TextBlock editLine = null)
         {
             try
             {
@@ -988,7 +989,7 @@ namespace ZalsaTia
 
                 int colnumber = currcaretindex - linestartindex;
 
-                TabBundleManifest_EditLine.Text = "Line:Col " + (linenumber).ToString() + ":" + (colnumber).ToString();
+                (editLine ?? TabBundleManifest_EditLine).Text = "Line:Col " + (linenumber).ToString() + ":" + (colnumber).ToString();
             }
             catch
             {

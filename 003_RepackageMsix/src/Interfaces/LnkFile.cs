@@ -11,8 +11,6 @@ namespace RepackageMsix.Interfaces
     /// </summary>
     public class LnkFile
     {
-        Ingredients _ingredients;
-
         public Shortcut ShellLink { get; set; }
         public string TargetPath { get; set; }
         public string TargetArguments { get; set; }
@@ -20,14 +18,13 @@ namespace RepackageMsix.Interfaces
         public string IconLocation { get; set; }
         public string Description { get; set; }
         public bool IsAdvertized { get; set; }
-        public bool IsLinkToUrl { get; set; }
-        public bool TargetOfLnkWasUrlFile { get; set; }
-        public bool TargetOfLnkWasWebsiteFile { get; set; }
+        public bool IsLinkToUrl => TargetPath != null && (TargetPath.StartsWith("http:", StringComparison.OrdinalIgnoreCase) || TargetPath.StartsWith("https:", StringComparison.OrdinalIgnoreCase));
+        public bool TargetOfLnkWasUrlFile => TargetPath != null && TargetPath.EndsWith(".url", StringComparison.OrdinalIgnoreCase);
+        public bool TargetOfLnkWasWebsiteFile => TargetPath != null && TargetPath.EndsWith(".website", StringComparison.OrdinalIgnoreCase);
         public string OriginalFileLocation { get; set; }
 
         public LnkFile(Ingredients ingredients)
         {
-            _ingredients = ingredients;
         }
 
         /// <summary>
@@ -39,7 +36,6 @@ namespace RepackageMsix.Interfaces
             try
             {
                 ShellLink = Shortcut.ReadFromFile(filepath);
-                OriginalFileLocation ??= _ingredients?.FindIngredientBySourceName(filepath)?.PackageName ?? filepath;
                 string target = null;
                 if (ShellLink.LinkInfo != null && !string.IsNullOrEmpty(ShellLink.LinkInfo.LocalBasePath))
                     target = ShellLink.LinkInfo.LocalBasePath + (ShellLink.LinkInfo.CommonPathSuffix ?? "");
@@ -53,9 +49,6 @@ namespace RepackageMsix.Interfaces
                 Description = ShellLink.StringData?.NameString;
                 IconLocation = ShellLink.ExtraData.IconEnvironmentDataBlock?.TargetUnicode ?? ShellLink.StringData?.IconLocation;
                 IsAdvertized = ShellLink.ExtraData.DarwinDataBlock != null;
-                IsLinkToUrl = TargetPath.StartsWith("http:", StringComparison.OrdinalIgnoreCase) || TargetPath.StartsWith("https:", StringComparison.OrdinalIgnoreCase);
-                TargetOfLnkWasUrlFile = TargetPath.EndsWith(".url", StringComparison.OrdinalIgnoreCase);
-                TargetOfLnkWasWebsiteFile = TargetPath.EndsWith(".website", StringComparison.OrdinalIgnoreCase);
                 return true;
             }
             catch

@@ -70,9 +70,8 @@ namespace RepackageMsix.PeInfo
         public IMAGE_OPTIONAL_HEADER OH_Wplus;
         public IMAGE_COR20_HEADER Cor20;
         public List<IMAGE_SECTION_HEADER> SectionHeaders = new List<IMAGE_SECTION_HEADER>();
-        /// <summary>File offset and size of the resource directory, when present.</summary>
+        /// <summary>File offset of the resource directory, when present.</summary>
         public int ResourceOffset = -1;
-        public uint ResourceRva;
 
         public IMAGE_PECOFF_HEADER(byte[] buff, int size, int offset)
         {
@@ -113,8 +112,7 @@ namespace RepackageMsix.PeInfo
             }
             if (dirs > 0 && dirs + 15 * 8 <= opt + optSize)
             {
-                ResourceRva = BitConverter.ToUInt32(buff, dirs + 2 * 8);
-                ResourceOffset = RvaToOffset(ResourceRva);
+                ResourceOffset = RvaToOffset(BitConverter.ToUInt32(buff, dirs + 2 * 8));
                 int cor = RvaToOffset(BitConverter.ToUInt32(buff, dirs + 14 * 8));
                 if (cor > 0 && cor + 20 <= size)
                     Cor20 = new IMAGE_COR20_HEADER { Flags = BitConverter.ToUInt32(buff, cor + 16) };

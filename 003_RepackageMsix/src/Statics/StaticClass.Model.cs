@@ -29,34 +29,22 @@ namespace RepackageMsix.Statics
 
         /// <summary>
         /// The Windows build for a release name ("1809", "21H2Win11", "latest", or the prefix of a
-        /// manifest namespace such as "Desktop7"), or the third part of "10.0.build.0". 0 when unknown.
+        /// manifest namespace such as "Desktop7"). 0 when unknown.
         /// </summary>
         public static uint GetWinBuildVerFromString(string version)
         {
             switch (version)
             {
-                case "1507": return 10240;
-                case "1511": return 10586;
-                case "1607": return 14393;
-                case "1703": return 15063;
-                case "1709": return 16299;
-                case "1803": return 17134;
                 case "1809": return 17763;
-                case "1903": return 18362;
-                case "1909": return 18363;
                 case "2004": return 19041;
-                case "20H2": return 19042;
                 case "21H1": return 19043;
                 case "2kNum": return 20000; // the build the com4/com5 schemas name, which has no release name
-                case "Desktop7": case "1121H2": return 20348;
+                case "Desktop7": return 20348;
                 case "21H2Win11": return 22000;
-                case "22H2": return 22621;
                 case "23H2": return 22631;
-                case "24H2": case "latest": return 26100;
+                case "latest": return 26100;
             }
-            string[] parts = (version ?? "").Split('.');
-            uint build;
-            return uint.TryParse(parts.Length == 4 ? parts[2] : parts[0], out build) ? build : 0;
+            return 0;
         }
 
         /// <summary>

@@ -206,11 +206,7 @@ namespace ZalsaTia.UserControls
                     }
                 }
             }
-            foreach (Ingredient ingredient in Current_RepackageMsix!.ingredients.IngredientList.Where(i => i.PackageName.ToLower().Contains("aistub")).ToList())
-            {
-                Current_RepackageMsix.ingredients.RemoveFromList(ingredient, true);
-                Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(report, "FileRemoval", "Removed " + ingredient.PackageName);
-            }
+            RemoveIngredients(Current_RepackageMsix!.ingredients.IngredientList.Where(i => i.PackageName.ToLower().Contains("aistub")), report);
         }
 
         private void RemoveIngredients(IEnumerable<Ingredient> ingredients, XmlElement report)

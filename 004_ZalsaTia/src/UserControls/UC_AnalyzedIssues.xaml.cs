@@ -32,6 +32,7 @@ namespace ZalsaTia.UserControls
             {
                 case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_Fix_MasterPackager:
                     ret.ret = ProcessIssueMasterPackager(boundItem);
+                    ret.startedReAnalysis = ret.ret; // the fix rewrites the manifest and re-analyses
                     UpdateDisplay();
                     ((MainWindow)Application.Current.MainWindow).Display_Tab_Manifest();
                     break;

@@ -15,8 +15,6 @@ namespace RepackageMsix.IPackage.Desktop6
         public Service(XmlNode node) : base(node, DeclareNameSpace.prefix, DeclareNameSpace.uri, "Service") { }
         public string Name { get => Get("Name"); set { if (value == null || GeneralTypes.Statics.Validate_ServiceName_String(value)) Set("Name", value); } }
         public string StartupType { get => Get("StartupType"); set => Set("StartupType", value); }
-        public string StartAccount { get => Get("StartAccount"); set { if (value == null || Statics.Validate_StartAccount_String(value)) Set("StartAccount", value); } }
-        public string Executable { get => Get("Executable"); set { if (value == null || GeneralTypes.Statics.Validate_FileName_String(value)) Set("Executable", value); } }
         public string Arguments { get => Get("Arguments"); set => Set("Arguments", value); }
 
         public Service DeepClone() => CloneInto(new Service(null));

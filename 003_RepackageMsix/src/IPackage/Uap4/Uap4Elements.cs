@@ -7,7 +7,6 @@ namespace RepackageMsix.IPackage.Uap4
     {
         public MainPackageDependency(XmlNode node) : base(node, DeclareNameSpace.prefix, DeclareNameSpace.uri, "MainPackageDependency") { }
         public string Name { get => Get("Name"); set { if (value == null || GeneralTypes.Statics.Validate_PackageName_String(value)) Set("Name", value); } }
-        public string Publisher { get => Get("Publisher"); set { if (value == null || GeneralTypes.Statics.Validate_Publisher_2010_v2_String(value)) Set("Publisher", value); } }
 
         public MainPackageDependency DeepClone() => CloneInto(new MainPackageDependency(null));
     }

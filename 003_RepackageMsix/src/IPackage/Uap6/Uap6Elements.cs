@@ -27,7 +27,7 @@ namespace RepackageMsix.IPackage.Uap6
         }
 
         /// <summary>A copy made by writing this extension out and reading it back.</summary>
-        public new PackageExtension DeepClone() => new PackageExtension(CreateNode(new XmlDocument(), new NameSpaces()));
+        public PackageExtension DeepClone() => new PackageExtension(CreateNode(new XmlDocument(), new NameSpaces()));
 
         public XmlNode CreateNode(XmlDocument WriteManifestDoc, NameSpaces NameSpaceDefinitions)
         {

@@ -24,8 +24,6 @@ namespace RepackageMsix.IPackage.Uap7
     public class OSPackageDependency : ManifestElement
     {
         public OSPackageDependency(XmlNode node) : base(node, DeclareNameSpace.prefix, DeclareNameSpace.uri, "OSPackageDependency") { }
-        public string Name { get => Get("Name"); set { if (value == null || GeneralTypes.Statics.Validate_PackageName_String(value)) Set("Name", value); } }
-        public string Version { get => Get("Version"); set { if (value == null || GeneralTypes.Statics.Validate_VersionQuad_String(value)) Set("Version", value); } }
         /// <summary>The element's attributes and text, for the report.</summary>
         public string InnerTextValue => Text();
 
@@ -55,7 +53,7 @@ namespace RepackageMsix.IPackage.Uap7
         }
 
         /// <summary>A copy made by writing this extension out and reading it back.</summary>
-        public new PackageExtension DeepClone() => new PackageExtension(CreateNode(new XmlDocument(), new NameSpaces()));
+        public PackageExtension DeepClone() => new PackageExtension(CreateNode(new XmlDocument(), new NameSpaces()));
 
         public XmlNode CreateNode(XmlDocument WriteManifestDoc, NameSpaces NameSpaceDefinitions)
         {
