@@ -10,17 +10,6 @@ namespace ZalsaTia.Tests
 {
     public class EditorJobsTests
     {
-        private const string Manifest =
-            "<?xml version=\"1.0\" encoding=\"utf-8\"?>" +
-            "<Package xmlns=\"http://schemas.microsoft.com/appx/manifest/foundation/windows10\" xmlns:uap=\"http://schemas.microsoft.com/appx/manifest/uap/windows10\" xmlns:rescap=\"http://schemas.microsoft.com/appx/manifest/foundation/windows10/restrictedcapabilities\" IgnorableNamespaces=\"uap rescap\">" +
-            "<Identity Name=\"Contoso.App\" Publisher=\"CN=Contoso\" Version=\"1.0.0.0\" ProcessorArchitecture=\"x64\" />" +
-            "<Properties><DisplayName>App</DisplayName><PublisherDisplayName>Contoso</PublisherDisplayName><Logo>Assets\\Logo.png</Logo></Properties>" +
-            "<Dependencies><TargetDeviceFamily Name=\"Windows.Desktop\" MinVersion=\"10.0.17763.0\" MaxVersionTested=\"10.0.22621.0\" /></Dependencies>" +
-            "<Resources><Resource Language=\"en-us\" /></Resources>" +
-            "<Applications><Application Id=\"App\" Executable=\"VFS\\ProgramFilesX64\\App\\App.exe\" EntryPoint=\"Windows.FullTrustApplication\">" +
-            "<uap:VisualElements DisplayName=\"App\" Description=\"App\" BackgroundColor=\"transparent\" Square150x150Logo=\"Assets\\Logo.png\" Square44x44Logo=\"Assets\\Logo.png\" /></Application></Applications>" +
-            "<Capabilities><rescap:Capability Name=\"runFullTrust\" /></Capabilities></Package>";
-
         // The re-analysis job: the settings' file filters reach the analysis, which offers the
         // matching file for removal before the PSF.
         [Fact]
@@ -31,7 +20,7 @@ namespace ZalsaTia.Tests
             string source = Path.Combine(dir, "App.msix");
             using (ZipArchive zip = ZipFile.Open(source, ZipArchiveMode.Create))
             {
-                using (StreamWriter w = new StreamWriter(zip.CreateEntry("AppxManifest.xml").Open())) w.Write(Manifest);
+                using (StreamWriter w = new StreamWriter(zip.CreateEntry("AppxManifest.xml").Open())) w.Write(PackTests.Manifest);
                 zip.CreateEntry("VFS/ProgramFilesX64/App/App.exe").Open().Dispose();
                 zip.CreateEntry("VFS/AppVSystem32LogFiles/setup.log").Open().Dispose();
             }

@@ -7,7 +7,7 @@ namespace ZalsaTia.Tests
 {
     public class PackTests
     {
-        private const string Manifest =
+        internal const string Manifest =
             "<?xml version=\"1.0\" encoding=\"utf-8\"?>" +
             "<Package xmlns=\"http://schemas.microsoft.com/appx/manifest/foundation/windows10\" xmlns:uap=\"http://schemas.microsoft.com/appx/manifest/uap/windows10\" xmlns:rescap=\"http://schemas.microsoft.com/appx/manifest/foundation/windows10/restrictedcapabilities\" IgnorableNamespaces=\"uap rescap\">" +
             "<Identity Name=\"Contoso.App\" Publisher=\"CN=Contoso\" Version=\"1.0.0.0\" ProcessorArchitecture=\"x64\" />" +
