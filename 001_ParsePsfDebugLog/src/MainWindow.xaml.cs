@@ -87,6 +87,8 @@ namespace ParsePsfDebugLog
         {
             // Bound only now, after the worker has finished adding to the list.
             DetailsListView.ItemsSource = TheDisplayClass.ProcessLinesList;
+            // A later log fills the same list, which WPF does not re-bind, so the rows are re-read.
+            DetailsListView.Items.Refresh();
 
             ProcessingProgressBar.Visibility = Visibility.Hidden;
             SearchLabel.Visibility = Visibility.Visible;

@@ -3,7 +3,7 @@
 // "pack /d <folder> /p <package>" (or "-d"/"-p") writes the folder as a package: every file
 // stored, then AppxManifest.xml, AppxBlockMap.xml (SHA-256 of each 64 KiB block) and
 // [Content_Types].xml. The footprint files of an unpacked package are not carried over; the
-// package is unsigned. "unpack /p <package> /d <folder>" extracts it with names decoded.
+// package is unsigned.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -33,14 +33,14 @@ static class MakeAppx
             if (opt == "d") folder = args[++i].Replace('\\', '/');
             else if (opt == "p") package = args[++i].Replace('\\', '/');
         }
-        if (folder == null || package == null || (verb != "pack" && verb != "unpack"))
+        if (folder == null || package == null || verb != "pack")
         {
-            Console.Error.WriteLine("usage: pack /d <folder> /p <package> | unpack /p <package> /d <folder>");
+            Console.Error.WriteLine("usage: pack /d <folder> /p <package>");
             return unchecked((int)0x80070057);
         }
         try
         {
-            return verb == "pack" ? Pack(Path.GetFullPath(folder), package) : Unpack(package, folder);
+            return Pack(Path.GetFullPath(folder), package);
         }
         catch (Exception ex)
         {
@@ -130,20 +130,5 @@ static class MakeAppx
             else sb.Append('%').Append(b.ToString("X2"));
         }
         return sb.ToString();
-    }
-
-    static int Unpack(string package, string folder)
-    {
-        using (var zip = ZipFile.OpenRead(package))
-        {
-            foreach (var e in zip.Entries)
-            {
-                string target = Path.Combine(folder, Uri.UnescapeDataString(e.FullName).Replace('\\', '/'));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                e.ExtractToFile(target, true);
-            }
-            Console.WriteLine("Package unpacked: " + zip.Entries.Count + " files in " + folder);
-        }
-        return 0;
     }
 }

@@ -2,7 +2,8 @@
 // VRegClass (003_RepackageMsix/src/VRegClass.cs) makes. It reads and writes real registry hive
 // (regf) files such as a package's Registry.dat: OROpenHive loads the whole hive into a key tree,
 // the key calls work on that tree, ORSaveHive writes it back as a regf 1.5 file.
-// Reached from the DllImport("Offreg.dll") through a Mono dllmap to libofreg.so (stubs/install.sh).
+// Reached from the DllImport("Offreg.dll") with no dllmap: Mono finds libOffreg.so, which
+// stubs/install.sh builds, on LD_LIBRARY_PATH.
 // Strings are UTF-16 as Mono marshals LPWStr; handles are pointers to keys; a hive handle is its root key.
 #include <cstdint>
 #include <cstring>
