@@ -101,15 +101,9 @@ public partial class UC_ComClasses : UserControl
         this.ManagedComView.ItemsSource = Current_RepackageMsix.analysis.AnalyzedWinmdList;
     }
 
-    private void UserControl_SizeChanged(object sender, SizeChangedEventArgs e)
-    {
-
-    }
-
     /// <summary>
-    /// Reduces the sender's size by 58 for height and 20 for width, only when larger, so neither
-    /// goes below zero; the results are not applied, and a non-UserControl sender is swallowed by
-    /// the catch.
+    /// The control's own SizeChanged: reduces its size by 58 for height and 20 for width, only
+    /// when larger, so neither goes below zero; the results are not applied.
     /// </summary>
     private void EntryPointShellOverView_SizeChanged(object sender, SizeChangedEventArgs e)
     {
