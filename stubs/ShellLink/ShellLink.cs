@@ -1,5 +1,6 @@
 // Stand-in for the NuGet package Securify.ShellLink (not served here): a reader of .lnk files as
-// laid out in [MS-SHLLINK], with only the members RepackageMsix's LnkFile needs. It only reads.
+// laid out in [MS-SHLLINK], with only the members RepackageMsix's LnkFile needs, and the writer of
+// the plain shortcut that the editor's desktop7 shortcut fix rebuilds.
 //
 // API for LnkFile (names as in the package):
 //   Shortcut lnk = Shortcut.ReadFromFile(path);   throws ArgumentException when the file is no shell link
@@ -13,6 +14,8 @@
 //   lnk.ExtraData.IconEnvironmentDataBlock.TargetUnicode              icon path with %VARS%
 //   lnk.ExtraData.DarwinDataBlock.DarwinDataUnicode                   set on an advertised (MSI) shortcut
 //                                 (each block null when absent; ExtraData itself is never null)
+//   Shortcut.CreateShortcut(target, iconpath, iconindex).WriteToFile(path)
+//                                 target in the environment-variable block, icon in StringData and the icon block
 using System;
 using System.IO;
 using System.Text;
@@ -54,6 +57,50 @@ namespace Securify.ShellLink
         public static Shortcut ReadFromFile(string path)
         {
             return FromByteArray(File.ReadAllBytes(path));
+        }
+
+        public static Shortcut CreateShortcut(string path, string iconpath, int iconindex)
+        {
+            Shortcut lnk = new Shortcut();
+            lnk.LinkFlags = LinkFlags.HasIconLocation | LinkFlags.IsUnicode | LinkFlags.HasExpString | LinkFlags.HasExpIcon;
+            lnk.IconIndex = iconindex;
+            lnk.StringData = new StringData { IconLocation = iconpath };
+            lnk.ExtraData.EnvironmentVariableDataBlock = new EnvironmentVariableDataBlock { TargetUnicode = path };
+            lnk.ExtraData.IconEnvironmentDataBlock = new IconEnvironmentDataBlock { TargetUnicode = iconpath };
+            return lnk;
+        }
+
+        /// <summary>Writes what CreateShortcut makes: the header, the icon location and the two blocks.</summary>
+        public void WriteToFile(string path)
+        {
+            using (BinaryWriter w = new BinaryWriter(File.Create(path)))
+            {
+                w.Write(0x4C);
+                w.Write(LinkCLSID.ToByteArray());
+                w.Write((uint)LinkFlags);
+                w.Write(new byte[0x20]);    // attributes, times and file size
+                w.Write(IconIndex);
+                w.Write(1);                 // SW_SHOWNORMAL
+                w.Write(new byte[12]);      // hot key and reserved
+                w.Write((ushort)StringData.IconLocation.Length);
+                w.Write(Encoding.Unicode.GetBytes(StringData.IconLocation));
+                WriteBlock(w, 0xA0000001, ExtraData.EnvironmentVariableDataBlock.TargetUnicode);
+                WriteBlock(w, 0xA0000007, ExtraData.IconEnvironmentDataBlock.TargetUnicode);
+                w.Write(0);                 // terminal block
+            }
+        }
+
+        /// <summary>A 0x314-byte block: size, signature, the target as 260 ANSI bytes, then as 520 bytes of UTF-16.</summary>
+        static void WriteBlock(BinaryWriter w, uint signature, string target)
+        {
+            byte[] block = new byte[0x314];
+            byte[] ansi = Encoding.Default.GetBytes(target);
+            byte[] unicode = Encoding.Unicode.GetBytes(target);
+            BitConverter.GetBytes(0x314).CopyTo(block, 0);
+            BitConverter.GetBytes(signature).CopyTo(block, 4);
+            Buffer.BlockCopy(ansi, 0, block, 8, Math.Min(ansi.Length, 259));
+            Buffer.BlockCopy(unicode, 0, block, 8 + 260, Math.Min(unicode.Length, 518));
+            w.Write(block);
         }
 
         public static Shortcut FromByteArray(byte[] ba)

@@ -161,5 +161,18 @@ namespace ZalsaTia.Tests
             Assert.Equal(vfs, RepackageMsix.Statics.StaticClass.ReplaceNativePathWithPackageRelativeVFSPath(native));
             Assert.Equal(native, RepackageMsix.Statics.StaticClass.ReplacePackageRelativeVFSPathWithNativePath(vfs));
         }
+
+        // COM registrations hold 8.3 short names in token or native form; both find the file's package name.
+        [Theory]
+        [InlineData("[{ProgramFilesX86}]\\CONTOS~1\\CORESE~1.DLL")]
+        [InlineData("C:\\PROGRA~2\\CONTOS~1\\CORESE~1.DLL")]
+        public void ShortNamePath_GivesThePackageName(string shortPath)
+        {
+            RepackageMsix.Ingredients ingredients = new RepackageMsix.Ingredients(Path.GetTempPath());
+            ingredients.AddToList(new RepackageMsix.Ingredient("Core.exe", "VFS\\ProgramFilesX86\\Contoso App\\Core.exe"));
+            ingredients.AddToList(new RepackageMsix.Ingredient("CoreServer.dll", "VFS\\ProgramFilesX86\\Contoso App\\CoreServer.dll"));
+
+            Assert.Equal("VFS\\ProgramFilesX86\\Contoso App\\CoreServer.dll", RepackageMsix.Statics.StaticClass.ReplaceShortnameIfCanFindLongName2(shortPath, ingredients));
+        }
     }
 }

@@ -153,7 +153,8 @@ namespace ZalsaTia.UserControls
             string id = StaticClass.Guid_RemoveBracketsLowerCase(clsid);
             if (IPackage.IPackage.FindManifestApplicationByComClsidDefinition(Manifest, id) != null) return "";
             Com.SurrogateServer surrogate = new Com.SurrogateServer(null) { DisplayName = displayName ?? id };
-            if (systemSurrogate != null) surrogate.SystemSurrogate = char.ToLower(systemSurrogate[0]) + systemSurrogate.Substring(1);
+            // The schema's form of the name, e.g. "PreviewHost"
+            if (systemSurrogate != null) surrogate.SystemSurrogate = systemSurrogate;
             Com.SurrogateClass surrogateClass = new Com.SurrogateClass(null) { Path = dllPath, ThreadingModel = threadingModel ?? "Both" };
             surrogateClass.BaseClass = new Com.OutOfProcessClass(null) { Id = id, DisplayName = displayName ?? id };
             surrogate.Classes.Add(surrogateClass);
@@ -189,12 +190,12 @@ namespace ZalsaTia.UserControls
         /// <summary>
         /// Removes the installer vendor's own runtime files (the "aistub" launcher and its
         /// companions) from the package and points the applications that start through the stub
-        /// at the real executable named in its config.json entry.
+        /// at the real executable named in its config.json entry; one without such an entry is removed.
         /// </summary>
         private void ProcessRemoveAdvancedInstallerPsf()
         {
             XmlElement report = Report("AdvancedInstaller", "Removed the installer vendor's runtime fixups.");
-            foreach (Application app in ManifestApps)
+            foreach (Application app in ManifestApps.ToList())
             {
                 if (app.Executable != null && app.Executable.ToLower().Contains("aistub"))
                 {
@@ -203,6 +204,12 @@ namespace ZalsaTia.UserControls
                     {
                         Detail(report, "Application " + app.Id + " now starts " + target.executable + " instead of " + app.Executable);
                         app.Executable = target.executable;
+                    }
+                    else
+                    {
+                        // Nothing names the real executable, and the stub is removed below
+                        Manifest.man_Applications.ApplicationsList.Remove(app);
+                        Detail(report, "Removed application " + app.Id + ", which started " + app.Executable);
                     }
                 }
             }
@@ -318,7 +325,7 @@ namespace ZalsaTia.UserControls
         private bool ProcessUnnecessaryRegistry_Issues(AnalyzedIssue boundItem)
         {
             if (boundItem.IssueFixed || Current_RepackageMsix!.virtualregistry == null) return boundItem.IssueFixed;
-            XmlElement report = Report("UnnecessaryRegistry", "The following registry keys matched the registry filters and were removed:");
+            XmlElement report = Report("UnnecessaryRegistry", "The following registry keys and values matched the registry filters and were removed:");
             foreach (string keyPath in boundItem.AnalyzedRegistryForRemoval)
             {
                 VRegKey key = Current_RepackageMsix.virtualregistry.FindKey(keyPath);
@@ -326,6 +333,16 @@ namespace ZalsaTia.UserControls
                 {
                     Current_RepackageMsix.virtualregistry.M_DeleteKey(key);
                     Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(report, "Registry", "Removed " + keyPath);
+                }
+                else if (keyPath.Contains("\\"))
+                {
+                    // A value is listed by its key path and name
+                    VRegItem value = Current_RepackageMsix.virtualregistry.FindItem(keyPath.Substring(0, keyPath.LastIndexOf('\\')), keyPath);
+                    if (value != null)
+                    {
+                        Current_RepackageMsix.virtualregistry.M_DeleteItem(value);
+                        Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(report, "Registry", "Removed " + keyPath);
+                    }
                 }
             }
             boundItem.IssueFixed = true;
@@ -361,7 +378,7 @@ namespace ZalsaTia.UserControls
             return true;
         }
 
-        /// <summary>Long names replace the 8.3 short names in the package's COM registrations.</summary>
+        /// <summary>Long names replace the 8.3 short names in the package's COM registrations, each in its value's own form.</summary>
         private bool ProcessComShortNameFixup(AnalyzedIssue boundItem)
         {
             if (boundItem.IssueFixed) return true;
@@ -375,6 +392,15 @@ namespace ZalsaTia.UserControls
                     string longValue = StaticClass.ReplaceShortnameIfCanFindLongName2(value, Current_RepackageMsix!.ingredients);
                     if (longValue != null && longValue != value)
                     {
+                        // The long name comes back as a package path (VFS\...): a "[{Token}]" or native value is written back in that form
+                        if (value.StartsWith("[{"))
+                        {
+                            longValue = longValue.StartsWith("VFS\\") ? StaticClass.ReplaceVFSWithRegistryPath(longValue) : "[{AppVPackageRoot}]\\" + longValue;
+                        }
+                        else if (value.Length > 2 && value[1] == ':')
+                        {
+                            longValue = StaticClass.ReplaceVFSWithNativePath(longValue);
+                        }
                         item.SetSzValue(longValue);
                         Current_RepackageMsix.virtualregistry.HasBeenModified = true;
                         Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(report, "Registry", item.FullValueName + ": " + longValue);
@@ -394,6 +420,8 @@ namespace ZalsaTia.UserControls
             {
                 string tempFile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), folder.DummyFileName);
                 System.IO.File.WriteAllText(tempFile, "Placeholder so that this folder is present in the package.");
+                // AddAFileToPackage2 copies into the folder, so it must exist in the unpacked package
+                System.IO.Directory.CreateDirectory(Current_RepackageMsix!.ingredients.BaseLocalTempFolder + "\\" + folder.FolderPackageRelativePath);
                 folder.Ingredient = Current_RepackageMsix!.AddAFileToPackage2(tempFile, folder.FolderPackageRelativePath, folder.DummyFileName);
                 System.IO.File.Delete(tempFile);
                 if (folder.Ingredient != null) Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(report, "FileAddition", folder.FolderPackageRelativePath);
@@ -471,8 +499,16 @@ namespace ZalsaTia.UserControls
             {
                 if (d7.HasBadLnk || d7.HasMissingLnkIngredient)
                 {
-                    if (RemoveDesktop7Shortcut(d7.d7Shortcut)) Detail(report, "Removed " + d7.d7Shortcut.File);
-                    continue;
+                    // A .lnk whose icon is missing is rebuilt to start the application's exe with its logo, as the
+                    // analysis gives them; a shortcut it can't rebuild (the .lnk itself missing) is removed
+                    Ingredient lnk = d7.HasMissingLnkIngredient ? null : Current_RepackageMsix!.ingredients.FindIngredientByPackageName(StaticClass.ReplaceRegistryPathWithVFS(d7.GetRelativeShortcutPath));
+                    if (lnk == null || d7.TargetExeShouldBe == null || d7.IconShouldBe == null)
+                    {
+                        if (RemoveDesktop7Shortcut(d7.d7Shortcut)) Detail(report, "Removed " + d7.d7Shortcut.File);
+                        continue;
+                    }
+                    Securify.ShellLink.Shortcut.CreateShortcut(StaticClass.ReplaceVFSWithNativePath(d7.TargetExeShouldBe), StaticClass.ReplaceVFSWithNativePath(d7.IconShouldBe), 0).WriteToFile(lnk.SourceName);
+                    Detail(report, "Rebuilt " + d7.d7Shortcut.File + " to start " + d7.TargetExeShouldBe);
                 }
                 if (d7.HasMissingIconIngredient && d7.IconShouldBe != null) d7.d7Shortcut.Icon = d7.IconShouldBe;
                 if (d7.HasMissingDisplayName && d7.DisplayNameShouldBe != null)
@@ -557,22 +593,39 @@ namespace ZalsaTia.UserControls
         #endregion Start menu and shortcuts
 
         #region File type and shell extensions
-        /// <summary>Verbs of file types registered in the package registry are added as uap file type associations of their application.</summary>
+        /// <summary>
+        /// Shell verbs of file types registered in the package registry are added as uap3 verbs to their
+        /// application's association of the file type, which is added when the application has none.
+        /// </summary>
         private bool ProcessFtaShellIssue(AnalyzedIssue boundItem)
         {
             if (boundItem.IssueFixed) return true;
-            XmlElement report = Report("FileTypeAssociation", "The following file type associations were added:");
+            XmlElement report = Report("FileTypeAssociation", "The following file type verbs were added:");
             foreach (AnalyzedFtaShellCommandIssue issue in boundItem.FTAAnalyzedShellCommandIssueList.Where(i => i.Rfse?.shellEntryPoint != null && string.IsNullOrEmpty(i.WhyUnsupportable)))
             {
-                string dotExt = issue.Rfse.shellEntryPoint.DotExt;
+                RegistryFTAShellEntryPoint shell = issue.Rfse.shellEntryPoint;
+                string dotExt = shell.DotExt;
                 Application app = issue.RelevantManapp ?? issue.Apep?.RelevantManifestApplicationList.FirstOrDefault();
-                if (app == null || dotExt == null || IPackage.IPackage.FindManifestApplicationByFileType(Manifest, dotExt) != null) continue;
-                if (app.Extensions == null) app.Extensions = new ApplicationExtensions(null);
-                IPackage.Uap.ApplicationExtension ext = new IPackage.Uap.ApplicationExtension(null) { Category = "windows.fileTypeAssociation" };
-                ext.Uap_FileTypeAssociationList.Add(MakeUap_FtaBase(dotExt));
-                app.Extensions.Uap_ExtensionsList.Add(ext);
-                Detail(report, dotExt + " for " + app.Id);
+                if (app == null || dotExt == null || shell.ShellVerb == null || app.HasFileTypeAndVerbRegistered(dotExt, shell.ShellVerb)) continue;
+                IPackage.Uap.FileTypeAssociation fta = app.GetRegisteredUap3FileType(dotExt)?.BaseUAP_FileAssociation ?? app.GetRegisteredUapFileType(dotExt);
+                if (fta == null)
+                {
+                    // A new association is a uap3 one, the form made for uap3 verbs
+                    if (app.Extensions == null) app.Extensions = new ApplicationExtensions(null);
+                    IPackage.Uap3.ApplicationExtension ext = new IPackage.Uap3.ApplicationExtension(null) { Category = "windows.fileTypeAssociation" };
+                    fta = MakeUap_FtaBase(dotExt);
+                    ext.Uap3_FileTypeAssociationList.Add(new IPackage.Uap3.FileTypeAssociation(null) { BaseUAP_FileAssociation = fta });
+                    app.Extensions.Uap3_ExtensionsList.Add(ext);
+                }
+                if (fta.Uap2_SupportedVerbs == null) fta.Uap2_SupportedVerbs = new IPackage.Uap2.SupportedVerbs(null);
+                // The verb's command line after the exe becomes its Parameters
+                IPackage.Uap3.Verb verb = new IPackage.Uap3.Verb(null) { Id = StaticClass.CleanupVerbId(shell.ShellVerb), Parameters = shell.GetArguments };
+                verb.ValueAsText = verb.Id;
+                fta.Uap2_SupportedVerbs.Uap3_Verbs.Add(verb);
+                Detail(report, dotExt + " " + verb.Id + " for " + app.Id);
             }
+            Manifest.NameSpaceDefinitions.AddNamespaceIf_Uap2(Current_RepackageMsix!, true, DoNotChangeMinVersion);
+            Manifest.NameSpaceDefinitions.AddNamespaceIf_Uap3(Current_RepackageMsix!, true, DoNotChangeMinVersion);
             boundItem.IssueFixed = true;
             return true;
         }

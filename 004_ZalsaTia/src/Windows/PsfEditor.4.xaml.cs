@@ -53,9 +53,7 @@ namespace ZalsaTia.Windows
 
         private void Check_EndScript_Unchecked(object sender, RoutedEventArgs e)
         {
-            // Hiding the end-script grid also hides its Generate button.
             Grid_EndScript.Visibility = Visibility.Collapsed;
-            Generate_EndScript.Visibility = Visibility.Collapsed;
         }
         #endregion
 
