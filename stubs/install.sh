@@ -3,7 +3,8 @@
 # project's own calls reach them:
 #   libOffreg.so, libPkgWrap.so  for DllImport("Offreg.dll") / ("PkgWrap.dll"): Mono looks for
 #                                lib<Name>.so on LD_LIBRARY_PATH when a name ends in .dll
-#   makeappx.exe, makemsix.exe, mt.exe, signtool.exe, smctl.exe  for Process.Start(<name>): on PATH
+#   makeappx.exe, makemsix.exe, mt.exe, signtool.exe, smctl.exe, msixmgr.exe
+#                                for Process.Start(<name>): on PATH
 # Needs g++, zlib (zlib1g-dev) and mcs (mono-complete).
 # Use:  eval "$(stubs/install.sh [outdir])"     (outdir defaults to /tmp/zalsatia-stubs)
 set -e
@@ -18,7 +19,7 @@ mcs -nologo -r:System.IO.Compression -r:System.IO.Compression.FileSystem -r:Syst
     -out:"$out/bin/makeappx.exe" "$here/makeappx/makeappx.cs" >&2
 cp "$out/bin/makeappx.exe" "$out/bin/makemsix.exe"
 mcs -nologo -out:"$out/bin/mt.exe" "$here/mt/mt.cs" >&2
-cp "$here/signtool/signtool.exe" "$here/signtool/smctl.exe" "$out/bin/"
+cp "$here/signtool/signtool.exe" "$here/signtool/smctl.exe" "$here/msixmgr/msixmgr.exe" "$out/bin/"
 chmod +x "$out/bin/"*
 
 echo "export PATH=\"$out/bin:\$PATH\""

@@ -756,7 +756,8 @@ namespace RepackageMsix
 
         /// <summary>
         /// Saves the edited manifest, config JSON and registry with backups, then rebuilds the
-        /// package from the temp folder and optionally signs it. Failures are reported through
+        /// package from the temp folder and optionally signs it, or, with UseCim or UseVHDx, makes an
+        /// App Attach image of the opened package file instead. Failures are reported through
         /// bPackingError and bTimestampingError rather than thrown. Progress is reported on a fixed
         /// 0..100 scale; startpct and endpct are not used.
         /// </summary>
@@ -1091,6 +1092,47 @@ namespace RepackageMsix
                     {
                         bPackingError = true;
                         DebugSaveLog += "***** ERROR IN CREATING PACKAGE, Signing skipped.\n";
+                    }
+                }
+                else
+                {
+                    // An App Attach image is made by msixmgr.exe from the package file that was
+                    // opened (SourcePackageFilePath) into packargs.filename. UseCim asks for CIM;
+                    // otherwise the image file's extension, .vhd or .vhdx, gives the type.
+                    string fileType = "CIM";
+                    if (!packargs.UseCim)
+                    {
+                        fileType = Path.GetExtension(packageFilename).TrimStart('.').ToUpper();
+                    }
+                    Process imageProcess = new Process();
+                    imageProcess.StartInfo.FileName = "msixmgr.exe";
+                    imageProcess.StartInfo.Arguments = "-Unpack -packagePath \"" + SourcePackageFilePath + "\" -destination \"" + packageFilename + "\" -applyacls -create -filetype " + fileType + " -rootDirectory apps";
+                    imageProcess.StartInfo.CreateNoWindow = true;
+                    imageProcess.StartInfo.UseShellExecute = false;
+                    imageProcess.StartInfo.RedirectStandardOutput = true;
+                    imageProcess.StartInfo.RedirectStandardError = true;
+
+                    DebugSaveLog += "\n" + imageProcess.StartInfo.FileName + " " + imageProcess.StartInfo.Arguments + "\n";
+                    DumpToEventlog(80, imageProcess.StartInfo.FileName + " " + imageProcess.StartInfo.Arguments, 2);
+                    imageProcess.Start();
+                    string standardOutput = imageProcess.StandardOutput.ReadToEnd();
+                    string errorOutput = imageProcess.StandardError.ReadToEnd();
+                    imageProcess.WaitForExit();
+                    if (standardOutput.Length > 0)
+                    {
+                        DebugSaveLog += "\n\t" + standardOutput.Replace("\n", "\n\t");
+                    }
+                    if (errorOutput.Length > 0)
+                    {
+                        DebugSaveLog += "\n\t" + errorOutput.Replace("\n", "\n\t");
+                    }
+                    msg = imageProcess.StartInfo.FileName + " returns exit code: 0x" + imageProcess.ExitCode.ToString("X");
+                    DebugSaveLog += "\n" + msg + "\n";
+                    DumpToEventlog(80, msg, 2);
+                    if (imageProcess.ExitCode != 0)
+                    {
+                        bPackingError = true;
+                        DebugSaveLog += "***** ERROR IN CREATING IMAGE.\n";
                     }
                 }
                 DumpToEventlog(90, "Save Complete.", 2);

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Security.Cryptography.X509Certificates;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -72,6 +75,10 @@ namespace ZalsaTia
             Cfg_DebugLevel.Text = "Debug level: " + mainConfiguration.DebugLevel;
             FileFiltersListListView.ItemsSource = mainConfiguration.FileFilters;
             RegistryFiltersListListView.ItemsSource = mainConfiguration.RegistryFilters;
+            // A slider whose value did not change raises no ValueChanged, so the fields that follow
+            // the branding and signing sliders are enabled or disabled here once.
+            CFG_BrandPackageOnSave_Slider_ValueChanged(CFG_BrandPackageOnSave_Slider, new RoutedPropertyChangedEventArgs<double>(0, CFG_BrandPackageOnSave_Slider.Value));
+            CFG_SignPackageOnSave_Slider_ValueChanged(CFG_SignPackageOnSave_Slider, new RoutedPropertyChangedEventArgs<double>(0, CFG_SignPackageOnSave_Slider.Value));
             ShowSigningGrid();
             ShowRegistrationState();
             ConfigurationNeedsSaving = false;
@@ -103,6 +110,12 @@ namespace ZalsaTia
             MainConfigOperationalRequests.AutoFixFonts = mainConfiguration.CfgFixAllFontsAsRecommended == true;
             MainConfigOperationalRequests.AutoFixVcRuntimes = mainConfiguration.CfgUseVcFix == true;
             MainConfigOperationalRequests.AutoFixCPAs = mainConfiguration.CfgUseControlPanelAppletsFix == true;
+            // Using ILV makes the analysis recommend it; not using it makes MFR not ILV aware.
+            MainConfigOperationalRequests.AutoOverrideOnIlv = mainConfiguration.CfgDoNotUseILV != true;
+            MainConfigOperationalRequests.AutoFixStartMenuFolders = mainConfiguration.CfgUseLnkFoldersInStartMenu == true;
+            // The setting chooses between fixing the firewall rules into the manifest and removing them.
+            MainConfigOperationalRequests.AutoAddFirewallRules = mainConfiguration.CfgFixOrRemoveFirewallRules == true;
+            MainConfigOperationalRequests.AutoRemoveFirewallRules = mainConfiguration.CfgFixOrRemoveFirewallRules != true;
         }
 
         private void ShowSigningGrid()
@@ -175,15 +188,56 @@ namespace ZalsaTia
             if (op.ShowDialog() == true) CFG_SplashScreenFileName.Text = op.FileName;
         }
 
-        /// <summary>KeyLocker key pairs are named after the certificate, so the subject is taken as
-        /// the "CN=" form of the key pair alias when none is filled in.</summary>
+        /// <summary>
+        /// Downloads the default certificate of the key pair with smctl, the tool that KeyLocker
+        /// signing runs, and takes its Subject. When smctl gives no certificate the field is left
+        /// as it was and the user is told.
+        /// </summary>
         private void Button_CFG_KeylockerExtractSubjectName_Click(object sender, RoutedEventArgs e)
         {
             string alias = CFG_KeyLockerKeyPair.Text.Trim();
-            if (alias.Length > 0 && CFG_KeyLockerCertificateSubjectName.Text.Trim().Length == 0)
+            if (alias.Length == 0)
             {
-                CFG_KeyLockerCertificateSubjectName.Text = alias.StartsWith("CN=", StringComparison.OrdinalIgnoreCase) ? alias : "CN=" + alias;
-                NotifyConfigurationChanged();
+                return;
+            }
+            string outFolder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(outFolder);
+            string answer = "";
+            try
+            {
+                // Documented form: smctl certificate download --keypair-alias=<alias> --format=der --out=<folder>
+                Process smctl = new Process();
+                smctl.StartInfo.FileName = "smctl.exe";
+                smctl.StartInfo.Arguments = "certificate download --keypair-alias=\"" + alias + "\" --format=der --out=\"" + outFolder + "\"";
+                smctl.StartInfo.UseShellExecute = false;
+                smctl.StartInfo.CreateNoWindow = true;
+                smctl.StartInfo.RedirectStandardOutput = true;
+                smctl.StartInfo.RedirectStandardError = true;
+                smctl.Start();
+                answer = smctl.StandardOutput.ReadToEnd() + smctl.StandardError.ReadToEnd();
+                smctl.WaitForExit();
+                string[] downloaded = Directory.GetFiles(outFolder);
+                if (smctl.ExitCode == 0 && downloaded.Length > 0)
+                {
+                    X509Certificate2 certificate = new X509Certificate2(downloaded[0]);
+                    CFG_KeyLockerCertificateSubjectName.Text = certificate.Subject;
+                    NotifyConfigurationChanged();
+                }
+                else
+                {
+                    MessageBox.Show("smctl gave no certificate for the key pair " + alias + "; the subject name is left as it was.\n" + answer, "ZalsaTia KeyLocker");
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("The certificate of the key pair " + alias + " could not be read: " + ex.Message + "\nThe subject name is left as it was.\n" + answer, "ZalsaTia KeyLocker");
+            }
+            try
+            {
+                Directory.Delete(outFolder, true);
+            }
+            catch
+            {
             }
         }
 

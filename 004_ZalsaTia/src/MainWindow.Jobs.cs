@@ -51,7 +51,8 @@ namespace ZalsaTia
             Progress_Analyze.Maximum = 100; Progress_Analyze.Value = 0;
             But_OpenEdit.IsEnabled = false;
             string report = mainConfiguration.CfgCreateAnalysisReport == true ? RelativeAnalysisReportFile : null;
-            RepackageMsix.RepackageMsix pkg = new RepackageMsix.RepackageMsix(mainConfiguration.DebugLevel, RelativeAnalysisReportFile.TrimStart('\\'), false);
+            // The constructor alone decides whether the analysis writes a report (null: none).
+            RepackageMsix.RepackageMsix pkg = new RepackageMsix.RepackageMsix(mainConfiguration.DebugLevel, report?.TrimStart('\\'), false);
             BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true };
             worker.DoWork += (s, a) =>
             {
@@ -88,7 +89,7 @@ namespace ZalsaTia
                     ReRunAnalysis(true, false, AutoFixStage.None, report);
                 }
             };
-            worker.RunWorkerAsync(new UnpackArgumentsClass { Filename = filename, RelativeAnalysisReportFilename = report });
+            worker.RunWorkerAsync(new UnpackArgumentsClass { Filename = filename });
         }
 
         /// <summary>
@@ -186,6 +187,19 @@ namespace ZalsaTia
             AnalyzedDllsHolder.Children.Clear();
             foreach (Grid g in EntryPointHolders()) g.Children.Clear();
             DisplayedManifest.Text = "";
+            // Clearing the texts raised their TextChanged handlers, so the save and undo state of
+            // the manifest and the PSF JSON, and the package tabs, go back to how they are at start.
+            Warning_TabManifest_NeedsSave.Visibility = Visibility.Hidden;
+            UndoManifestEdits.Visibility = Visibility.Hidden;
+            ValidateSaveManifestEdits.IsEnabled = false;
+            Warning_TabPsfJson_NeedsSave.Visibility = Visibility.Hidden;
+            UndoJsonEdits.Visibility = Visibility.Hidden;
+            SaveJsonEdits.IsEnabled = false;
+            TabPsf.Visibility = Visibility.Collapsed;
+            foreach (TabItem tab in new TabItem[] { Tab_AnalyzedIssues, TabProperties, TabCapsDecs, TabFiles, TabRegistry, TabAssets, TabApplications, TabEntryPoints, TabAnalyzedExes, TabAnalyzedDlls, TabAnalyzedDependencies, TabManifest, TabBundleManifest })
+            {
+                tab.IsEnabled = false;
+            }
         }
         #endregion Open package
 
@@ -225,6 +239,15 @@ namespace ZalsaTia
                 DisplayProperty_AllowExternalContent.IsChecked = pkg.man_Properties.Uap10_AllowExternalContent;
                 DisplayProperty_FileVirtualization.IsChecked = pkg.man_Properties.Desktop6_FileSystemWriteVirtualization == null ? (bool?)null : pkg.man_Properties.Desktop6_FileSystemWriteVirtualization == "enabled";
                 DisplayProperty_RegistryVirtualization.IsChecked = pkg.man_Properties.Desktop6_RegistryWriteVirtualization == null ? (bool?)null : pkg.man_Properties.Desktop6_RegistryWriteVirtualization == "enabled";
+                // The click handler edits the first package integrity entry and clears it on indeterminate.
+                if (pkg.man_Properties.Uap10_PackageIntegrity == null || pkg.man_Properties.Uap10_PackageIntegrity.Count == 0)
+                {
+                    DisplayProperty_PackageIntegrityContentEnforement.IsChecked = null;
+                }
+                else
+                {
+                    DisplayProperty_PackageIntegrityContentEnforement.IsChecked = pkg.man_Properties.Uap10_PackageIntegrity[0].Enforcement == "on";
+                }
             }
             var tdf = pkg.man_Dependencies?.TargetDeviceFamilyList.FirstOrDefault(t => t.Name == "Windows.Desktop");
             DisplayDependency_MinVersion.Text = tdf?.MinVersion ?? "";
@@ -235,7 +258,9 @@ namespace ZalsaTia
         public void Display_Tab_Files()
         {
             TabFiles.IsEnabled = true;
-            ShowIn(FilesHolder, new UCFiles(mainConfiguration, Current_RepackageMsix));
+            UCFiles ucFiles = new UCFiles(mainConfiguration, Current_RepackageMsix);
+            ucFiles.CreateDisplay(Current_RepackageMsix.ingredients);
+            ShowIn(FilesHolder, ucFiles);
         }
 
         public void Display_Tab_AnalyzedExes()
@@ -489,13 +514,36 @@ namespace ZalsaTia
             worker.RunWorkerAsync();
         }
 
-        /// <summary>Reloads the manifest text through the schema-validating reader and reports the result.</summary>
+        /// <summary>
+        /// Reads the current manifest text through the schema-validating reader into a separate
+        /// AppXManifest, so the open model stays as it is, and reports the result.
+        /// </summary>
         private void But_Save_ValidateManifest(object sender, RoutedEventArgs e)
         {
-            if (!HasPackage) return;
-            Current_RepackageMsix.appxmanifest.Log = "";
-            bool ok = Current_RepackageMsix.appxmanifest.UpdateManifestFromString(Current_RepackageMsix.appxmanifest.CurrentManifestToPrettyString());
-            Informative_ForSave.Text = ok && Current_RepackageMsix.appxmanifest.Log.Length == 0 ? "The updated manifest is valid." : "Manifest validation: " + Current_RepackageMsix.appxmanifest.Log;
+            if (!HasPackage)
+            {
+                return;
+            }
+            // The pretty text declares utf-16, so it is written as UTF-16 for the reader.
+            string checkFile = Path.GetTempFileName();
+            File.WriteAllText(checkFile, Current_RepackageMsix.appxmanifest.CurrentManifestToPrettyString(), System.Text.Encoding.Unicode);
+            AppXManifest check = new AppXManifest(checkFile, Current_RepackageMsix.GetTempFolder());
+            try
+            {
+                File.Delete(checkFile);
+            }
+            catch
+            {
+                // A reader that failed is left open by AppXManifest; the temp file then stays.
+            }
+            if (check.Log.Length == 0)
+            {
+                Informative_ForSave.Text = "The updated manifest is valid.";
+            }
+            else
+            {
+                Informative_ForSave.Text = "Manifest validation: " + check.Log;
+            }
         }
 
         /// <summary>Original manifest (the backup once saved, else the unpacked file) against the current one.</summary>
@@ -527,16 +575,80 @@ namespace ZalsaTia
         }
 
         /// <summary>
-        /// No part of the toolset names a VHD, VHDX or CIM converter (Pack skips building when
-        /// UseCim or UseVHDx is set), so the request is reported as not available.
+        /// Opens the package chosen with Browse on a worker and has Pack make its App Attach image
+        /// (msixmgr.exe) of the chosen kind; Pack's log, with the tool's exit code, is shown.
         /// </summary>
-        private void ConvertNotAvailable(string kind)
+        private void ConvertPackage(string kind)
         {
-            Conversion_Warning_Text.Text = "Conversion of " + TB_CnvPackageName.Text + " to " + kind + " needs an external conversion tool that ZalsaTia does not include; nothing was converted.";
+            if (!File.Exists(TB_CnvPackageName.Text))
+            {
+                Conversion_Warning_Text.Text = "Select the package to convert with Browse first.";
+                return;
+            }
+            Microsoft.Win32.SaveFileDialog sd = new Microsoft.Win32.SaveFileDialog
+            {
+                Title = "Save the " + kind + " image as",
+                Filter = kind + "|*." + kind.ToLower(),
+                FileName = Path.GetFileNameWithoutExtension(TB_CnvPackageName.Text) + "." + kind.ToLower()
+            };
+            if (sd.ShowDialog() != true)
+            {
+                return;
+            }
+            string source = TB_CnvPackageName.Text;
+            PackArguments args = new PackArguments();
+            args.filename = sd.FileName;
+            args.UseCim = kind == "CIM";
+            args.UseVHDx = kind != "CIM";
+            RepackageMsix.RepackageMsix pkg = new RepackageMsix.RepackageMsix(mainConfiguration.DebugLevel, null, false);
+            Conversion_Warning_Text.Text = "";
+            Text_Progress_ConvertStage.Text = "Converting " + source + " to " + kind + "...";
+            Progress_ConvertFile.Maximum = 100;
+            Progress_ConvertFile.Value = 0;
+            BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true };
+            worker.DoWork += (s, a) =>
+            {
+                pkg.UnPack2(source, mainConfiguration.DebugLevel);
+                if (pkg.bIsUnpacked)
+                {
+                    pkg.Pack(args, s as BackgroundWorker);
+                }
+            };
+            worker.ProgressChanged += (s, a) => Progress_ConvertFile.Value = a.ProgressPercentage;
+            worker.RunWorkerCompleted += (s, a) =>
+            {
+                if (a.Error == null && pkg.bIsUnpacked && !pkg.bPackingError)
+                {
+                    Text_Progress_ConvertStage.Text = "Converted to " + args.filename;
+                    Conversion_Text1.Text = pkg.DebugSaveLog;
+                }
+                else
+                {
+                    Text_Progress_ConvertStage.Text = "Conversion failed.";
+                    Conversion_Text1.Text = pkg.DebugOpenLog + "\n" + pkg.DebugSaveLog;
+                }
+                // The package was unpacked only for Pack; its temp folders go.
+                string temp = pkg.GetTempFolder();
+                pkg.Clear();
+                foreach (string dir in new[] { temp, temp + ".Backup" })
+                {
+                    try
+                    {
+                        if (dir != null && Directory.Exists(dir))
+                        {
+                            Directory.Delete(dir, true);
+                        }
+                    }
+                    catch
+                    {
+                    }
+                }
+            };
+            worker.RunWorkerAsync();
         }
-        private void But_ConvertVHD_Click(object sender, RoutedEventArgs e) => ConvertNotAvailable("VHD");
-        private void But_ConvertVHDX_Click(object sender, RoutedEventArgs e) => ConvertNotAvailable("VHDX");
-        private void But_ConvertCIM_Click(object sender, RoutedEventArgs e) => ConvertNotAvailable("CIM");
+        private void But_ConvertVHD_Click(object sender, RoutedEventArgs e) => ConvertPackage("VHD");
+        private void But_ConvertVHDX_Click(object sender, RoutedEventArgs e) => ConvertPackage("VHDX");
+        private void But_ConvertCIM_Click(object sender, RoutedEventArgs e) => ConvertPackage("CIM");
         #endregion Save, validate, compare, convert
 
         #region Help

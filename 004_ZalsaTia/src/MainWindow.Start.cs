@@ -50,6 +50,12 @@ namespace ZalsaTia
             OneTimeInitialization_Tab_CapsDecs();
             // The help buttons of tabs without a OneTimeInitialization get the info icon here.
             File_Info_Icon.Source = Analysis_Info_Icon.Source = PropertiesInfoButtonContent.Source = CFiles_InfoButtonImage.Source = Image_ExesInfo_ButtonImage.Source = Image_DllsInfo_ButtonImage.Source = Image_VCRuntimesInfo_ButtonImage.Source = Image_Manifest_InfoButton.Source = ImageSourceInfo24;
+            // The New Version page shows the program's own assembly version; nothing names an
+            // update service, so the latest-version fields stay empty.
+            string version = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+            ZalsaTia_Current_Version_String.Text = "Current version: " + version;
+            ZalsaTia_Current_Version_String2.Text = "Current version: " + version;
+            ZalsaTia_Version_Footer.Content = "ZalsaTia version " + version;
 
             // The settings tab shows what was read, and the run-time requests follow it.
             Display_Configuration();

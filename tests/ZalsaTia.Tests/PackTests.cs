@@ -50,5 +50,30 @@ namespace ZalsaTia.Tests
             Assert.True(back.bIsUnpacked);
             Assert.Equal("Packed", back.virtualregistry.FindItem("REGISTRY\\MACHINE\\SOFTWARE\\Contoso", "REGISTRY\\MACHINE\\SOFTWARE\\Contoso\\Edition").Data.Reg_DataArrayToString());
         }
+
+        [Fact]
+        public void Pack_ToAVhdxImage_RunsMsixmgrOnTheOpenedPackage()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            string source = Path.Combine(dir, "App.msix");
+            using (ZipArchive zip = ZipFile.Open(source, ZipArchiveMode.Create))
+            {
+                using (StreamWriter w = new StreamWriter(zip.CreateEntry("AppxManifest.xml").Open()))
+                {
+                    w.Write(Manifest);
+                }
+            }
+            RepackageMsix.RepackageMsix package = new RepackageMsix.RepackageMsix(0, null, false);
+            package.UnPack2(source, 0);
+
+            string image = Path.Combine(dir, "App.vhdx");
+            package.Pack(new RepackageMsix.PackArguments { filename = image, UseVHDx = true });
+
+            Assert.False(package.bPackingError, package.DebugSaveLog);
+            Assert.Contains("msixmgr.exe -Unpack -packagePath \"" + source + "\" -destination \"" + image + "\" -applyacls -create -filetype VHDX -rootDirectory apps", package.DebugSaveLog);
+            Assert.Contains("msixmgr.exe returns exit code: 0x0", package.DebugSaveLog);
+            Assert.DoesNotContain("makemsix", package.DebugSaveLog);
+        }
     }
 }

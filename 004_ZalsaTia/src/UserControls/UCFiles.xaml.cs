@@ -797,8 +797,8 @@ namespace ZalsaTia.UserControls
         }
 
         /// <summary>
-        /// Renames in memory only: the PackageName of each ingredient and the FullName of each node
-        /// are changed, but nothing is renamed on disk.
+        /// Renames the file or folder in the unpacked folder, which Pack packs from disk, and keeps
+        /// the PackageName and SourceName of each ingredient and the FullName of each node in step.
         /// </summary>
         private void MI_Rename_Click(object sender, RoutedEventArgs e)
         {
@@ -825,13 +825,17 @@ namespace ZalsaTia.UserControls
                                 // Keeps the parent path and replaces the last segment. Example:
                                 // "VFS\Old" renamed to "New" gives "VFS\New".
                                 string newFullName = (lastSlash >= 0 ? fsid.FullName.Substring(0, lastSlash) + "\\" : "") + newLongName;
+                                // The folder is moved on disk first; if that fails nothing is renamed.
+                                string oldFolder = this.Current_RepackageMsix.ingredients.BaseLocalTempFolder + "\\" + oldFullName;
+                                string newFolder = this.Current_RepackageMsix.ingredients.BaseLocalTempFolder + "\\" + newFullName;
+                                Directory.Move(oldFolder, newFolder);
                                 foreach (RepackageMsix.Ingredient ingredient in this.Current_RepackageMsix.ingredients.IngredientList)
                                 {
-                                    // Matches on a plain prefix, so a folder "App" also catches
-                                    // ingredients under "App2". The child node is looked up before
-                                    // its PackageName is changed, because the lookup depends on
-                                    // the old path.
-                                    if (ingredient.PackageName.StartsWith(oldFullName))
+                                    // Matches the folder followed by a separator, so a folder
+                                    // "App" does not catch ingredients under "App2". The child
+                                    // node is looked up before its PackageName is changed, because
+                                    // the lookup depends on the old path.
+                                    if (ingredient.PackageName.StartsWith(oldFullName + "\\"))
                                     {
 
                                         TreeViewItem childtvi = this.FindTreeViewItem(ingredient.PackageName);
@@ -843,6 +847,7 @@ namespace ZalsaTia.UserControls
                                                 // Keeps the tail after the old prefix. Example:
                                                 // "VFS\Old\x\a.dll" becomes "VFS\New\x\a.dll".
                                                 ingredient.PackageName = newFullName + ingredient.PackageName.Substring(oldFullName.Length);
+                                                ingredient.SourceName = newFolder + ingredient.SourceName.Substring(oldFolder.Length);
                                                 childfsid.FullName = ingredient.PackageName;
                                                 // Only ingredients are updated, so empty subfolders
                                                 // and all child headers keep their old FullName and
@@ -895,6 +900,10 @@ namespace ZalsaTia.UserControls
                             TreeViewItem tvi = this.FindTreeViewItem(fsid.FullName);
                             if ((ingredient != null) && (tvi != null))
                             {
+                                // The file is moved on disk first; if that fails nothing is renamed.
+                                string newSourceName = Path.GetDirectoryName(ingredient.SourceName) + "\\" + newLongName;
+                                File.Move(ingredient.SourceName, newSourceName);
+                                ingredient.SourceName = newSourceName;
                                 fsid.Name = newLongName;
                                 int lastSlash = fsid.FullName.LastIndexOf('\\');
                                 fsid.FullName = (lastSlash >= 0 ? fsid.FullName.Substring(0, lastSlash) + "\\" : "") + newLongName;

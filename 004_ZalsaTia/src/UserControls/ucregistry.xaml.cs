@@ -828,9 +828,9 @@ namespace ZalsaTia.UserControls
         }
 
         /// <summary>
-        /// The tree node is detached before the model is changed. Subkeys and items are cleared
-        /// recursively before VReg deletes the key. The same sequence is repeated for the Delete
-        /// key in OnKeyUp.
+        /// The tree node is detached before the model is changed. VReg deletes the key with its
+        /// subkeys and items from the hive first, while the model still lists them, and the model
+        /// is emptied after. The same sequence is repeated for the Delete key in OnKeyUp.
         /// </summary>
         private void MI_RemoveKey_Click(object sender, System.Windows.RoutedEventArgs e)
         {
@@ -846,8 +846,8 @@ namespace ZalsaTia.UserControls
                     RecursiveDeleteTvi(ThisTVI);
                     ThisTVI = null;
                     _ = ParentKey.SubKeys.Remove(ThisKey);
-                    RecursiveDeleteKey(ThisKey);
                     VReg.M_DeleteKey(ThisKey);
+                    RecursiveDeleteKey(ThisKey);
                     ParentTVI.UpdateLayout();
                     Registry_Info.Text = "Key " + ThisKey.KeyName + " removed.";
                 }
@@ -1151,8 +1151,8 @@ namespace ZalsaTia.UserControls
                             RecursiveDeleteTvi(ThisTVI);
                             ThisTVI = null;
                             _ = ParentKey.SubKeys.Remove(ThisKey);
-                            RecursiveDeleteKey(ThisKey);
                             VReg.M_DeleteKey(ThisKey);
+                            RecursiveDeleteKey(ThisKey);
                             e.Handled = true;
                             ParentTVI.UpdateLayout();
                             Registry_Info.Text = "Key " + ThisKey.KeyName + " removed.";
