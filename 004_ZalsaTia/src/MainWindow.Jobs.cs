@@ -1,7 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -20,17 +20,21 @@ namespace ZalsaTia
         /// <summary>Package-relative name of the analysis report that the unpack step asks for.</summary>
         private const string RelativeAnalysisReportFile = "\\AnalysisReport.xml";
 
-        private bool HasPackage => Current_RepackageMsix != null && Current_RepackageMsix.analysis != null && Current_RepackageMsix.appxmanifest != null;
+        private bool HasPackage
+        {
+            get
+            {
+                return Current_RepackageMsix != null && Current_RepackageMsix.analysis != null && Current_RepackageMsix.appxmanifest != null;
+            }
+        }
 
         #region Open package
         private void But_OpenEdit_Click(object sender, RoutedEventArgs e)
         {
-            Microsoft.Win32.OpenFileDialog op = new Microsoft.Win32.OpenFileDialog
-            {
-                Title = "Select the package to open.",
-                Filter = "Packages|*.msix;*.appx;*.msixbundle;*.appxbundle|All Files|*.*",
-                Multiselect = false
-            };
+            Microsoft.Win32.OpenFileDialog op = new Microsoft.Win32.OpenFileDialog();
+            op.Title = "Select the package to open.";
+            op.Filter = "Packages|*.msix;*.appx;*.msixbundle;*.appxbundle|All Files|*.*";
+            op.Multiselect = false;
             if (op.ShowDialog() == true)
             {
                 OpenPackage(op.FileName);
@@ -47,13 +51,26 @@ namespace ZalsaTia
             TB_PackageName.Text = filename;
             BundleSelectionGrid.Visibility = Visibility.Collapsed;
             FinalOpenInformation.Text = "";
-            Progress_Read.Maximum = 14000; Progress_Read.Value = 0;
-            Progress_Analyze.Maximum = 100; Progress_Analyze.Value = 0;
+            Progress_Read.Maximum = 14000;
+            Progress_Read.Value = 0;
+            Progress_Analyze.Maximum = 100;
+            Progress_Analyze.Value = 0;
             But_OpenEdit.IsEnabled = false;
-            string report = mainConfiguration.CfgCreateAnalysisReport == true ? RelativeAnalysisReportFile : null;
+            string report = null;
+            if (mainConfiguration.CfgCreateAnalysisReport == true)
+            {
+                report = RelativeAnalysisReportFile;
+            }
             // The constructor alone decides whether the analysis writes a report (null: none).
-            RepackageMsix.RepackageMsix pkg = new RepackageMsix.RepackageMsix(mainConfiguration.DebugLevel, report?.TrimStart('\\'), false);
-            BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true };
+            // It takes the name without the leading backslash.
+            string reportForConstructor = null;
+            if (report != null)
+            {
+                reportForConstructor = report.TrimStart('\\');
+            }
+            RepackageMsix.RepackageMsix pkg = new RepackageMsix.RepackageMsix(mainConfiguration.DebugLevel, reportForConstructor, false);
+            BackgroundWorker worker = new BackgroundWorker();
+            worker.WorkerReportsProgress = true;
             worker.DoWork += (s, a) =>
             {
                 UnpackArgumentsClass args = (UnpackArgumentsClass)a.Argument;
@@ -70,7 +87,13 @@ namespace ZalsaTia
                 But_OpenEdit.IsEnabled = true;
                 if (a.Error != null || !pkg.bIsUnpacked)
                 {
-                    FinalOpenInformation.Text = "Unable to open the package: " + a.Error?.Message;
+                    // Without an error (the package just did not unpack) the message has no reason.
+                    string reason = null;
+                    if (a.Error != null)
+                    {
+                        reason = a.Error.Message;
+                    }
+                    FinalOpenInformation.Text = "Unable to open the package: " + reason;
                     return;
                 }
                 Current_RepackageMsix = (RepackageMsix.RepackageMsix)a.Result;
@@ -89,7 +112,9 @@ namespace ZalsaTia
                     ReRunAnalysis(true, false, AutoFixStage.None, report);
                 }
             };
-            worker.RunWorkerAsync(new UnpackArgumentsClass { Filename = filename });
+            UnpackArgumentsClass unpackArguments = new UnpackArgumentsClass();
+            unpackArguments.Filename = filename;
+            worker.RunWorkerAsync(unpackArguments);
         }
 
         /// <summary>
@@ -99,9 +124,17 @@ namespace ZalsaTia
         {
             Display_Tab_BundleManifest();
             TabBundleManifest.Visibility = Visibility.Visible;
-            BundleListBox.ItemsSource = Current_RepackageMsix.ingredients.IngredientList
-                .Where(i => i.PackageName.EndsWith(".msix", StringComparison.OrdinalIgnoreCase) || i.PackageName.EndsWith(".appx", StringComparison.OrdinalIgnoreCase))
-                .Select(i => i.PackageName).ToList();
+            // Only the .msix and .appx files of the bundle are listed, by their package names.
+            List<string> packageNames = new List<string>();
+            foreach (Ingredient i in Current_RepackageMsix.ingredients.IngredientList)
+            {
+                if (i.PackageName.EndsWith(".msix", StringComparison.OrdinalIgnoreCase) || i.PackageName.EndsWith(".appx", StringComparison.OrdinalIgnoreCase))
+                {
+                    packageNames.Add(i.PackageName);
+                }
+            }
+            BundleListBox.ItemsSource = packageNames;
+            // Removed first, so a bundle shown again does not get the handler twice.
             BundleListBox.SelectionChanged -= BundleListBox_SelectionChanged;
             BundleListBox.SelectionChanged += BundleListBox_SelectionChanged;
             BundleSelectionGrid.Visibility = Visibility.Visible;
@@ -110,10 +143,14 @@ namespace ZalsaTia
 
         private void BundleListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (BundleListBox.SelectedItem is string packageName && Current_RepackageMsix != null)
+            string packageName = BundleListBox.SelectedItem as string;
+            if (packageName != null && Current_RepackageMsix != null)
             {
                 Ingredient inner = Current_RepackageMsix.ingredients.FindIngredientByPackageName(packageName);
-                if (inner != null) OpenPackage(inner.SourceName);
+                if (inner != null)
+                {
+                    OpenPackage(inner.SourceName);
+                }
             }
         }
 
@@ -123,9 +160,13 @@ namespace ZalsaTia
         /// </summary>
         public void ReRunAnalysis(bool ReportProgress, bool NoFilesHaveChanged, AutoFixStage OnStage = AutoFixStage.None, string relativeReportFile = null)
         {
-            if (Current_RepackageMsix == null) return;
+            if (Current_RepackageMsix == null)
+            {
+                return;
+            }
             PackageAnalysis packageAnalysis = new PackageAnalysis(Current_RepackageMsix, mainConfiguration, MainConfigOperationalRequests, ReportProgress, NoFilesHaveChanged, OnStage, relativeReportFile);
-            BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true };
+            BackgroundWorker worker = new BackgroundWorker();
+            worker.WorkerReportsProgress = true;
             worker.DoWork += packageAnalysis.Analyze_DoWork;
             worker.ProgressChanged += (s, a) =>
             {
@@ -137,8 +178,14 @@ namespace ZalsaTia
             {
                 Progress_Analyze.Value = 100;
                 Progress_Analyze2.Value = 100;
-                if (Current_RepackageMsix.analysis != null) DisplayPackageTabs();
-                else FinalOpenInformation.Text = "The analysis of the package failed.";
+                if (Current_RepackageMsix.analysis != null)
+                {
+                    DisplayPackageTabs();
+                }
+                else
+                {
+                    FinalOpenInformation.Text = "The analysis of the package failed.";
+                }
             };
             Progress_Analyze2.Maximum = 100;
             worker.RunWorkerAsync();
@@ -156,7 +203,10 @@ namespace ZalsaTia
             Display_Tab_Properties();
             Display_Tab_CapsDecs();
             Display_Tab_Files();
-            if (Current_RepackageMsix.virtualregistry != null) Display_Tab_Registry();
+            if (Current_RepackageMsix.virtualregistry != null)
+            {
+                Display_Tab_Registry();
+            }
             Display_Tab_Assets();
             Display_Tab_Applications();
             Display_Tab_EntryPoints();
@@ -185,7 +235,16 @@ namespace ZalsaTia
             FilesHolder.Children.Clear();
             AnalyzedExesHolder.Children.Clear();
             AnalyzedDllsHolder.Children.Clear();
-            foreach (Grid g in EntryPointHolders()) g.Children.Clear();
+            // The entry point sub-tabs.
+            EntryPointsExeHolder.Children.Clear();
+            EntryPointsShellHolder.Children.Clear();
+            EntryPointsDllHolder.Children.Clear();
+            EntryPointsProtocolHolder.Children.Clear();
+            EntryPointsServiceHolder.Children.Clear();
+            EntryPointsComClassesHolder.Children.Clear();
+            EntryPointControlPanelAppletHolder.Children.Clear();
+            EntryPointsFirewallHolder.Children.Clear();
+            EntryPointsEtwHolder.Children.Clear();
             DisplayedManifest.Text = "";
             // Clearing the texts raised their TextChanged handlers, so the save and undo state of
             // the manifest and the PSF JSON, and the package tabs, go back to how they are at start.
@@ -196,10 +255,19 @@ namespace ZalsaTia
             UndoJsonEdits.Visibility = Visibility.Hidden;
             SaveJsonEdits.IsEnabled = false;
             TabPsf.Visibility = Visibility.Collapsed;
-            foreach (TabItem tab in new TabItem[] { Tab_AnalyzedIssues, TabProperties, TabCapsDecs, TabFiles, TabRegistry, TabAssets, TabApplications, TabEntryPoints, TabAnalyzedExes, TabAnalyzedDlls, TabAnalyzedDependencies, TabManifest, TabBundleManifest })
-            {
-                tab.IsEnabled = false;
-            }
+            Tab_AnalyzedIssues.IsEnabled = false;
+            TabProperties.IsEnabled = false;
+            TabCapsDecs.IsEnabled = false;
+            TabFiles.IsEnabled = false;
+            TabRegistry.IsEnabled = false;
+            TabAssets.IsEnabled = false;
+            TabApplications.IsEnabled = false;
+            TabEntryPoints.IsEnabled = false;
+            TabAnalyzedExes.IsEnabled = false;
+            TabAnalyzedDlls.IsEnabled = false;
+            TabAnalyzedDependencies.IsEnabled = false;
+            TabManifest.IsEnabled = false;
+            TabBundleManifest.IsEnabled = false;
         }
         #endregion Open package
 
@@ -214,14 +282,25 @@ namespace ZalsaTia
         public void Display_Tab_AnalyzedIssues()
         {
             // One issues view per opened package (ClearPackageUI drops it): a re-analysis redraws it, so its trial state is decided once.
-            if (AnalyzedIssuesHolder.Children.Count == 1 && AnalyzedIssuesHolder.Children[0] is UC_AnalyzedIssues shown) shown.UpdateDisplay();
-            else ShowIn(AnalyzedIssuesHolder, new UC_AnalyzedIssues(Current_RepackageMsix, MainConfigOperationalRequests, mainConfiguration.AddSplashFileName, Current_RepackageMsix.IsProductLicensed));
+            UC_AnalyzedIssues shown = null;
+            if (AnalyzedIssuesHolder.Children.Count == 1)
+            {
+                shown = AnalyzedIssuesHolder.Children[0] as UC_AnalyzedIssues;
+            }
+            if (shown != null)
+            {
+                shown.UpdateDisplay();
+            }
+            else
+            {
+                ShowIn(AnalyzedIssuesHolder, new UC_AnalyzedIssues(Current_RepackageMsix, MainConfigOperationalRequests, mainConfiguration.AddSplashFileName, Current_RepackageMsix.IsProductLicensed));
+            }
         }
 
         public void Display_Tab_Properties()
         {
             TabProperties.IsEnabled = true;
-            var pkg = Current_RepackageMsix.appxmanifest.IManifestPackage;
+            RepackageMsix.IPackage.IPackage pkg = Current_RepackageMsix.appxmanifest.IManifestPackage;
             DisplayIdentity_PackageName.Text = pkg.man_Identity.Name;
             DisplayIdentity_PackageArchitecture.Text = pkg.man_Identity.ProcessorArchitecture;
             DisplayIdentity_PackageVersion.Text = pkg.man_Identity.Version;
@@ -237,8 +316,23 @@ namespace ZalsaTia
                 DisplayProperty_PackageIsModificationPackage.IsChecked = pkg.man_Properties.ResCap6_ModificationPackage;
                 DisplayProperty_AllowExecution.IsChecked = pkg.man_Properties.Uap6_AllowExecution;
                 DisplayProperty_AllowExternalContent.IsChecked = pkg.man_Properties.Uap10_AllowExternalContent;
-                DisplayProperty_FileVirtualization.IsChecked = pkg.man_Properties.Desktop6_FileSystemWriteVirtualization == null ? (bool?)null : pkg.man_Properties.Desktop6_FileSystemWriteVirtualization == "enabled";
-                DisplayProperty_RegistryVirtualization.IsChecked = pkg.man_Properties.Desktop6_RegistryWriteVirtualization == null ? (bool?)null : pkg.man_Properties.Desktop6_RegistryWriteVirtualization == "enabled";
+                // A virtualization that is not set shows as indeterminate.
+                if (pkg.man_Properties.Desktop6_FileSystemWriteVirtualization == null)
+                {
+                    DisplayProperty_FileVirtualization.IsChecked = null;
+                }
+                else
+                {
+                    DisplayProperty_FileVirtualization.IsChecked = pkg.man_Properties.Desktop6_FileSystemWriteVirtualization == "enabled";
+                }
+                if (pkg.man_Properties.Desktop6_RegistryWriteVirtualization == null)
+                {
+                    DisplayProperty_RegistryVirtualization.IsChecked = null;
+                }
+                else
+                {
+                    DisplayProperty_RegistryVirtualization.IsChecked = pkg.man_Properties.Desktop6_RegistryWriteVirtualization == "enabled";
+                }
                 // The click handler edits the first package integrity entry and clears it on indeterminate.
                 if (pkg.man_Properties.Uap10_PackageIntegrity == null || pkg.man_Properties.Uap10_PackageIntegrity.Count == 0)
                 {
@@ -249,9 +343,35 @@ namespace ZalsaTia
                     DisplayProperty_PackageIntegrityContentEnforement.IsChecked = pkg.man_Properties.Uap10_PackageIntegrity[0].Enforcement == "on";
                 }
             }
-            var tdf = pkg.man_Dependencies?.TargetDeviceFamilyList.FirstOrDefault(t => t.Name == "Windows.Desktop");
-            DisplayDependency_MinVersion.Text = tdf?.MinVersion ?? "";
-            DisplayDependency_MaxTestedVersion.Text = tdf?.MaxVersionTested ?? "";
+            // The version fields show the first Windows.Desktop target device family; without one they are empty.
+            RepackageMsix.IPackage.Foundation.TargetDeviceFamily tdf = null;
+            if (pkg.man_Dependencies != null)
+            {
+                foreach (RepackageMsix.IPackage.Foundation.TargetDeviceFamily t in pkg.man_Dependencies.TargetDeviceFamilyList)
+                {
+                    if (t.Name == "Windows.Desktop")
+                    {
+                        tdf = t;
+                        break;
+                    }
+                }
+            }
+            if (tdf != null && tdf.MinVersion != null)
+            {
+                DisplayDependency_MinVersion.Text = tdf.MinVersion;
+            }
+            else
+            {
+                DisplayDependency_MinVersion.Text = "";
+            }
+            if (tdf != null && tdf.MaxVersionTested != null)
+            {
+                DisplayDependency_MaxTestedVersion.Text = tdf.MaxVersionTested;
+            }
+            else
+            {
+                DisplayDependency_MaxTestedVersion.Text = "";
+            }
             Property_AddBranding.IsChecked = Current_RepackageMsix.ingredients.FindIngredientByPackageName(AppInstallerUX_PackageRelativeName) != null;
         }
 
@@ -283,8 +403,6 @@ namespace ZalsaTia
             AnalyzedOtherDependenciesHolder.Children.Clear();
         }
 
-        private Grid[] EntryPointHolders() => new[] { EntryPointsExeHolder, EntryPointsShellHolder, EntryPointsDllHolder, EntryPointsProtocolHolder, EntryPointsServiceHolder, EntryPointsComClassesHolder, EntryPointControlPanelAppletHolder, EntryPointsFirewallHolder, EntryPointsEtwHolder };
-
         public void Display_Tab_EntryPoints()
         {
             TabEntryPoints.IsEnabled = true;
@@ -311,28 +429,173 @@ namespace ZalsaTia
 
         /// <summary>Tab selection refreshes that tab from the model, once a package is analysed.
         /// Selected bubbles up from inner tabs, so only the tab's own event counts.</summary>
-        private bool IsOwnSelection(object sender, RoutedEventArgs e) => e.OriginalSource == sender && HasPackage;
+        private bool IsOwnSelection(object sender, RoutedEventArgs e)
+        {
+            return e.OriginalSource == sender && HasPackage;
+        }
 
-        private void TabFile_Selected(object sender, RoutedEventArgs e) { if (e.OriginalSource == sender && !ConfigurationNeedsSaving) Display_Configuration(); }
-        private void TabCapsDecs_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) Display_Tab_CapsDecs(); }
-        private void TabFiles_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e) && FilesHolder.Children.Count == 0) Display_Tab_Files(); }
-        private void TabRegistry_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e) && RegistryHolder.Children.Count == 0 && Current_RepackageMsix.virtualregistry != null) Display_Tab_Registry(); }
-        private void TabApplications_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) Display_Tab_Applications(); }
-        private void TabPitons_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e) && EntryPointsExeHolder.Children.Count == 0) Display_Tab_EntryPoints(); }
-        private void TabPitons_Exe_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) ShowIn(EntryPointsExeHolder, new UCEntryExePoints(Current_RepackageMsix)); }
-        private void TabPitons_Shell_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) ShowIn(EntryPointsShellHolder, new UCEntryShellPoints(Current_RepackageMsix)); }
-        private void TabPitons_Dll_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) ShowIn(EntryPointsDllHolder, new UCEntryDllPoints(Current_RepackageMsix)); }
-        private void TabPitons_Protocol_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) ShowIn(EntryPointsProtocolHolder, new UCEntryProtocolPoints(Current_RepackageMsix)); }
-        private void TabPitons_Service_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) ShowIn(EntryPointsServiceHolder, new UCEntryServicePoints(Current_RepackageMsix)); }
-        private void TabPitons_ComClasses_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) ShowIn(EntryPointsComClassesHolder, new UC_ComClasses(Current_RepackageMsix)); }
-        private void TabPitons_ControlPanelApplet_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) ShowIn(EntryPointControlPanelAppletHolder, new UCEntryControlPanelApplets(Current_RepackageMsix)); }
-        private void TabPitons_Firewall_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) ShowIn(EntryPointsFirewallHolder, new UCPitonFirewallRules(Current_RepackageMsix)); }
-        private void TabPitons_Etw_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) ShowIn(EntryPointsEtwHolder, new UCEntryEtwPoints(Current_RepackageMsix)); }
-        private void TabAnalyzedExes_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) Display_Tab_AnalyzedExes(); }
-        private void TabAnalyzedDlls_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) Display_Tab_AnalyzedDlls(); }
-        private void TabAnalyzedDependencies_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e)) Display_Tab_AnalyzedDependencies(); }
-        private void TabManifest_Selected(object sender, RoutedEventArgs e) { if (IsOwnSelection(sender, e) && !ValidateSaveManifestEdits.IsEnabled) Display_Tab_Manifest(); }
-        private void TabBundleManifest_Selected(object sender, RoutedEventArgs e) { if (e.OriginalSource == sender && Current_RepackageMsix?.bundleappxmanifest != null && !ValidateSaveBundleManifestEdits.IsEnabled) Display_Tab_BundleManifest(); }
+        private void TabFile_Selected(object sender, RoutedEventArgs e)
+        {
+            // Unsaved settings are not overwritten from MainConfiguration.
+            if (e.OriginalSource == sender && !ConfigurationNeedsSaving)
+            {
+                Display_Configuration();
+            }
+        }
+
+        private void TabCapsDecs_Selected(object sender, RoutedEventArgs e)
+        {
+            if (IsOwnSelection(sender, e))
+            {
+                Display_Tab_CapsDecs();
+            }
+        }
+
+        private void TabFiles_Selected(object sender, RoutedEventArgs e)
+        {
+            if (IsOwnSelection(sender, e) && FilesHolder.Children.Count == 0)
+            {
+                Display_Tab_Files();
+            }
+        }
+
+        private void TabRegistry_Selected(object sender, RoutedEventArgs e)
+        {
+            if (IsOwnSelection(sender, e) && RegistryHolder.Children.Count == 0 && Current_RepackageMsix.virtualregistry != null)
+            {
+                Display_Tab_Registry();
+            }
+        }
+
+        private void TabApplications_Selected(object sender, RoutedEventArgs e)
+        {
+            if (IsOwnSelection(sender, e))
+            {
+                Display_Tab_Applications();
+            }
+        }
+
+        private void TabPitons_Selected(object sender, RoutedEventArgs e)
+        {
+            // The sub-tabs refresh themselves when selected; the whole tab is drawn only when empty.
+            if (IsOwnSelection(sender, e) && EntryPointsExeHolder.Children.Count == 0)
+            {
+                Display_Tab_EntryPoints();
+            }
+        }
+
+        private void TabPitons_Exe_Selected(object sender, RoutedEventArgs e)
+        {
+            if (IsOwnSelection(sender, e))
+            {
+                ShowIn(EntryPointsExeHolder, new UCEntryExePoints(Current_RepackageMsix));
+            }
+        }
+
+        private void TabPitons_Shell_Selected(object sender, RoutedEventArgs e)
+        {
+            if (IsOwnSelection(sender, e))
+            {
+                ShowIn(EntryPointsShellHolder, new UCEntryShellPoints(Current_RepackageMsix));
+            }
+        }
+
+        private void TabPitons_Dll_Selected(object sender, RoutedEventArgs e)
+        {
+            if (IsOwnSelection(sender, e))
+            {
+                ShowIn(EntryPointsDllHolder, new UCEntryDllPoints(Current_RepackageMsix));
+            }
+        }
+
+        private void TabPitons_Protocol_Selected(object sender, RoutedEventArgs e)
+        {
+            if (IsOwnSelection(sender, e))
+            {
+                ShowIn(EntryPointsProtocolHolder, new UCEntryProtocolPoints(Current_RepackageMsix));
+            }
+        }
+
+        private void TabPitons_Service_Selected(object sender, RoutedEventArgs e)
+        {
+            if (IsOwnSelection(sender, e))
+            {
+                ShowIn(EntryPointsServiceHolder, new UCEntryServicePoints(Current_RepackageMsix));
+            }
+        }
+
+        private void TabPitons_ComClasses_Selected(object sender, RoutedEventArgs e)
+        {
+            if (IsOwnSelection(sender, e))
+            {
+                ShowIn(EntryPointsComClassesHolder, new UC_ComClasses(Current_RepackageMsix));
+            }
+        }
+
+        private void TabPitons_ControlPanelApplet_Selected(object sender, RoutedEventArgs e)
+        {
+            if (IsOwnSelection(sender, e))
+            {
+                ShowIn(EntryPointControlPanelAppletHolder, new UCEntryControlPanelApplets(Current_RepackageMsix));
+            }
+        }
+
+        private void TabPitons_Firewall_Selected(object sender, RoutedEventArgs e)
+        {
+            if (IsOwnSelection(sender, e))
+            {
+                ShowIn(EntryPointsFirewallHolder, new UCPitonFirewallRules(Current_RepackageMsix));
+            }
+        }
+
+        private void TabPitons_Etw_Selected(object sender, RoutedEventArgs e)
+        {
+            if (IsOwnSelection(sender, e))
+            {
+                ShowIn(EntryPointsEtwHolder, new UCEntryEtwPoints(Current_RepackageMsix));
+            }
+        }
+
+        private void TabAnalyzedExes_Selected(object sender, RoutedEventArgs e)
+        {
+            if (IsOwnSelection(sender, e))
+            {
+                Display_Tab_AnalyzedExes();
+            }
+        }
+
+        private void TabAnalyzedDlls_Selected(object sender, RoutedEventArgs e)
+        {
+            if (IsOwnSelection(sender, e))
+            {
+                Display_Tab_AnalyzedDlls();
+            }
+        }
+
+        private void TabAnalyzedDependencies_Selected(object sender, RoutedEventArgs e)
+        {
+            if (IsOwnSelection(sender, e))
+            {
+                Display_Tab_AnalyzedDependencies();
+            }
+        }
+
+        private void TabManifest_Selected(object sender, RoutedEventArgs e)
+        {
+            // Unsaved manifest edits are not overwritten from the model.
+            if (IsOwnSelection(sender, e) && !ValidateSaveManifestEdits.IsEnabled)
+            {
+                Display_Tab_Manifest();
+            }
+        }
+
+        private void TabBundleManifest_Selected(object sender, RoutedEventArgs e)
+        {
+            if (e.OriginalSource == sender && Current_RepackageMsix != null && Current_RepackageMsix.bundleappxmanifest != null && !ValidateSaveBundleManifestEdits.IsEnabled)
+            {
+                Display_Tab_BundleManifest();
+            }
+        }
         #endregion Tabs
 
         #region Manifest text
@@ -370,22 +633,71 @@ namespace ZalsaTia
             Update_DisplayBundleManifestPosition(DisplayedManifest, TabManifest_EditLine);
         }
 
-        private void DisplayManifest_KeyUp(object sender, KeyEventArgs e) => Update_DisplayBundleManifestPosition(DisplayedManifest, TabManifest_EditLine);
-        private void DisplayManifest_MouseDown(object sender, MouseButtonEventArgs e) => Update_DisplayBundleManifestPosition(DisplayedManifest, TabManifest_EditLine);
+        private void DisplayManifest_KeyUp(object sender, KeyEventArgs e)
+        {
+            Update_DisplayBundleManifestPosition(DisplayedManifest, TabManifest_EditLine);
+        }
 
-        private void ManifestFindButton_Click(object sender, RoutedEventArgs e) => FindInText(DisplayedManifest, ManifestFindInput.Text, ManifestFindResults);
-        private void ManifestFindInput_KeyUp(object sender, KeyEventArgs e) { if (e.Key == Key.Enter) FindInText(DisplayedManifest, ManifestFindInput.Text, ManifestFindResults); }
-        private void BundleManifestFindButton_Click(object sender, RoutedEventArgs e) => FindInText(DisplayedBundleManifest, BundleManifestFindInput.Text, BundleManifestFindResults);
-        private void BundleManifestFindInput_KeyUp(object sender, KeyEventArgs e) { if (e.Key == Key.Enter) FindInText(DisplayedBundleManifest, BundleManifestFindInput.Text, BundleManifestFindResults); }
+        private void DisplayManifest_MouseDown(object sender, MouseButtonEventArgs e)
+        {
+            Update_DisplayBundleManifestPosition(DisplayedManifest, TabManifest_EditLine);
+        }
+
+        private void ManifestFindButton_Click(object sender, RoutedEventArgs e)
+        {
+            FindInText(DisplayedManifest, ManifestFindInput.Text, ManifestFindResults);
+        }
+
+        private void ManifestFindInput_KeyUp(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Enter)
+            {
+                FindInText(DisplayedManifest, ManifestFindInput.Text, ManifestFindResults);
+            }
+        }
+
+        private void BundleManifestFindButton_Click(object sender, RoutedEventArgs e)
+        {
+            FindInText(DisplayedBundleManifest, BundleManifestFindInput.Text, BundleManifestFindResults);
+        }
+
+        private void BundleManifestFindInput_KeyUp(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Enter)
+            {
+                FindInText(DisplayedBundleManifest, BundleManifestFindInput.Text, BundleManifestFindResults);
+            }
+        }
 
         /// <summary>Selects the next match after the caret, wrapping to the top; case is ignored.</summary>
         private static void FindInText(TextBox box, string what, TextBlock results)
         {
-            if (string.IsNullOrEmpty(what)) { results.Text = ""; return; }
-            int start = box.SelectionLength > 0 ? box.SelectionStart + 1 : box.CaretIndex;
+            if (string.IsNullOrEmpty(what))
+            {
+                results.Text = "";
+                return;
+            }
+            // A match already selected is stepped over, so Find again moves on to the next one.
+            int start;
+            if (box.SelectionLength > 0)
+            {
+                start = box.SelectionStart + 1;
+            }
+            else
+            {
+                start = box.CaretIndex;
+            }
             int at = box.Text.IndexOf(what, Math.Min(start, box.Text.Length), StringComparison.OrdinalIgnoreCase);
-            if (at < 0) at = box.Text.IndexOf(what, StringComparison.OrdinalIgnoreCase);
-            if (at < 0) { results.Text = "Not found."; return; }
+            if (at < 0)
+            {
+                // Nothing after the caret: search again from the top.
+                at = box.Text.IndexOf(what, StringComparison.OrdinalIgnoreCase);
+            }
+            if (at < 0)
+            {
+                results.Text = "Not found.";
+                return;
+            }
             box.Focus();
             box.Select(at, what.Length);
             box.ScrollToLine(box.GetLineIndexFromCharacterIndex(at));
@@ -394,27 +706,132 @@ namespace ZalsaTia
         #endregion Manifest text
 
         #region Identity
-        private void SetIdentityField(TextBox box, Action<RepackageMsix.IPackage.Foundation.Identity, string> set, Func<RepackageMsix.IPackage.Foundation.Identity, string> get)
+        private void DisplayIdentity_PackageName_TextChanged(object sender, TextChangedEventArgs e)
         {
             try
             {
-                if (box.Text.Length == 0 || Current_RepackageMsix?.appxmanifest?.IManifestPackage?.man_Identity == null) return;
-                var identity = Current_RepackageMsix.appxmanifest.IManifestPackage.man_Identity;
-                set(identity, box.Text);
+                // Empty text, or no manifest open, leaves the model and the colour as they are.
+                if (DisplayIdentity_PackageName.Text.Length == 0 || Current_RepackageMsix == null || Current_RepackageMsix.appxmanifest == null || Current_RepackageMsix.appxmanifest.IManifestPackage == null || Current_RepackageMsix.appxmanifest.IManifestPackage.man_Identity == null)
+                {
+                    return;
+                }
+                RepackageMsix.IPackage.Foundation.Identity identity = Current_RepackageMsix.appxmanifest.IManifestPackage.man_Identity;
+                identity.Name = DisplayIdentity_PackageName.Text;
                 // The setter rejects invalid text, so a read-back that differs marks the field.
-                box.Foreground = box.Text.Equals(get(identity)) ? scbNormal : scbProblem;
+                if (DisplayIdentity_PackageName.Text.Equals(identity.Name))
+                {
+                    DisplayIdentity_PackageName.Foreground = scbNormal;
+                }
+                else
+                {
+                    DisplayIdentity_PackageName.Foreground = scbProblem;
+                }
             }
             catch
             {
-                box.Foreground = scbProblem;
+                DisplayIdentity_PackageName.Foreground = scbProblem;
             }
         }
 
-        private void DisplayIdentity_PackageName_TextChanged(object sender, TextChangedEventArgs e) => SetIdentityField(DisplayIdentity_PackageName, (i, v) => i.Name = v, i => i.Name);
-        private void DisplayIdentity_PackageArchitecture_TextChanged(object sender, TextChangedEventArgs e) => SetIdentityField(DisplayIdentity_PackageArchitecture, (i, v) => i.ProcessorArchitecture = v, i => i.ProcessorArchitecture);
-        private void DisplayIdentity_PackageVersion_TextChanged(object sender, TextChangedEventArgs e) => SetIdentityField(DisplayIdentity_PackageVersion, (i, v) => i.Version = v, i => i.Version);
-        private void DisplayIdentity_PackagePublisher_TextChanged(object sender, TextChangedEventArgs e) => SetIdentityField(DisplayIdentity_PackagePublisher, (i, v) => i.Publisher = v, i => i.Publisher);
-        private void DisplayIdentity_PackageResourceId_TextChanged(object sender, TextChangedEventArgs e) => SetIdentityField(DisplayIdentity_PackageResourceId, (i, v) => i.ResourceId = v, i => i.ResourceId);
+        private void DisplayIdentity_PackageArchitecture_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            try
+            {
+                if (DisplayIdentity_PackageArchitecture.Text.Length == 0 || Current_RepackageMsix == null || Current_RepackageMsix.appxmanifest == null || Current_RepackageMsix.appxmanifest.IManifestPackage == null || Current_RepackageMsix.appxmanifest.IManifestPackage.man_Identity == null)
+                {
+                    return;
+                }
+                RepackageMsix.IPackage.Foundation.Identity identity = Current_RepackageMsix.appxmanifest.IManifestPackage.man_Identity;
+                identity.ProcessorArchitecture = DisplayIdentity_PackageArchitecture.Text;
+                if (DisplayIdentity_PackageArchitecture.Text.Equals(identity.ProcessorArchitecture))
+                {
+                    DisplayIdentity_PackageArchitecture.Foreground = scbNormal;
+                }
+                else
+                {
+                    DisplayIdentity_PackageArchitecture.Foreground = scbProblem;
+                }
+            }
+            catch
+            {
+                DisplayIdentity_PackageArchitecture.Foreground = scbProblem;
+            }
+        }
+
+        private void DisplayIdentity_PackageVersion_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            try
+            {
+                if (DisplayIdentity_PackageVersion.Text.Length == 0 || Current_RepackageMsix == null || Current_RepackageMsix.appxmanifest == null || Current_RepackageMsix.appxmanifest.IManifestPackage == null || Current_RepackageMsix.appxmanifest.IManifestPackage.man_Identity == null)
+                {
+                    return;
+                }
+                RepackageMsix.IPackage.Foundation.Identity identity = Current_RepackageMsix.appxmanifest.IManifestPackage.man_Identity;
+                identity.Version = DisplayIdentity_PackageVersion.Text;
+                if (DisplayIdentity_PackageVersion.Text.Equals(identity.Version))
+                {
+                    DisplayIdentity_PackageVersion.Foreground = scbNormal;
+                }
+                else
+                {
+                    DisplayIdentity_PackageVersion.Foreground = scbProblem;
+                }
+            }
+            catch
+            {
+                DisplayIdentity_PackageVersion.Foreground = scbProblem;
+            }
+        }
+
+        private void DisplayIdentity_PackagePublisher_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            try
+            {
+                if (DisplayIdentity_PackagePublisher.Text.Length == 0 || Current_RepackageMsix == null || Current_RepackageMsix.appxmanifest == null || Current_RepackageMsix.appxmanifest.IManifestPackage == null || Current_RepackageMsix.appxmanifest.IManifestPackage.man_Identity == null)
+                {
+                    return;
+                }
+                RepackageMsix.IPackage.Foundation.Identity identity = Current_RepackageMsix.appxmanifest.IManifestPackage.man_Identity;
+                identity.Publisher = DisplayIdentity_PackagePublisher.Text;
+                if (DisplayIdentity_PackagePublisher.Text.Equals(identity.Publisher))
+                {
+                    DisplayIdentity_PackagePublisher.Foreground = scbNormal;
+                }
+                else
+                {
+                    DisplayIdentity_PackagePublisher.Foreground = scbProblem;
+                }
+            }
+            catch
+            {
+                DisplayIdentity_PackagePublisher.Foreground = scbProblem;
+            }
+        }
+
+        private void DisplayIdentity_PackageResourceId_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            try
+            {
+                if (DisplayIdentity_PackageResourceId.Text.Length == 0 || Current_RepackageMsix == null || Current_RepackageMsix.appxmanifest == null || Current_RepackageMsix.appxmanifest.IManifestPackage == null || Current_RepackageMsix.appxmanifest.IManifestPackage.man_Identity == null)
+                {
+                    return;
+                }
+                RepackageMsix.IPackage.Foundation.Identity identity = Current_RepackageMsix.appxmanifest.IManifestPackage.man_Identity;
+                identity.ResourceId = DisplayIdentity_PackageResourceId.Text;
+                if (DisplayIdentity_PackageResourceId.Text.Equals(identity.ResourceId))
+                {
+                    DisplayIdentity_PackageResourceId.Foreground = scbNormal;
+                }
+                else
+                {
+                    DisplayIdentity_PackageResourceId.Foreground = scbProblem;
+                }
+            }
+            catch
+            {
+                DisplayIdentity_PackageResourceId.Foreground = scbProblem;
+            }
+        }
         #endregion Identity
 
         #region Branding
@@ -430,8 +847,10 @@ namespace ZalsaTia
             doc.AppendChild(doc.CreateXmlDeclaration("1.0", "utf-8", null));
             XmlElement root = (XmlElement)doc.AppendChild(doc.CreateElement("MsixAppInstallerData"));
             XmlElement enterprise = (XmlElement)root.AppendChild(doc.CreateElement("Enterprise"));
-            enterprise.AppendChild(doc.CreateElement("Logo")).InnerText = GetAppLogoString();
-            enterprise.AppendChild(doc.CreateElement("Name")).InnerText = mainConfiguration.BrandPackageCompanyName;
+            XmlNode logo = enterprise.AppendChild(doc.CreateElement("Logo"));
+            logo.InnerText = GetAppLogoString();
+            XmlNode name = enterprise.AppendChild(doc.CreateElement("Name"));
+            name.InnerText = mainConfiguration.BrandPackageCompanyName;
             XmlElement support = (XmlElement)enterprise.AppendChild(doc.CreateElement("Support"));
             support.SetAttribute("Url", mainConfiguration.BrandPackageDisclaimerUrl);
             support.InnerText = mainConfiguration.BrandPackageDisclaimerLabel;
@@ -439,11 +858,15 @@ namespace ZalsaTia
             colors.SetAttribute("Background", mainConfiguration.BrandBackgroundColor);
             colors.SetAttribute("Accent", mainConfiguration.BrandAccentColor);
             doc.Save(target);
+            // A second save rewrites the file; it is listed in the package only once.
             if (Current_RepackageMsix.ingredients.FindIngredientByPackageName(AppInstallerUX_PackageRelativeName) == null)
             {
                 Current_RepackageMsix.ingredients.AddToList(new Ingredient(target, AppInstallerUX_PackageRelativeName));
             }
-            Current_RepackageMsix.analysis?.AnalysisReport_AddToFixesApplied("Branding", "Added " + AppInstallerUX_PackageRelativeName + " to the package.");
+            if (Current_RepackageMsix.analysis != null)
+            {
+                Current_RepackageMsix.analysis.AnalysisReport_AddToFixesApplied("Branding", "Added " + AppInstallerUX_PackageRelativeName + " to the package.");
+            }
         }
 
         /// <summary>
@@ -452,63 +875,116 @@ namespace ZalsaTia
         /// </summary>
         private string GetScaledLogoString(string logo)
         {
-            if (string.IsNullOrEmpty(logo)) return "";
-            if (Current_RepackageMsix.ingredients.FindIngredientByPackageName(logo) != null) return logo;
+            if (string.IsNullOrEmpty(logo))
+            {
+                return "";
+            }
+            if (Current_RepackageMsix.ingredients.FindIngredientByPackageName(logo) != null)
+            {
+                return logo;
+            }
             Ingredient scaled = Current_RepackageMsix.ingredients.FindIngredientByPackageNameWithScale(logo);
-            return scaled != null ? scaled.PackageName : "";
+            if (scaled != null)
+            {
+                return scaled.PackageName;
+            }
+            else
+            {
+                return "";
+            }
         }
         #endregion Branding
 
         #region Save, validate, compare, convert
         private void But_SaveMsix_Click(object sender, RoutedEventArgs e)
         {
-            if (!HasPackage) return;
-            Microsoft.Win32.SaveFileDialog sd = new Microsoft.Win32.SaveFileDialog
+            if (!HasPackage)
             {
-                Title = "Save the package as",
-                Filter = "MSIX|*.msix|APPX|*.appx",
-                FileName = Path.GetFileName(Current_RepackageMsix.SourcePackageFilePath)
-            };
-            if (sd.ShowDialog() != true) return;
-            var identity = Current_RepackageMsix.appxmanifest.IManifestPackage.man_Identity;
+                return;
+            }
+            Microsoft.Win32.SaveFileDialog sd = new Microsoft.Win32.SaveFileDialog();
+            sd.Title = "Save the package as";
+            sd.Filter = "MSIX|*.msix|APPX|*.appx";
+            sd.FileName = Path.GetFileName(Current_RepackageMsix.SourcePackageFilePath);
+            if (sd.ShowDialog() != true)
+            {
+                return;
+            }
+            RepackageMsix.IPackage.Foundation.Identity identity = Current_RepackageMsix.appxmanifest.IManifestPackage.man_Identity;
             if (mainConfiguration.AutoUpdateVersionOnSave && !Current_RepackageMsix.HasBeenSaved)
             {
                 // The third field is raised when the last must stay zero, otherwise the fourth.
                 string[] v = identity.Version.Split('.');
-                int field = mainConfiguration.KeepPackageVersionFieldLastAsZero ? 2 : 3;
-                if (v.Length == 4 && int.TryParse(v[field], out int n)) { v[field] = (n + 1).ToString(); identity.Version = string.Join(".", v); }
+                int field;
+                if (mainConfiguration.KeepPackageVersionFieldLastAsZero)
+                {
+                    field = 2;
+                }
+                else
+                {
+                    field = 3;
+                }
+                int n;
+                if (v.Length == 4 && int.TryParse(v[field], out n))
+                {
+                    v[field] = (n + 1).ToString();
+                    identity.Version = string.Join(".", v);
+                }
                 DisplayIdentity_PackageVersion.Text = identity.Version;
             }
-            if (mainConfiguration.SignPackageOnSave && mainConfiguration.UpdatePackagePublisherBeforeSave) UpdatePublisherFromCert();
-            if (mainConfiguration.BrandPackageOnSave) CallForBranding();
-            PackArguments args = new PackArguments
+            if (mainConfiguration.SignPackageOnSave && mainConfiguration.UpdatePackagePublisherBeforeSave)
             {
-                filename = sd.FileName,
-                DoSign = mainConfiguration.SignPackageOnSave,
-                SigningMethod = mainConfiguration.SigningMethod,
-                SignShowWindow = mainConfiguration.SignShowWindow,
-                signtoolcertfilename = mainConfiguration.SignToolCertificateFileName,
-                signtoolcertpassword = mainConfiguration.SignToolCertificatePassword,
-                signtooltimestamp = mainConfiguration.SignToolTimestamp,
-                keylockercertsubjectname = mainConfiguration.KeyLockerCertificateSubjectName,
-                keylockerkeypair = mainConfiguration.KeyLockerKeyPair,
-                tokensubject = mainConfiguration.SignToolTokenSubject,
-                tokenthumbprint = mainConfiguration.SignToolTokenThumbprint,
-                tokentimestamp = mainConfiguration.SignToolTokenTimestamp,
-                customSigningString = mainConfiguration.CustomSigningString,
-                VersionCommentForManifest = "Updated by ZalsaTia " + DateTime.Now.ToString("yyyy-MM-dd HH:mm"),
-                HasUtf16Paths = Current_RepackageMsix.analysis.HasUtf16Paths
-            };
+                UpdatePublisherFromCert();
+            }
+            if (mainConfiguration.BrandPackageOnSave)
+            {
+                CallForBranding();
+            }
+            PackArguments args = new PackArguments();
+            args.filename = sd.FileName;
+            args.DoSign = mainConfiguration.SignPackageOnSave;
+            args.SigningMethod = mainConfiguration.SigningMethod;
+            args.SignShowWindow = mainConfiguration.SignShowWindow;
+            args.signtoolcertfilename = mainConfiguration.SignToolCertificateFileName;
+            args.signtoolcertpassword = mainConfiguration.SignToolCertificatePassword;
+            args.signtooltimestamp = mainConfiguration.SignToolTimestamp;
+            args.keylockercertsubjectname = mainConfiguration.KeyLockerCertificateSubjectName;
+            args.keylockerkeypair = mainConfiguration.KeyLockerKeyPair;
+            args.tokensubject = mainConfiguration.SignToolTokenSubject;
+            args.tokenthumbprint = mainConfiguration.SignToolTokenThumbprint;
+            args.tokentimestamp = mainConfiguration.SignToolTokenTimestamp;
+            args.customSigningString = mainConfiguration.CustomSigningString;
+            args.VersionCommentForManifest = "Updated by ZalsaTia " + DateTime.Now.ToString("yyyy-MM-dd HH:mm");
+            args.HasUtf16Paths = Current_RepackageMsix.analysis.HasUtf16Paths;
             ButtonSaveMsix.IsEnabled = false;
-            Progress_SaveFile.Maximum = 100; Progress_SaveFile.Value = 0;
-            BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true };
-            worker.DoWork += (s, a) => Current_RepackageMsix.Pack(args, s as BackgroundWorker);
-            worker.ProgressChanged += (s, a) => Progress_SaveFile.Value = a.ProgressPercentage;
+            Progress_SaveFile.Maximum = 100;
+            Progress_SaveFile.Value = 0;
+            BackgroundWorker worker = new BackgroundWorker();
+            worker.WorkerReportsProgress = true;
+            worker.DoWork += (s, a) =>
+            {
+                Current_RepackageMsix.Pack(args, s as BackgroundWorker);
+            };
+            worker.ProgressChanged += (s, a) =>
+            {
+                Progress_SaveFile.Value = a.ProgressPercentage;
+            };
             worker.RunWorkerCompleted += (s, a) =>
             {
                 ButtonSaveMsix.IsEnabled = true;
                 Current_RepackageMsix.HasBeenSaved = !Current_RepackageMsix.bPackingError;
-                Text_Progress_SaveStage.Text = Current_RepackageMsix.bPackingError ? "Packing failed." : Current_RepackageMsix.bTimestampingError ? "Saved, but signing failed." : "Saved.";
+                if (Current_RepackageMsix.bPackingError)
+                {
+                    Text_Progress_SaveStage.Text = "Packing failed.";
+                }
+                else if (Current_RepackageMsix.bTimestampingError)
+                {
+                    Text_Progress_SaveStage.Text = "Saved, but signing failed.";
+                }
+                else
+                {
+                    Text_Progress_SaveStage.Text = "Saved.";
+                }
                 Savings_Text.Text = Current_RepackageMsix.DebugSaveLog;
             };
             worker.RunWorkerAsync();
@@ -549,29 +1025,71 @@ namespace ZalsaTia
         /// <summary>Original manifest (the backup once saved, else the unpacked file) against the current one.</summary>
         private void But_Save_CompareManifests(object sender, RoutedEventArgs e)
         {
-            if (!HasPackage) return;
+            if (!HasPackage)
+            {
+                return;
+            }
             Ingredient man = Current_RepackageMsix.FindIngredient_ByPackageName("AppXManifest.xml");
             string backup = man.SourceName.Substring(0, man.SourceName.LastIndexOf('\\')) + ".Backup\\" + man.PackageName + ".bak";
             XmlDocument original = new XmlDocument();
-            original.Load(File.Exists(backup) ? backup : man.SourceName);
+            if (File.Exists(backup))
+            {
+                original.Load(backup);
+            }
+            else
+            {
+                original.Load(man.SourceName);
+            }
             // Both sides go through the same pretty printer, so only real changes differ.
-            new CompareFiles(Current_RepackageMsix.appxmanifest.CurrentManifestToPrettyString(), Current_RepackageMsix.appxmanifest.ManifestDocToPrettyString(original)).Show();
+            CompareFiles compare = new CompareFiles(Current_RepackageMsix.appxmanifest.CurrentManifestToPrettyString(), Current_RepackageMsix.appxmanifest.ManifestDocToPrettyString(original));
+            compare.Show();
         }
 
         private void But_Save_CompareJsons(object sender, RoutedEventArgs e)
         {
-            if (Current_RepackageMsix?.psfJson == null) { Informative_ForSave.Text = "There is no config.json in this package."; return; }
+            if (Current_RepackageMsix == null || Current_RepackageMsix.psfJson == null)
+            {
+                Informative_ForSave.Text = "There is no config.json in this package.";
+                return;
+            }
+            // The original is the backup once saved, else the file as unpacked, else nothing.
             string backup = Current_RepackageMsix.ingredients.BaseLocalTempFolder + ".Backup\\config.json.bak";
-            string original = File.Exists(backup) ? File.ReadAllText(backup) : File.Exists(Current_RepackageMsix.psfJson.OrigFile) ? File.ReadAllText(Current_RepackageMsix.psfJson.OrigFile) : "";
+            string original;
+            if (File.Exists(backup))
+            {
+                original = File.ReadAllText(backup);
+            }
+            else if (File.Exists(Current_RepackageMsix.psfJson.OrigFile))
+            {
+                original = File.ReadAllText(Current_RepackageMsix.psfJson.OrigFile);
+            }
+            else
+            {
+                original = "";
+            }
+            // The original is put in the same format as the current one when it parses; else it is shown as it is.
             PsfJson.PsfJson old = new PsfJson.PsfJson();
-            try { old.ReadFromString(original); original = old.GetUpdatedFormat; } catch { }
-            new CompareFiles(Current_RepackageMsix.psfJson.GetUpdatedFormat, original).Show();
+            try
+            {
+                old.ReadFromString(original);
+                original = old.GetUpdatedFormat;
+            }
+            catch
+            {
+            }
+            CompareFiles compare = new CompareFiles(Current_RepackageMsix.psfJson.GetUpdatedFormat, original);
+            compare.Show();
         }
 
         private void But_CnvBrowse_Click(object sender, RoutedEventArgs e)
         {
-            Microsoft.Win32.OpenFileDialog op = new Microsoft.Win32.OpenFileDialog { Title = "Select the package to convert.", Filter = "Packages|*.msix;*.appx|All Files|*.*" };
-            if (op.ShowDialog() == true) TB_CnvPackageName.Text = op.FileName;
+            Microsoft.Win32.OpenFileDialog op = new Microsoft.Win32.OpenFileDialog();
+            op.Title = "Select the package to convert.";
+            op.Filter = "Packages|*.msix;*.appx|All Files|*.*";
+            if (op.ShowDialog() == true)
+            {
+                TB_CnvPackageName.Text = op.FileName;
+            }
         }
 
         /// <summary>
@@ -585,12 +1103,10 @@ namespace ZalsaTia
                 Conversion_Warning_Text.Text = "Select the package to convert with Browse first.";
                 return;
             }
-            Microsoft.Win32.SaveFileDialog sd = new Microsoft.Win32.SaveFileDialog
-            {
-                Title = "Save the " + kind + " image as",
-                Filter = kind + "|*." + kind.ToLower(),
-                FileName = Path.GetFileNameWithoutExtension(TB_CnvPackageName.Text) + "." + kind.ToLower()
-            };
+            Microsoft.Win32.SaveFileDialog sd = new Microsoft.Win32.SaveFileDialog();
+            sd.Title = "Save the " + kind + " image as";
+            sd.Filter = kind + "|*." + kind.ToLower();
+            sd.FileName = Path.GetFileNameWithoutExtension(TB_CnvPackageName.Text) + "." + kind.ToLower();
             if (sd.ShowDialog() != true)
             {
                 return;
@@ -605,7 +1121,8 @@ namespace ZalsaTia
             Text_Progress_ConvertStage.Text = "Converting " + source + " to " + kind + "...";
             Progress_ConvertFile.Maximum = 100;
             Progress_ConvertFile.Value = 0;
-            BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true };
+            BackgroundWorker worker = new BackgroundWorker();
+            worker.WorkerReportsProgress = true;
             worker.DoWork += (s, a) =>
             {
                 pkg.UnPack2(source, mainConfiguration.DebugLevel);
@@ -614,7 +1131,10 @@ namespace ZalsaTia
                     pkg.Pack(args, s as BackgroundWorker);
                 }
             };
-            worker.ProgressChanged += (s, a) => Progress_ConvertFile.Value = a.ProgressPercentage;
+            worker.ProgressChanged += (s, a) =>
+            {
+                Progress_ConvertFile.Value = a.ProgressPercentage;
+            };
             worker.RunWorkerCompleted += (s, a) =>
             {
                 if (a.Error == null && pkg.bIsUnpacked && !pkg.bPackingError)
@@ -630,7 +1150,7 @@ namespace ZalsaTia
                 // The package was unpacked only for Pack; its temp folders go.
                 string temp = pkg.GetTempFolder();
                 pkg.Clear();
-                foreach (string dir in new[] { temp, temp + ".Backup" })
+                foreach (string dir in new string[] { temp, temp + ".Backup" })
                 {
                     try
                     {
@@ -646,30 +1166,74 @@ namespace ZalsaTia
             };
             worker.RunWorkerAsync();
         }
-        private void But_ConvertVHD_Click(object sender, RoutedEventArgs e) => ConvertPackage("VHD");
-        private void But_ConvertVHDX_Click(object sender, RoutedEventArgs e) => ConvertPackage("VHDX");
-        private void But_ConvertCIM_Click(object sender, RoutedEventArgs e) => ConvertPackage("CIM");
+
+        private void But_ConvertVHD_Click(object sender, RoutedEventArgs e)
+        {
+            ConvertPackage("VHD");
+        }
+
+        private void But_ConvertVHDX_Click(object sender, RoutedEventArgs e)
+        {
+            ConvertPackage("VHDX");
+        }
+
+        private void But_ConvertCIM_Click(object sender, RoutedEventArgs e)
+        {
+            ConvertPackage("CIM");
+        }
         #endregion Save, validate, compare, convert
 
         #region Help
         private void ShowAbout(string rtf, string regarding)
         {
-            RichTextBox aboutRTB = new RichTextBox { FontFamily = RtfFontFamily, FontSize = RtfFontSize, Foreground = RtfColor, AcceptsReturn = false, AcceptsTab = false, AllowDrop = false, IsReadOnly = true };
+            RichTextBox aboutRTB = new RichTextBox();
+            aboutRTB.FontFamily = RtfFontFamily;
+            aboutRTB.FontSize = RtfFontSize;
+            aboutRTB.Foreground = RtfColor;
+            aboutRTB.AcceptsReturn = false;
+            aboutRTB.AcceptsTab = false;
+            aboutRTB.AllowDrop = false;
+            aboutRTB.IsReadOnly = true;
             aboutRTB.Document = FD_FromEmbedded(assname, rtf);
             abt = new RtfAbout("SellaLor: About ZalsaTia", regarding, aboutRTB);
             abt.ShowDialog();
         }
+
         private void AnalyzedIssues_Info_Click(object sender, RoutedEventArgs e)
         {
             ShowAbout("rtf/About_AnalyzedIssues.xaml", "Regarding ZalsaTia Analyzed Issues tab.");
             mainConfiguration.HaveSeenAnalysisHelp = true;
         }
-        private void CFiles_Info_Click(object sender, RoutedEventArgs e) => ShowAbout("rtf/About_CFiles.xaml", "Regarding ZalsaTia C.Files tab.");
-        private void Dlls_Info_Click(object sender, RoutedEventArgs e) => ShowAbout("rtf/About_Dlls.xaml", "Regarding ZalsaTia Dlls tab.");
-        private void EntryPoints_Info_Click(object sender, RoutedEventArgs e) => ShowAbout("rtf/About_EntryPoints.xaml", "Regarding ZalsaTia Entry Points tab.");
-        private void Exes_Info_Click(object sender, RoutedEventArgs e) => ShowAbout("rtf/About_Exes.xaml", "Regarding ZalsaTia Exes tab.");
-        private void File_Info_Click(object sender, RoutedEventArgs e) => ShowAbout("rtf/About_File.xaml", "Regarding ZalsaTia File tab.");
-        private void Manifest_InfoButton_Click(object sender, RoutedEventArgs e) => ShowAbout("rtf/About_Manifest.xaml", "Regarding ZalsaTia Manifest tab.");
+
+        private void CFiles_Info_Click(object sender, RoutedEventArgs e)
+        {
+            ShowAbout("rtf/About_CFiles.xaml", "Regarding ZalsaTia C.Files tab.");
+        }
+
+        private void Dlls_Info_Click(object sender, RoutedEventArgs e)
+        {
+            ShowAbout("rtf/About_Dlls.xaml", "Regarding ZalsaTia Dlls tab.");
+        }
+
+        private void EntryPoints_Info_Click(object sender, RoutedEventArgs e)
+        {
+            ShowAbout("rtf/About_EntryPoints.xaml", "Regarding ZalsaTia Entry Points tab.");
+        }
+
+        private void Exes_Info_Click(object sender, RoutedEventArgs e)
+        {
+            ShowAbout("rtf/About_Exes.xaml", "Regarding ZalsaTia Exes tab.");
+        }
+
+        private void File_Info_Click(object sender, RoutedEventArgs e)
+        {
+            ShowAbout("rtf/About_File.xaml", "Regarding ZalsaTia File tab.");
+        }
+
+        private void Manifest_InfoButton_Click(object sender, RoutedEventArgs e)
+        {
+            ShowAbout("rtf/About_Manifest.xaml", "Regarding ZalsaTia Manifest tab.");
+        }
         #endregion Help
 
         #region Registration, new version, temp, closing
@@ -681,25 +1245,47 @@ namespace ZalsaTia
         {
             RegistrationState.Content = "Not registered (trial mode).";
         }
+
         private void ToolConfig_Register_Click(object sender, RoutedEventArgs e)
         {
             ShowRegistrationState();
             MessageBox.Show("Registration is not available in this build. ZalsaTia runs in trial mode.", "ZalsaTia Registration");
         }
-        private void ToolConfig_RegisterUpdate_Click(object sender, RoutedEventArgs e) => ToolConfig_Register_Click(sender, e);
-        private void ToolConfig_ClearRegister_Click(object sender, RoutedEventArgs e) => ShowRegistrationState();
+
+        private void ToolConfig_RegisterUpdate_Click(object sender, RoutedEventArgs e)
+        {
+            ToolConfig_Register_Click(sender, e);
+        }
+
+        private void ToolConfig_ClearRegister_Click(object sender, RoutedEventArgs e)
+        {
+            ShowRegistrationState();
+        }
+
         private void ToolConfig_RegistrationInfo_Click(object sender, RoutedEventArgs e)
         {
             ShowRegistrationState();
             MessageBox.Show("Registration state: not registered.\nSome features are randomly enabled or disabled in trial mode.", "ZalsaTia Registration");
         }
 
-        private void NewVersion_VisitSite_Click(object sender, RoutedEventArgs e) => OpenLink(ZalsaTia_Current_Site_Link.Text);
-        private void NewVersion_Download_Click(object sender, RoutedEventArgs e) => OpenLink(ZalsaTia_Latest_Download_Link.Text);
+        private void NewVersion_VisitSite_Click(object sender, RoutedEventArgs e)
+        {
+            OpenLink(ZalsaTia_Current_Site_Link.Text);
+        }
+
+        private void NewVersion_Download_Click(object sender, RoutedEventArgs e)
+        {
+            OpenLink(ZalsaTia_Latest_Download_Link.Text);
+        }
+
         private static void OpenLink(string link)
         {
-            if (Uri.TryCreate(link, UriKind.Absolute, out Uri uri) && (uri.Scheme == Uri.UriSchemeHttps || uri.Scheme == Uri.UriSchemeHttp))
+            // Only web addresses are started, so the text can never run a program.
+            Uri uri;
+            if (Uri.TryCreate(link, UriKind.Absolute, out uri) && (uri.Scheme == Uri.UriSchemeHttps || uri.Scheme == Uri.UriSchemeHttp))
+            {
                 System.Diagnostics.Process.Start(uri.AbsoluteUri);
+            }
         }
 
         /// <summary>Deletes the unpacked folder of the open package and its backup folder, then empties the UI.</summary>
@@ -712,13 +1298,25 @@ namespace ZalsaTia
 
         private void ClearTemp()
         {
-            if (Current_RepackageMsix == null) return;
+            if (Current_RepackageMsix == null)
+            {
+                return;
+            }
             string temp = Current_RepackageMsix.GetTempFolder();
             Current_RepackageMsix.Clear();
             Current_RepackageMsix = null;
-            foreach (string dir in new[] { temp, temp + ".Backup" })
+            foreach (string dir in new string[] { temp, temp + ".Backup" })
             {
-                try { if (dir != null && Directory.Exists(dir)) Directory.Delete(dir, true); } catch { }
+                try
+                {
+                    if (dir != null && Directory.Exists(dir))
+                    {
+                        Directory.Delete(dir, true);
+                    }
+                }
+                catch
+                {
+                }
             }
         }
 
@@ -727,10 +1325,20 @@ namespace ZalsaTia
             if (ConfigurationNeedsSaving)
             {
                 MessageBoxResult r = MessageBox.Show("The settings have changed. Save them?", "ZalsaTia", MessageBoxButton.YesNoCancel);
-                if (r == MessageBoxResult.Cancel) { e.Cancel = true; return; }
-                if (r == MessageBoxResult.Yes) Button_ApplyConfig_Click(sender, null);
+                if (r == MessageBoxResult.Cancel)
+                {
+                    e.Cancel = true;
+                    return;
+                }
+                if (r == MessageBoxResult.Yes)
+                {
+                    Button_ApplyConfig_Click(sender, null);
+                }
             }
-            if (mainConfiguration.ClearTempOnExit) ClearTemp();
+            if (mainConfiguration.ClearTempOnExit)
+            {
+                ClearTemp();
+            }
         }
         #endregion Registration, new version, temp, closing
     }
