@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows;
 using System.Windows.Controls;
@@ -17,57 +16,48 @@ namespace ZalsaTia
     /// </summary>
     public partial class MainWindow : Window
     {
-        /// <summary>Each on/off slider and the setting it stands for (1 = on).</summary>
-        private List<(Slider slider, Func<bool> get, Action<bool> set)> ConfigSliders() => new List<(Slider, Func<bool>, Action<bool>)>
-        {
-            (CFG_ClearTempOnExit_Slider, () => mainConfiguration.ClearTempOnExit, v => mainConfiguration.ClearTempOnExit = v),
-            (CFG_RemoveUninstallersFromPackage_Slider, () => mainConfiguration.CfgRemoveUninstallersFromPackage == true, v => mainConfiguration.CfgRemoveUninstallersFromPackage = v),
-            (CFG_AddDependentVCRuntimesIfPsfUsed_Slider, () => !MainConfigOperationalRequests.AutoSkipAddVCRuntimesForPsf, v => MainConfigOperationalRequests.AutoSkipAddVCRuntimesForPsf = !v),
-            (CFG_UseVcFix_Slider, () => mainConfiguration.CfgUseVcFix == true, v => mainConfiguration.CfgUseVcFix = v),
-            (CFG_UseIlv_Slider, () => mainConfiguration.CfgDoNotUseILV != true, v => mainConfiguration.CfgDoNotUseILV = !v),
-            (CFG_DoNotAllowPackageToHaveShortcutsToDesktop_Slider, () => mainConfiguration.CfgAllowPackageToHaveShortcutsToDesktop != true, v => mainConfiguration.CfgAllowPackageToHaveShortcutsToDesktop = !v),
-            (CFG_RemoveShortcutD7Elements_Slider, () => mainConfiguration.CfgAlwaysUseDesktop7Shortcuts != true, v => mainConfiguration.CfgAlwaysUseDesktop7Shortcuts = !v),
-            (CFG_UseLnkFoldersInStartMenu_Slider, () => mainConfiguration.CfgUseLnkFoldersInStartMenu == true, v => mainConfiguration.CfgUseLnkFoldersInStartMenu = v),
-            (CFG_UseCpaFix_Slider, () => mainConfiguration.CfgUseControlPanelAppletsFix == true, v => mainConfiguration.CfgUseControlPanelAppletsFix = v),
-            (CFG_UseFontFix_Slider, () => mainConfiguration.CfgFixAllFontsAsRecommended == true, v => mainConfiguration.CfgFixAllFontsAsRecommended = v),
-            (CFG_FirewallRulesFix_Slider, () => mainConfiguration.CfgFixOrRemoveFirewallRules == true, v => mainConfiguration.CfgFixOrRemoveFirewallRules = v),
-            (CFG_UpdateMinPackageVersion_Slider, () => mainConfiguration.CfgDoNotChangePackageMinVersion != true, v => mainConfiguration.CfgDoNotChangePackageMinVersion = !v),
-            (CFG_BrandPackageOnSave_Slider, () => mainConfiguration.BrandPackageOnSave, v => mainConfiguration.BrandPackageOnSave = v),
-            (CFG_AutoUpdateVersionOnSave_Slider, () => mainConfiguration.AutoUpdateVersionOnSave, v => mainConfiguration.AutoUpdateVersionOnSave = v),
-            (CFG_UseFourthFieldForVersionUpdate_Slider, () => !mainConfiguration.KeepPackageVersionFieldLastAsZero, v => mainConfiguration.KeepPackageVersionFieldLastAsZero = !v),
-            (CFG_CreateAnalysisReport_Slider, () => mainConfiguration.CfgCreateAnalysisReport == true, v => mainConfiguration.CfgCreateAnalysisReport = v),
-            (CFG_SignPackageOnSave_Slider, () => mainConfiguration.SignPackageOnSave, v => mainConfiguration.SignPackageOnSave = v),
-            (CFG_UpdatePackagePublisherBeforeSave_Slider, () => mainConfiguration.UpdatePackagePublisherBeforeSave, v => mainConfiguration.UpdatePackagePublisherBeforeSave = v),
-        };
-
-        /// <summary>Each settings text field and the setting it stands for.</summary>
-        private List<(TextBox box, Func<string> get, Action<string> set)> ConfigTexts() => new List<(TextBox, Func<string>, Action<string>)>
-        {
-            (CFG_SplashScreenFileName, () => mainConfiguration.AddSplashFileName, v => mainConfiguration.AddSplashFileName = v),
-            (CFG_BrandPackageCompanyName, () => mainConfiguration.BrandPackageCompanyName, v => mainConfiguration.BrandPackageCompanyName = v),
-            (CFG_BrandPackageDisclaimerLabelValue, () => mainConfiguration.BrandPackageDisclaimerLabel, v => mainConfiguration.BrandPackageDisclaimerLabel = v),
-            (CFG_BrandPackageDisclaimerUrlValue, () => mainConfiguration.BrandPackageDisclaimerUrl, v => mainConfiguration.BrandPackageDisclaimerUrl = v),
-            (CFG_SignToolCertificateFileName, () => mainConfiguration.SignToolCertificateFileName, v => mainConfiguration.SignToolCertificateFileName = v),
-            (CFG_SignToolTimestamp, () => mainConfiguration.SignToolTimestamp, v => mainConfiguration.SignToolTimestamp = v),
-            (CFG_KeyLockerKeyPair, () => mainConfiguration.KeyLockerKeyPair, v => mainConfiguration.KeyLockerKeyPair = v),
-            (CFG_KeyLockerCertificateSubjectName, () => mainConfiguration.KeyLockerCertificateSubjectName, v => mainConfiguration.KeyLockerCertificateSubjectName = v),
-            (CFG_SignToolTokenThumbprint, () => mainConfiguration.SignToolTokenThumbprint, v => mainConfiguration.SignToolTokenThumbprint = v),
-            (CFG_SignToolTokenSubject, () => mainConfiguration.SignToolTokenSubject, v => mainConfiguration.SignToolTokenSubject = v),
-            (CFG_SignToolTokenTimestamp, () => mainConfiguration.SignToolTokenTimestamp, v => mainConfiguration.SignToolTokenTimestamp = v),
-            (CFG_CustomSigningText, () => mainConfiguration.CustomSigningString, v => mainConfiguration.CustomSigningString = v),
-            (CFG_CustomSigningSubjectName, () => mainConfiguration.CustomSigningSubjectName, v => mainConfiguration.CustomSigningSubjectName = v),
-        };
-
         /// <summary>The signing methods in the order of the CFG_SigningMethod items.</summary>
         private static readonly int[] SigningMethodByIndex = { (int)MainConfiguration.SigningMethods.SignTool, (int)MainConfiguration.SigningMethods.KeyLocker, (int)MainConfiguration.SigningMethods.Token, (int)MainConfiguration.SigningMethods.CustomString };
 
         /// <summary>Puts MainConfiguration into the settings controls and clears the changed mark.</summary>
         public void Display_Configuration()
         {
-            foreach (var s in ConfigSliders()) s.slider.Value = s.get() ? 1 : 0;
-            foreach (var t in ConfigTexts()) t.box.Text = t.get();
+            // Each on/off slider stands at 1 for on. Some sliders show the opposite of the
+            // setting behind them, as their names ask the reverse question.
+            CFG_ClearTempOnExit_Slider.Value = mainConfiguration.ClearTempOnExit ? 1 : 0;
+            CFG_RemoveUninstallersFromPackage_Slider.Value = mainConfiguration.CfgRemoveUninstallersFromPackage == true ? 1 : 0;
+            CFG_AddDependentVCRuntimesIfPsfUsed_Slider.Value = !MainConfigOperationalRequests.AutoSkipAddVCRuntimesForPsf ? 1 : 0;
+            CFG_UseVcFix_Slider.Value = mainConfiguration.CfgUseVcFix == true ? 1 : 0;
+            CFG_UseIlv_Slider.Value = mainConfiguration.CfgDoNotUseILV != true ? 1 : 0;
+            CFG_DoNotAllowPackageToHaveShortcutsToDesktop_Slider.Value = mainConfiguration.CfgAllowPackageToHaveShortcutsToDesktop != true ? 1 : 0;
+            CFG_RemoveShortcutD7Elements_Slider.Value = mainConfiguration.CfgAlwaysUseDesktop7Shortcuts != true ? 1 : 0;
+            CFG_UseLnkFoldersInStartMenu_Slider.Value = mainConfiguration.CfgUseLnkFoldersInStartMenu == true ? 1 : 0;
+            CFG_UseCpaFix_Slider.Value = mainConfiguration.CfgUseControlPanelAppletsFix == true ? 1 : 0;
+            CFG_UseFontFix_Slider.Value = mainConfiguration.CfgFixAllFontsAsRecommended == true ? 1 : 0;
+            CFG_FirewallRulesFix_Slider.Value = mainConfiguration.CfgFixOrRemoveFirewallRules == true ? 1 : 0;
+            CFG_UpdateMinPackageVersion_Slider.Value = mainConfiguration.CfgDoNotChangePackageMinVersion != true ? 1 : 0;
+            CFG_BrandPackageOnSave_Slider.Value = mainConfiguration.BrandPackageOnSave ? 1 : 0;
+            CFG_AutoUpdateVersionOnSave_Slider.Value = mainConfiguration.AutoUpdateVersionOnSave ? 1 : 0;
+            CFG_UseFourthFieldForVersionUpdate_Slider.Value = !mainConfiguration.KeepPackageVersionFieldLastAsZero ? 1 : 0;
+            CFG_CreateAnalysisReport_Slider.Value = mainConfiguration.CfgCreateAnalysisReport == true ? 1 : 0;
+            CFG_SignPackageOnSave_Slider.Value = mainConfiguration.SignPackageOnSave ? 1 : 0;
+            CFG_UpdatePackagePublisherBeforeSave_Slider.Value = mainConfiguration.UpdatePackagePublisherBeforeSave ? 1 : 0;
+            CFG_SplashScreenFileName.Text = mainConfiguration.AddSplashFileName;
+            CFG_BrandPackageCompanyName.Text = mainConfiguration.BrandPackageCompanyName;
+            CFG_BrandPackageDisclaimerLabelValue.Text = mainConfiguration.BrandPackageDisclaimerLabel;
+            CFG_BrandPackageDisclaimerUrlValue.Text = mainConfiguration.BrandPackageDisclaimerUrl;
+            CFG_SignToolCertificateFileName.Text = mainConfiguration.SignToolCertificateFileName;
+            CFG_SignToolTimestamp.Text = mainConfiguration.SignToolTimestamp;
+            CFG_KeyLockerKeyPair.Text = mainConfiguration.KeyLockerKeyPair;
+            CFG_KeyLockerCertificateSubjectName.Text = mainConfiguration.KeyLockerCertificateSubjectName;
+            CFG_SignToolTokenThumbprint.Text = mainConfiguration.SignToolTokenThumbprint;
+            CFG_SignToolTokenSubject.Text = mainConfiguration.SignToolTokenSubject;
+            CFG_SignToolTokenTimestamp.Text = mainConfiguration.SignToolTokenTimestamp;
+            CFG_CustomSigningText.Text = mainConfiguration.CustomSigningString;
+            CFG_CustomSigningSubjectName.Text = mainConfiguration.CustomSigningSubjectName;
             CFG_SignToolCertificatePassword.Password = mainConfiguration.SignToolCertificatePassword;
             CFG_DefaultCompressionCombo.SelectedIndex = mainConfiguration.DefaultCompression;
+            // An unknown signing method shows as the first one.
             CFG_SigningMethod.SelectedIndex = Math.Max(0, Array.IndexOf(SigningMethodByIndex, mainConfiguration.SigningMethod));
             CFG_SignShowWindowCb.IsChecked = mainConfiguration.SignShowWindow;
             CFG_BackgroundColorPicker.SelectedColor = ToColor(mainConfiguration.BrandBackgroundColor);
@@ -86,22 +76,66 @@ namespace ZalsaTia
             Apply_Save_Configuration.IsEnabled = false;
         }
 
+        /// <summary>The colour of a setting's text, or none when the text is no colour.</summary>
         private static Color? ToColor(string text)
         {
-            try { return (Color)ColorConverter.ConvertFromString(text); }
-            catch { return null; }
+            try
+            {
+                return (Color)ColorConverter.ConvertFromString(text);
+            }
+            catch
+            {
+                return null;
+            }
         }
 
         private void CopyFromUI_Configuration()
         {
-            foreach (var s in ConfigSliders()) s.set(s.slider.Value >= 0.5);
-            foreach (var t in ConfigTexts()) t.set(t.box.Text);
+            // A slider at 0.5 or above is on; the reversed sliders set the opposite.
+            mainConfiguration.ClearTempOnExit = CFG_ClearTempOnExit_Slider.Value >= 0.5;
+            mainConfiguration.CfgRemoveUninstallersFromPackage = CFG_RemoveUninstallersFromPackage_Slider.Value >= 0.5;
+            MainConfigOperationalRequests.AutoSkipAddVCRuntimesForPsf = !(CFG_AddDependentVCRuntimesIfPsfUsed_Slider.Value >= 0.5);
+            mainConfiguration.CfgUseVcFix = CFG_UseVcFix_Slider.Value >= 0.5;
+            mainConfiguration.CfgDoNotUseILV = !(CFG_UseIlv_Slider.Value >= 0.5);
+            mainConfiguration.CfgAllowPackageToHaveShortcutsToDesktop = !(CFG_DoNotAllowPackageToHaveShortcutsToDesktop_Slider.Value >= 0.5);
+            mainConfiguration.CfgAlwaysUseDesktop7Shortcuts = !(CFG_RemoveShortcutD7Elements_Slider.Value >= 0.5);
+            mainConfiguration.CfgUseLnkFoldersInStartMenu = CFG_UseLnkFoldersInStartMenu_Slider.Value >= 0.5;
+            mainConfiguration.CfgUseControlPanelAppletsFix = CFG_UseCpaFix_Slider.Value >= 0.5;
+            mainConfiguration.CfgFixAllFontsAsRecommended = CFG_UseFontFix_Slider.Value >= 0.5;
+            mainConfiguration.CfgFixOrRemoveFirewallRules = CFG_FirewallRulesFix_Slider.Value >= 0.5;
+            mainConfiguration.CfgDoNotChangePackageMinVersion = !(CFG_UpdateMinPackageVersion_Slider.Value >= 0.5);
+            mainConfiguration.BrandPackageOnSave = CFG_BrandPackageOnSave_Slider.Value >= 0.5;
+            mainConfiguration.AutoUpdateVersionOnSave = CFG_AutoUpdateVersionOnSave_Slider.Value >= 0.5;
+            mainConfiguration.KeepPackageVersionFieldLastAsZero = !(CFG_UseFourthFieldForVersionUpdate_Slider.Value >= 0.5);
+            mainConfiguration.CfgCreateAnalysisReport = CFG_CreateAnalysisReport_Slider.Value >= 0.5;
+            mainConfiguration.SignPackageOnSave = CFG_SignPackageOnSave_Slider.Value >= 0.5;
+            mainConfiguration.UpdatePackagePublisherBeforeSave = CFG_UpdatePackagePublisherBeforeSave_Slider.Value >= 0.5;
+            mainConfiguration.AddSplashFileName = CFG_SplashScreenFileName.Text;
+            mainConfiguration.BrandPackageCompanyName = CFG_BrandPackageCompanyName.Text;
+            mainConfiguration.BrandPackageDisclaimerLabel = CFG_BrandPackageDisclaimerLabelValue.Text;
+            mainConfiguration.BrandPackageDisclaimerUrl = CFG_BrandPackageDisclaimerUrlValue.Text;
+            mainConfiguration.SignToolCertificateFileName = CFG_SignToolCertificateFileName.Text;
+            mainConfiguration.SignToolTimestamp = CFG_SignToolTimestamp.Text;
+            mainConfiguration.KeyLockerKeyPair = CFG_KeyLockerKeyPair.Text;
+            mainConfiguration.KeyLockerCertificateSubjectName = CFG_KeyLockerCertificateSubjectName.Text;
+            mainConfiguration.SignToolTokenThumbprint = CFG_SignToolTokenThumbprint.Text;
+            mainConfiguration.SignToolTokenSubject = CFG_SignToolTokenSubject.Text;
+            mainConfiguration.SignToolTokenTimestamp = CFG_SignToolTokenTimestamp.Text;
+            mainConfiguration.CustomSigningString = CFG_CustomSigningText.Text;
+            mainConfiguration.CustomSigningSubjectName = CFG_CustomSigningSubjectName.Text;
             mainConfiguration.SignToolCertificatePassword = CFG_SignToolCertificatePassword.Password;
             mainConfiguration.DefaultCompression = Math.Max(0, CFG_DefaultCompressionCombo.SelectedIndex);
             mainConfiguration.SigningMethod = SigningMethodByIndex[Math.Max(0, CFG_SigningMethod.SelectedIndex)];
             mainConfiguration.SignShowWindow = CFG_SignShowWindowCb.IsChecked == true;
-            if (CFG_BackgroundColorPicker.SelectedColor != null) mainConfiguration.BrandBackgroundColor = CFG_BackgroundColorPicker.SelectedColor.Value.ToString();
-            if (CFG_AccentColorPicker.SelectedColor != null) mainConfiguration.BrandAccentColor = CFG_AccentColorPicker.SelectedColor.Value.ToString();
+            // A colour picker with no colour leaves the setting as it was.
+            if (CFG_BackgroundColorPicker.SelectedColor != null)
+            {
+                mainConfiguration.BrandBackgroundColor = CFG_BackgroundColorPicker.SelectedColor.Value.ToString();
+            }
+            if (CFG_AccentColorPicker.SelectedColor != null)
+            {
+                mainConfiguration.BrandAccentColor = CFG_AccentColorPicker.SelectedColor.Value.ToString();
+            }
             // The run-time requests follow the settings that have one.
             MainConfigOperationalRequests.CfgRemoveUninstallersFromPackage = mainConfiguration.CfgRemoveUninstallersFromPackage == true;
             MainConfigOperationalRequests.CfgAllowPackageToHaveShortcutsToDesktop = mainConfiguration.CfgAllowPackageToHaveShortcutsToDesktop == true;
@@ -130,23 +164,57 @@ namespace ZalsaTia
         private void NotifyConfigurationChanged()
         {
             // Loading the window sets control values before the settings exist.
-            if (mainConfiguration == null || Apply_Save_Configuration == null) return;
+            if (mainConfiguration == null || Apply_Save_Configuration == null)
+            {
+                return;
+            }
             ConfigurationNeedsSaving = true;
             Warning_Configuration_NeedsSave.Visibility = Visibility.Visible;
             Apply_Save_Configuration.IsEnabled = true;
         }
 
-        private void CFG_Generic_NotifyChange(object sender, TextChangedEventArgs e) => NotifyConfigurationChanged();
-        private void CFG_Generic_Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e) => NotifyConfigurationChanged();
-        private void CFG_Generic_CheckBox_NotifyChange(object sender, RoutedEventArgs e) => NotifyConfigurationChanged();
-        private void CFG_Generic_ComboBox_NotifyChange(object sender, SelectionChangedEventArgs e) => NotifyConfigurationChanged();
-        private void CFG_Generic_PassordBox_NotifyChange(object sender, RoutedEventArgs e) => NotifyConfigurationChanged();
-        private void CFG_Generic_ColorPicker_NotifyChange(object sender, RoutedPropertyChangedEventArgs<Color?> e) => NotifyConfigurationChanged();
-        private void CFG_KeyLockerCertificateSubjectName_KeyUp(object sender, KeyEventArgs e) => NotifyConfigurationChanged();
+        private void CFG_Generic_NotifyChange(object sender, TextChangedEventArgs e)
+        {
+            NotifyConfigurationChanged();
+        }
+
+        private void CFG_Generic_Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        {
+            NotifyConfigurationChanged();
+        }
+
+        private void CFG_Generic_CheckBox_NotifyChange(object sender, RoutedEventArgs e)
+        {
+            NotifyConfigurationChanged();
+        }
+
+        private void CFG_Generic_ComboBox_NotifyChange(object sender, SelectionChangedEventArgs e)
+        {
+            NotifyConfigurationChanged();
+        }
+
+        private void CFG_Generic_PassordBox_NotifyChange(object sender, RoutedEventArgs e)
+        {
+            NotifyConfigurationChanged();
+        }
+
+        private void CFG_Generic_ColorPicker_NotifyChange(object sender, RoutedPropertyChangedEventArgs<Color?> e)
+        {
+            NotifyConfigurationChanged();
+        }
+
+        private void CFG_KeyLockerCertificateSubjectName_KeyUp(object sender, KeyEventArgs e)
+        {
+            NotifyConfigurationChanged();
+        }
 
         private void CFG_SigningMethod_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (CFG_GridCustomSigning == null) return;
+            // Loading the window selects an item before the signing grids exist.
+            if (CFG_GridCustomSigning == null)
+            {
+                return;
+            }
             ShowSigningGrid();
             NotifyConfigurationChanged();
         }
@@ -155,8 +223,16 @@ namespace ZalsaTia
         private void CFG_BrandPackageOnSave_Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             bool on = e.NewValue >= 0.5;
-            if (CFG_BrandPackageDisclaimerUrlValue == null) return;
-            CFG_BackgroundColorPicker.IsEnabled = CFG_AccentColorPicker.IsEnabled = CFG_BrandPackageCompanyName.IsEnabled = CFG_BrandPackageDisclaimerLabelValue.IsEnabled = CFG_BrandPackageDisclaimerUrlValue.IsEnabled = on;
+            // Loading the window sets the slider before the fields exist.
+            if (CFG_BrandPackageDisclaimerUrlValue == null)
+            {
+                return;
+            }
+            CFG_BrandPackageDisclaimerUrlValue.IsEnabled = on;
+            CFG_BrandPackageDisclaimerLabelValue.IsEnabled = on;
+            CFG_BrandPackageCompanyName.IsEnabled = on;
+            CFG_AccentColorPicker.IsEnabled = on;
+            CFG_BackgroundColorPicker.IsEnabled = on;
             NotifyConfigurationChanged();
         }
 
@@ -164,8 +240,14 @@ namespace ZalsaTia
         private void CFG_SignPackageOnSave_Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             bool on = e.NewValue >= 0.5;
-            if (CFG_SignShowWindowCb == null) return;
-            CFG_SigningMethod.IsEnabled = CFG_UpdatePackagePublisherBeforeSave_Slider.IsEnabled = CFG_SignShowWindowCb.IsEnabled = on;
+            // Loading the window sets the slider before the fields exist.
+            if (CFG_SignShowWindowCb == null)
+            {
+                return;
+            }
+            CFG_SignShowWindowCb.IsEnabled = on;
+            CFG_UpdatePackagePublisherBeforeSave_Slider.IsEnabled = on;
+            CFG_SigningMethod.IsEnabled = on;
             NotifyConfigurationChanged();
         }
 
@@ -178,14 +260,24 @@ namespace ZalsaTia
 
         private void Button_SignToolCertificateFile_Click(object sender, RoutedEventArgs e)
         {
-            Microsoft.Win32.OpenFileDialog op = new Microsoft.Win32.OpenFileDialog { Title = "Select the certificate file used to sign packages.", Filter = "Certificate Files|*.pfx;*.p12|All Files|*.*" };
-            if (op.ShowDialog() == true) CFG_SignToolCertificateFileName.Text = op.FileName;
+            Microsoft.Win32.OpenFileDialog op = new Microsoft.Win32.OpenFileDialog();
+            op.Title = "Select the certificate file used to sign packages.";
+            op.Filter = "Certificate Files|*.pfx;*.p12|All Files|*.*";
+            if (op.ShowDialog() == true)
+            {
+                CFG_SignToolCertificateFileName.Text = op.FileName;
+            }
         }
 
         private void Button_SplashScreenFile_Click(object sender, RoutedEventArgs e)
         {
-            Microsoft.Win32.OpenFileDialog op = new Microsoft.Win32.OpenFileDialog { Title = "Select the image used as splash screen.", Filter = "Image Files|*.png;*.jpg;*.gif;*.bmp|All Files|*.*" };
-            if (op.ShowDialog() == true) CFG_SplashScreenFileName.Text = op.FileName;
+            Microsoft.Win32.OpenFileDialog op = new Microsoft.Win32.OpenFileDialog();
+            op.Title = "Select the image used as splash screen.";
+            op.Filter = "Image Files|*.png;*.jpg;*.gif;*.bmp|All Files|*.*";
+            if (op.ShowDialog() == true)
+            {
+                CFG_SplashScreenFileName.Text = op.FileName;
+            }
         }
 
         /// <summary>
@@ -254,17 +346,36 @@ namespace ZalsaTia
             FileListBorder.Visibility = Visibility.Collapsed;
         }
 
-        private void MenuItem_RemoveFileFilters_Click(object sender, RoutedEventArgs e) => RemoveSelectedFilters(FileFiltersListListView, mainConfiguration.FileFilters);
-        private void MenuItem_RemoveRegFilters_Click(object sender, RoutedEventArgs e) => RemoveSelectedFilters(RegistryFiltersListListView, mainConfiguration.RegistryFilters);
+        private void MenuItem_RemoveFileFilters_Click(object sender, RoutedEventArgs e)
+        {
+            RemoveSelectedFilters(FileFiltersListListView, mainConfiguration.FileFilters);
+        }
+
+        private void MenuItem_RemoveRegFilters_Click(object sender, RoutedEventArgs e)
+        {
+            RemoveSelectedFilters(RegistryFiltersListListView, mainConfiguration.RegistryFilters);
+        }
 
         private void RemoveSelectedFilters(ListView view, List<string> filters)
         {
-            foreach (string f in view.SelectedItems.Cast<string>().ToList()) filters.Remove(f);
+            // The selected filters are taken first, then removed from the settings list.
+            List<string> selected = new List<string>();
+            foreach (string f in view.SelectedItems)
+            {
+                selected.Add(f);
+            }
+            foreach (string f in selected)
+            {
+                filters.Remove(f);
+            }
             view.Items.Refresh();
             NotifyConfigurationChanged();
         }
 
-        private void ExportFilters_Click(object sender, RoutedEventArgs e) => mainConfiguration.ExportFilters();
+        private void ExportFilters_Click(object sender, RoutedEventArgs e)
+        {
+            mainConfiguration.ExportFilters();
+        }
 
         private void ImportFilters_Click(object sender, RoutedEventArgs e)
         {
