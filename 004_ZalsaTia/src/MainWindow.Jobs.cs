@@ -1150,19 +1150,7 @@ namespace ZalsaTia
                 // The package was unpacked only for Pack; its temp folders go.
                 string temp = pkg.GetTempFolder();
                 pkg.Clear();
-                foreach (string dir in new string[] { temp, temp + ".Backup" })
-                {
-                    try
-                    {
-                        if (dir != null && Directory.Exists(dir))
-                        {
-                            Directory.Delete(dir, true);
-                        }
-                    }
-                    catch
-                    {
-                    }
-                }
+                DeleteTempFolders(temp);
             };
             worker.RunWorkerAsync();
         }
@@ -1305,11 +1293,21 @@ namespace ZalsaTia
             string temp = Current_RepackageMsix.GetTempFolder();
             Current_RepackageMsix.Clear();
             Current_RepackageMsix = null;
+            DeleteTempFolders(temp);
+        }
+
+        /// <summary>Deletes a package's temp folder and its backup beside it; a package never unpacked has none.</summary>
+        private static void DeleteTempFolders(string temp)
+        {
+            if (temp == null)
+            {
+                return;
+            }
             foreach (string dir in new string[] { temp, temp + ".Backup" })
             {
                 try
                 {
-                    if (dir != null && Directory.Exists(dir))
+                    if (Directory.Exists(dir))
                     {
                         Directory.Delete(dir, true);
                     }
