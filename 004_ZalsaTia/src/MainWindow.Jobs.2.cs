@@ -147,9 +147,9 @@ namespace ZalsaTia
             // Using ILV makes the analysis recommend it; not using it makes MFR not ILV aware.
             MainConfigOperationalRequests.AutoOverrideOnIlv = mainConfiguration.CfgDoNotUseILV != true;
             MainConfigOperationalRequests.AutoFixStartMenuFolders = mainConfiguration.CfgUseLnkFoldersInStartMenu == true;
-            // One setting for both firewall requests; the analysis adds the rules when both are on, and does neither when off.
+            // The setting chooses between the two: on adds the registry's firewall rules to the manifest, off removes the manifest's rules.
             MainConfigOperationalRequests.AutoAddFirewallRules = mainConfiguration.CfgFixOrRemoveFirewallRules == true;
-            MainConfigOperationalRequests.AutoRemoveFirewallRules = mainConfiguration.CfgFixOrRemoveFirewallRules == true;
+            MainConfigOperationalRequests.AutoRemoveFirewallRules = mainConfiguration.CfgFixOrRemoveFirewallRules != true;
         }
 
         private void ShowSigningGrid()

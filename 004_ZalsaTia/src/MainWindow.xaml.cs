@@ -672,7 +672,10 @@ namespace ZalsaTia
         /// </summary>
         public void Clearout_PackageUI_Tab_Assets()
         {
-
+            LV_AssetLogoGroup.ItemsSource = null;
+            LV_AssetAppGroup.ItemsSource = null;
+            LV_AssetBadgeGroup.ItemsSource = null;
+            LV_AssetSplashGroup.ItemsSource = null;
         }
 
         /// <summary>

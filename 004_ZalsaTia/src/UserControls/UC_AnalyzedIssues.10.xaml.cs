@@ -465,12 +465,12 @@ namespace ZalsaTia.UserControls
                 string orig = StaticClass.Reg_DataArrayToString(ri.Data);
                 if (orig.StartsWith("VFS\\Profile\\AppData\\Roaming", StringComparison.OrdinalIgnoreCase))
                 {
-                    ri.SetSzValue(orig.Replace("VFS\\Profile\\AppData\\Roaming", "VFS\\AppData"));
+                    Current_RepackageMsix.virtualregistry.M_AddOrUpdateItem(ri.ParentKey, ri.Name, orig.Replace("VFS\\Profile\\AppData\\Roaming", "VFS\\AppData"));
                     ret = true;
                 }
                 else if (orig.StartsWith("VFS\\Profile\\AppData\\Local", StringComparison.OrdinalIgnoreCase))
                 {
-                    ri.SetSzValue(orig.Replace("VFS\\Profile\\AppData\\Local", "VFS\\Local AppData"));
+                    Current_RepackageMsix.virtualregistry.M_AddOrUpdateItem(ri.ParentKey, ri.Name, orig.Replace("VFS\\Profile\\AppData\\Local", "VFS\\Local AppData"));
                     ret = true;
                 }
             }

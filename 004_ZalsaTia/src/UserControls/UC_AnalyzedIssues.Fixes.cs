@@ -758,11 +758,23 @@ namespace ZalsaTia.UserControls
                 foreach (VRegItem item in items)
                 {
                     string value = StaticClass.Reg_DataArrayToString(item.Data);
-                    string longValue = StaticClass.ReplaceShortnameIfCanFindLongName2(value, Current_RepackageMsix.ingredients);
-                    if (longValue != null && longValue != value)
+                    if (value.Length == 0)
+                    {
+                        continue;
+                    }
+                    // The path is replaced on its own; its quotes and arguments are written back as they were
+                    SplitFilePathAndArguments split = new SplitFilePathAndArguments(value);
+                    bool quoted = value[0] == '"' || value[0] == '“';
+                    string path = value;
+                    if (quoted)
+                    {
+                        path = value.Substring(1);
+                    }
+                    string longValue = StaticClass.ReplaceShortnameIfCanFindLongName2(split.FilePath, Current_RepackageMsix.ingredients);
+                    if (longValue != null && longValue != split.FilePath)
                     {
                         // The long name comes back as a package path (VFS\...): a "[{Token}]" or native value is written back in that form
-                        if (value.StartsWith("[{"))
+                        if (path.StartsWith("[{"))
                         {
                             if (longValue.StartsWith("VFS\\"))
                             {
@@ -773,12 +785,19 @@ namespace ZalsaTia.UserControls
                                 longValue = "[{AppVPackageRoot}]\\" + longValue;
                             }
                         }
-                        else if (value.Length > 2 && value[1] == ':')
+                        else if (path.Length > 2 && path[1] == ':')
                         {
                             longValue = StaticClass.ReplaceVFSWithNativePath(longValue);
                         }
-                        item.SetSzValue(longValue);
-                        Current_RepackageMsix.virtualregistry.HasBeenModified = true;
+                        if (quoted)
+                        {
+                            longValue = value[0] + longValue + value[0];
+                        }
+                        if (!string.IsNullOrEmpty(split.Arguments))
+                        {
+                            longValue = longValue + " " + split.Arguments;
+                        }
+                        Current_RepackageMsix.virtualregistry.M_AddOrUpdateItem(item.ParentKey, item.Name, longValue);
                         Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(report, "Registry", item.FullValueName + ": " + longValue);
                     }
                 }
