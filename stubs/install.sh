@@ -18,7 +18,7 @@ g++ -std=c++17 -O2 -shared -fPIC -o "$out/lib/libPkgWrap.so" "$here/pkgwrap/pkgw
 mcs -nologo -r:System.IO.Compression -r:System.IO.Compression.FileSystem -r:System.Xml -r:System.Xml.Linq \
     -out:"$out/bin/makeappx.exe" "$here/makeappx/makeappx.cs" >&2
 cp "$out/bin/makeappx.exe" "$out/bin/makemsix.exe"
-mcs -nologo -out:"$out/bin/mt.exe" "$here/mt/mt.cs" >&2
+mcs -nologo -r:System.Drawing -out:"$out/bin/mt.exe" "$here/mt/mt.cs" "$here/ResourceLib/ResourceLib.cs" >&2
 cp "$here/signtool/signtool.exe" "$here/signtool/smctl.exe" "$here/msixmgr/msixmgr.exe" "$out/bin/"
 chmod +x "$out/bin/"*
 

@@ -151,9 +151,10 @@ namespace Securify.ShellLink
                 if (size >= 0x314)
                 {
                     // These three blocks share one layout: 260 ANSI bytes, then 520 bytes of UTF-16.
-                    if (signature == 0xA0000001) lnk.ExtraData.EnvironmentVariableDataBlock = new EnvironmentVariableDataBlock { TargetUnicode = CString(ba, pos + 8 + 260, 520, Encoding.Unicode) ?? CString(ba, pos + 8, 260, Encoding.Default) };
-                    if (signature == 0xA0000007) lnk.ExtraData.IconEnvironmentDataBlock = new IconEnvironmentDataBlock { TargetUnicode = CString(ba, pos + 8 + 260, 520, Encoding.Unicode) ?? CString(ba, pos + 8, 260, Encoding.Default) };
-                    if (signature == 0xA0000006) lnk.ExtraData.DarwinDataBlock = new DarwinDataBlock { DarwinDataUnicode = CString(ba, pos + 8 + 260, 520, Encoding.Unicode) ?? CString(ba, pos + 8, 260, Encoding.Default) };
+                    string target = CString(ba, pos + 8 + 260, 520, Encoding.Unicode) ?? CString(ba, pos + 8, 260, Encoding.Default);
+                    if (signature == 0xA0000001) lnk.ExtraData.EnvironmentVariableDataBlock = new EnvironmentVariableDataBlock { TargetUnicode = target };
+                    if (signature == 0xA0000007) lnk.ExtraData.IconEnvironmentDataBlock = new IconEnvironmentDataBlock { TargetUnicode = target };
+                    if (signature == 0xA0000006) lnk.ExtraData.DarwinDataBlock = new DarwinDataBlock { DarwinDataUnicode = target };
                 }
                 pos += size;
             }

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Threading;
 using RepackageMsix.Analysis;
@@ -15,17 +13,8 @@ namespace ZalsaTia.Tests
         [Fact]
         public void PackageAnalysis_WithSettingsFileFilter_OffersMatchingFileForRemoval()
         {
-            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Directory.CreateDirectory(dir);
-            string source = Path.Combine(dir, "App.msix");
-            using (ZipArchive zip = ZipFile.Open(source, ZipArchiveMode.Create))
-            {
-                using (StreamWriter w = new StreamWriter(zip.CreateEntry("AppxManifest.xml").Open())) w.Write(PackTests.Manifest);
-                zip.CreateEntry("VFS/ProgramFilesX64/App/App.exe").Open().Dispose();
-                zip.CreateEntry("VFS/AppVSystem32LogFiles/setup.log").Open().Dispose();
-            }
-            RepackageMsix.RepackageMsix package = new RepackageMsix.RepackageMsix(0, "AnalysisReport.xml", false);
-            package.UnPack2(source, 0);
+            string source = PackTests.WritePackage(ManifestModelTests.TempDir(), "VFS/ProgramFilesX64/App/App.exe", "VFS/AppVSystem32LogFiles/setup.log");
+            RepackageMsix.RepackageMsix package = PackageCoreTests.Open(source);
             MainConfiguration settings = new MainConfiguration { FileFilters = new List<string> { "VFS\\AppVSystem32LogFiles" } };
 
             PackageAnalysis analysis = new PackageAnalysis(package, settings, new MainConfigOperationalRequests(), false);

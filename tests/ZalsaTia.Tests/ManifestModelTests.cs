@@ -27,7 +27,7 @@ namespace ZalsaTia.Tests
             "<Capabilities><rescap:Capability Name=\"runFullTrust\" /></Capabilities>" +
             "<Extensions><com:Extension Category=\"windows.comInterface\"><com:ComInterface><com:TypeLib Id=\"51111111-2222-3333-4444-555555555555\"><com:Version VersionNumber=\"1.0\" LocaleId=\"0\" LibraryFlag=\"0\"><com:Win32Path Path=\"a.tlb\" /></com:Version></com:TypeLib></com:ComInterface></com:Extension></Extensions></Package>";
 
-        private static string TempDir() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+        internal static string TempDir() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
 
         private static RepackageMsix.IPackage.IPackage Read(string file, string dir) => new RepackageMsix.AppXManifest(file, dir).IManifestPackage;
 

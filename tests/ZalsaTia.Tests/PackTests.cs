@@ -18,12 +18,9 @@ namespace ZalsaTia.Tests
             "<uap:VisualElements DisplayName=\"App\" Description=\"App\" BackgroundColor=\"transparent\" Square150x150Logo=\"Assets\\Logo.png\" Square44x44Logo=\"Assets\\Logo.png\" /></Application></Applications>" +
             "<Capabilities><rescap:Capability Name=\"runFullTrust\" /></Capabilities></Package>";
 
-        [Fact]
-        public void Pack_WritesTheRegistryEdit_AndUnPack2ReadsItBack()
+        // App.msix in dir: the manifest above and an empty file for each entry named.
+        internal static string WritePackage(string dir, params string[] emptyEntries)
         {
-            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Directory.CreateDirectory(dir);
-            VirtualRegistryTests.WriteEmptyRegistryDat(Path.Combine(dir, "Registry.dat"));
             string source = Path.Combine(dir, "App.msix");
             using (ZipArchive zip = ZipFile.Open(source, ZipArchiveMode.Create))
             {
@@ -31,13 +28,26 @@ namespace ZalsaTia.Tests
                 {
                     w.Write(Manifest);
                 }
-                zip.CreateEntry("VFS/ProgramFilesX64/App/App.exe").Open().Dispose();
+                foreach (string entry in emptyEntries)
+                {
+                    zip.CreateEntry(entry).Open().Dispose();
+                }
+            }
+            return source;
+        }
+
+        [Fact]
+        public void Pack_WritesTheRegistryEdit_AndUnPack2ReadsItBack()
+        {
+            string dir = ManifestModelTests.TempDir();
+            VirtualRegistryTests.WriteEmptyRegistryDat(Path.Combine(dir, "Registry.dat"));
+            string source = WritePackage(dir, "VFS/ProgramFilesX64/App/App.exe");
+            using (ZipArchive zip = ZipFile.Open(source, ZipArchiveMode.Update))
+            {
                 zip.CreateEntryFromFile(Path.Combine(dir, "Registry.dat"), "Registry.dat");
             }
 
-            RepackageMsix.RepackageMsix package = new RepackageMsix.RepackageMsix(0, "AnalysisReport.xml", false);
-            package.UnPack2(source, 0);
-            Assert.True(package.bIsUnpacked);
+            RepackageMsix.RepackageMsix package = PackageCoreTests.Open(source);
             RepackageMsix.VRegKey key = package.virtualregistry.M_AddOrReturnKey("REGISTRY\\MACHINE\\SOFTWARE\\Contoso", false, false);
             package.virtualregistry.M_AddOrUpdateItem(key, "Edition", "Packed");
 
@@ -45,27 +55,16 @@ namespace ZalsaTia.Tests
             package.Pack(new RepackageMsix.PackArguments { filename = packed });
             Assert.False(package.bPackingError, package.DebugSaveLog);
 
-            RepackageMsix.RepackageMsix back = new RepackageMsix.RepackageMsix(0, "AnalysisReport.xml", false);
-            back.UnPack2(packed, 0);
-            Assert.True(back.bIsUnpacked);
+            RepackageMsix.RepackageMsix back = PackageCoreTests.Open(packed);
             Assert.Equal("Packed", back.virtualregistry.FindItem("REGISTRY\\MACHINE\\SOFTWARE\\Contoso", "REGISTRY\\MACHINE\\SOFTWARE\\Contoso\\Edition").Data.Reg_DataArrayToString());
         }
 
         [Fact]
         public void Pack_ToAVhdxImage_RunsMsixmgrOnTheOpenedPackage()
         {
-            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Directory.CreateDirectory(dir);
-            string source = Path.Combine(dir, "App.msix");
-            using (ZipArchive zip = ZipFile.Open(source, ZipArchiveMode.Create))
-            {
-                using (StreamWriter w = new StreamWriter(zip.CreateEntry("AppxManifest.xml").Open()))
-                {
-                    w.Write(Manifest);
-                }
-            }
-            RepackageMsix.RepackageMsix package = new RepackageMsix.RepackageMsix(0, null, false);
-            package.UnPack2(source, 0);
+            string dir = ManifestModelTests.TempDir();
+            string source = WritePackage(dir);
+            RepackageMsix.RepackageMsix package = PackageCoreTests.Open(source);
 
             string image = Path.Combine(dir, "App.vhdx");
             package.Pack(new RepackageMsix.PackArguments { filename = image, UseVHDx = true });

@@ -38,7 +38,7 @@ namespace ZalsaTia.Tests
             return source;
         }
 
-        private static RepackageMsix.RepackageMsix Open(string file)
+        internal static RepackageMsix.RepackageMsix Open(string file)
         {
             RepackageMsix.RepackageMsix package = new RepackageMsix.RepackageMsix(0, "AnalysisReport.xml", false);
             package.UnPack2(file, 0);
@@ -49,7 +49,7 @@ namespace ZalsaTia.Tests
         [Fact]
         public void UnPack2_Msix_ReadsManifestIngredientsAndConfigJson()
         {
-            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            string dir = ManifestModelTests.TempDir();
             RepackageMsix.RepackageMsix package = Open(WritePackage(dir));
 
             Assert.False(package.IsActuallyABundle);
@@ -62,7 +62,7 @@ namespace ZalsaTia.Tests
         [Fact]
         public void Analyze_Package_ListsIssues_AndWritesTheReportIntoThePackage()
         {
-            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            string dir = ManifestModelTests.TempDir();
             RepackageMsix.RepackageMsix package = Open(WritePackage(dir));
 
             package.Analyze_Package(0, 100, package.IsProductLicensed, new List<string>(), new List<string>(), null, null,
@@ -83,7 +83,7 @@ namespace ZalsaTia.Tests
         [Fact]
         public void Analyze_Package_OnABundle_DoesNotThrow()
         {
-            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            string dir = ManifestModelTests.TempDir();
             string source = Path.Combine(dir, "Core.msixbundle");
             using (ZipArchive zip = ZipFile.Open(source, ZipArchiveMode.Create))
             {
@@ -103,7 +103,7 @@ namespace ZalsaTia.Tests
         [Fact]
         public void AddedAndRemovedFiles_Pack_UnPack2ReadsTheChangesBack()
         {
-            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            string dir = ManifestModelTests.TempDir();
             RepackageMsix.RepackageMsix package = Open(WritePackage(dir));
             string added = Path.Combine(dir, "Added.txt");
             File.WriteAllText(added, "added");
@@ -124,7 +124,7 @@ namespace ZalsaTia.Tests
         [Fact]
         public void UnPack2_NotAPackage_IsNotUnpacked()
         {
-            string file = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName, "Notes.msix");
+            string file = Path.Combine(ManifestModelTests.TempDir(), "Notes.msix");
             File.WriteAllText(file, "not a package");
             RepackageMsix.RepackageMsix package = new RepackageMsix.RepackageMsix(0, "AnalysisReport.xml", false);
 

@@ -37,8 +37,7 @@ namespace ZalsaTia.Tests
         [Fact]
         public void RegistryDat_EditedThroughVRegClass_IsSavedAndReadBack()
         {
-            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Directory.CreateDirectory(dir);
+            string dir = ManifestModelTests.TempDir();
             WriteEmptyRegistryDat(Path.Combine(dir, "Registry.dat"));
 
             VRegClass reg = new VRegClass();
