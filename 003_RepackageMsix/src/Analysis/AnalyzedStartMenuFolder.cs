@@ -8,14 +8,23 @@ namespace RepackageMsix.Analysis
     public class AnalyzedStartMenuFolder
     {
         public string FullFolder { get; set; }
-        public string TopFolder { get; set; }
+        public string TopFolder
+        {
+            get
+            {
+                if (FullFolder == null)
+                {
+                    return null;
+                }
+                return FullFolder.Split('\\')[0];
+            }
+        }
         public string Shortcut { get; set; }
         public bool WasFromFolderTarget { get; set; }
 
         public AnalyzedStartMenuFolder(string fullFolder, string shortcut, bool wasFromFolderTarget)
         {
             FullFolder = fullFolder;
-            TopFolder = fullFolder?.Split('\\')[0];
             Shortcut = shortcut;
             WasFromFolderTarget = wasFromFolderTarget;
         }

@@ -289,7 +289,7 @@ namespace RepackageMsix.IBundle
                 }
                 else
                 {
-                    root = retVal.CreateNode(XmlNodeType.Element, "Bundle", NameSpaceDefinitions.Namespaces.Find(n => n.Key.Length == 0)?.Value);
+                    root = retVal.CreateNode(XmlNodeType.Element, "Bundle", NameSpaceDefinitions.FindUrl(""));
                 }
 
                 // The default xmlns is written in a separate pass before the prefixed ones, so it

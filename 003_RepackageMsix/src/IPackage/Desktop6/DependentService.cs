@@ -24,7 +24,7 @@ namespace RepackageMsix.IPackage.Desktop6
             {
                 // A value that fails service-name validation is silently ignored and the previous
                 // value stays; null always clears it.
-                if (value == null || GeneralTypes.Statics.Validate_ServiceName_String(value))
+                if (value == null || Statics.Validate_ServiceName_String(value))
                     _Name = value;
             }
         }

@@ -16,7 +16,7 @@ namespace RepackageMsix.IPackage.Uap10
             set
             {
                 // An invalid Id is ignored silently, leaving the field unchanged.
-                if (value is null || GeneralTypes.Statics.Validate_HostRuntimeId_String(value))
+                if (value is null || Statics.Validate_HostRuntimeId_String(value))
                 {
                     _Id = value;
                 }

@@ -52,9 +52,6 @@ namespace RepackageMsix.IPackage.Uap7
             }
         }
 
-        /// <summary>A copy made by writing this extension out and reading it back.</summary>
-        public PackageExtension DeepClone() => new PackageExtension(CreateNode(new XmlDocument(), new NameSpaces()));
-
         public XmlNode CreateNode(XmlDocument WriteManifestDoc, NameSpaces NameSpaceDefinitions)
         {
             if (NameSpaceDefinitions.FindByUrl(DeclareNameSpace.uri) == null)
