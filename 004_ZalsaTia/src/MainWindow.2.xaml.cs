@@ -672,12 +672,8 @@ namespace ZalsaTia
 
         private void UndoJsonEdits_Click(object sender, RoutedEventArgs e)
         {
-            // Reassigning Text raises JsonDisplay_TextChanged, so the warning, undo and save
-            // state are reset after it, as in SaveJsonEdits_Click.
-            JsonDisplay.Text = this.Current_RepackageMsix.psfJson.GetUpdatedFormat;
-            Warning_TabPsfJson_NeedsSave.Visibility = Visibility.Hidden;
-            UndoJsonEdits.Visibility = Visibility.Hidden;
-            SaveJsonEdits.IsEnabled = false;
+            // Showing the tab again puts back the JSON and resets the warning, undo and save state.
+            Display_Tab_Psf();
         }
 
         private void SaveJsonEdits_Click(object sender, RoutedEventArgs e)

@@ -140,7 +140,6 @@ namespace ZalsaTia
             MainConfigOperationalRequests.CfgRemoveUninstallersFromPackage = mainConfiguration.CfgRemoveUninstallersFromPackage == true;
             MainConfigOperationalRequests.CfgAllowPackageToHaveShortcutsToDesktop = mainConfiguration.CfgAllowPackageToHaveShortcutsToDesktop == true;
             MainConfigOperationalRequests.CfgDoNotChangePackageMinVersion = mainConfiguration.CfgDoNotChangePackageMinVersion == true;
-            MainConfigOperationalRequests.CfgCreateAnalysisReport = mainConfiguration.CfgCreateAnalysisReport == true;
             MainConfigOperationalRequests.AutoFixFonts = mainConfiguration.CfgFixAllFontsAsRecommended == true;
             MainConfigOperationalRequests.AutoFixVcRuntimes = mainConfiguration.CfgUseVcFix == true;
             MainConfigOperationalRequests.AutoFixCPAs = mainConfiguration.CfgUseControlPanelAppletsFix == true;

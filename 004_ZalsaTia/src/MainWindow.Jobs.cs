@@ -17,9 +17,6 @@ namespace ZalsaTia
     /// </summary>
     public partial class MainWindow : Window
     {
-        /// <summary>Package-relative name of the analysis report that the unpack step asks for.</summary>
-        private const string RelativeAnalysisReportFile = "\\AnalysisReport.xml";
-
         private bool HasPackage
         {
             get
@@ -53,22 +50,15 @@ namespace ZalsaTia
             FinalOpenInformation.Text = "";
             Progress_Read.Maximum = 14000;
             Progress_Read.Value = 0;
-            Progress_Analyze.Maximum = 100;
             Progress_Analyze.Value = 0;
             But_OpenEdit.IsEnabled = false;
+            // The constructor alone decides whether the analysis writes a report (null: none).
             string report = null;
             if (mainConfiguration.CfgCreateAnalysisReport == true)
             {
-                report = RelativeAnalysisReportFile;
+                report = "AnalysisReport.xml";
             }
-            // The constructor alone decides whether the analysis writes a report (null: none).
-            // It takes the name without the leading backslash.
-            string reportForConstructor = null;
-            if (report != null)
-            {
-                reportForConstructor = report.TrimStart('\\');
-            }
-            RepackageMsix.RepackageMsix pkg = new RepackageMsix.RepackageMsix(mainConfiguration.DebugLevel, reportForConstructor, false);
+            RepackageMsix.RepackageMsix pkg = new RepackageMsix.RepackageMsix(mainConfiguration.DebugLevel, report, false);
             BackgroundWorker worker = new BackgroundWorker();
             worker.WorkerReportsProgress = true;
             worker.DoWork += (s, a) =>
@@ -79,7 +69,7 @@ namespace ZalsaTia
             };
             worker.ProgressChanged += (s, a) =>
             {
-                Progress_Read.Value = Math.Min(a.ProgressPercentage, Progress_Read.Maximum);
+                Progress_Read.Value = a.ProgressPercentage;
                 LastExtractProgressDetail.Text = pkg.LastStrings.LastExtractProcessedFile;
             };
             worker.RunWorkerCompleted += (s, a) =>
@@ -109,7 +99,7 @@ namespace ZalsaTia
                 }
                 else
                 {
-                    ReRunAnalysis(true, false, AutoFixStage.None, report);
+                    ReRunAnalysis(true, false);
                 }
             };
             UnpackArgumentsClass unpackArguments = new UnpackArgumentsClass();
@@ -134,9 +124,6 @@ namespace ZalsaTia
                 }
             }
             BundleListBox.ItemsSource = packageNames;
-            // Removed first, so a bundle shown again does not get the handler twice.
-            BundleListBox.SelectionChanged -= BundleListBox_SelectionChanged;
-            BundleListBox.SelectionChanged += BundleListBox_SelectionChanged;
             BundleSelectionGrid.Visibility = Visibility.Visible;
             FinalOpenInformation.Text = "This is a bundle; select a package in it to open that package.";
         }
@@ -158,20 +145,20 @@ namespace ZalsaTia
         /// Runs PackageAnalysis on a worker and redraws every tab when it ends. The first argument
         /// asks for progress, the second says no file changed since the last analysis.
         /// </summary>
-        public void ReRunAnalysis(bool ReportProgress, bool NoFilesHaveChanged, AutoFixStage OnStage = AutoFixStage.None, string relativeReportFile = null)
+        public void ReRunAnalysis(bool ReportProgress, bool NoFilesHaveChanged, AutoFixStage OnStage = AutoFixStage.None)
         {
             if (Current_RepackageMsix == null)
             {
                 return;
             }
-            PackageAnalysis packageAnalysis = new PackageAnalysis(Current_RepackageMsix, mainConfiguration, MainConfigOperationalRequests, ReportProgress, NoFilesHaveChanged, OnStage, relativeReportFile);
+            PackageAnalysis packageAnalysis = new PackageAnalysis(Current_RepackageMsix, mainConfiguration, MainConfigOperationalRequests, ReportProgress, NoFilesHaveChanged, OnStage);
             BackgroundWorker worker = new BackgroundWorker();
             worker.WorkerReportsProgress = true;
             worker.DoWork += packageAnalysis.Analyze_DoWork;
             worker.ProgressChanged += (s, a) =>
             {
-                Progress_Analyze.Value = Math.Min(a.ProgressPercentage, 100);
-                Progress_Analyze2.Value = Math.Min(a.ProgressPercentage, 100);
+                Progress_Analyze.Value = a.ProgressPercentage;
+                Progress_Analyze2.Value = a.ProgressPercentage;
                 LastAnalyzeProgressDetail.Text = Current_RepackageMsix.LastStrings.LastAnalyzeProcessedFile;
             };
             worker.RunWorkerCompleted += (s, a) =>
@@ -187,7 +174,6 @@ namespace ZalsaTia
                     FinalOpenInformation.Text = "The analysis of the package failed.";
                 }
             };
-            Progress_Analyze2.Maximum = 100;
             worker.RunWorkerAsync();
         }
 
@@ -957,7 +943,6 @@ namespace ZalsaTia
             args.VersionCommentForManifest = "Updated by ZalsaTia " + DateTime.Now.ToString("yyyy-MM-dd HH:mm");
             args.HasUtf16Paths = Current_RepackageMsix.analysis.HasUtf16Paths;
             ButtonSaveMsix.IsEnabled = false;
-            Progress_SaveFile.Maximum = 100;
             Progress_SaveFile.Value = 0;
             BackgroundWorker worker = new BackgroundWorker();
             worker.WorkerReportsProgress = true;
@@ -1119,7 +1104,6 @@ namespace ZalsaTia
             RepackageMsix.RepackageMsix pkg = new RepackageMsix.RepackageMsix(mainConfiguration.DebugLevel, null, false);
             Conversion_Warning_Text.Text = "";
             Text_Progress_ConvertStage.Text = "Converting " + source + " to " + kind + "...";
-            Progress_ConvertFile.Maximum = 100;
             Progress_ConvertFile.Value = 0;
             BackgroundWorker worker = new BackgroundWorker();
             worker.WorkerReportsProgress = true;

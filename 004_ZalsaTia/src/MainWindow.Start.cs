@@ -49,7 +49,14 @@ namespace ZalsaTia
             OneTimeInitialization_Tab_Registry();
             OneTimeInitialization_Tab_CapsDecs();
             // The help buttons of tabs without a OneTimeInitialization get the info icon here.
-            File_Info_Icon.Source = Analysis_Info_Icon.Source = PropertiesInfoButtonContent.Source = CFiles_InfoButtonImage.Source = Image_ExesInfo_ButtonImage.Source = Image_DllsInfo_ButtonImage.Source = Image_VCRuntimesInfo_ButtonImage.Source = Image_Manifest_InfoButton.Source = ImageSourceInfo24;
+            File_Info_Icon.Source = ImageSourceInfo24;
+            Analysis_Info_Icon.Source = ImageSourceInfo24;
+            PropertiesInfoButtonContent.Source = ImageSourceInfo24;
+            CFiles_InfoButtonImage.Source = ImageSourceInfo24;
+            Image_ExesInfo_ButtonImage.Source = ImageSourceInfo24;
+            Image_DllsInfo_ButtonImage.Source = ImageSourceInfo24;
+            Image_VCRuntimesInfo_ButtonImage.Source = ImageSourceInfo24;
+            Image_Manifest_InfoButton.Source = ImageSourceInfo24;
             // The New Version page shows the program's own assembly version; nothing names an
             // update service, so the latest-version fields stay empty.
             string version = Assembly.GetExecutingAssembly().GetName().Version.ToString();

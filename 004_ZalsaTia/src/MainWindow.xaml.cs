@@ -942,7 +942,7 @@ namespace ZalsaTia
 
         private void DisplayBundleManifest_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            Update_DisplayBundleManifestPosition((TextBox)sender);
+            Update_DisplayBundleManifestPosition((TextBox)sender, TabBundleManifest_EditLine);
         }
 
         private void DisplayedBundleManifest_TextChanged(object sender, TextChangedEventArgs e)
@@ -950,16 +950,16 @@ namespace ZalsaTia
             Warning_TabBundleManifest_NeedsSave.Visibility = Visibility.Visible;
             UndoBundleManifestEdits.Visibility = Visibility.Visible;
             ValidateSaveBundleManifestEdits.IsEnabled = true;
-            Update_DisplayBundleManifestPosition((TextBox)sender);
+            Update_DisplayBundleManifestPosition((TextBox)sender, TabBundleManifest_EditLine);
         }
 
         private void DisplayBundleManifest_KeyUp(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            Update_DisplayBundleManifestPosition((TextBox)sender);
+            Update_DisplayBundleManifestPosition((TextBox)sender, TabBundleManifest_EditLine);
         }
 
-        /// <summary>Shows the caret's line and column in editLine, by default the bundle manifest tab's.</summary>
-        private void Update_DisplayBundleManifestPosition(TextBox textBox, TextBlock editLine = null)
+        /// <summary>Shows the caret's line and column in editLine.</summary>
+        private void Update_DisplayBundleManifestPosition(TextBox textBox, TextBlock editLine)
         {
             try
             {
@@ -992,7 +992,7 @@ namespace ZalsaTia
 
                 int colnumber = currcaretindex - linestartindex;
 
-                (editLine ?? TabBundleManifest_EditLine).Text = "Line:Col " + (linenumber).ToString() + ":" + (colnumber).ToString();
+                editLine.Text = "Line:Col " + (linenumber).ToString() + ":" + (colnumber).ToString();
             }
             catch
             {

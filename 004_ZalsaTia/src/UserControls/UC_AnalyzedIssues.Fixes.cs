@@ -370,26 +370,12 @@ namespace ZalsaTia.UserControls
         /// <summary>True when the exe's PE header names the console subsystem.</summary>
         private bool ExecutableIsConsoleApp(Ingredient exe)
         {
-            // The analysis has read the PE header of the exes it knows; another one is read here
-            AnalyzedExe analyzed = null;
-            foreach (AnalyzedExe analyzedExe in Current_RepackageMsix.analysis.AnalyzedExeList)
+            // The analysis keeps the PE header it read on the ingredient; another exe is read here and kept the same way
+            if (exe.peinfo == null)
             {
-                if (analyzedExe.ingredient == exe)
-                {
-                    analyzed = analyzedExe;
-                    break;
-                }
+                exe.peinfo = new RepackageMsix.PeInfo.AnalyzedPeInfo(exe.SourceName);
             }
-            RepackageMsix.PeInfo.AnalyzedPeInfo peinfo = null;
-            if (analyzed != null)
-            {
-                peinfo = analyzed.peinfo;
-            }
-            if (peinfo == null)
-            {
-                peinfo = new RepackageMsix.PeInfo.AnalyzedPeInfo(exe.SourceName);
-            }
-            return peinfo.bitwin.exewintype == RepackageMsix.PeInfo.ExeWinType.Console;
+            return exe.peinfo.bitwin.exewintype == RepackageMsix.PeInfo.ExeWinType.Console;
         }
 
         /// <summary>
@@ -409,14 +395,7 @@ namespace ZalsaTia.UserControls
                     PsfJson.JConfig_Application target = null;
                     if (Current_RepackageMsix.psfJson != null)
                     {
-                        foreach (PsfJson.JConfig_Application jsonApp in Current_RepackageMsix.psfJson.jconfig.applications)
-                        {
-                            if (jsonApp.id == app.Id)
-                            {
-                                target = jsonApp;
-                                break;
-                            }
-                        }
+                        target = Current_RepackageMsix.psfJson.FindApplicationByApplicationId(app.Id);
                     }
                     if (target != null && target.executable != null)
                     {
@@ -580,7 +559,14 @@ namespace ZalsaTia.UserControls
                 ext.fileExplorerClassicContextMenuHandler.ExtensionHandlerList.Add(new IPackage.Desktop9.ExtensionHandler(null) { Type = entryPoint.DotExt, Clsid = clsid });
                 Detail(report, "Added desktop9 classic context menu handler for " + entryPoint.DotExt + " with CLSID " + clsid);
             }
-            // A dll is served through a surrogate, an exe through an exe server
+            AddComServer(app, entryPoint, report);
+            entryPoint.HasMatchingManifestEntry = true;
+            return true;
+        }
+
+        /// <summary>A dll is served through a surrogate, an exe through an exe server; what was added goes in the report.</summary>
+        private void AddComServer(Application app, RegistryFTAShellExEntryPoint entryPoint, XmlElement report)
+        {
             string server = "";
             if (entryPoint.filepathtodll != null)
             {
@@ -594,15 +580,6 @@ namespace ZalsaTia.UserControls
             {
                 Detail(report, server);
             }
-            entryPoint.HasMatchingManifestEntry = true;
-            return true;
-        }
-
-        /// <summary>The analysed manifest objects are replaced, so the fix starts a new analysis.</summary>
-        private void ReAnalyzeAfterManifestRewrite()
-        {
-            EnableDisableAnalyzerButtons(false);
-            ((MainWindow)System.Windows.Application.Current.MainWindow).ReRunAnalysis(false, true, CurrentAutoFixStage);
         }
         #endregion Helpers
 
@@ -633,7 +610,6 @@ namespace ZalsaTia.UserControls
             XmlElement report = Report("MasterPackager", "COM GUIDs in the AppXManifest were changed to lower case.");
             Detail(report, changed + " GUIDs lowered.");
             boundItem.IssueFixed = true;
-            ReAnalyzeAfterManifestRewrite();
             return true;
         }
 
@@ -1384,20 +1360,7 @@ namespace ZalsaTia.UserControls
                     {
                         app = FindOrMakeDummyApp();
                     }
-                    // A dll is served through a surrogate, an exe through an exe server
-                    string server = "";
-                    if (entryPoint.filepathtodll != null)
-                    {
-                        server = CreateComSurrogateServer(app, entryPoint, null, null, true);
-                    }
-                    else if (entryPoint.filepathtoexe != null)
-                    {
-                        server = CreateComExeServer(app, entryPoint);
-                    }
-                    if (server.Length > 0)
-                    {
-                        Detail(report, server);
-                    }
+                    AddComServer(app, entryPoint, report);
                     added = true;
                     entryPoint.HasMatchingManifestEntry = true;
                 }
@@ -1988,15 +1951,7 @@ namespace ZalsaTia.UserControls
             {
                 app.Extensions = new ApplicationExtensions(null);
             }
-            IPackage.Uap4.ApplicationExtension ext = null;
-            foreach (IPackage.Uap4.ApplicationExtension existing in app.Extensions.Uap4_ExtensionsList)
-            {
-                if (existing.Category == "windows.sharedFonts")
-                {
-                    ext = existing;
-                    break;
-                }
-            }
+            IPackage.Uap4.ApplicationExtension ext = app.FindApplicationFontExtension();
             if (ext == null)
             {
                 ext = new IPackage.Uap4.ApplicationExtension(null) { Category = "windows.sharedFonts" };
@@ -2187,16 +2142,9 @@ namespace ZalsaTia.UserControls
                 }
                 // The config.json application the entry names
                 PsfJson.JConfig_Application jsonApp = null;
-                if (data.Json_Application != null && Current_RepackageMsix.psfJson != null)
+                if (Current_RepackageMsix.psfJson != null)
                 {
-                    foreach (PsfJson.JConfig_Application candidate in Current_RepackageMsix.psfJson.jconfig.applications)
-                    {
-                        if (candidate.id == data.Json_Application)
-                        {
-                            jsonApp = candidate;
-                            break;
-                        }
-                    }
+                    jsonApp = Current_RepackageMsix.psfJson.FindApplicationByApplicationId(data.Json_Application);
                 }
                 if (jsonApp != null)
                 {

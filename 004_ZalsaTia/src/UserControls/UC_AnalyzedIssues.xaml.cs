@@ -32,7 +32,13 @@ namespace ZalsaTia.UserControls
             {
                 case RepackageMsix.Analysis.AnalyzedIssueType.IssueType_Fix_MasterPackager:
                     ret.ret = ProcessIssueMasterPackager(boundItem);
-                    ret.startedReAnalysis = ret.ret; // the fix rewrites the manifest and re-analyses
+                    // The analysed manifest objects are replaced, so a new analysis is started
+                    if (ret.ret)
+                    {
+                        EnableDisableAnalyzerButtons(false);
+                        ((MainWindow)Application.Current.MainWindow).ReRunAnalysis(false, true, CurrentAutoFixStage);
+                        ret.startedReAnalysis = true;
+                    }
                     UpdateDisplay();
                     ((MainWindow)Application.Current.MainWindow).Display_Tab_Manifest();
                     break;
