@@ -36,6 +36,9 @@ namespace ParsePsfDebugLog
 
         private void Button_SelectFileClick(object sender, RoutedEventArgs e)
         {
+            if (backgroundWorker != null)
+                return;
+
             OpenFileDialog dialog = new OpenFileDialog();
 
             dialog.Filter = "Log Files (*.log)|*.log|Txt Files (*.txt)|*.txt|All Files (*.*)|*.*";
@@ -57,6 +60,7 @@ namespace ParsePsfDebugLog
                 ProcessingProgressBar.Value = 0;
                 ProcessingProgressBar.Visibility = Visibility.Visible;
                 
+                DetailsListView.ItemsSource = null;
                 backgroundWorker.RunWorkerAsync(dialog.FileName);
             }
 
@@ -85,9 +89,11 @@ namespace ParsePsfDebugLog
 
         private void backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+                MessageBox.Show(e.Error.Message);
             // Bound only now, after the worker has finished adding to the list.
             DetailsListView.ItemsSource = TheDisplayClass.ProcessLinesList;
-            // A later log fills the same list, which WPF does not re-bind, so the rows are re-read.
+            // The list is unbound while a log loads, so this binds it afresh and re-reads the rows.
             DetailsListView.Items.Refresh();
 
             ProcessingProgressBar.Visibility = Visibility.Hidden;
@@ -102,6 +108,8 @@ namespace ParsePsfDebugLog
 
         private void Button_ViewDetailClick(object sender, RoutedEventArgs e)
         {
+            if (DetailsListView.ItemsSource == null)
+                return;
 
             foreach (ProcessLines processLines in TheDisplayClass.ProcessLinesList)
             {
