@@ -176,9 +176,8 @@ namespace RepackageMsix.Analysis
         }
 
         /// <summary>
-        /// Registry sources win over the manifest. For a manifest entry, only Uap3_Name or the
-        /// display name is returned, so a protocol matched under Uap or Uap10 with no display name
-        /// yields null.
+        /// Registry sources win over the manifest. For a manifest entry, the protocol name from
+        /// whichever namespace matched is returned, or else the display name.
         /// </summary>
         public string GetProtocolName
         {
@@ -190,8 +189,8 @@ namespace RepackageMsix.Analysis
                     return Registry_ProgIdProtocol_EntryPoint.Name;
                 if (this.Manifest_Protocol_EntryPoint != null)
                 {
-                    if (Manifest_Protocol_EntryPoint.Uap3_Name != null)
-                        return Manifest_Protocol_EntryPoint.Uap3_Name;
+                    if (Manifest_Protocol_EntryPoint.Name != null)
+                        return Manifest_Protocol_EntryPoint.Name;
                     else if (Manifest_Protocol_EntryPoint.Uap_DisplayName != null)
                         return Manifest_Protocol_EntryPoint.Uap_DisplayName;
                 }
@@ -404,10 +403,10 @@ namespace RepackageMsix.Analysis
                         if (open != null)
                         {
                             VRegKey command = open.FindSubkey("Command");
-                            if (command != null)
+                            if (command != null && command.DefaultValueString != null)
                             {
                                 // Assigning this property runs the split in its setter. A Command
-                                // key with no default value would pass null, and the setter calls
+                                // key with no default value is skipped, since the setter calls
                                 // StartsWith on it.
                                 this.OpenCommandLine = command.DefaultValueString;
                             }
