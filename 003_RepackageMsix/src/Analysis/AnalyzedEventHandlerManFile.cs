@@ -119,22 +119,19 @@ namespace RepackageMsix.Analysis
                                                 foreach (AnalyzedEventProviderChannelPublisher cp in aepc.PublisherList)
                                                 {
                                                     // Stored Keywords hold the computed mask, such as
-                                                    // "0x3", but are compared here against the raw
-                                                    // keyword names. Only the GUID comparison ignores
+                                                    // "0x3", and are compared against this event's
+                                                    // computed mask. Only the GUID comparison ignores
                                                     // case.
-                                                    if ((cp.Level.Equals(levelValue) == true) && (cp.Keywords.Equals(keywordsValue) == true) && (cp.ControlGuid.ToLower().Equals(taskGUID.ToLower()) == true))
+                                                    if ((cp.Level.Equals(levelValue) == true) && (cp.Keywords.Equals(aepcp.Keywords) == true) && (cp.ControlGuid.ToLower().Equals(taskGUID.ToLower()) == true))
                                                     {
                                                         DuplicateFound = true;
                                                         break;
                                                     }
                                                 }
-                                                // Both paths leave the event loop, so at most one
-                                                // publisher is added per channel: the first event
-                                                // that qualifies.
-                                                if (DuplicateFound == true)
-                                                    break;
-                                                aepc.PublisherList.Add(aepcp);
-                                                break;
+                                                // Every qualifying event that is not a duplicate
+                                                // adds a publisher to the channel.
+                                                if (DuplicateFound == false)
+                                                    aepc.PublisherList.Add(aepcp);
 
                                             }
                                         }
@@ -211,7 +208,7 @@ namespace RepackageMsix.Analysis
         private String GetMaskFromKeywords(XmlNodeList keywordlist, String keywords)
         {
             String[] kwords = keywords.Split(' ');
-            int mask = 0;
+            UInt64 mask = 0;
 
             foreach (XmlNode node in keywordlist)
             {
@@ -239,17 +236,16 @@ namespace RepackageMsix.Analysis
                         {
                             try
                             {
-                                Int32 nextMask;
+                                UInt64 nextMask;
                                 if (FoundKeyWordVal.ToLower().StartsWith("0x"))
                                 {
-                                    // Masks are parsed as 16-bit values, so any mask above 0xFFFF
-                                    // throws and is skipped by the empty catch. The same happens
-                                    // with a malformed number.
-                                    nextMask = Convert.ToUInt16(FoundKeyWordVal.Substring(2), 16);
+                                    // Masks are parsed as 64-bit values. A malformed number
+                                    // throws and is skipped by the empty catch.
+                                    nextMask = Convert.ToUInt64(FoundKeyWordVal.Substring(2), 16);
                                 }
                                 else
                                 {
-                                    nextMask = Convert.ToUInt16(FoundKeyWordVal);
+                                    nextMask = Convert.ToUInt64(FoundKeyWordVal);
                                 }
                                 mask = mask | nextMask;
 
