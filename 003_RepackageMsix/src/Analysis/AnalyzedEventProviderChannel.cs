@@ -30,10 +30,10 @@ namespace RepackageMsix.Analysis
                             Type = xmlAttribute.Value;
                             break;
                         case "enabled":
-                            // Convert.ToBoolean accepts only "true" or "false" in any case. A
-                            // value such as "1" throws, and the caller's catch then abandons the
-                            // whole file.
-                            Enabled = Convert.ToBoolean(xmlAttribute.Value);
+                            // Convert.ToBoolean accepts only "true" or "false" in any case. The
+                            // numeric forms "1" and "0" are handled before it; any other value
+                            // throws, and the caller's catch then abandons the whole file.
+                            Enabled = xmlAttribute.Value.Trim() == "1" || (xmlAttribute.Value.Trim() != "0" && Convert.ToBoolean(xmlAttribute.Value));
                             break;
                         case "message":
 
