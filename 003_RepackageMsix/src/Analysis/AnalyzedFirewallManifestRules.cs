@@ -28,7 +28,7 @@ namespace RepackageMsix.Analysis
                 bool found = false;
                 foreach (FirewallRules_Rule fwr in MRules.FirewallRules_RuleList)
                 {
-                    if (fwr.LocalPortMin.Equals(lport))
+                    if (string.Equals(fwr.LocalPortMin, lport))
                     {
                         found = true;
                         break;
@@ -54,7 +54,7 @@ namespace RepackageMsix.Analysis
                 {
                     foreach (FirewallRules_Rule fwr in MRules.FirewallRules_RuleList)
                     {
-                        if (fwr.LocalPortMin.Equals(ports[0]) && fwr.LocalPortMax.Equals(ports[1]))
+                        if (string.Equals(fwr.LocalPortMin, ports[0]) && string.Equals(fwr.LocalPortMax, ports[1]))
                         {
                             found = true;
                             break;
@@ -76,7 +76,7 @@ namespace RepackageMsix.Analysis
                 bool found = false;
                 foreach (FirewallRules_Rule fwr in MRules.FirewallRules_RuleList)
                 {
-                    if (fwr.RemotePortMin.Equals(rport))
+                    if (string.Equals(fwr.RemotePortMin, rport))
                     {
                         found = true;
                         break;
@@ -100,7 +100,7 @@ namespace RepackageMsix.Analysis
                 {
                     foreach (FirewallRules_Rule fwr in MRules.FirewallRules_RuleList)
                     {
-                        if (fwr.RemotePortMin.Equals(ports[0]) && fwr.RemotePortMax.Equals(ports[1]))
+                        if (string.Equals(fwr.RemotePortMin, ports[0]) && string.Equals(fwr.RemotePortMax, ports[1]))
                         {
                             found = true;
                             break;
