@@ -204,7 +204,7 @@ namespace RepackageMsix.Analysis
                 return;
             }
 
-            if (string.IsNullOrEmpty(Name) || string.IsNullOrEmpty(Dir) || ProfileDomain || ProfilePrivate || ProfilePublic || string.IsNullOrEmpty(Protocol))
+            if (string.IsNullOrEmpty(Name) || string.IsNullOrEmpty(Dir) || string.IsNullOrEmpty(Protocol))
             {
                 IsNotFixable = true;
                 WhyNotFixable = "Missing required fields";
