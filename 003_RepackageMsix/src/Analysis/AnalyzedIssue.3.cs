@@ -986,9 +986,9 @@ namespace RepackageMsix.Analysis
                                     rr.Add("\tNotACandidate: " + apd.Directory);
                                 }
                                 else
-                                if (!apd.IsInLSO)
+                                if (apd.IsInLSO)
                                 {
-                                    rr.Add("\nAlreadyPresent: " + apd.Directory);
+                                    rr.Add("\tAlreadyPresent: " + apd.Directory);
                                 }
                             }
                         }
