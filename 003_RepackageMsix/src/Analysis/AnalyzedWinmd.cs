@@ -184,7 +184,8 @@ namespace RepackageMsix.Analysis
                         }
                     }
                 }
-            // valid is never set to true, so the result is always false.
+            // Reaching this point means the file was opened and its metadata read without error.
+            valid = true;
             return valid;
             }
 
@@ -277,7 +278,7 @@ namespace RepackageMsix.Analysis
                 {
                 if (IsInRegistry == true)
                     {
-                    return GetRegistryType;
+                    return registryIsLocalServer ? "LocalServer32" : "InprocServer32";
                     }
                 else
                     {
