@@ -99,7 +99,7 @@ namespace RepackageMsix.Analysis
                 AnalyzedIssue issue = new AnalyzedIssue(AnalyzedIssueType.IssueType_UiAccessDetected, UiAccessIngredients);
                 // The issue is still recorded when the capability is already declared; it is only
                 // marked fixed, so it stays visible in the recommended list.
-                if (_Current_AppXManifest.IManifestPackage.man_Capabilities.FindCapability_uiAccess())
+                if (_Current_AppXManifest.IManifestPackage.man_Capabilities != null && _Current_AppXManifest.IManifestPackage.man_Capabilities.FindCapability_uiAccess())
                 {
                     issue.IssueFixed = true;
                 }
