@@ -1051,7 +1051,7 @@ namespace RepackageMsix.Analysis
                 }
                 else
                 {
-                    return true;
+                    return false;
                 }
             }
 
