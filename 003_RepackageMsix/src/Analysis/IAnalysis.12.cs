@@ -157,7 +157,7 @@ namespace RepackageMsix.Analysis
             }
         }
         /// <summary>
-        /// Walks TypeLib GUID keys and their second-level keys, and only their direct win32 and
+        /// Walks TypeLib GUID keys, their version keys and the locale keys under those, and only their direct win32 and
         /// win64 children. The path held in those keys' default values is tested for short names.
         /// </summary>
         private void CheckForComShortNamesUnderTypeLibKey(VRegKey vkTypeLib)
@@ -166,7 +166,8 @@ namespace RepackageMsix.Analysis
             {
                 foreach (VRegKey guidKey in vkTypeLib.SubKeys)
                 {
-                    foreach (VRegKey numKey in guidKey.SubKeys)
+                    foreach (VRegKey verKey in guidKey.SubKeys)
+                    foreach (VRegKey numKey in verKey.SubKeys)
                     {
                         // "flags" and "helpdir" sit beside the numbered keys and hold no win32 or
                         // win64 path, so they are skipped.
@@ -308,8 +309,8 @@ namespace RepackageMsix.Analysis
                             XmlDocument doc = new XmlDocument();
                             doc.Load(ingredient.SourceName);
 
-                            XmlElement userScripts = doc.GetElementById("UserScripts");
-                            XmlElement machineScripts = doc.GetElementById("MachineScripts");
+                            XmlElement userScripts = doc.GetElementsByTagName("UserScripts")[0] as XmlElement;
+                            XmlElement machineScripts = doc.GetElementsByTagName("MachineScripts")[0] as XmlElement;
 
                             if (userScripts != null || machineScripts != null)
                             {
@@ -376,7 +377,7 @@ namespace RepackageMsix.Analysis
                                         }
                                     }
                                 }
-                                else if (machineScripts != null)
+                                if (machineScripts != null)
                                 {
                                     foreach (XmlNode node in machineScripts.ChildNodes)
                                     {
@@ -816,9 +817,9 @@ namespace RepackageMsix.Analysis
                                 shouldBreak = true;
                         }
 
-                        // Nothing survives this step while the manifest holds fewer than 5
+                        // Nothing survives this step once the manifest holds 5 or more
                         // entries.
-                        if (!shouldBreak && lsoCount < 5)
+                        if (!shouldBreak && lsoCount >= 5)
                         {
                             shouldBreak = true;
                         }
