@@ -540,8 +540,8 @@ namespace RepackageMsix.Analysis
 
                 // This package-level icon handler check matches by CLSID only, not by extension.
                 // It runs for every handler type, so any handler whose CLSID equals a declared
-                // icon handler's CLSID counts as found. This comparison keeps the CLSID as
-                // written, including any braces.
+                // icon handler's CLSID counts as found. Both CLSIDs are compared with any braces
+                // removed.
                 if (_Current_AppXManifest.IManifestPackage.man_PackageExtensions != null) // could be null
                 {
                     foreach (global::RepackageMsix.IPackage.Desktop10.PackageExtension it in _Current_AppXManifest.IManifestPackage.man_PackageExtensions.ExtensionList_Desktop10)
@@ -552,7 +552,7 @@ namespace RepackageMsix.Analysis
                             {
                                 if (RFSEP.Clsid != null && ih.Clsid != null)
                                 {
-                                    if (RFSEP.Clsid.Equals(ih.Clsid, StringComparison.OrdinalIgnoreCase) == true)
+                                    if (StaticClass.Guid_RemoveBracketsLowerCase(RFSEP.Clsid).Equals(StaticClass.Guid_RemoveBracketsLowerCase(ih.Clsid), StringComparison.OrdinalIgnoreCase) == true)
                                     {
                                         found = true;
                                         RFSEP.HasMatchingManifestEntry = true;
@@ -1264,10 +1264,10 @@ namespace RepackageMsix.Analysis
                     bool added = true;
                     foreach (AnalyzedFtaShellExEntryPoint it in AnalyzedPotentialShellExtesionsList)
                     {
-                        // If an existing entry's entrypointfile is null, this throws. Such an
-                        // entry is created when a handler has neither a DLL nor an exe path.
-                        if ((RFSEP.filepathtodll != null && it.entrypointfile.Equals(RFSEP.filepathtodll, StringComparison.OrdinalIgnoreCase) == true) ||
-                            (RFSEP.filepathtoexe != null && it.entrypointfile.Equals(RFSEP.filepathtoexe, StringComparison.OrdinalIgnoreCase) == true))
+                        // An existing entry's entrypointfile may be null. Such an entry is
+                        // created when a handler has neither a DLL nor an exe path.
+                        if ((RFSEP.filepathtodll != null && string.Equals(it.entrypointfile, RFSEP.filepathtodll, StringComparison.OrdinalIgnoreCase) == true) ||
+                            (RFSEP.filepathtoexe != null && string.Equals(it.entrypointfile, RFSEP.filepathtoexe, StringComparison.OrdinalIgnoreCase) == true))
                         {
                             it.RegistryFTAShellExEntryPointList.Add(RFSEP);
                             added = false;
