@@ -2,6 +2,7 @@ using RepackageMsix.IPackage;
 using RepackageMsix.IPackage.Foundation;
 using RepackageMsix.Statics;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -10,6 +11,8 @@ namespace RepackageMsix.Analysis
 {
     public partial class IAnalysis
     {
+        // Class keys whose TreatAs target is being analysed on the current call chain.
+        private readonly HashSet<VRegKey> _treatAsChain = new HashSet<VRegKey>();
         private AnalyzedClsid CreateAnalyzedClsid(Ingredients ingredients, AppXManifest currentAppXManifest, 
                                 VRegKey ClsIdKey, VRegKey subKey, bool IsWow)
         {
@@ -579,15 +582,23 @@ namespace RepackageMsix.Analysis
                                 // TreatAs only fills in data when this class has no server file of
                                 // its own yet. A server subkey that comes later in SubKeys is not
                                 // blocked by this step.
-                                if (analyzed.treatAs_clsid_Key != null && analyzed.filepath == null)
+                                if (analyzed.treatAs_clsid_Key != null && analyzed.filepath == null && _treatAsChain.Add(subKey))
                                 {
                                     // The target class is analysed recursively with the same
                                     // ClsIdKey, so a chain of TreatAs keys is followed key by key.
                                     // Only the fields listed are copied. Threading model, ActiveX,
                                     // managed details and the GUID stay as they were for this
-                                    // class.
-                                    AnalyzedClsid analyzed2 = CreateAnalyzedClsid(ingredients, currentAppXManifest, ClsIdKey, 
-                                        analyzed.treatAs_clsid_Key, IsWow);
+                                    // class. A class key already on the chain is not followed again.
+                                    AnalyzedClsid analyzed2;
+                                    try
+                                    {
+                                        analyzed2 = CreateAnalyzedClsid(ingredients, currentAppXManifest, ClsIdKey, 
+                                            analyzed.treatAs_clsid_Key, IsWow);
+                                    }
+                                    finally
+                                    {
+                                        _treatAsChain.Remove(subKey);
+                                    }
                                     if (analyzed2 != null)
                                     {
                                         analyzed.appId = analyzed2.appId;
