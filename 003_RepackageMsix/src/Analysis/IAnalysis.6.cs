@@ -428,7 +428,7 @@ namespace RepackageMsix.Analysis
                                                                 }
                                                                 if (addToRelevantFtaEntryPointList)
                                                                     itemAPEPList.RelevantFtaEntryPointList.Add(itemAnalyzedEntrypoint);
-                                                                if (addToFTAAnalyzedEntrypoint)
+                                                                if (addToFTAAnalyzedEntrypoint && !FTA_AnalyzedEntrypointList.Contains(itemAnalyzedEntrypoint))
                                                                     FTA_AnalyzedEntrypointList.Add(itemAnalyzedEntrypoint);
                                                                 if (addToPotentialList)
                                                                 {
@@ -597,10 +597,12 @@ namespace RepackageMsix.Analysis
                                                     {
                                                         foreach (var rep in GetFTaShellEntriesFromPid(keyRegisterredAppPathType, regAppPathType))
                                                         {
-                                                            // Unlike the machine-wide pass, this loop does no
-                                                            // restricted-list check, so every per-user verb with
-                                                            // a shell entry point can be added.
-                                                            if (rep.shellEntryPoint != null)
+                                                            // As in the machine-wide pass, a restricted type is
+                                                            // recorded as not supported, and other per-user verbs
+                                                            // with a shell entry point can be added.
+                                                            if (rep.shellEntryPoint != null && IsFtaInSecretRestrictedList(rep.shellEntryPoint.DotExt))
+                                                                AnalyzedFTA_Type_NotSupportedList.Add(rep.shellEntryPoint.DotExt);
+                                                            else if (rep.shellEntryPoint != null)
                                                             {
                                                                 string defIcon = null;
                                                                 // The icon comes from the ProgID's DefaultIcon
@@ -785,7 +787,7 @@ namespace RepackageMsix.Analysis
                                                             }
                                                             if (addToRelevantFtaEntryPointList)
                                                                 itemAPEPList.RelevantFtaEntryPointList.Add(itemAnalyzedEntrypoint);
-                                                            if (addToFTAAnalyzedEntrypoint)
+                                                            if (addToFTAAnalyzedEntrypoint && !FTA_AnalyzedEntrypointList.Contains(itemAnalyzedEntrypoint))
                                                                 FTA_AnalyzedEntrypointList.Add(itemAnalyzedEntrypoint);
                                                             if (addToPotentialList)
                                                             {
