@@ -97,9 +97,8 @@ namespace RepackageMsix.Analysis
 
                         cpa.IsInManifest = IsControlPanelAppletInManifest(currentAppXManifest, cpa.NamespaceGuid);
                         // Unlike the native key, WOW64 applets that the manifest already declares
-                        // are skipped and never added. Here IsFixable is false only when all three
-                        // CLSID lookups fail; a match in the unfixable list still counts as
-                        // fixable.
+                        // are skipped and never added. As in the native branch, IsFixable is false
+                        // when neither the registered nor the fixable exe lookup finds the CLSID.
                         if (!cpa.IsInManifest)
                         {
                             // find AssociatedAnalyzedClsid
@@ -117,7 +116,7 @@ namespace RepackageMsix.Analysis
                                     }
                                     else
                                     {
-                                        cpa.IsFixable = true;
+                                        cpa.IsFixable = false;
                                     }
                                 }
                                 else
@@ -699,8 +698,8 @@ namespace RepackageMsix.Analysis
         /// </summary>
         private void Analyze_Env()
         {
-            // Counted once before the loop. Entries added as fixable here do not raise it, so the
-            // room check below compares each entry against the count from the manifest.
+            // Counted once before the loop. Each entry added as fixable here raises it, so the
+            // room check below counts both the manifest entries and those already proposed.
             int currentLSOCount;
 
             if (_VRegistry != null)
@@ -804,6 +803,7 @@ namespace RepackageMsix.Analysis
                                                 {
                                                     pathFixables = true;
                                                     AnalyzedPathToLoaderSearchOrderListFixable.Add(convertedPath);
+                                                    currentLSOCount++;
                                                 }
                                                 else
                                                 {
