@@ -496,10 +496,10 @@ namespace RepackageMsix.Analysis
                         !this.FilePathIsDirectlyInRelativeFolder(a.ingredient.PackageName, @"VFS\SystemX64") &&
                         !this.FilePathIsDirectlyInRelativeFolder(a.ingredient.PackageName, @"VFS\SystemX86"))
                     {
-                        // The lookup passes the DLL's file name after the last backslash, not its
-                        // folder. A DLL is skipped only when an LSO entry's FolderPath equals that
-                        // file name.
-                        if (this.IsFolderAlreadyInCurrentLSO(currentAppXManifest, a.ingredient.PackageName.Substring(a.ingredient.PackageName.LastIndexOf(@"\") + 1)))
+                        // The lookup passes the DLL's folder, the part before the last backslash.
+                        // A DLL is skipped only when an LSO entry's FolderPath equals that
+                        // folder.
+                        if (this.IsFolderAlreadyInCurrentLSO(currentAppXManifest, a.ingredient.PackageName.Substring(0, a.ingredient.PackageName.LastIndexOf(@"\"))))
                         {
                             continue;
                         }
@@ -511,7 +511,7 @@ namespace RepackageMsix.Analysis
                             break;
                         }
                     }
-                    else if (a.ingredient.PackageName.Contains(@"\"))
+                    else if (!a.ingredient.PackageName.StartsWith(@"VFS\") && a.ingredient.PackageName.Contains(@"\"))
                     {
                         ShouldRecomendDllPatches = true;
                         break;
