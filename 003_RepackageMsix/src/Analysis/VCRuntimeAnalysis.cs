@@ -872,7 +872,7 @@ namespace RepackageMsix.Analysis
 
             //VCRuntimeVersions.v2012 MAJOR 11
             //2012 does not have vcruntime at all; only msvcp110.dll and msvcr110.dll
-            new KnownVCRuntime(){fileMajor=11,fileMinorMin=0,fileMinorMax=0x7FFFFFF,fileBuild=601030,VCRuntimeVersion=VCRuntimeVersions.v2012,IsBitSpecific=true},
+            new KnownVCRuntime(){fileMajor=11,fileMinorMin=0,fileMinorMax=0x7FFFFFF,fileBuild=61030,VCRuntimeVersion=VCRuntimeVersions.v2012,IsBitSpecific=true},
 
 
             //VCRuntimeVersions.v2010 MAJOR 10
