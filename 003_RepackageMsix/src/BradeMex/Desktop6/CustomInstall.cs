@@ -82,7 +82,7 @@ namespace RepackageMsix.IPackage.Desktop6
             }
             if (this.UninstallActions != null)
             {
-                newOne.UninstallActions = this.UninstallActions;
+                newOne.UninstallActions = this.UninstallActions.DeepClone();
             }
 
             return newOne;
