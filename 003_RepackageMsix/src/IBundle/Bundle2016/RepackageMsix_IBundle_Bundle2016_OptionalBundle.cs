@@ -271,14 +271,14 @@ namespace RepackageMsix.IBundle.Bundle2016
         }
 
         /// <summary>
-        /// Name and FileName are not required here; Version, Publisher and at least one Package
+        /// Version and FileName are not required here; Name, Publisher and at least one Package
         /// are.
         /// </summary>
         private bool VerifyRequirements()
         {
             int PackageCount = PackageList.Count;
 
-            if (Version == null) return false;
+            if (Name == null) return false;
             if (Publisher == null) return false;
             // PackageCount is at most 1000 from reading, so the upper bound here is never the one
             // that fails after a parse.
