@@ -51,9 +51,9 @@ namespace RepackageMsix.IBundle.Bundle2017
 			if (Default != null)
 			{
 				var attr = WriteManifestDoc.CreateAttribute("Default");
-				// bool.ToString writes "True" or "False" with a capital letter, whatever case was
+				// Written as lowercase "true" or "false", whatever case was
 				// read in.
-				attr.Value = Default.ToString();
+				attr.Value = XmlConvert.ToString(Default.Value);
 				node.Attributes.Append(attr);
 			}
 			foreach (var value in ResourceList)
