@@ -205,9 +205,9 @@ namespace RepackageMsix.IBundle.Bundle2018
             {
                 try
                 {
-                    // Unlike the attribute switch, the raw name is matched here, so a prefixed
-                    // "x:Resources" falls to the default case and is reported as unknown.
-                    switch (subNode.Name)
+                    // As in the attribute switch, the name is matched without its namespace
+                    // prefix, so a prefixed "x:Resources" is read as Resources.
+                    switch (subNode.Name.Trim_NS())
                     {
                         case Statics.StaticClass.xmlCommentString:
                             this.XmlCommentList.Add(Statics.StaticClass.FormatComment(subNode.InnerText));
