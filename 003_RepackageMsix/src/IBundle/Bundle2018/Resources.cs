@@ -47,9 +47,9 @@ namespace RepackageMsix.IBundle.Bundle2018
             if (this.Default != null)
             {
                 var a = WriteManifestDoc.CreateAttribute("Default");
-                // bool.ToString gives "True" or "False". Convert.ToBoolean reads either case back,
+                // XmlConvert gives "true" or "false", the schema form. Convert.ToBoolean reads either case back,
                 // so a round trip keeps the value.
-                a.Value = this.Default.ToString();
+                a.Value = XmlConvert.ToString(this.Default.Value);
                 node.Attributes.Append(a);
             }
             foreach (var ResourceItem in this.ResourceList)
