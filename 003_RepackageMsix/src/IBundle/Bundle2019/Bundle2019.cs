@@ -282,9 +282,9 @@ namespace RepackageMsix.IBundle.Bundle2019
 			if (FileName != null) { XmlAttribute bpv2019nodeAttribute = WriteManifestDoc.CreateAttribute("FileName"); bpv2019nodeAttribute.Value = FileName; bpv2019node.Attributes.Append(bpv2019nodeAttribute); }
 			if (Offset != null) { XmlAttribute bpv2019nodeAttribute = WriteManifestDoc.CreateAttribute("Offset"); bpv2019nodeAttribute.Value = Offset.ToString(); bpv2019node.Attributes.Append(bpv2019nodeAttribute); }
 			if (Size != null) { XmlAttribute bpv2019nodeAttribute = WriteManifestDoc.CreateAttribute("Size"); bpv2019nodeAttribute.Value = Size.ToString(); bpv2019node.Attributes.Append(bpv2019nodeAttribute); }
-			// bool.ToString writes "True" or "False". bool.Parse reads these back regardless of
+			// The value is written as "true" or "false". bool.Parse reads these back regardless of
 			// letter case.
-			if (IsStub != null) { XmlAttribute bpv2019nodeAttribute = WriteManifestDoc.CreateAttribute("IsStub"); bpv2019nodeAttribute.Value = IsStub.ToString(); bpv2019node.Attributes.Append(bpv2019nodeAttribute); }
+			if (IsStub != null) { XmlAttribute bpv2019nodeAttribute = WriteManifestDoc.CreateAttribute("IsStub"); bpv2019nodeAttribute.Value = IsStub.Value ? "true" : "false"; bpv2019node.Attributes.Append(bpv2019nodeAttribute); }
 			//-------- Elements
 			if (this.Resources != null) { System.Xml.XmlNode n = this.Resources.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "Resources", Node_Ns); bpv2019node.AppendChild(n); }
 			if (b4_Dependencies != null)
