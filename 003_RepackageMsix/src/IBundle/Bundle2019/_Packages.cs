@@ -553,8 +553,8 @@ namespace RepackageMsix.IBundle.Bundle2019
             if (Default != null)
             {
                 XmlAttribute newAttr_Default = WriteManifestDoc.CreateAttribute("Default");
-                // bool.ToString writes the value as "True" or "False".
-                newAttr_Default.Value = Default.ToString();
+                // XmlConvert writes the value as "true" or "false".
+                newAttr_Default.Value = XmlConvert.ToString(Default.Value);
                 newNode_Resources.Attributes.Append(newAttr_Default);
             }
 
