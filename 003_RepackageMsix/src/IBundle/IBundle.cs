@@ -49,10 +49,9 @@ namespace RepackageMsix.IBundle
             Clear();
 
             XmlNodeList bundleNodes = manifest.GetElementsByTagName("Bundle");
-            // GetElementsByTagName returns an empty list rather than null, so zero matches reach
-            // bundleNodes[0] below. That call returns null, and the attribute loop then throws
-            // outside every try.
-            if (bundleNodes == null)
+            // GetElementsByTagName returns an empty list rather than null, so zero matches are
+            // caught by the count check as well.
+            if ((bundleNodes == null) || (bundleNodes.Count == 0))
             {
                 retVal = false;
                 RepackageMsix.DumpManifestEventToEventLog_UnknownElement(
@@ -177,8 +176,8 @@ namespace RepackageMsix.IBundle
                                 { }
                             }
                         }
-                        // Child names are matched without their prefix, so "build:Metadata" can
-                        // only match when the split did not produce two parts. Unknown children
+                        // Child names are matched without their prefix, so "build:Metadata" is
+                        // matched as "Metadata". Unknown children
                         // mark the read as failed, but parsing carries on.
                         switch (name)
                         {
@@ -213,7 +212,7 @@ namespace RepackageMsix.IBundle
                                 }
                                 break;
                             
-                            case "build:Metadata":
+                            case "Metadata":
                                 man_BuildMetadata = new Build.Metadata(child);
                                 if (man_BuildMetadata.IsBadEntry)
                                 {
