@@ -140,8 +140,8 @@ namespace RepackageMsix.IBundle
 			{
 				if (Current_RepackageMsix.bundleappxmanifest.IBundleManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2014.DeclareNameSpace.uri) == null)
 				{
-					Current_RepackageMsix.bundleappxmanifest.IBundleManifestPackage.NameSpaceDefinitions.AddToList("b2", global::RepackageMsix.IBundle.Bundle2014.DeclareNameSpace.uri);
-					Current_RepackageMsix.bundleappxmanifest.IBundleManifestPackage.AddToIgnorableNamespaces("b2");
+					Current_RepackageMsix.bundleappxmanifest.IBundleManifestPackage.NameSpaceDefinitions.AddToList("b1", global::RepackageMsix.IBundle.Bundle2014.DeclareNameSpace.uri);
+					Current_RepackageMsix.bundleappxmanifest.IBundleManifestPackage.AddToIgnorableNamespaces("b1");
 				}
 			}
 		}
@@ -151,8 +151,8 @@ namespace RepackageMsix.IBundle
 			{
 				if (Current_RepackageMsix.bundleappxmanifest.IBundleManifestPackage.NameSpaceDefinitions.FindByUrl(global::RepackageMsix.IBundle.Bundle2016.DeclareNameSpace.uri) == null)
 				{
-					Current_RepackageMsix.bundleappxmanifest.IBundleManifestPackage.NameSpaceDefinitions.AddToList("b3", global::RepackageMsix.IBundle.Bundle2016.DeclareNameSpace.uri);
-					Current_RepackageMsix.bundleappxmanifest.IBundleManifestPackage.AddToIgnorableNamespaces("b3");
+					Current_RepackageMsix.bundleappxmanifest.IBundleManifestPackage.NameSpaceDefinitions.AddToList("b2", global::RepackageMsix.IBundle.Bundle2016.DeclareNameSpace.uri);
+					Current_RepackageMsix.bundleappxmanifest.IBundleManifestPackage.AddToIgnorableNamespaces("b2");
 				}
 			}
 		}
