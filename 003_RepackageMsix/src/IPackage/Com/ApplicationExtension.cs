@@ -148,10 +148,10 @@ namespace RepackageMsix.IPackage.Com
 
         public bool HasProgIdDefinition(string progid)
         {
-            // Throws NullReferenceException when Category is null. This can happen on an entry
+            // Returns false when Category is null. This can happen on an entry
             // that failed requirements. ProgIds are only looked up for the windows.comServer
             // category.
-            if (Category.Equals("windows.comServer"))
+            if (Category != null && Category.Equals("windows.comServer"))
                 foreach (ComServer Item in ComServerList)
                     if (Item.HasProgIdDefinition(progid))
                         return true;
