@@ -274,7 +274,7 @@ namespace RepackageMsix.IPackage.Com
             {
                 foreach (var it in Com3_SurrogateServers)
                 {
-                    var tNode = it.CreateNode(WriteManifestDoc, NameSpaceDefinitions, workingNameSpace);
+                    var tNode = it.CreateNode(WriteManifestDoc, NameSpaceDefinitions, workingNameSpace3);
                     R.AppendChild(tNode);
                 }
             }
@@ -299,6 +299,14 @@ namespace RepackageMsix.IPackage.Com
                 foreach (var it in TreatAsClasses)
                 {
                     var tNode = it.CreateNode(WriteManifestDoc, NameSpaceDefinitions, workingNameSpace);
+                    R.AppendChild(tNode);
+                }
+            }
+            if (Com3_TreatAsClasses != null)
+            {
+                foreach (var it in Com3_TreatAsClasses)
+                {
+                    var tNode = it.CreateNode(WriteManifestDoc, NameSpaceDefinitions, workingNameSpace3);
                     R.AppendChild(tNode);
                 }
             }
