@@ -118,6 +118,9 @@ namespace RepackageMsix.IPackage.Com
 
             if (_Id != null) { t.Id = (string)_Id.Clone(); }
             if (_DisplayName != null) { t.DisplayName = (string)_DisplayName.Clone(); }
+            t.EnableOleDefaultHandler = EnableOleDefaultHandler;
+            t.InsertableObject = InsertableObject;
+            foreach (string e in XmlCommentList) { t.XmlCommentList.Add(e); }
             if (_ProgId != null) { t.ProgId = (string)_ProgId.Clone(); }
             if (_VersionIndependentProgId != null) { t.VersionIndependentProgId = (string)_VersionIndependentProgId.Clone(); }
             if (_AutoConvertTo != null) { t.AutoConvertTo = (string)_AutoConvertTo.Clone(); }
