@@ -105,8 +105,8 @@ namespace RepackageMsix.IPackage.Com
 				// brace whenever an opening one is present.
 				if (typelib.StartsWith("{")) lGuid = typelib.Substring(1, typelib.Length - 2);
 
-				// Throws when Category is null, because Equals is called on it.
-				if (Category.Equals("windows.comInterface"))
+				// A null Category is treated as not matching.
+				if (Category != null && Category.Equals("windows.comInterface"))
 				{
 					foreach (var item in ComInterfaces)
 					{
