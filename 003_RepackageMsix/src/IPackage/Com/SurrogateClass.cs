@@ -123,7 +123,10 @@ namespace RepackageMsix.IPackage.Com
                 newClass.ThreadingModel = (string)this._ThreadingModel.Clone();
             }
 
-            newClass.BaseClass = this.BaseClass.DeepClone();
+            if (this.BaseClass != null)
+            {
+                newClass.BaseClass = this.BaseClass.DeepClone();
+            }
 
             return newClass;
         }
