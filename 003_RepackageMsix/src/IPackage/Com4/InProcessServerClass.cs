@@ -456,11 +456,11 @@ namespace RepackageMsix.IPackage.Com4
                 node.Attributes.Append(attr);
             }
 
-            // bool.ToString writes "True" or "False", with a capital first letter.
+            // The value is written in lower case, as "true" or "false".
             if (this.InsertableObject != null)
             {
                 var attr = WriteManifestDoc.CreateAttribute("InsertableObject");
-                attr.Value = this.InsertableObject.ToString();
+                attr.Value = this.InsertableObject.Value ? "true" : "false";
                 node.Attributes.Append(attr);
             }
 
