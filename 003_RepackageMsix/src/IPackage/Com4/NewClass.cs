@@ -551,8 +551,15 @@ namespace RepackageMsix.IPackage.Com4
                                 else { TypeLibList.Add(tplb); }
                             }
                             break;
-                        // The switch has no Verbs case, so Verbs children land here. They are
-                        // logged as unknown and VerbsList stays empty after a read.
+                        case "Verbs":
+                            {
+                                Verbs vrbs = new Verbs(sub_node);
+                                if (vrbs.IsBadEntry)
+                                { IsBadEntry = true; break; }
+                                else { VerbsList.Add(vrbs); }
+                            }
+                            break;
+                        // Children with unknown names land here and are logged as unknown.
                         default:
                             RepackageMsix.DumpManifestEventToEventLog_UnknownElement(node.Name, sub_node.Name);
                             break;
