@@ -122,8 +122,8 @@ namespace RepackageMsix.IPackage.Com4
             if (EnableOleDefaultHandler != null)
             {
                 XmlAttribute attr_EnableOleDefaultHandler = WriteManifestDoc.CreateAttribute("EnableOleDefaultHandler");
-                // bool.ToString writes "True" or "False" with a capital letter.
-                attr_EnableOleDefaultHandler.Value = EnableOleDefaultHandler.ToString();
+                // Written in lower case, as the schema boolean "true" or "false".
+                attr_EnableOleDefaultHandler.Value = EnableOleDefaultHandler.Value ? "true" : "false";
                 node.Attributes.Append(attr_EnableOleDefaultHandler);
             }
             if (Path != null)
