@@ -190,8 +190,8 @@ namespace RepackageMsix.IPackage.Com5
             }
 
 
-            // All five attributes are required; if any one is missing or was rejected, the entry
-            // is flagged even when nothing else failed.
+            // FormatName or StandardFormat is required, and AspectFlag, MediumFlag and Direction are all
+            // required; if one is missing or was rejected, the entry is flagged even when nothing else failed.
             if (!VerifyRequirements()) { IsBadEntry = true; RepackageMsix.DumpManifestEventToEventLog_Requirements(node.Name, "Missing Requirements.", node.InnerText); }
         } // private void ReadInXmlNodeData(XmlNode node)
 
@@ -199,7 +199,7 @@ namespace RepackageMsix.IPackage.Com5
 
         private bool VerifyRequirements()
         {
-            if (FormatName == null || StandardFormat == null || AspectFlag == null || MediumFlag == null || Direction == null) return false;
+            if ((FormatName == null && StandardFormat == null) || AspectFlag == null || MediumFlag == null || Direction == null) return false;
             return true;
         } // private bool VerifyRequirements()
     } // public class DataFormat
