@@ -170,7 +170,7 @@ namespace RepackageMsix.IPackage.Com5
             }
 
 
-            // Both default attributes are required; an empty DataFormat list is accepted.
+            // One of the two default attributes is required; an empty DataFormat list is accepted.
             if (!VerifyRequirements()) { IsBadEntry = true; RepackageMsix.DumpManifestEventToEventLog_Requirements(node.Name, "Missing Requirements.", node.InnerText); }
         } // private void ReadInXmlNodeData(XmlNode node)
 
@@ -178,7 +178,7 @@ namespace RepackageMsix.IPackage.Com5
 
         private bool VerifyRequirements()
         {
-            if (DefaultFormatName == null || DefaultStandardFormat == null) return false;
+            if (DefaultFormatName == null && DefaultStandardFormat == null) return false;
             return true;
         } // private bool VerifyRequirements()
     } // public class DataFormats
