@@ -259,8 +259,8 @@ namespace RepackageMsix.IPackage.Com5
             if (InsertableObject is not null)
             {
                 System.Xml.XmlAttribute xxA = WriteManifestDoc.CreateAttribute("InsertableObject");
-                // bool.ToString gives "True" or "False".
-                xxA.Value = InsertableObject.ToString(); xNodeN.Attributes.Append(xxA);
+                // Written as the schema boolean "true" or "false".
+                xxA.Value = InsertableObject.Value ? "true" : "false"; xNodeN.Attributes.Append(xxA);
             }
             if (ShortDisplayName is not null)
             {
