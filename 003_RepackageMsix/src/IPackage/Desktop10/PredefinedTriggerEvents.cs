@@ -324,7 +324,7 @@ namespace RepackageMsix.IPackage.Desktop10
                 try
                 {
                     // Figure out what Element its manipulating...
-                    switch (nc.Name)
+                    switch (GeneralTypes.Statics.Trim_NS(nc.Name))
                     {
                         // Comments are kept after formatting so they can be written back by
                         // CreateNode.
