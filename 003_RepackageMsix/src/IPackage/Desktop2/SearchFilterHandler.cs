@@ -220,7 +220,7 @@ namespace RepackageMsix.IPackage.Desktop2
         foreach (XmlNode subNode in node.ChildNodes)
           {
             try
-              { switch (subNode.Name)
+              { switch (subNode.LocalName)
                   {
                     case "#comment":
                       XmlCommentList.Add(global::RepackageMsix.Statics.StaticClass.FormatComment (subNode.InnerText) );
