@@ -634,12 +634,12 @@ namespace RepackageMsix.IPackage.Desktop4
         }
 
         /// <summary>
-        /// The comparison ignores case, so "{ABC...}" matches "{abc...}". Clsid is not
-        /// null-checked, so a verb read without a Clsid throws here when the method is called.
+        /// The comparison ignores case, so "{ABC...}" matches "{abc...}". A verb read without a
+        /// Clsid returns false.
         /// </summary>
         public bool HasClsidReference(string clsid)
         {
-            if (Clsid.ToLower().Equals(clsid.ToLower()))
+            if (Clsid != null && Clsid.ToLower().Equals(clsid.ToLower()))
             {
                 return true;
             }
@@ -712,9 +712,8 @@ namespace RepackageMsix.IPackage.Desktop4
             Clear();
             if (node != null)
             {
-                // The base reader runs here, and the override below calls it again. As a result,
-                // the base attributes are processed twice for each node.
-                base.ReadInXmlNodeData(node);
+                // The override below calls the base reader first, so the base attributes are
+                // processed once for each node.
                 ReadInXmlNodeData(node);
             }
         }
