@@ -93,7 +93,7 @@ namespace RepackageMsix.IPackage.Desktop7
         {
             // The comparison ignores case, so a braced GUID in upper case matches the same GUID in
             // lower case.
-            if (this.Clsid.ToLower().Equals(clsid.ToLower()))
+            if (this.Clsid != null && this.Clsid.ToLower().Equals(clsid.ToLower()))
             {
                 return true;
             }
