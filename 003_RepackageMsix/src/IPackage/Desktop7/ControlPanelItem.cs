@@ -553,8 +553,8 @@ namespace RepackageMsix.IPackage.Desktop7
             //Embeded text
             if (this.ValueAsText != null)
             {
-                // The text is assigned as InnerXml, so it is parsed as markup rather than escaped.
-                retNode.InnerXml = this.ValueAsText;
+                // The text is assigned as InnerText, so it is escaped rather than parsed as markup.
+                retNode.InnerText = this.ValueAsText;
             }
 
 
