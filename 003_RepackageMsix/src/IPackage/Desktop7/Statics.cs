@@ -16,7 +16,7 @@ namespace RepackageMsix.IPackage.Desktop7
         {
             if (!GeneralTypes.Statics.Validate_NonEmpty_String(test))
                 return false;
-            Regex r = new Regex(@"[^&lt;&gt;&quot;%\|\?\x01-\x1f]+");
+            Regex r = new Regex(@"[^<>""%\|\?\x01-\x1f]+");
             if (r.IsMatch(test))
                 return true;
             else
