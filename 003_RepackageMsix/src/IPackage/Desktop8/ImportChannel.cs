@@ -77,9 +77,9 @@ namespace RepackageMsix.IPackage.Desktop8
             XmlNode returnValue = WriteManifestDoc.CreateNode(XmlNodeType.Element, item.Key, "ImportChannel", item.Value);
             if (ValueAsText != null)
             {
-                // The text is set as InnerXml, so any markup in ValueAsText is parsed into child
-                // nodes instead of being escaped.
-                returnValue.InnerXml = ValueAsText;
+                // The text is set as InnerText, so any markup characters in ValueAsText are
+                // escaped instead of being parsed into child nodes.
+                returnValue.InnerText = ValueAsText;
             }
             if (_Name != null)
             {
