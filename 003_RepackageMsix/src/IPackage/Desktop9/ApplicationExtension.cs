@@ -35,7 +35,6 @@ namespace RepackageMsix.IPackage.Desktop9
             Clear();
             if (node != null)
             {
-                base.ReadInXmlNodeData(node);
                 ReadInXmlNodeData(node);
             }
         }//CONSTRUCTOR
