@@ -278,30 +278,30 @@ namespace RepackageMsix.IPackage
             if (Uap10_TrustLevel != null)
             {
                 // Uap10 attributes carry the uap10 prefix and namespace only when the element
-                // itself is written in uap10. Otherwise they are written unqualified, because they
+                // itself is not written in uap10. When it is, they are written unqualified, because they
                 // are then native to the element's own namespace.
-                var attr = Using_Ns == ns_Uap10 ? WriteManifestDoc.CreateAttribute(ns_Uap10.Key, "TrustLevel", ns_Uap10.Value) : WriteManifestDoc.CreateAttribute("TrustLevel");
+                var attr = Using_Ns != ns_Uap10 ? WriteManifestDoc.CreateAttribute(ns_Uap10.Key, "TrustLevel", ns_Uap10.Value) : WriteManifestDoc.CreateAttribute("TrustLevel");
                 attr.Value = Uap10_TrustLevel;
                 xmlNode.Attributes.Append(attr);
             }
 
             if (Uap10_RuntimeBehavior != null)
             {
-                var attr = Using_Ns == ns_Uap10 ? WriteManifestDoc.CreateAttribute(ns_Uap10.Key, "RuntimeBehavior", ns_Uap10.Value) : WriteManifestDoc.CreateAttribute("RuntimeBehavior");
+                var attr = Using_Ns != ns_Uap10 ? WriteManifestDoc.CreateAttribute(ns_Uap10.Key, "RuntimeBehavior", ns_Uap10.Value) : WriteManifestDoc.CreateAttribute("RuntimeBehavior");
                 attr.Value = Uap10_RuntimeBehavior;
                 xmlNode.Attributes.Append(attr);
             }
 
             if (Uap10_HostId != null)
             {
-                var attr = Using_Ns == ns_Uap10 ? WriteManifestDoc.CreateAttribute(ns_Uap10.Key, "HostId", ns_Uap10.Value) : WriteManifestDoc.CreateAttribute("HostId");
+                var attr = Using_Ns != ns_Uap10 ? WriteManifestDoc.CreateAttribute(ns_Uap10.Key, "HostId", ns_Uap10.Value) : WriteManifestDoc.CreateAttribute("HostId");
                 attr.Value = Uap10_HostId;
                 xmlNode.Attributes.Append(attr);
             }
 
             if (Uap10_Parameters != null)
             {
-                var attr = Using_Ns == ns_Uap10 ? WriteManifestDoc.CreateAttribute(ns_Uap10.Key, "Parameters", ns_Uap10.Value) : WriteManifestDoc.CreateAttribute("Parameters");
+                var attr = Using_Ns != ns_Uap10 ? WriteManifestDoc.CreateAttribute(ns_Uap10.Key, "Parameters", ns_Uap10.Value) : WriteManifestDoc.CreateAttribute("Parameters");
                 attr.Value = Uap10_Parameters;
                 xmlNode.Attributes.Append(attr);
             }
@@ -309,43 +309,43 @@ namespace RepackageMsix.IPackage
             if (Uap11_Id != null)
             {
                 // The same rule applies to uap11: the attribute is qualified only when Using_Ns is
-                // the uap11 namespace.
-                var attr = Using_Ns == ns_Uap11 ? WriteManifestDoc.CreateAttribute(ns_Uap11.Key, "Id", ns_Uap11.Value) : WriteManifestDoc.CreateAttribute("Id");
+                // not the uap11 namespace.
+                var attr = Using_Ns != ns_Uap11 ? WriteManifestDoc.CreateAttribute(ns_Uap11.Key, "Id", ns_Uap11.Value) : WriteManifestDoc.CreateAttribute("Id");
                 attr.Value = Uap11_Id;
                 xmlNode.Attributes.Append(attr);
             }
 
             if (Uap11_Subsystem != null)
             {
-                var attr = Using_Ns == ns_Uap11 ? WriteManifestDoc.CreateAttribute(ns_Uap11.Key, "Subsystem", ns_Uap11.Value) : WriteManifestDoc.CreateAttribute("Subsystem");
+                var attr = Using_Ns != ns_Uap11 ? WriteManifestDoc.CreateAttribute(ns_Uap11.Key, "Subsystem", ns_Uap11.Value) : WriteManifestDoc.CreateAttribute("Subsystem");
                 attr.Value = Uap11_Subsystem;
                 xmlNode.Attributes.Append(attr);
             }
 
             if (Uap11_SupportsMultipleInstances != null)
             {
-                var attr = Using_Ns == ns_Uap11 ? WriteManifestDoc.CreateAttribute(ns_Uap11.Key, "SupportsMultipleInstances", ns_Uap11.Value) : WriteManifestDoc.CreateAttribute("SupportsMultipleInstances");
+                var attr = Using_Ns != ns_Uap11 ? WriteManifestDoc.CreateAttribute(ns_Uap11.Key, "SupportsMultipleInstances", ns_Uap11.Value) : WriteManifestDoc.CreateAttribute("SupportsMultipleInstances");
                 attr.Value = Uap11_SupportsMultipleInstances;
                 xmlNode.Attributes.Append(attr);
             }
 
             if (Uap11_ResourceGroup != null)
             {
-                var attr = Using_Ns == ns_Uap11 ? WriteManifestDoc.CreateAttribute(ns_Uap11.Key, "ResourceGroup", ns_Uap11.Value) : WriteManifestDoc.CreateAttribute("ResourceGroup");
+                var attr = Using_Ns != ns_Uap11 ? WriteManifestDoc.CreateAttribute(ns_Uap11.Key, "ResourceGroup", ns_Uap11.Value) : WriteManifestDoc.CreateAttribute("ResourceGroup");
                 attr.Value = Uap11_ResourceGroup;
                 xmlNode.Attributes.Append(attr);
             }
 
             if (Uap11_CurrentDirectoryPath != null)
             {
-                var attr = Using_Ns == ns_Uap11 ? WriteManifestDoc.CreateAttribute(ns_Uap11.Key, "CurrentDirectoryPath", ns_Uap11.Value) : WriteManifestDoc.CreateAttribute("CurrentDirectoryPath");
+                var attr = Using_Ns != ns_Uap11 ? WriteManifestDoc.CreateAttribute(ns_Uap11.Key, "CurrentDirectoryPath", ns_Uap11.Value) : WriteManifestDoc.CreateAttribute("CurrentDirectoryPath");
                 attr.Value = Uap11_CurrentDirectoryPath;
                 xmlNode.Attributes.Append(attr);
             }
 
             if (Uap11_Parameters != null)
             {
-                var attr = Using_Ns == ns_Uap11 ? WriteManifestDoc.CreateAttribute(ns_Uap11.Key, "Parameters", ns_Uap11.Value) : WriteManifestDoc.CreateAttribute("Parameters");
+                var attr = Using_Ns != ns_Uap11 ? WriteManifestDoc.CreateAttribute(ns_Uap11.Key, "Parameters", ns_Uap11.Value) : WriteManifestDoc.CreateAttribute("Parameters");
                 attr.Value = Uap11_Parameters;
                 xmlNode.Attributes.Append(attr);
             }
