@@ -464,9 +464,8 @@ namespace RepackageMsix.IPackage.Foundation
                 {
                     // Create the <uap15:DependencyTarget> element
                     XmlNode DependencyTargetElement = WriteManifestDoc.CreateNode(XmlNodeType.Element, AddNs.Key, "DependencyTarget", AddNs.Value);
-                    // item.Value is written through ToString. For a bool that gives "True" or
-                    // "False" with no lowercasing, unlike the flags above.
-                    DependencyTargetElement.InnerText = item.Value.ToString();
+                    // item.Value is written through ToString and lowercased, like the flags above.
+                    DependencyTargetElement.InnerText = item.Value.ToString().ToLower();
 
                     PropertiesElement.AppendChild(DependencyTargetElement);
                 }
@@ -633,10 +632,9 @@ namespace RepackageMsix.IPackage.Foundation
                         case "PublisherDisplayName":
                             try
                             {
-                                // An element node's Value is always null, so this always falls
-                                // through to InnerText. Entities are decoded here, unlike the
-                                // InnerXml cases.
-                                string Work = (ChildNode.Value == null) ? ChildNode.InnerText : ChildNode.Value;
+                                // For an element, InnerXml is not null, so this always uses
+                                // InnerXml, matching how the value is written back.
+                                string Work = (ChildNode.InnerXml == null) ? ChildNode.InnerText : ChildNode.InnerXml;
                                 PublisherDisplayName = Work;
                                 if (Work.Equals(PublisherDisplayName) != true)
                                 {
@@ -654,9 +652,9 @@ namespace RepackageMsix.IPackage.Foundation
                         case "Description":
                             try
                             {
-                                // InnerText is never null for an element, so the InnerXml fallback
+                                // InnerXml is never null for an element, so the InnerText fallback
                                 // is not reached.
-                                string Work = (ChildNode.InnerText == null) ? ChildNode.InnerXml : ChildNode.InnerText;
+                                string Work = (ChildNode.InnerXml == null) ? ChildNode.InnerText : ChildNode.InnerXml;
                                 // A Description that fails validation leaves the earlier value in
                                 // place. If no earlier value exists, it remains null and is not
                                 // written out.
