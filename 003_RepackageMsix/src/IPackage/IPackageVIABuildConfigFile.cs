@@ -534,8 +534,8 @@ namespace RepackageMsix.IPackage
         }
 
         /// <summary>
-        /// The path is matched through HasClsidDefinition, so this finds servers whose CLSID
-        /// definition equals the given string.
+        /// The path is matched through HasFilePathDefinition, so this finds servers whose file
+        /// path definition equals the given string.
         /// </summary>
         public Com.ComServer FindComServerWithFilePath(string filePath)
         {
@@ -551,7 +551,7 @@ namespace RepackageMsix.IPackage
                             {
                                 foreach (Com.ComServer mycomsvr in mycomext.ComServerList)
                                 {
-                                    if (mycomsvr.HasClsidDefinition(filePath))
+                                    if (mycomsvr.HasFilePathDefinition(filePath))
                                     {
                                         return mycomsvr;
                                     }

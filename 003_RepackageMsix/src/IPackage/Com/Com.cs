@@ -182,6 +182,29 @@ namespace RepackageMsix.IPackage.Com
             return false;
         }
         /// <summary>
+        /// Whether an exe server's executable or a surrogate class's path is the given file path.
+        /// </summary>
+        public bool HasFilePathDefinition(string filePath)
+        {
+            if (filePath != null)
+            {
+                foreach (var es in this.ExeServers.Concat(this.Com3_ExeServers))
+                {
+                    if (filePath.Equals(es.Executable, StringComparison.OrdinalIgnoreCase))
+                        return true;
+                }
+                foreach (var ss in this.SurrogateServers.Concat(this.Com3_SurrogateServers))
+                {
+                    foreach (var sc in ss.Classes)
+                    {
+                        if (filePath.Equals(sc.Path, StringComparison.OrdinalIgnoreCase))
+                            return true;
+                    }
+                }
+            }
+            return false;
+        }
+        /// <summary>
         /// There is no null guard here, so how a null progid is handled depends on
         /// ProgId.HasProgIdDefinition.
         /// </summary>
