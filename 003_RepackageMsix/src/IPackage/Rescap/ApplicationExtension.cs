@@ -50,8 +50,7 @@ namespace RepackageMsix.IPackage.Rescap
         }
 
         /// <summary>
-        /// As in the Uap10 class, the shared fields are set on this instance; retVal gets only
-        /// Category and settingsApp.
+        /// The shared fields, Category and settingsApp are copied to retVal.
         /// </summary>
         public ApplicationExtension DeepClone()
         {
@@ -59,28 +58,28 @@ namespace RepackageMsix.IPackage.Rescap
 
             ExtensionBase extension = base.Clone();
 
-            IsBadEntry = extension.IsBadEntry;
-            XmlCommentList = new List<string>(extension.XmlCommentList);
+            retVal.IsBadEntry = extension.IsBadEntry;
+            retVal.XmlCommentList = new List<string>(extension.XmlCommentList);
 
-            Executable = extension.Executable;
-            EntryPoint = extension.EntryPoint;
-            RuntimeType = extension.RuntimeType;
-            StartPage = extension.StartPage;
-            ResourceGroup = extension.ResourceGroup;
-            Uap10_TrustLevel = extension.Uap10_TrustLevel;
-            Uap10_RuntimeBehavior = extension.Uap10_RuntimeBehavior;
-            Uap10_HostId = extension.Uap10_HostId;
-            Uap10_Parameters = extension.Uap10_Parameters;
+            retVal.Executable = extension.Executable;
+            retVal.EntryPoint = extension.EntryPoint;
+            retVal.RuntimeType = extension.RuntimeType;
+            retVal.StartPage = extension.StartPage;
+            retVal.ResourceGroup = extension.ResourceGroup;
+            retVal.Uap10_TrustLevel = extension.Uap10_TrustLevel;
+            retVal.Uap10_RuntimeBehavior = extension.Uap10_RuntimeBehavior;
+            retVal.Uap10_HostId = extension.Uap10_HostId;
+            retVal.Uap10_Parameters = extension.Uap10_Parameters;
 
-            Uap11_Id = extension.Uap11_Id;
-            Uap11_Subsystem = extension.Uap11_Subsystem;
-            Uap11_SupportsMultipleInstances = extension.Uap11_SupportsMultipleInstances;
-            Uap11_ResourceGroup = extension.Uap11_ResourceGroup;
-            Uap11_CurrentDirectoryPath = extension.Uap11_CurrentDirectoryPath;
-            Uap11_Parameters = extension.Uap11_Parameters;
+            retVal.Uap11_Id = extension.Uap11_Id;
+            retVal.Uap11_Subsystem = extension.Uap11_Subsystem;
+            retVal.Uap11_SupportsMultipleInstances = extension.Uap11_SupportsMultipleInstances;
+            retVal.Uap11_ResourceGroup = extension.Uap11_ResourceGroup;
+            retVal.Uap11_CurrentDirectoryPath = extension.Uap11_CurrentDirectoryPath;
+            retVal.Uap11_Parameters = extension.Uap11_Parameters;
 
-            Desktop7_CompatMode = extension.Desktop7_CompatMode;
-            Desktop7_Scope = extension.Desktop7_Scope;
+            retVal.Desktop7_CompatMode = extension.Desktop7_CompatMode;
+            retVal.Desktop7_Scope = extension.Desktop7_Scope;
 
             if (this._Category != null)
             {
