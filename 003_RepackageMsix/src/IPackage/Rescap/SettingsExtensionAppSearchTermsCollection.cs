@@ -84,9 +84,9 @@ namespace RepackageMsix.IPackage.Rescap
 
             foreach (var value in this.TermList)
             {
-                // Term elements are created with no namespace, so unlike the parent they carry no
-                // rescap prefix.
-                XmlNode term_node = WriteManifestDoc.CreateNode(XmlNodeType.Element, null, "Term", null);
+                // Term elements are created in the rescap namespace, so like the parent they carry
+                // the rescap prefix.
+                XmlNode term_node = WriteManifestDoc.CreateNode(XmlNodeType.Element, rescap_NameSpace.Key, "Term", rescap_NameSpace.Value);
                 // Setting InnerText escapes markup characters, so a term holding characters such
                 // as '<' is written as text, not as child elements.
                 term_node.InnerText = value;
