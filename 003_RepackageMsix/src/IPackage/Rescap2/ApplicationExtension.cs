@@ -66,28 +66,27 @@ namespace RepackageMsix.IPackage.Rescap2
         public ApplicationExtension DeepClone()
         {
             ApplicationExtension MyClone = new ApplicationExtension(null);
-            // The base fields are assigned to this instance, not to MyClone. The returned clone
-            // carries only Category.
+            // The base fields are assigned to MyClone, which also carries Category.
             ExtensionBase BaseClone = Clone();
-            IsBadEntry = BaseClone.IsBadEntry;
-            XmlCommentList = new List<string>(BaseClone.XmlCommentList);
-            Executable = BaseClone.Executable;
-            EntryPoint = BaseClone.EntryPoint;
-            RuntimeType = BaseClone.RuntimeType;
-            StartPage = BaseClone.StartPage;
-            ResourceGroup = BaseClone.ResourceGroup;
-            Uap10_TrustLevel = BaseClone.Uap10_TrustLevel;
-            Uap10_RuntimeBehavior = BaseClone.Uap10_RuntimeBehavior;
-            Uap10_HostId = BaseClone.Uap10_HostId;
-            Uap10_Parameters = BaseClone.Uap10_Parameters;
-            Uap11_Id = BaseClone.Uap11_Id;
-            Uap11_Subsystem = BaseClone.Uap11_Subsystem;
-            Uap11_SupportsMultipleInstances = BaseClone.Uap11_SupportsMultipleInstances;
-            Uap11_ResourceGroup = BaseClone.Uap11_ResourceGroup;
-            Uap11_CurrentDirectoryPath = BaseClone.Uap11_CurrentDirectoryPath;
-            Uap11_Parameters = BaseClone.Uap11_Parameters;
-            Desktop7_CompatMode = BaseClone.Desktop7_CompatMode;
-            Desktop7_Scope = BaseClone.Desktop7_Scope;
+            MyClone.IsBadEntry = BaseClone.IsBadEntry;
+            MyClone.XmlCommentList = new List<string>(BaseClone.XmlCommentList);
+            MyClone.Executable = BaseClone.Executable;
+            MyClone.EntryPoint = BaseClone.EntryPoint;
+            MyClone.RuntimeType = BaseClone.RuntimeType;
+            MyClone.StartPage = BaseClone.StartPage;
+            MyClone.ResourceGroup = BaseClone.ResourceGroup;
+            MyClone.Uap10_TrustLevel = BaseClone.Uap10_TrustLevel;
+            MyClone.Uap10_RuntimeBehavior = BaseClone.Uap10_RuntimeBehavior;
+            MyClone.Uap10_HostId = BaseClone.Uap10_HostId;
+            MyClone.Uap10_Parameters = BaseClone.Uap10_Parameters;
+            MyClone.Uap11_Id = BaseClone.Uap11_Id;
+            MyClone.Uap11_Subsystem = BaseClone.Uap11_Subsystem;
+            MyClone.Uap11_SupportsMultipleInstances = BaseClone.Uap11_SupportsMultipleInstances;
+            MyClone.Uap11_ResourceGroup = BaseClone.Uap11_ResourceGroup;
+            MyClone.Uap11_CurrentDirectoryPath = BaseClone.Uap11_CurrentDirectoryPath;
+            MyClone.Uap11_Parameters = BaseClone.Uap11_Parameters;
+            MyClone.Desktop7_CompatMode = BaseClone.Desktop7_CompatMode;
+            MyClone.Desktop7_Scope = BaseClone.Desktop7_Scope;
 
             if (_Category != null)
             {
