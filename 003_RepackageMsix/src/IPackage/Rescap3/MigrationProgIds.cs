@@ -59,9 +59,9 @@ namespace RepackageMsix.IPackage.Rescap3
             XmlNode CreatedNode = WriteManifestDoc.CreateNode(XmlNodeType.Element, ns.Key, "MigrationProgIds", ns.Value);
             foreach (string item in MigrationProgIdList)
             {
-                // The child is made with no namespace, so it does not share the prefix of its
+                // The child is made in the same namespace and with the same prefix as its
                 // parent.
-                XmlNode itemNode = WriteManifestDoc.CreateNode(XmlNodeType.Element, null, "MigrationProgId", null);
+                XmlNode itemNode = WriteManifestDoc.CreateNode(XmlNodeType.Element, ns.Key, "MigrationProgId", ns.Value);
                 itemNode.InnerText = item;
                 CreatedNode.AppendChild(itemNode);
             }
