@@ -429,6 +429,13 @@ namespace RepackageMsix.IPackage.Uap
                     thisNode.AppendChild(exNode);
                 }
 
+            if (Uap_WebAccountProviderList != null)
+                foreach (WebAccountProvider p in Uap_WebAccountProviderList)
+                {
+                    XmlNode exNode = p.CreateNode(WriteManifestDoc, NameSpaceDefinitions);
+                    thisNode.AppendChild(exNode);
+                }
+
             if (Uap_DialProtocolList != null)
                 foreach (DialProtocol d in Uap_DialProtocolList)
                 {
