@@ -127,20 +127,20 @@ namespace RepackageMsix.IPackage.Uap
 		}
 
 		/// <summary>
-		/// Unlike the other launch actions, this always returns true, whatever clsid is passed.
+		/// This element holds no clsid, so this always returns false, whatever clsid is passed.
 		/// </summary>
 		public Boolean HasClsidReference(String clsid)
 		{
-			var retVal = true;
+			var retVal = false;
 			return retVal;
 		}
 
 		/// <summary>
-		/// Always returns true, whatever clsid is passed.
+		/// Always returns false, whatever clsid is passed.
 		/// </summary>
 		public Boolean HasClsidDefinition(String clsid)
 		{
-			var retVal = true;
+			var retVal = false;
 			return retVal;
 		}
 
