@@ -86,7 +86,12 @@ namespace RepackageMsix.IPackage.Uap
 			//
 			if (UrlList != null)
 			{
-				// Comments that were read in are never written back out by this element.
+				// Comments that were read in are written back out ahead of the Url entries.
+				foreach (var Comment in XmlCommentList)
+				{
+					BaseNode.AppendChild(WriteManifestDoc.CreateComment(Comment));
+				}
+
 				foreach (var Url in UrlList)
 				{
 					XmlNode XmlNode = Url.CreateNode(WriteManifestDoc, NameSpaceDefinitions);
