@@ -257,7 +257,7 @@ namespace RepackageMsix.IPackage.Uap
       if (_FileTypeIsParameter == true && FileTypeValue != null)
       {
         // Use XML attribute method.
-        XmlAttribute attr = WriteManifestDoc.CreateAttribute("FileTypeValue");
+        XmlAttribute attr = WriteManifestDoc.CreateAttribute("Value");
         attr.Value = this.FileTypeValue;
         FileTypeNode.Attributes.Append(attr);
       }
