@@ -334,10 +334,10 @@ namespace RepackageMsix.IPackage.Uap
 
                         case "DisplayName":
                             // DisplayName trims, so text with surrounding whitespace no longer
-                            // equals InnerXml and is flagged bad even when the trimmed text is
+                            // equals InnerText and is flagged bad even when the trimmed text is
                             // stored.
-                            DisplayName = subNode.InnerXml;
-                            if (!subNode.InnerXml.Equals(DisplayName))
+                            DisplayName = subNode.InnerText;
+                            if (!subNode.InnerText.Equals(DisplayName))
                             {
                                 IsBadEntry = true;
                                 RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, subNode.Name, subNode.InnerXml);
