@@ -45,7 +45,7 @@ namespace RepackageMsix.IPackage.Uap
         public XmlNode CreateNode(XmlDocument WriteManifestDoc, NameSpaces NameSpaceDefinitions)
         {
             // The element is created without a namespace, and XmlCommentList is not written out.
-            XmlNode element = WriteManifestDoc.CreateNode(XmlNodeType.Element, "BackgroundTasks", null);
+            XmlNode element = WriteManifestDoc.CreateNode(XmlNodeType.Element, "Task", null);
 
             if (this.Type != null)
             {
