@@ -182,9 +182,9 @@ namespace RepackageMsix.IPackage.Uap
                         case "#comment":
                             XmlCommentList.Add(child.InnerText.FormatComment());
                             break;
-                        // SupportedFileTypes children are parsed as ManagedUrls; bad ones are
+                        // ManagedUrls children are parsed as ManagedUrls; bad ones are
                         // reported and left out of the list.
-                        case "SupportedFileTypes":
+                        case "ManagedUrls":
                             ManagedUrls mu = new ManagedUrls(child);
                             if (mu.IsBadEntry)
                             {
