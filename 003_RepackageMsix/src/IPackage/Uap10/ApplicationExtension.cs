@@ -63,8 +63,8 @@ namespace RepackageMsix.IPackage.Uap10
         }
 
         /// <summary>
-        /// The shared fields below are assigned to this instance, not to retVal, so the clone
-        /// returned gets only Category and the Protocol list.
+        /// The shared fields below are assigned to retVal, so the clone returned gets them
+        /// along with Category and the Protocol list.
         /// </summary>
         public ApplicationExtension DeepClone()
         {
@@ -72,28 +72,28 @@ namespace RepackageMsix.IPackage.Uap10
 
             ExtensionBase extension = base.Clone();
 
-            IsBadEntry = extension.IsBadEntry;
-            XmlCommentList = new List<string>(extension.XmlCommentList);
+            retVal.IsBadEntry = extension.IsBadEntry;
+            retVal.XmlCommentList = new List<string>(extension.XmlCommentList);
 
-            Executable = extension.Executable;
-            EntryPoint = extension.EntryPoint;
-            RuntimeType = extension.RuntimeType;
-            StartPage = extension.StartPage;
-            ResourceGroup = extension.ResourceGroup;
-            Uap10_TrustLevel = extension.Uap10_TrustLevel;
-            Uap10_RuntimeBehavior = extension.Uap10_RuntimeBehavior;
-            Uap10_HostId = extension.Uap10_HostId;
-            Uap10_Parameters = extension.Uap10_Parameters;
+            retVal.Executable = extension.Executable;
+            retVal.EntryPoint = extension.EntryPoint;
+            retVal.RuntimeType = extension.RuntimeType;
+            retVal.StartPage = extension.StartPage;
+            retVal.ResourceGroup = extension.ResourceGroup;
+            retVal.Uap10_TrustLevel = extension.Uap10_TrustLevel;
+            retVal.Uap10_RuntimeBehavior = extension.Uap10_RuntimeBehavior;
+            retVal.Uap10_HostId = extension.Uap10_HostId;
+            retVal.Uap10_Parameters = extension.Uap10_Parameters;
 
-            Uap11_Id = extension.Uap11_Id;
-            Uap11_Subsystem = extension.Uap11_Subsystem;
-            Uap11_SupportsMultipleInstances = extension.Uap11_SupportsMultipleInstances;
-            Uap11_ResourceGroup = extension.Uap11_ResourceGroup;
-            Uap11_CurrentDirectoryPath = extension.Uap11_CurrentDirectoryPath;
-            Uap11_Parameters = extension.Uap11_Parameters;
+            retVal.Uap11_Id = extension.Uap11_Id;
+            retVal.Uap11_Subsystem = extension.Uap11_Subsystem;
+            retVal.Uap11_SupportsMultipleInstances = extension.Uap11_SupportsMultipleInstances;
+            retVal.Uap11_ResourceGroup = extension.Uap11_ResourceGroup;
+            retVal.Uap11_CurrentDirectoryPath = extension.Uap11_CurrentDirectoryPath;
+            retVal.Uap11_Parameters = extension.Uap11_Parameters;
 
-            Desktop7_CompatMode = extension.Desktop7_CompatMode;
-            Desktop7_Scope = extension.Desktop7_Scope;
+            retVal.Desktop7_CompatMode = extension.Desktop7_CompatMode;
+            retVal.Desktop7_Scope = extension.Desktop7_Scope;
 
             // Protocols are cloned one by one so that the copy shares no Protocol objects with the
             // source.
