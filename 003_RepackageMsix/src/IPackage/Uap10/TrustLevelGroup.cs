@@ -201,20 +201,19 @@ namespace RepackageMsix.IPackage.Uap10
                 node.Attributes.Append(attribute);
             }
 
-            // HostId and Parameters are written as attributes here, although ReadInXmlNodeData
-            // reads them from child elements.
+            // HostId and Parameters are written as child elements, matching ReadInXmlNodeData.
             if (this.HostId != null)
             {
-                var attribute = WriteManifestDoc.CreateAttribute("HostId");
-                attribute.Value = this.HostId;
-                node.Attributes.Append(attribute);
+                var child = WriteManifestDoc.CreateNode(XmlNodeType.Element, ns.Key, "HostId", ns.Value);
+                child.InnerText = this.HostId;
+                node.AppendChild(child);
             }
 
             if (this.Parameters != null)
             {
-                var attribute = WriteManifestDoc.CreateAttribute("Parameters");
-                attribute.Value = this.Parameters;
-                node.Attributes.Append(attribute);
+                var child = WriteManifestDoc.CreateNode(XmlNodeType.Element, ns.Key, "Parameters", ns.Value);
+                child.InnerText = this.Parameters;
+                node.AppendChild(child);
             }
 
             if (this.XmlCommentList != null)
@@ -233,14 +232,33 @@ namespace RepackageMsix.IPackage.Uap10
 
 
         /// <summary>
-        /// Any attribute on this element is reported as unknown and marks the entry bad, because
-        /// the switch below matches child element names only.
+        /// TrustLevel and RuntimeBehavior are read from attributes; any other attribute is
+        /// reported as unknown and marks the entry bad.
         /// </summary>
         private void ReadInXmlNodeData(XmlNode node)
         {
             foreach (XmlAttribute attribute in node.Attributes)
             {
                 string NameMinusNS = Statics.Trim_NS(attribute.Name);
+
+                if (NameMinusNS == "TrustLevel" || NameMinusNS == "RuntimeBehavior")
+                {
+                    if (NameMinusNS == "TrustLevel")
+                    {
+                        this.TrustLevel = attribute.Value;
+                    }
+                    else
+                    {
+                        this.RuntimeBehavior = attribute.Value;
+                    }
+
+                    if (!attribute.Value.Equals(NameMinusNS == "TrustLevel" ? this.TrustLevel : this.RuntimeBehavior))
+                    {
+                        this.IsBadEntry = true;
+                        RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, attribute.Name, attribute.Value);
+                    }
+                    continue;
+                }
 
                 this.IsBadEntry = true;
                 RepackageMsix.DumpManifestEventToEventLog_UnknownAttribute(attribute.Name, attribute.Value, node.Name);
