@@ -313,7 +313,7 @@ namespace RepackageMsix.IPackage.Uap13
         /// <summary>
         /// Constructs a ApplicationExtension from an XmlNode or makes an empty class.
         /// </summary>
-        public ApplicationExtension(System.Xml.XmlNode node) {  this.Clear(); if (node != null) {base.ReadInXmlNodeData(node); this.ReadInXmlNodeData(node); } return; }
+        public ApplicationExtension(System.Xml.XmlNode node) {  this.Clear(); if (node != null) { this.ReadInXmlNodeData(node); } return; }
 
         //-------------------------------------------------------------------
         public override void Clear() {  base.Clear(); this.Category = null; return; }
@@ -324,26 +324,26 @@ namespace RepackageMsix.IPackage.Uap13
             ApplicationExtension instance = new ApplicationExtension(null);
 
             ExtensionBase inherited = this.Clone();
-            this.IsBadEntry = inherited.IsBadEntry;
+            instance.IsBadEntry = inherited.IsBadEntry;
 
-            this.XmlCommentList = new List<string>(inherited.XmlCommentList);
-            this.Executable = inherited.Executable;
-            this.EntryPoint = inherited.EntryPoint;
-            this.RuntimeType = inherited.RuntimeType;
-            this.StartPage = inherited.StartPage;
-            this.ResourceGroup = inherited.ResourceGroup;
-            this.Uap10_TrustLevel = inherited.Uap10_TrustLevel;
-            this.Uap10_RuntimeBehavior = inherited.Uap10_RuntimeBehavior;
-            this.Uap10_HostId = inherited.Uap10_HostId;
-            this.Uap10_Parameters = inherited.Uap10_Parameters;
-            this.Uap11_Id = inherited.Uap11_Id;
-            this.Uap11_Subsystem = inherited.Uap11_Subsystem;
-            this.Uap11_SupportsMultipleInstances = inherited.Uap11_SupportsMultipleInstances;
-            this.Uap11_ResourceGroup = inherited.Uap11_ResourceGroup;
-            this.Uap11_CurrentDirectoryPath = inherited.Uap11_CurrentDirectoryPath;
-            this.Uap11_Parameters = inherited.Uap11_Parameters;
-            this.Desktop7_CompatMode = inherited.Desktop7_CompatMode;
-            this.Desktop7_Scope = inherited.Desktop7_Scope;
+            instance.XmlCommentList = new List<string>(inherited.XmlCommentList);
+            instance.Executable = inherited.Executable;
+            instance.EntryPoint = inherited.EntryPoint;
+            instance.RuntimeType = inherited.RuntimeType;
+            instance.StartPage = inherited.StartPage;
+            instance.ResourceGroup = inherited.ResourceGroup;
+            instance.Uap10_TrustLevel = inherited.Uap10_TrustLevel;
+            instance.Uap10_RuntimeBehavior = inherited.Uap10_RuntimeBehavior;
+            instance.Uap10_HostId = inherited.Uap10_HostId;
+            instance.Uap10_Parameters = inherited.Uap10_Parameters;
+            instance.Uap11_Id = inherited.Uap11_Id;
+            instance.Uap11_Subsystem = inherited.Uap11_Subsystem;
+            instance.Uap11_SupportsMultipleInstances = inherited.Uap11_SupportsMultipleInstances;
+            instance.Uap11_ResourceGroup = inherited.Uap11_ResourceGroup;
+            instance.Uap11_CurrentDirectoryPath = inherited.Uap11_CurrentDirectoryPath;
+            instance.Uap11_Parameters = inherited.Uap11_Parameters;
+            instance.Desktop7_CompatMode = inherited.Desktop7_CompatMode;
+            instance.Desktop7_Scope = inherited.Desktop7_Scope;
             // Category is copied to the new instance through its validating setter.
             if (this._Category != null) instance.Category = (string)this._Category.Clone();
 
