@@ -161,15 +161,15 @@ namespace RepackageMsix.IPackage.Uap2
 
 
 
-            // Element text is used only when no valid Value attribute was read. InnerXml keeps any
-            // markup inside the element.
+            // Element text is used only when no valid Value attribute was read. InnerText gives the
+            // unescaped text of the element.
             if (Value == null)
             {
-                Value = node.InnerXml;
-                if (node.InnerXml.Equals(Value) == false)
+                Value = node.InnerText;
+                if (node.InnerText.Equals(Value) == false)
                 {
                     IsBadEntry = true;
-                    RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, node.Name, node.InnerXml);
+                    RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, node.Name, node.InnerText);
                     
                 }
                 // This is set to false even if the text failed validation. If Value stays null,
