@@ -340,10 +340,10 @@ namespace RepackageMsix.IPackage.Uap2
 							XmlCommentList.Add(Statics.StaticClass.FormatComment(ChildItem.InnerText));
 							break;
 
-						// Children named SupportedFileTypes are parsed as ManagedUrls. A child
+						// Children named ManagedUrls are parsed as ManagedUrls. A child
 						// with problems is left out of the list and marks this provider bad
 						// instead.
-						case "SupportedFileTypes":
+						case "ManagedUrls":
 							ManagedUrls Urls = new ManagedUrls(ChildItem);
 							if (Urls.IsBadEntry)
 							{
