@@ -271,8 +271,25 @@ namespace RepackageMsix.IPackage.Uap3
                 nn.Description = (string)_Description.Clone();
             }
 
-            // IsBadEntry, XmlCommentList and PropertiesList are not copied, so the clone has no
-            // properties and no comments.
+            // IsBadEntry, the comments and a deep copy of each Properties entry are carried over.
+            nn.IsBadEntry = IsBadEntry;
+
+            if (XmlCommentList != null)
+            {
+                foreach (string item in XmlCommentList)
+                {
+                    nn.XmlCommentList.Add(item);
+                }
+            }
+
+            if (PropertiesList != null)
+            {
+                foreach (Properties item in PropertiesList)
+                {
+                    nn.PropertiesList.Add(item.DeepClone());
+                }
+            }
+
             return nn;
         }
 
