@@ -313,7 +313,7 @@ namespace RepackageMsix.IPackage.Uap3
 
             // One UserDataProvider type serves three element kinds, so the element name it writes
             // is supplied here rather than taken from the object.
-            if (Uap3_AppointmentDataProviderList != null) { foreach (UserDataProvider item in Uap3_AppointmentDataProviderList) { XmlNode thisnode = item.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "UserDataProvider"); newNode.AppendChild(thisnode); } }
+            if (Uap3_AppointmentDataProviderList != null) { foreach (UserDataProvider item in Uap3_AppointmentDataProviderList) { XmlNode thisnode = item.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "AppointmentDataProvider"); newNode.AppendChild(thisnode); } }
             if (Uap3_EmailDataProviderList != null) { foreach (UserDataProvider item in Uap3_EmailDataProviderList) { XmlNode thisnode = item.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "EmailDataProvider"); newNode.AppendChild(thisnode); } }
             if (Uap3_ContactDataProviderList != null) { foreach (UserDataProvider item in Uap3_ContactDataProviderList) { XmlNode thisnode = item.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "ContactDataProvider"); newNode.AppendChild(thisnode); } }
 
@@ -326,6 +326,18 @@ namespace RepackageMsix.IPackage.Uap3
         /// </summary>
         public bool HasThumbnailHandlerForFta(string fta)
         {
+            foreach (Uap.FileTypeAssociation foundFTA in Uap_FileTypeAssociationList)
+            {
+                if (foundFTA.Desktop2_ThumbnailHandler != null)
+                {
+                    if (foundFTA.Name.ToLower().Equals(fta.ToLower())) { return true; }
+                    if (fta.StartsWith(".") && foundFTA.Name.ToLower().Equals(fta.Substring(1).ToLower())) { return true; }
+                    if (foundFTA.SupportedFileTypesList != null)
+                    {
+                        foreach (Uap.FileType ft in foundFTA.SupportedFileTypesList.FileTypes) { if (ft.FileTypeValue.ToLower().Equals(fta.ToLower())) { return true; } }
+                    }
+                }
+            }
             foreach (FileTypeAssociation foundFTA in Uap3_FileTypeAssociationList)
             {
                 if (foundFTA.BaseUAP_FileAssociation.Desktop2_ThumbnailHandler != null)
