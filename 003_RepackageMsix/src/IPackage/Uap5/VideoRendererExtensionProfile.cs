@@ -7,7 +7,7 @@ using System.Security.Cryptography;
 namespace RepackageMsix.IPackage.Uap5
 {
     /// <summary>
-    /// One &lt;Profile&gt; entry under the uap5 namespace. IsBadEntry is set while reading whenever
+    /// One &lt;VideoRendererExtensionProfile&gt; entry under the uap5 namespace. IsBadEntry is set while reading whenever
     /// an attribute, child or required value is rejected, so callers can decide whether to keep
     /// this entry.
     /// </summary>
@@ -81,7 +81,7 @@ namespace RepackageMsix.IPackage.Uap5
                 topNS = NameSpaceDefinitions.FindByUrl(DeclareNameSpace.uri);
             }
 
-            var node = WriteManifestDoc.CreateNode(System.Xml.XmlNodeType.Element, topNS.Key, "VideoRendererEffect", topNS.Value );
+            var node = WriteManifestDoc.CreateNode(System.Xml.XmlNodeType.Element, topNS.Key, "VideoRendererExtensionProfile", topNS.Value );
 
             // The wincap3 namespace is declared on the shared list even though this element and
             // its attribute are created without it.
