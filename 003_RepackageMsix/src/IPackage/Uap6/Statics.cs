@@ -47,7 +47,7 @@ namespace RepackageMsix.IPackage.Uap6
 			if (test.Equals("Auto")) return true;
 
 			// Each part must be above zero, so "0,1,1" fails while "0.5,1,1" passes.
-			Regex re = new Regex(@"([1-9]+(\.[0-9]+)?|[0-9]*\.[0-9]*[1-9]),([1-9]+(\.[0-9]+)?|[0-9]*\.[0-9]*[1-9]),([1-9]+(\.[0-9]+)?|[0-9]*\.[0-9]*[1-9])"); // positive numbers "x.y,x.y,x.y"
+			Regex re = new Regex(@"([1-9][0-9]*(\.[0-9]+)?|[0-9]*\.[0-9]*[1-9]),([1-9][0-9]*(\.[0-9]+)?|[0-9]*\.[0-9]*[1-9]),([1-9][0-9]*(\.[0-9]+)?|[0-9]*\.[0-9]*[1-9])"); // positive numbers "x.y,x.y,x.y"
 
 			if (re.IsMatch(test)) return true;
 
