@@ -623,6 +623,20 @@ namespace RepackageMsix.IPackage
                             }
                             break;
 
+                        case "ResourceGroup":
+                            // Only the uap11 attribute has a property here; an unprefixed
+                            // ResourceGroup is not turned into the uap11 one.
+                            if (nodeAttr.Name.StartsWith("uap11"))
+                            {
+                                Uap11_ResourceGroup = nodeAttr.Value;
+                                if (!nodeAttr.Value.Equals(Uap11_ResourceGroup))
+                                {
+                                    IsBadEntry = true;
+                                    RepackageMsix.DumpManifestEventToEventLog_UnknownAttribute(nodeAttr.Name, nodeAttr.Value, node.Name);
+                                }
+                            }
+                            break;
+
                         case "CurrentDirectoryPath":
                             Uap11_CurrentDirectoryPath = nodeAttr.Value;
                             if (!nodeAttr.Value.Equals(Uap11_CurrentDirectoryPath))
