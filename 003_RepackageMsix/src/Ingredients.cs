@@ -462,8 +462,8 @@ namespace RepackageMsix
         }
         /// <summary>
         /// Converts a wildcard pattern to a regex: '?' matches one character, '*' matches any run,
-        /// spaces match whitespace. The backslash escaping runs after the '.' escaping, which
-        /// rewrites "\\." too. Regex errors give false. The match is not anchored, so the pattern
+        /// spaces match whitespace. The backslash escaping runs before the '.' escaping.
+        /// Regex errors give false. The match is not anchored, so the pattern
         /// can hit anywhere in the name.
         /// </summary>
         private bool MatchIngredient(string name, string inPattern, bool caseSensitive = false)
@@ -472,7 +472,7 @@ namespace RepackageMsix
             {
                 if (name != null && inPattern != null)
                 {
-                    return new Regex(inPattern.Replace(".", "\\.").Replace("?", ".").Replace("*", ".*?").Replace("\\", "\\\\").Replace(" ", "\\s"),
+                    return new Regex(inPattern.Replace("\\", "\\\\").Replace(".", "\\.").Replace("?", ".").Replace("*", ".*?").Replace(" ", "\\s"),
                         caseSensitive ? RegexOptions.None : RegexOptions.IgnoreCase).IsMatch(name);
                 }
             }
@@ -528,7 +528,7 @@ namespace RepackageMsix
 
                 foreach (Ingredient i in this.IngredientList)
                 {
-                    if (i.PackageName.StartsWith(package_dir) && !i.PackageName.Equals(fullpackagename))
+                    if (i.PackageName.StartsWith(package_dir + "\\") && i.PackageName.IndexOf('\\', package_dir.Length + 1) < 0 && !i.PackageName.Equals(fullpackagename))
                     {
                         result.Add(i.PackageName.Substring(i.PackageName.LastIndexOf('\\') + 1));
                         if (IncludeShortNames && i.ShortName!=null && i.ShortName.Length>0)
