@@ -120,8 +120,8 @@ namespace RepackageMsix.Interfaces
 
                         case "DRAGDROPHANDLERS"://drag and drop handler
                             // Drag-and-drop needs a real file type, so folder, drive and directory
-                            // registrations are refused. Throws if DotExt is null.
-                            if (DotExt.ToLower().Equals("folder") || DotExt.ToLower().Equals("drive") || DotExt.ToLower().Equals("directory"))
+                            // registrations are refused, as is a missing DotExt.
+                            if (DotExt == null || DotExt.ToLower().Equals("folder") || DotExt.ToLower().Equals("drive") || DotExt.ToLower().Equals("directory"))
                                 return false;
                             else
                                 return true;//the file needs to exist, we cannot do it as a shell command
@@ -171,8 +171,8 @@ namespace RepackageMsix.Interfaces
         }
 
         /// <summary>
-        /// A star entry counts as a file type. isStarFTA throws when DotExt is null, although the
-        /// dot and special checks allow null.
+        /// A star entry counts as a file type. A null DotExt is not a file type in any of the
+        /// dot, star and special checks.
         /// </summary>
         public bool isFTA//compare to IsSpecialFTA and IsProgId
         {
@@ -204,7 +204,7 @@ namespace RepackageMsix.Interfaces
         }
         public bool isStarFTA(string ftaorprogid)
         {
-            if (ftaorprogid.Equals("*"))
+            if (ftaorprogid != null && ftaorprogid.Equals("*"))
                 return true;
             else
                 return false;
