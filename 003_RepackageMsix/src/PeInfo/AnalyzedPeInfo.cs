@@ -405,6 +405,7 @@ namespace RepackageMsix.PeInfo
                                     {
                                         // At this point we call routines to extract pertinent details from xml
                                         ProcessManifestStream(memStream, analexemani);
+                                        bGotManifest = true;
                                     }
                                     catch (Exception ex)
                                     {
