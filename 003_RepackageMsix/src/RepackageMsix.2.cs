@@ -448,6 +448,7 @@ namespace RepackageMsix
         {
             types.Clear();
             Log = "";
+            XmlReader reader = null;
             try
             {
                 Content_Types_Schema = new Content_TypesSchema();
@@ -463,7 +464,7 @@ namespace RepackageMsix
                 // Validation happens while the file is read. A schema error raises the handler and
                 // reading goes on, so an invalid file still fills types as far as the reader can
                 // parse it.
-                XmlReader reader = XmlReader.Create(Filename, settings);
+                reader = XmlReader.Create(Filename, settings);
                 Log = Log + "\n\tXml " + Filename + " opened with validation.";
 
                 while (reader.Read())
@@ -515,6 +516,10 @@ namespace RepackageMsix
             {
                 Log = Log + "\n\tException processing file: " + e1.Message;
                 RepackageMsix.DumpToEventlog(EventType.EventError, Filename + " processing file exception: " + e1.Message, (int)PriorityType.ErrorPriority);
+            }
+            finally
+            {
+                if (reader != null) reader.Close();
             }
         }
         /// <summary>
@@ -587,7 +592,7 @@ namespace RepackageMsix
                 doc.CreateXmlDeclaration("1.0", "utf-8", null);
                 doc.CreateComment("Created by LorroTia");
                 // The root is created in the schema's target namespace. The children are created
-                // without a namespace URI, so they are written as they are built here.
+                // in the same namespace, so they are written as they are built here.
                 XmlNode element = doc.CreateElement(s_Types, Content_Types_Schema.xmlSchema_ContentTypes.TargetNamespace);
                 doc.AppendChild(element);
 
@@ -598,7 +603,7 @@ namespace RepackageMsix
                 {
                     if (ct.IsDefault)
                     {
-                        XmlNode dE1 = doc.CreateElement(s_Default);
+                        XmlNode dE1 = doc.CreateElement(s_Default, element.NamespaceURI);
                         XmlAttribute attr1 = doc.CreateAttribute(s_ContentType);
                         attr1.Value = ct.ContentType;
                         dE1.Attributes.Append(attr1);
@@ -608,7 +613,7 @@ namespace RepackageMsix
                         element.AppendChild(dE1);
                     } else
                     {
-                        XmlNode oE1 = doc.CreateElement(s_Override);
+                        XmlNode oE1 = doc.CreateElement(s_Override, element.NamespaceURI);
                         XmlAttribute attr1 = doc.CreateAttribute(s_ContentType);
                         attr1.Value = ct.ContentType;
                         oE1.Attributes.Append(attr1);
