@@ -15,11 +15,16 @@ namespace RepackageMsix
 			{
 				if (inputString[0] == '"' || inputString[0] == '“')
 				{
-					// The closing quote is searched for as the same character that opened, so a
-					// string that opens with a curly quote must also close with one. For example,
+					// The closing quote is searched for as the match of the character that opened, so a
+					// string that opens with a curly left quote must close with a curly right quote.
+					// Without a closing quote the path runs to the end of the string. For example,
 					// in "\"C:\a b.exe\" /x" the closing quote is at 11, so the path is chars
 					// 1..10.
-					int endOfQuote = inputString.IndexOf(inputString[0], 1);
+					int endOfQuote = inputString.IndexOf(inputString[0] == '“' ? '”' : '"', 1);
+					if (endOfQuote < 0)
+					{
+						endOfQuote = inputString.Length;
+					}
 					FilePath = ConvertRegistryRelativeToVFSRelativeFilePath(inputString.Substring(1, endOfQuote - 1));
 					if (inputString.Length > endOfQuote)
 					{
