@@ -123,7 +123,8 @@ namespace RepackageMsix
                         if ((item.DataType & 0xff) == 0) { return; }
                         if ((item.DataType & 0xff) == 1 || (item.DataType & 0xff) == 2 || (item.DataType & 0xff) == 7)
                         {
-                            item.Data= Statics.StaticClass.Reg_StringToDataArray(value);
+                            byte[] data = Statics.StaticClass.Reg_StringToDataArray(value);
+                            item.SetValue(item.DataType, data, (UInt32)data.Length);
                         }
                     }
                 }
