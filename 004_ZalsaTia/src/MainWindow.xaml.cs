@@ -786,7 +786,10 @@ namespace ZalsaTia
                     fs = File.OpenRead(a.source_filename);
                     if (fs != null)
                     {
-                        imgOrig = System.Drawing.Image.FromStream(fs);
+                        MemoryStream msOrig = new MemoryStream();
+                        fs.CopyTo(msOrig);
+                        msOrig.Position = 0;
+                        imgOrig = System.Drawing.Image.FromStream(msOrig);
                         fs.Close();
                         if (imgOrig != null)
                         {
@@ -795,7 +798,10 @@ namespace ZalsaTia
                                 fs = File.OpenRead(replacmentpic);
                                 if (fs != null)
                                 {
-                                    System.Drawing.Image imgReplacement = System.Drawing.Image.FromStream(fs);
+                                    MemoryStream msReplacement = new MemoryStream();
+                                    fs.CopyTo(msReplacement);
+                                    msReplacement.Position = 0;
+                                    System.Drawing.Image imgReplacement = System.Drawing.Image.FromStream(msReplacement);
                                     fs.Close();
                                     if (imgReplacement != null)
                                     {
