@@ -90,7 +90,7 @@ namespace ZalsaTia
         public void Analyze_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e) // Analyze Change Progress Bar adds 50% this time
         {
             System.ComponentModel.BackgroundWorker worker = sender as System.ComponentModel.BackgroundWorker;
-            Thread.CurrentThread.Name = "Analyzer";
+            if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "Analyzer";
 
             string analysisReportFile = null;
             // The report path is relative to the package temp folder and is joined by plain
