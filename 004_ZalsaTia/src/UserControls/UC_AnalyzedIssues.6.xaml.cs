@@ -483,14 +483,14 @@ namespace ZalsaTia.UserControls
                 }
 
                 // The file is not yet referenced, so it is attached by extension. A .dll goes into
-                // the Com4 Dll list, an ocx goes into the Com5 Dll list, and anything else
-                // overwrites the server Path. The architecture is x86 when isWow is set, otherwise
-                // x64.
+                // the Com4 Dll list, an ocx goes into the Com5 Dll list (or the Com4 one when no
+                // Com5 server was found), and anything else overwrites the server Path. The
+                // architecture is x86 when isWow is set, otherwise x64.
                 if (!wasThisDLLRecievingAnewClsID)
                 {
                     if (finalCom4InprocServer != null)
                     {
-                        if (swapSystemFilePath.ToLower().EndsWith(".dll"))
+                        if (swapSystemFilePath.ToLower().EndsWith(".dll") || (swapSystemFilePath.ToLower().EndsWith("ocx") && finalCom5InprocServer == null))
                         {
                             RepackageMsix.IPackage.Com4.InProcessServerDll newInProcDLLGuid = new RepackageMsix.IPackage.Com4.InProcessServerDll(null);
                             newInProcDLLGuid.Path = swapSystemFilePath;
@@ -621,7 +621,7 @@ namespace ZalsaTia.UserControls
                     bool wouldaddProgIDToo0 = StaticClass.FindAnyComProgIdWithProgId(Current_RepackageMsix.appxmanifest, updateProgId); 
                     if (version_specific_progid != null)
                     {
-                        StaticClass.FindAnyComProgIdWithProgId(Current_RepackageMsix.appxmanifest, version_specific_progid);
+                        wouldaddProgIDToo0 = wouldaddProgIDToo0 || StaticClass.FindAnyComProgIdWithProgId(Current_RepackageMsix.appxmanifest, version_specific_progid);
                     }
 
                     if (wouldaddProgIDToo0 == false)
