@@ -39,6 +39,7 @@ namespace ZalsaTia.UserControls
 		{
 			// Each flag is left null unless some step needs that namespace; it is passed to the
 			// namespace helpers below, which decide whether to add it.
+			bool? NeedDesktop2 = null;
 			bool? NeedDesktop4 = null;
 			bool? NeedDesktop5 = null;
 			bool? NeedDesktop9 = null;
@@ -113,6 +114,7 @@ namespace ZalsaTia.UserControls
 										// braces.
 										desk2Prop.Clsid = StaticClass.Guid_RemoveBracketsLowerCase(ent2.Clsid);
 										foundPsfFtaUapFta.Desktop2_DesktopPropertyHandler = desk2Prop;
+										NeedDesktop2 = true;
 										Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(repXml, "AppXManifest", "Added Uap/Desktop2 Property Handler for " + ent2.DotExt + " with CLSID " + desk2Prop.Clsid);
 
 										if (Current_RepackageMsix.appxmanifest.IManifestPackage.man_PackageExtensions == null)
@@ -137,6 +139,7 @@ namespace ZalsaTia.UserControls
 										DesktopPropertyHandler desk2Prop = new DesktopPropertyHandler(null);
 										desk2Prop.Clsid = StaticClass.Guid_RemoveBracketsLowerCase(ent2.Clsid);
 										foundPsfFtaUap3Fta.BaseUAP_FileAssociation.Desktop2_DesktopPropertyHandler = desk2Prop;
+										NeedDesktop2 = true;
 										Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(repXml, "AppXManifest", "Added Uap3/Desktop2 Property Handler for " + ent2.DotExt + " with CLSID " + desk2Prop.Clsid);
 
 										if (Current_RepackageMsix.appxmanifest.IManifestPackage.man_PackageExtensions == null)
@@ -155,6 +158,7 @@ namespace ZalsaTia.UserControls
 			}
 			// Namespaces are added after all edits so each is declared at most once per call; the
 			// config setting decides whether adding them may change the package minimum version.
+			Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddNamespaceIf_Desktop2(Current_RepackageMsix, NeedDesktop2, MainConfigOperationalRequests.CfgDoNotChangePackageMinVersion);
 			Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddNamespaceIf_Desktop4(Current_RepackageMsix, NeedDesktop4, MainConfigOperationalRequests.CfgDoNotChangePackageMinVersion);
 			Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddNamespaceIf_Desktop5(Current_RepackageMsix, NeedDesktop5, MainConfigOperationalRequests.CfgDoNotChangePackageMinVersion);
 			Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddNamespaceIf_Desktop9(Current_RepackageMsix, NeedDesktop9, MainConfigOperationalRequests.CfgDoNotChangePackageMinVersion);
