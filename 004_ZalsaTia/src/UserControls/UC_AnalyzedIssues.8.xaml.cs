@@ -232,7 +232,9 @@ namespace ZalsaTia.UserControls
                                                 // The old ComServer node is dropped only when no
                                                 // child list of any kind is left, so that no empty
                                                 // element remains in the manifest.
-                                                if (foundComComServer.Com3_ExeServers.Count == 0
+                                                if (foundComComServer.ExeServers.Count == 0
+                                                    && foundComComServer.SurrogateServers.Count == 0
+                                                    && foundComComServer.Com3_ExeServers.Count == 0
                                                     && foundComComServer.Com3_ProgIds.Count == 0
                                                     && foundComComServer.Com3_ServiceServers.Count == 0
                                                     && foundComComServer.Com3_SurrogateServers.Count == 0
