@@ -194,9 +194,11 @@ namespace ZalsaTia.UserControls
                                         if (com_svr_to_delete != null)
                                         {
                                             // The old server is dropped only when nothing is left
-                                            // in it. The checks cover only the Com3 lists, so
-                                            // entries held in other lists do not keep it alive.
-                                            if (com_svr_to_delete.Com3_ExeServers.Count == 0 &&
+                                            // in it. The checks cover the exe and surrogate lists
+                                            // as well as the Com3 lists.
+                                            if (com_svr_to_delete.ExeServers.Count == 0 &&
+                                                com_svr_to_delete.SurrogateServers.Count == 0 &&
+                                                com_svr_to_delete.Com3_ExeServers.Count == 0 &&
                                                 com_svr_to_delete.Com3_ProgIds.Count == 0 &&
                                                     com_svr_to_delete.Com3_ServiceServers.Count == 0 &&
                                                         com_svr_to_delete.Com3_SurrogateServers.Count == 0 &&
