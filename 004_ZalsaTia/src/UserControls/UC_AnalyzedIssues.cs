@@ -687,9 +687,8 @@ namespace ZalsaTia.UserControls
                                                 // Substring then throws.
                                                 var ShortcutFileWithoutExeOrLocation = shortcut.File.Substring(shortcut.File.LastIndexOf("\\") + 1);
                                                 ShortcutFileWithoutExeOrLocation = ShortcutFileWithoutExeOrLocation.Substring(0, ShortcutFileWithoutExeOrLocation.IndexOf("."));
-                                                // This compares with the untrimmed Shortcut, not
-                                                // ShortcutWithoutExe.
-                                                if (ShortcutFileWithoutExeOrLocation.Equals(analyzedStartMenuFolder.Shortcut))
+                                                // This compares with ShortcutWithoutExe.
+                                                if (ShortcutFileWithoutExeOrLocation.Equals(ShortcutWithoutExe))
                                                 {
                                                     DidFindMatch = true;
                                                     break;
@@ -732,6 +731,7 @@ namespace ZalsaTia.UserControls
 
                                         application.Uap3_VisualElementsChoice = clone;
                                         application.Uap_VisualElementsChoice = null;
+                                        ret = true;
                                         Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(FixReport, "AppXManifest", "Migrated VisualElementsChoice to Uap3:VisualElementChoice for " + ShortcutWithoutExe);
                                         Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(FixReport, "AppXManifest", "Added folder " + analyzedStartMenuFolder.TopFolder + " to shortcut " + ShortcutWithoutExe);
                                     }
