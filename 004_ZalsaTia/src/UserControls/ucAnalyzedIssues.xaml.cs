@@ -207,11 +207,11 @@ namespace ZalsaTia.UserControls
                             }
                             else if ((com4AppExt2 = AnalysisStatics.GetCom4ExtensionIfInterfaceIdDefinedInManifestApplicationCom4(Current_RepackageMsix.appxmanifest, guidLcCurly)) != null)
                             {
-                                // Unlike the application com case just above, this branch leaves
-                                // needComExtensionForP set. The application com4 path may
-                                // therefore add another extension, unless a later step clears the
-                                // flag.
+                                // As in the application com case just above, the extension that
+                                // already holds the IID is reused, so needComExtensionForP is
+                                // cleared.
                                 appRelatedIidDefinedAlready = true;
+                                needComExtensionForP = false;
                                 needComIntrfc = false;
                                 usingCom4 = true;
                                 useApp = AnalysisStatics.GetApplicationIfInterfaceIdDefinedInManifestApplicationCom4(Current_RepackageMsix.appxmanifest, guidLcCurly);
@@ -599,9 +599,8 @@ namespace ZalsaTia.UserControls
                                             {
                                                 if (cmS.DefaultValueString != null)
                                                 {
-                                                    // This path is taken straight from the registry
-                                                    // value, with no registry-to-VFS conversion. The
-                                                    // com4 and application branches convert it first.
+                                                    // UpdateClsIdFilePath converts the registry path to a
+                                                    // VFS-relative path itself.
                                                     comPS.Path = UpdateClsIdFilePath(cmS.DefaultValueString);
                                                     if (comComIntfce2 != null)
                                                     {
@@ -974,8 +973,7 @@ namespace ZalsaTia.UserControls
                                                 {
                                                     // In the application-level com path the registry
                                                     // path is converted to a VFS-relative path before
-                                                    // the update. The package-level com path skips that
-                                                    // conversion.
+                                                    // the update.
                                                     comPS.Path = StaticClass.ConvertRegistryRelativeToVFSRelativeFilePath(cmS.DefaultValueString);
                                                     comPS.Path = UpdateClsIdFilePath(comPS.Path);
                                                     if (comComIntfce2 != null)
@@ -998,9 +996,9 @@ namespace ZalsaTia.UserControls
                                     // then a dummy.
                                     Application useAppCom4 = null;
 
-                                    // When com4AppExt2 was already found, useAppCom4 remains null.
-                                    // Creating a new extension at line 883 would then have no
-                                    // application to add it to.
+                                    // When com4AppExt2 was already found, useAppCom4 remains null;
+                                    // needComExtensionForP was cleared with it, so no new extension
+                                    // is created.
                                     if (com4AppExt2 == null)
                                     {
                                         if (Current_RepackageMsix.appxmanifest.IManifestPackage.man_Applications == null)
