@@ -1014,7 +1014,7 @@ namespace ZalsaTia.UserControls
                 if (!vreg_item.Name.Equals(ri.GetName))
                 {
                     RepackageMsix.VRegItem NewItem = VReg.M_RenameItem(vreg_item, ri.GetName);
-                    NewItem.DataType = ri.GetValueType;
+                    NewItem.DataType = ri.GetValueType | (vreg_item.DataType & 0xFFFF0000);
                     NewItem.Data = ri.Data;
                     NewItem.DataLen = (uint)ri.Data.Length;
                     _ = VReg.M_AddOrUpdateItem(vregkey_parent, ri.GetName, NewItem.DataType, NewItem.Data, NewItem.DataLen);
@@ -1145,7 +1145,7 @@ namespace ZalsaTia.UserControls
                         RepackageMsix.VRegKey ThisKey = thisobject as RepackageMsix.VRegKey;
                         RepackageMsix.VRegKey ParentKey = ThisKey.ParentKey;
                         System.Windows.Controls.TreeViewItem ParentTVI = FindTreeViewKeyTvi(ParentKey);
-                        if (ParentKey != null)
+                        if (ParentKey != null && ThisKey.KeyDepth > 2)
                         {
                             ParentTVI.Items.Remove(ThisTVI);
                             RecursiveDeleteTvi(ThisTVI);
