@@ -577,9 +577,9 @@ namespace ZalsaTia.Windows
 				}
 
 				string IdValue = StaticClass.CreateJsonIdableFilename(_Current_RepackageMsix.appxmanifest.IManifestPackage.man_Identity.Name, _DisplayName);
-				// The JSON id is built from the identity name prepended again to IdValue, so it is
-				// not the same string as the manifest Id formed from IdValue alone.
-				NewJConfig.id = PsfJson.PsfJson.ConvertNameToJsonID(_Current_RepackageMsix.appxmanifest.IManifestPackage.man_Identity.Name + IdValue);
+				// The JSON id is built from IdValue alone, so it is the same string as the
+				// manifest Id.
+				NewJConfig.id = PsfJson.PsfJson.ConvertNameToJsonID(IdValue);
 				NewJConfig.preventMultipleInstances = CB_SingleInstance.IsChecked;
 				NewJConfig.terminateChildren = CB_TerminateChildren.IsChecked;
 
