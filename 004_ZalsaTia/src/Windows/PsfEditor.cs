@@ -187,9 +187,14 @@ namespace ZalsaTia.Windows
                         // "ModA\x.dll".
                         string relFileName = modFolder.PackageName.Substring(21); // Strip off the "VFS\AppVPackageDrive\"
                         // This keeps the text up to the first backslash, so "ModA\x.dll" becomes
-                        // "ModA". A file sitting directly under the prefix has no backslash, so
-                        // IndexOf returns -1 and Substring throws.
-                        relFileName = relFileName.Substring(0, relFileName.IndexOf(@"\")); // Extract the Modification Package folder name
+                        // "ModA". A file sitting directly under the prefix has no backslash and
+                        // belongs to no modification folder, so it is skipped.
+                        int slashIx = relFileName.IndexOf(@"\");
+                        if (slashIx < 0)
+                        {
+                            continue;
+                        }
+                        relFileName = relFileName.Substring(0, slashIx); // Extract the Modification Package folder name
 
                         // Test to see if the folder name is already in the Fixups list
                         // If it is, skip it -- one entry per folder is enough, since the reg statements
