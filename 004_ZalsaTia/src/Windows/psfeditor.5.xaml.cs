@@ -532,6 +532,7 @@ namespace ZalsaTia.Windows
                 PsfLaunchConfig.Visibility = Visibility.Hidden;
                 _LocalConfig.Launch.UsePsfLaunch = false;
                 UsePsfDebugBuild.IsEnabled = false;
+                UsePsfDebugBuild.IsChecked = false;
                 _LocalConfig.UsePsfDebugBuild = false;
                 UseNativeLaunch.IsEnabled = false;
                 UseNativeLaunch.IsChecked = false;
