@@ -246,9 +246,12 @@ namespace ZalsaTia.UserControls
                 FileStream videoFile = File.OpenRead(ReplacementAbsPath);
                 if (videoFile != null)
                 {
-                    X = System.Drawing.Image.FromStream(videoFile);
-                    // The stream is closed right after decoding, before the image is used or
-                    // saved.
+                    MemoryStream msReplacement = new MemoryStream();
+                    videoFile.CopyTo(msReplacement);
+                    msReplacement.Position = 0;
+                    X = System.Drawing.Image.FromStream(msReplacement);
+                    // The file is closed right after decoding; the image keeps its in-memory copy
+                    // while it is resized and saved.
                     videoFile.Close();
                     if (X != null)
                     {
