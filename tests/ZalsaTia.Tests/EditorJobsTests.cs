@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -26,6 +27,34 @@ namespace ZalsaTia.Tests
             AnalyzedIssue removal = package.analysis.AnalyzedPrePsfList.Single(i => i.IssueType == AnalyzedIssueType.IssueType_UnnecessaryFiles_ForRemoval);
             Assert.Contains(removal.AnalyzedFilesForRemoval, f => f.PackageName.EndsWith("setup.log"));
             Assert.DoesNotContain(removal.AnalyzedFilesForRemoval, f => f.PackageName.EndsWith("App.exe"));
+        }
+
+        // A later analysis may run on a pool thread that an earlier run has already named.
+        [Fact]
+        public void PackageAnalysis_OnThreadNamedByEarlierRun_Completes()
+        {
+            string source = PackTests.WritePackage(ManifestModelTests.TempDir(), "VFS/ProgramFilesX64/App/App.exe");
+            RepackageMsix.RepackageMsix package = PackageCoreTests.Open(source);
+
+            PackageAnalysis analysis = new PackageAnalysis(package, new MainConfiguration(), new MainConfigOperationalRequests(), false);
+            Exception error = null;
+            Thread worker = new Thread(() =>
+            {
+                try
+                {
+                    analysis.Analyze_DoWork(null, null);
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                }
+            });
+            worker.Name = "Analyzer";
+            worker.Start();
+            worker.Join();
+
+            Assert.Null(error);
+            Assert.NotNull(package.analysis.AnalyzedPrePsfList);
         }
     }
 }
