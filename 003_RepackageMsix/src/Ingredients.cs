@@ -560,7 +560,7 @@ namespace RepackageMsix
 
                 foreach (Ingredient i in this.IngredientList)
                 {
-                    if (i.PackageName.StartsWith(package_dir, StringComparison.OrdinalIgnoreCase) && !i.PackageName.Equals(fullpackagename, StringComparison.OrdinalIgnoreCase))
+                    if (i.PackageName.StartsWith(package_dir + "\\", StringComparison.OrdinalIgnoreCase) && i.PackageName.IndexOf('\\', package_dir.Length + 1) < 0 && !i.PackageName.Equals(fullpackagename, StringComparison.OrdinalIgnoreCase))
                     {
                         result.Add(i);
                         this.HasBeenModified = true;
