@@ -824,7 +824,7 @@ namespace RepackageMsix.Analysis
                                         {
                                             continue;
                                         }
-                                        else if (!c.LocalPortMin.Equals(lport))
+                                        else if (!string.Equals(c.LocalPortMin, lport))
                                         {
                                             continue;
                                         }
@@ -864,11 +864,11 @@ namespace RepackageMsix.Analysis
                                                 {
                                                     continue;
                                                 }
-                                                else if (!c.LocalPortMin.Equals(portRange[0]))
+                                                else if (!string.Equals(c.LocalPortMin, portRange[0]))
                                                 {
                                                     continue;
                                                 }
-                                                else if (!c.LocalPortMax.Equals(portRange[1]))
+                                                else if (!string.Equals(c.LocalPortMax, portRange[1]))
                                                 {
                                                     continue;
                                                 }
@@ -904,7 +904,7 @@ namespace RepackageMsix.Analysis
                                             {
                                                 continue;
                                             }
-                                            else if (!c.RemotePortMin.Equals(rport))
+                                            else if (!string.Equals(c.RemotePortMin, rport))
                                             {
                                                 continue;
                                             }
@@ -943,11 +943,11 @@ namespace RepackageMsix.Analysis
                                                 {
                                                     continue;
                                                 }
-                                                else if (!c.RemotePortMin.Equals(portRange[0]))
+                                                else if (!string.Equals(c.RemotePortMin, portRange[0]))
                                                 {
                                                     continue;
                                                 }
-                                                else if (!c.RemotePortMax.Equals(portRange[1]))
+                                                else if (!string.Equals(c.RemotePortMax, portRange[1]))
                                                 {
                                                     continue;
                                                 }
