@@ -751,9 +751,8 @@ namespace RepackageMsix.Analysis
                                         foreach (RegistryFTAShellExEntryPoint preg2 in PreviewEx
                                             .RegistryFTAShellExEntryPointList)
                                         {
-                                            // This throws if DotExt or Clsid is null on either
-                                            // side.
-                                            if (preg1.DotExt.Equals(preg2.DotExt, StringComparison.OrdinalIgnoreCase) ==
+                                            // This throws if Clsid is null on either side.
+                                            if (string.Equals(preg1.DotExt, preg2.DotExt, StringComparison.OrdinalIgnoreCase) ==
                                                 true &&
                                                 preg1.Clsid.Equals(preg2.Clsid, StringComparison.OrdinalIgnoreCase) == true)
                                             {

@@ -623,7 +623,7 @@ namespace RepackageMsix.Analysis
             {
                 // Two shell-ex entries are only candidates for merging when both the extension and
                 // the handler type or GUID match, ignoring case.
-                if (DotExt.Equals(refsep.DotExt, StringComparison.OrdinalIgnoreCase) && ExtensionTypeOrGuid.Equals(refsep.ExtensionTypeOrGuid, StringComparison.OrdinalIgnoreCase))
+                if (string.Equals(DotExt, refsep.DotExt, StringComparison.OrdinalIgnoreCase) && ExtensionTypeOrGuid.Equals(refsep.ExtensionTypeOrGuid, StringComparison.OrdinalIgnoreCase))
                 {
                     // With a DLL path present, a match needs the same DLL path or the same file
                     // path. Two handlers of the same type but with different DLLs both stay in the
