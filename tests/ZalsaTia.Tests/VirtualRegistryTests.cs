@@ -59,6 +59,28 @@ namespace ZalsaTia.Tests
             Assert.Null(back.FindKey(key + "Old"));
         }
 
+        // A default value replaced through DefaultValueString, as the PSF editor sets a verb's command, is saved whole
+        // when its key is renamed afterwards.
+        [Fact]
+        public void DefaultValueString_SetThenKeyRenamed_IsSavedAndReadBackWhole()
+        {
+            string dir = ManifestModelTests.TempDir();
+            WriteEmptyRegistryDat(Path.Combine(dir, "Registry.dat"));
+
+            VRegClass reg = new VRegClass();
+            reg.ReadFile(Path.Combine(dir, "Registry.dat"));
+            string key = "REGISTRY\\MACHINE\\SOFTWARE\\Classes\\App.txt\\shell\\";
+            VRegKey command = reg.M_AddOrReturnKey(key + "open\\command", false, false);
+            reg.M_AddOrUpdateItem(command, "@", "app.exe");
+            command.DefaultValueString = "\"[{AppVPackageRoot}]\\PsfLauncher1.exe\" \"%1\"";
+            reg.M_RenameKey(command.ParentKey, "edit");
+            Assert.True(reg.WriteFile(Path.Combine(dir, "Saved.dat")));
+
+            VRegClass back = new VRegClass();
+            back.ReadFile(Path.Combine(dir, "Saved.dat"));
+            Assert.Equal("\"[{AppVPackageRoot}]\\PsfLauncher1.exe\" \"%1\"", back.FindKey(key + "edit\\command").DefaultValueString);
+        }
+
         // A key's default value, as the analysis reads ProgIDs, icons and servers: string types give their text
         // without the terminating null, REG_NONE gives "", other types give null.
         [Theory]
