@@ -79,6 +79,34 @@ namespace ZalsaTia.Tests
             Assert.NotNull(package.FindIngredient_ByPackageName("AnalysisReport.xml"));
         }
 
+        // Two COM classes whose TreatAs keys point at each other, without a server of their own, are both analysed.
+        [Fact]
+        public void Analyze_Package_TreatAsClassesPointingAtEachOther_AreBothAnalysed()
+        {
+            string dir = ManifestModelTests.TempDir();
+            VirtualRegistryTests.WriteEmptyRegistryDat(Path.Combine(dir, "Empty.dat"));
+            RepackageMsix.VRegClass reg = new RepackageMsix.VRegClass();
+            reg.ReadFile(Path.Combine(dir, "Empty.dat"));
+            string clsid = "REGISTRY\\MACHINE\\SOFTWARE\\Classes\\CLSID\\";
+            string first = "{11111111-2222-3333-4444-555555555555}";
+            string second = "{66666666-7777-8888-9999-000000000000}";
+            reg.M_AddOrUpdateItem(reg.M_AddOrReturnKey(clsid + first + "\\TreatAs", false, false), "@", second);
+            reg.M_AddOrUpdateItem(reg.M_AddOrReturnKey(clsid + second + "\\TreatAs", false, false), "@", first);
+            Assert.True(reg.WriteFile(Path.Combine(dir, "Registry.dat")));
+            string source = WritePackage(dir);
+            using (ZipArchive zip = ZipFile.Open(source, ZipArchiveMode.Update))
+            {
+                zip.CreateEntryFromFile(Path.Combine(dir, "Registry.dat"), "Registry.dat");
+            }
+            RepackageMsix.RepackageMsix package = Open(source);
+
+            package.Analyze_Package(0, 100, package.IsProductLicensed, new List<string>(), new List<string>(), null, null,
+                false, false, false, false, false, false, false, false, false, false, false, false, false, null, null, false);
+
+            Assert.NotNull(package.analysis.AnalyzedAll_ComClsid_RegistrationsList.FindUnregisteredUnfixableItem(first));
+            Assert.NotNull(package.analysis.AnalyzedAll_ComClsid_RegistrationsList.FindUnregisteredUnfixableItem(second));
+        }
+
         // A bundle has no package manifest: its analysis stops and is logged instead of throwing.
         [Fact]
         public void Analyze_Package_OnABundle_DoesNotThrow()
