@@ -168,7 +168,7 @@ namespace RepackageMsix.IPackage.Com
                 if (this.BaseClass.EnableOleDefaultHandler != null)
                 {
                     XmlAttribute att4 = WriteManifestDoc.CreateAttribute("EnableOleDefaultHandler");
-                    att4.Value = this.BaseClass.EnableOleDefaultHandler.ToString();
+                    att4.Value = this.BaseClass.EnableOleDefaultHandler.ToString().ToLower();
                     root.Attributes.Append(att4);
                 }
 
@@ -196,7 +196,7 @@ namespace RepackageMsix.IPackage.Com
                 if (this.BaseClass.InsertableObject != null)
                 {
                     XmlAttribute att8 = WriteManifestDoc.CreateAttribute("InsertableObject");
-                    att8.Value = this.BaseClass.InsertableObject.ToString();
+                    att8.Value = this.BaseClass.InsertableObject.ToString().ToLower();
                     root.Attributes.Append(att8);
                 }
 
