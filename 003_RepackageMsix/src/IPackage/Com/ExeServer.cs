@@ -120,6 +120,10 @@ namespace RepackageMsix.IPackage.Com
 
 		public bool HasFilePathDefinition(string filePath)
 		{
+			if (Executable != null && Executable.Equals(filePath, StringComparison.OrdinalIgnoreCase))
+			{
+				return true;
+			}
 			return false;
 		}
 
