@@ -141,8 +141,8 @@ namespace RepackageMsix.IPackage.Com2
             if (progid != null)
             {
                 // Category can be null on an entry that failed its requirement check, in which
-                // case this call throws.
-                if (this.Category.Equals("windows.comServer"))
+                // case this returns false.
+                if (this.Category != null && this.Category.Equals("windows.comServer"))
                 {
                     foreach (ComServer comServer in this.ComServerList)
                     {

@@ -138,10 +138,9 @@ namespace RepackageMsix.IPackage.Com4
         {
             if (progid != null)
             {
-                // Category is read without a null check; if it is null, Equals throws a
-                // NullReferenceException. Only the "windows.comServer" category is searched for
-                // ProgIDs.
-                if (Category.Equals("windows.comServer"))
+                // A null Category gives false. Only the "windows.comServer" category is searched
+                // for ProgIDs.
+                if (Category != null && Category.Equals("windows.comServer"))
                 {
                     foreach (ComServer cs in ComServerList)
                     {
