@@ -85,7 +85,7 @@ namespace RepackageMsix.IPackage.Desktop10
                 try
                 {
                     // Figure out what Element its manipulating...
-                    switch (nc.Name)
+                    switch (GeneralTypes.Statics.Trim_NS(nc.Name))
                     {
                         case "#comment":
                             XmlCommentList.Add(global::RepackageMsix.Statics.StaticClass.FormatComment(nc.InnerText));
