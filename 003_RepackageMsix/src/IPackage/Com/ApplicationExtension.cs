@@ -27,7 +27,6 @@ namespace RepackageMsix.IPackage.Com
             Clear();
             if (node != null)
             {
-                base.ReadInXmlNodeData(node);
                 ReadInXmlNodeData(node);
 
             }

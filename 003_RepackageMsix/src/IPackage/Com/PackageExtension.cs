@@ -38,9 +38,8 @@ namespace RepackageMsix.IPackage.Com
 			Clear();
 			if (node != null)
 			{
-				// Base attributes are read here and read again inside the override, which starts
-				// by calling the base reader, so the base parse runs twice per node.
-				base.ReadInXmlNodeData(node);
+				// The override starts by calling the base reader, so the base parse runs once per
+				// node.
 				ReadInXmlNodeData(node);
 			}
 		}

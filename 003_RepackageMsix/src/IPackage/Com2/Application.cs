@@ -40,9 +40,7 @@ namespace RepackageMsix.IPackage.Com2
             // Initialize New Instance with Data (if available)
             if (node != null)
             {
-                // Base data is read first, then the derived override runs, which itself calls the
-                // base reader again.
-                base.ReadInXmlNodeData(node);
+                // The derived override reads the base data first, then its own.
                 this.ReadInXmlNodeData(node);
             }
         }

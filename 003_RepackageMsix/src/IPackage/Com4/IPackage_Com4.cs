@@ -44,9 +44,7 @@ namespace RepackageMsix.IPackage.Com4
             Clear();
             if (node != null)
             {
-                // The base attributes are read here and then read again by the override, which
-                // also calls the base reader.
-                base.ReadInXmlNodeData(node);
+                // The override reads the base attributes first, then this class's own.
                 ReadInXmlNodeData(node);
             }
         }

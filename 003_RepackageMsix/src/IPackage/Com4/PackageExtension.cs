@@ -40,10 +40,8 @@ namespace RepackageMsix.IPackage.Com4
             Clear();
             if (node != null)
             {
-                // The base reader is called here, and this class's override calls
-                // base.ReadInXmlNodeData again. As a result the base attributes are parsed twice
-                // per construction.
-                base.ReadInXmlNodeData(node);
+                // This class's override calls base.ReadInXmlNodeData first, so the base attributes
+                // are parsed once per construction.
                 ReadInXmlNodeData(node);
             }
         }

@@ -22,7 +22,6 @@ namespace RepackageMsix.IPackage.Desktop10
             Clear();
             if (node != null)
             {
-                base.ReadInXmlNodeData(node);
                 ReadInXmlNodeData(node);
             }
         }

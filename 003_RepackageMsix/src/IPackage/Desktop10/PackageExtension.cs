@@ -73,10 +73,8 @@ namespace RepackageMsix.IPackage.Desktop10
             Clear();
             if (node != null)
             {
-                // Base data is read before this class's own attributes and children.
-                base.ReadInXmlNodeData(node);
-                // This calls the override, which calls base.ReadInXmlNodeData again, so the base
-                // part of the node is read twice when the object is built.
+                // The override reads the base data before this class's own attributes and
+                // children, so the base part of the node is read once.
                 ReadInXmlNodeData(node);
             }
             return;

@@ -21,15 +21,14 @@ namespace RepackageMsix.IPackage.Desktop2
         private string? _Category;
 
         /// <summary>
-        /// The node is read by the base reader and then by this class's override, which starts by
-        /// calling the base reader itself.
+        /// The node is read by this class's override, which starts by calling the base reader
+        /// itself.
         /// </summary>
         public ApplicationExtension(XmlNode node) : base()
         {
             Clear();
             if (node != null)
             {
-                base.ReadInXmlNodeData(node);
                 ReadInXmlNodeData(node);
             }
         }

@@ -36,15 +36,14 @@ namespace RepackageMsix.IPackage.Desktop2
         public List<FirewallRules> FirewallRulesList { get; set; } = new List<FirewallRules>();
 
         /// <summary>
-        /// The base reader is called here and again at the start of the override. This class's
-        /// reader therefore runs once, while the base parsing runs twice.
+        /// The base reader is called at the start of the override, so both this class's reader
+        /// and the base parsing run once.
         /// </summary>
         public PackageExtension(XmlNode node)
         {
             Clear();
             if (node != null)
             {
-                base.ReadInXmlNodeData(node);
                 ReadInXmlNodeData(node);
             }
         }

@@ -29,9 +29,7 @@ namespace RepackageMsix.IPackage.Desktop3
             Clear();
             if (node != null)
             {
-                // The base fields are read here, and ReadInXmlNodeData reads them again because
-                // the override calls base first. Both passes work on the same node.
-                base.ReadInXmlNodeData(node);
+                // The override calls base first, so the base fields are read once.
                 ReadInXmlNodeData(node);
             }
         }

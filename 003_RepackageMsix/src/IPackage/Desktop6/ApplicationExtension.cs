@@ -46,7 +46,6 @@ namespace RepackageMsix.IPackage.Desktop6
          Clear();
          if (node != null)
          {
-            base.ReadInXmlNodeData(node);
             ReadInXmlNodeData(node);
          }
       }

@@ -39,9 +39,8 @@ namespace RepackageMsix.IPackage.Desktop6
             Clear();
             if (node != null)
             {
-                // The base reader runs here, and the override calls it again, so base parsing
-                // happens twice for one construction.
-                base.ReadInXmlNodeData(node);
+                // The override calls the base reader first, so base parsing happens once for one
+                // construction.
                 ReadInXmlNodeData(node);
             }
         }

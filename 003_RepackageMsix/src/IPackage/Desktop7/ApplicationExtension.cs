@@ -32,10 +32,10 @@ namespace RepackageMsix.IPackage.Desktop7
         public string D7_Scope { get => _D7_Scope; set { if (value == null || GeneralTypes.Statics.Validate_ExtensionCategory_Desktop7_Scope_String(value)) _D7_Scope = value; } }
 
         /// <summary>
-        /// Clear runs first so a null node yields an empty extension, as DeepClone relies on; base
-        /// and own readers both run, so the base reader also runs twice via the override.
+        /// Clear runs first so a null node yields an empty extension, as DeepClone relies on; the
+        /// override runs the base reader first, then its own.
         /// </summary>
-        public ApplicationExtension(XmlNode node) { Clear(); if (node != null) { base.ReadInXmlNodeData(node); this.ReadInXmlNodeData(node); } }
+        public ApplicationExtension(XmlNode node) { Clear(); if (node != null) { this.ReadInXmlNodeData(node); } }
 
         public override void Clear()
         {

@@ -45,9 +45,8 @@ namespace RepackageMsix.IPackage.Desktop7
             Clear();
             if (node != null)
             {
-                // The override below calls base.ReadInXmlNodeData as well, so the base reading
-                // runs twice for each node.
-                base.ReadInXmlNodeData(node);
+                // The override below calls base.ReadInXmlNodeData first, so the base reading
+                // runs once for each node.
                 ReadInXmlNodeData(node);
             }
         }

@@ -29,15 +29,14 @@ namespace RepackageMsix.IPackage.Desktop8
         public EventTracing eventTracing { get; set; }
 
         /// <summary>
-        /// base.ReadInXmlNodeData runs here, and the override also calls it first, so the base part
-        /// of the node is read twice.
+        /// The override calls base.ReadInXmlNodeData first, so the base part of the node is read
+        /// once.
         /// </summary>
         public PackageExtension(XmlNode node)
         {
             Clear();
             if (node != null)
             {
-                base.ReadInXmlNodeData(node);
                 ReadInXmlNodeData(node);
             }
         }
