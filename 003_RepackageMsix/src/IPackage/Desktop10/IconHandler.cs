@@ -67,12 +67,12 @@ namespace RepackageMsix.IPackage.Desktop10
 
 
         /// <summary>
-        /// Compares both strings in lower case, so GUID case does not matter. Both _Clsid and clsid
-        /// must be non-null, or ToLower throws.
+        /// Compares both strings in lower case, so GUID case does not matter. A null _Clsid matches
+        /// nothing; clsid must be non-null, or ToLower throws.
         /// </summary>
         public bool HasClsidReference(string clsid)
         {
-            if (_Clsid.ToLower().Equals(clsid.ToLower()))
+            if (_Clsid != null && _Clsid.ToLower().Equals(clsid.ToLower()))
             {
                 return true;
             }

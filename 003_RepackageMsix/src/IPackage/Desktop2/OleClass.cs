@@ -83,9 +83,9 @@ namespace RepackageMsix.IPackage.Desktop2
         /// </summary>
         public bool HasClsidReference(string clsid)
         {
-            // Clsid and the argument must both be non-null, or ToLower throws. The match ignores
-            // case.
-            if (Clsid.ToLower().Equals(clsid.ToLower())) { return true; }
+            // The argument must be non-null, or ToLower throws. An entry with no Clsid matches
+            // nothing. The match ignores case.
+            if (Clsid != null && Clsid.ToLower().Equals(clsid.ToLower())) { return true; }
             return false;
         }
 

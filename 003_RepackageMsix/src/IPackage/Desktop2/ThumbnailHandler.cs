@@ -56,11 +56,11 @@ namespace RepackageMsix.IPackage.Desktop2
 
         /// <summary>
         /// A thumbnail handler refers to a class ID defined elsewhere; the match is
-        /// case-insensitive and throws if Clsid is null.
+        /// case-insensitive and a null Clsid matches nothing.
         /// </summary>
         public bool HasClsidReference(string clsid)
           {
-        if (Clsid.ToLower().Equals(clsid.ToLower()) == true)
+        if (Clsid != null && Clsid.ToLower().Equals(clsid.ToLower()) == true)
           return true;
 
         return false;

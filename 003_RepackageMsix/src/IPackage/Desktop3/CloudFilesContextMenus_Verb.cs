@@ -96,9 +96,9 @@ namespace RepackageMsix.IPackage.Desktop3
 
         public bool HasClsidReference(string clsid)
         {
-            // Case-insensitive match, so "ABC" and "abc" count as the same CLSID. Clsid and the
-            // argument must not be null, or ToLower throws.
-            if (Clsid.ToLower().Equals(clsid.ToLower()))
+            // Case-insensitive match, so "ABC" and "abc" count as the same CLSID. A null Clsid
+            // matches nothing; the argument must not be null, or ToLower throws.
+            if (Clsid != null && Clsid.ToLower().Equals(clsid.ToLower()))
                 return true;
 
             return false;
