@@ -62,6 +62,26 @@ namespace ZalsaTia.Tests
             Assert.Equal("text/plain", back.man_Applications.ApplicationsList[0].Extensions.Uap_ExtensionsList[0].Uap_FileTypeAssociationList[0].SupportedFileTypesList.FileTypes[0].ContentType);
         }
 
+        // The first child of a wrapper root that declares the namespaces the child uses.
+        private static XmlNode FirstChild(string xml)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(xml);
+            return doc.DocumentElement.FirstChild;
+        }
+
+        [Fact]
+        public void AppxManifest_ExtensionComment_WrittenOnce()
+        {
+            string dir = TempDir();
+            string file = Path.Combine(dir, "AppxManifest.xml");
+            File.WriteAllText(file, Manifest.Replace("VERSION", "1.0.0.0").Replace("<com:ComInterface>", "<!-- Contoso note --><com:ComInterface>"));
+            string written = Path.Combine(dir, "Written.xml");
+            Assert.True(Read(file, dir).WriteToManifest(written, new RepackageMsix.AppXManifestSchema()));
+
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(File.ReadAllText(written), "Contoso note"));
+        }
+
         [Fact]
         public void AppxManifest_BadVersion_MarksIdentityBad()
         {
