@@ -134,6 +134,18 @@ namespace ZalsaTia.Tests
             Assert.NotNull(back.UpdateSettingsElement.s4_AutomaticBackgroundTaskElement);
         }
 
+        [Fact]
+        public void PredefinedTriggerEvents_ReadPrefixedData_KeepsIt()
+        {
+            XmlNode node = FirstChild("<r xmlns:desktop10=\"http://schemas.microsoft.com/appx/manifest/desktop/windows10/10\" xmlns:desktop6=\"http://schemas.microsoft.com/appx/manifest/desktop/windows10/6\">" +
+                "<desktop10:PredefinedTriggerEvents Action=\"ActionStart\" Subtype=\"51111111-2222-3333-4444-555555555555\" TriggerType=\"DomainJoin\">" +
+                "<desktop6:StringData><desktop6:DataItem>Contoso</desktop6:DataItem></desktop6:StringData></desktop10:PredefinedTriggerEvents></r>");
+            RepackageMsix.IPackage.Desktop10.PredefinedTriggerEvents events = new RepackageMsix.IPackage.Desktop10.PredefinedTriggerEvents(node);
+
+            Assert.False(events.IsBadEntry);
+            Assert.Single(events.Desktop6_StringDataList);
+        }
+
         // Identity values are checked against the schema's types as they are read; a rejected one marks the entry bad.
         [Theory]
         [InlineData("Contoso.Model", "CN=Contoso, O=Contoso", "65535.0.0.1", "x64", false)]
