@@ -146,6 +146,18 @@ namespace ZalsaTia.Tests
             Assert.Single(events.Desktop6_StringDataList);
         }
 
+        [Fact]
+        public void ComServer_ReadWrite_WritesSchemaBooleans()
+        {
+            XmlNode node = FirstChild("<r xmlns:com=\"http://schemas.microsoft.com/appx/manifest/com/windows10\"><com:ComServer><com:SurrogateServer DisplayName=\"Model\">" +
+                "<com:Class Id=\"51111111-2222-3333-4444-555555555555\" Path=\"Model.dll\" ThreadingModel=\"Both\" EnableOleDefaultHandler=\"true\" /></com:SurrogateServer></com:ComServer></r>");
+            RepackageMsix.IPackage.Com.ComServer server = new RepackageMsix.IPackage.Com.ComServer(node);
+            Assert.False(server.IsBadEntry);
+
+            string xml = server.CreateNode(new XmlDocument(), new RepackageMsix.IPackage.NameSpaces()).OuterXml;
+            Assert.Contains("EnableOleDefaultHandler=\"true\"", xml);
+        }
+
         // Identity values are checked against the schema's types as they are read; a rejected one marks the entry bad.
         [Theory]
         [InlineData("Contoso.Model", "CN=Contoso, O=Contoso", "65535.0.0.1", "x64", false)]
