@@ -158,6 +158,15 @@ namespace ZalsaTia.Tests
             Assert.Contains("EnableOleDefaultHandler=\"true\"", xml);
         }
 
+        [Fact]
+        public void Com5DataFormat_ReadFormatByNameOnly_IsGood()
+        {
+            XmlNode node = FirstChild("<r xmlns:com5=\"http://schemas.microsoft.com/appx/manifest/com/windows10/5\">" +
+                "<com5:DataFormat FormatName=\"Rich Text Format\" AspectFlag=\"1\" MediumFlag=\"1\" Direction=\"Get\" /></r>");
+
+            Assert.False(new RepackageMsix.IPackage.Com5.DataFormat(node).IsBadEntry);
+        }
+
         // Identity values are checked against the schema's types as they are read; a rejected one marks the entry bad.
         [Theory]
         [InlineData("Contoso.Model", "CN=Contoso, O=Contoso", "65535.0.0.1", "x64", false)]
