@@ -87,15 +87,15 @@ namespace RepackageMsix.IAppInstaller
             if (s4_ShowPrompt != null)
             {
                 XmlAttribute attr = xDoc.CreateAttribute("s4", "ShowPrompt", @"http://schemas.microsoft.com/appx/appinstaller/2021");
-                // bool.ToString writes "True" or "False", capitalised.
-                attr.Value = s4_ShowPrompt.ToString();
+                // bool.ToString writes "True" or "False", so it is lowercased to the schema form.
+                attr.Value = s4_ShowPrompt.ToString().ToLower();
                 rootNode.Attributes.Append(attr);
             }
 
             if (s4_UpdateBlocksActivation != null)
             {
                 XmlAttribute attr = xDoc.CreateAttribute("s4", "UpdateBlocksActivation", @"http://schemas.microsoft.com/appx/appinstaller/2021");
-                attr.Value = s4_UpdateBlocksActivation.ToString();
+                attr.Value = s4_UpdateBlocksActivation.ToString().ToLower();
                 rootNode.Attributes.Append(attr);
             }
             return rootNode;
