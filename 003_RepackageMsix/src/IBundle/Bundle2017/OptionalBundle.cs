@@ -210,13 +210,13 @@ namespace RepackageMsix.IBundle.Bundle2017
 			}
 		}
 		/// <summary>
-		/// Name and FileName are not required here, only Version, Publisher and at least one
+		/// Version and FileName are not required here, only Name, Publisher and at least one
 		/// package. An empty optional bundle fails.
 		/// </summary>
 		private bool VerifyRequirements()
 		{
 			var packages = PackageList.Count;
-			if (Version == null) return false;
+			if (Name == null) return false;
 			if (Publisher == null) return false;
 			if ((packages < 1) || (packages > 10000)) return false;
 			return true;

@@ -191,13 +191,13 @@ namespace RepackageMsix.IBundle.Bundle2018
             }
         }
         /// <summary>
-        /// Version, Publisher and at least one Package are required. Name and FileName are
+        /// Name, Publisher and at least one Package are required. Version and FileName are
         /// optional. The 10000 upper bound cannot trip, since reading stops adding at 1000.
         /// </summary>
         private bool VerifyRequirements()
         {
             if (
-                (this.Version == null) ||
+                (this.Name == null) ||
                 (this.Publisher == null) ||
                 (PackageList.Count < 1) ||
                 (PackageList.Count > (10 * 1000))
