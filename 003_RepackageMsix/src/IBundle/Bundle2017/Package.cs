@@ -237,11 +237,9 @@ namespace RepackageMsix.IBundle.Bundle2017
 			{
 				try
 				{
-					// Unlike the other readers, the child name is not passed through Trim_NS here.
-					// "Resources" must be unprefixed, and the Dependencies element is only
-					// recognised under the literal prefix "b4"; any other prefix is treated as
-					// unknown.
-					switch (subNode.Name)
+					// As in the other readers, the child name is matched without its prefix, so a
+					// prefixed "b3:Resources" or "b4:Dependencies" is read as well.
+					switch (Statics.Trim_NS(subNode.Name))
 					{
 						case "#comment":
 							{
@@ -266,7 +264,7 @@ namespace RepackageMsix.IBundle.Bundle2017
 								}
 								break;
 							}
-						case "b4:Dependencies":
+						case "Dependencies":
 							{
 								var temp = new IBundle.Bundle2018.Dependencies(subNode);
 								if (temp.IsBadEntry)
