@@ -83,6 +83,20 @@ namespace ZalsaTia.Tests
         }
 
         [Fact]
+        public void AppxManifest_EscapedPublisherDisplayName_ReadsBack()
+        {
+            string dir = TempDir();
+            string file = Path.Combine(dir, "AppxManifest.xml");
+            File.WriteAllText(file, Manifest.Replace("VERSION", "1.0.0.0").Replace(">Contoso<", ">Contoso &amp; Sons<"));
+            RepackageMsix.IPackage.IPackage package = Read(file, dir);
+
+            string written = Path.Combine(dir, "Written.xml");
+            Assert.True(package.WriteToManifest(written, new RepackageMsix.AppXManifestSchema()));
+            Assert.Contains(">Contoso &amp; Sons<", File.ReadAllText(written));
+            Assert.Equal(package.man_Properties.PublisherDisplayName, Read(written, dir).man_Properties.PublisherDisplayName);
+        }
+
+        [Fact]
         public void AppxManifest_BadVersion_MarksIdentityBad()
         {
             Assert.True(ReadManifest(TempDir(), "1.0").man_Identity.IsBadEntry);
