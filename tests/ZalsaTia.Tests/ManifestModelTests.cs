@@ -97,6 +97,21 @@ namespace ZalsaTia.Tests
         }
 
         [Fact]
+        public void AppxManifest_PackageExtensionUap11ResourceGroup_ReadsBack()
+        {
+            string dir = TempDir();
+            string file = Path.Combine(dir, "AppxManifest.xml");
+            File.WriteAllText(file, Manifest.Replace("VERSION", "1.0.0.0")
+                .Replace(" IgnorableNamespaces=", " xmlns:uap11=\"http://schemas.microsoft.com/appx/manifest/uap/windows10/11\" IgnorableNamespaces=")
+                .Replace("<com:Extension Category=\"windows.comInterface\">", "<com:Extension Category=\"windows.comInterface\" uap11:ResourceGroup=\"Group1\">"));
+            RepackageMsix.IPackage.IPackage package = Read(file, dir);
+
+            string written = Path.Combine(dir, "Written.xml");
+            Assert.True(package.WriteToManifest(written, new RepackageMsix.AppXManifestSchema()));
+            Assert.Equal("Group1", Read(written, dir).man_PackageExtensions.ExtensionList_Com[0].Uap11_ResourceGroup);
+        }
+
+        [Fact]
         public void AppxManifest_BadVersion_MarksIdentityBad()
         {
             Assert.True(ReadManifest(TempDir(), "1.0").man_Identity.IsBadEntry);
