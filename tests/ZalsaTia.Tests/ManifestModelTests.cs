@@ -139,6 +139,28 @@ namespace ZalsaTia.Tests
             Assert.Contains("SchemaVersion=\"1.0\"", back.CurrentBundleManifestToString());
         }
 
+        // Packages in a prefixed 2017 or 2018 namespace are written with prefixed Resources children.
+        [Theory]
+        [InlineData("b3", "2017")]
+        [InlineData("b4", "2018")]
+        public void BundleManifest_PrefixedPackageResources_ReadBack(string prefix, string year)
+        {
+            string dir = TempDir();
+            string file = Path.Combine(dir, "AppxBundleManifest.xml");
+            File.WriteAllText(file,
+                ("<?xml version=\"1.0\" encoding=\"utf-8\"?>" +
+                "<Bundle xmlns=\"http://schemas.microsoft.com/appx/2013/bundle\" xmlns:bX=\"http://schemas.microsoft.com/appx/YEAR/bundle\" SchemaVersion=\"1.0\">" +
+                "<Identity Name=\"Contoso.Model\" Publisher=\"CN=Contoso\" Version=\"1.0.0.0\" />" +
+                "<bX:Packages><bX:Package Type=\"application\" Version=\"1.0.0.0\" Architecture=\"x64\" FileName=\"Model_x64.msix\" Offset=\"60\" Size=\"1000\">" +
+                "<bX:Resources><bX:Resource Language=\"en-us\" /></bX:Resources></bX:Package></bX:Packages></Bundle>").Replace("bX", prefix).Replace("YEAR", year));
+            RepackageMsix.BundleAppXManifest bundle = new RepackageMsix.BundleAppXManifest(file);
+            Assert.DoesNotContain("Issue detected", bundle.Log);
+
+            string written = Path.Combine(dir, "Written.xml");
+            File.WriteAllText(written, bundle.CurrentBundleManifestToString());
+            Assert.Contains("Language=\"en-us\"", new RepackageMsix.BundleAppXManifest(written).CurrentBundleManifestToString());
+        }
+
         [Fact]
         public void AppInstaller_ReadWrite_ReadsBack()
         {
