@@ -54,7 +54,6 @@ namespace RepackageMsix.IPackage.Uap
             Clear();
             if (node != null)
             {
-                base.ReadInXmlNodeData(node);
                 ReadInXmlNodeData(node);
             }
         }

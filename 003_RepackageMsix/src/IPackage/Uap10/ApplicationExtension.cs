@@ -40,17 +40,12 @@ namespace RepackageMsix.IPackage.Uap10
         public List<Protocol> ProtocolList { get; set; } = new List<Protocol>();
 
 
-        /// <summary>
-        /// The base parse runs here, and the override at line 781 calls it again, so the base reads
-        /// the node twice.
-        /// </summary>
         public ApplicationExtension(XmlNode node)
         {
             this.Clear();
 
             if (node != null)
             {
-                base.ReadInXmlNodeData(node);
                 this.ReadInXmlNodeData(node);
             }
         }

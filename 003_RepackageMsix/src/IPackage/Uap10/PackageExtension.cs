@@ -35,9 +35,6 @@ namespace RepackageMsix.IPackage.Uap10
             Clear();
             if (node != null)
             {
-                // The base read runs here, and the override below also calls it first, so the base
-                // attributes are read twice for every node.
-                base.ReadInXmlNodeData(node);
                 ReadInXmlNodeData(node);
             }
         }

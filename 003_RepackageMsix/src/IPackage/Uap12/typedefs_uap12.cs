@@ -42,7 +42,7 @@ namespace RepackageMsix.IPackage.Uap12
         /// <summary>
         /// Constructs a ApplicationExtension from an XmlNode or makes an empty class.
         /// </summary>
-        public ApplicationExtension(System.Xml.XmlNode node) {  this.Clear(); if (node != null) {base.ReadInXmlNodeData(node); this.ReadInXmlNodeData(node); } return; }
+        public ApplicationExtension(System.Xml.XmlNode node) {  this.Clear(); if (node != null) { this.ReadInXmlNodeData(node); } return; }
 
         //-------------------------------------------------------------------
         public override void Clear() {  base.Clear(); this.Category = null; return; }

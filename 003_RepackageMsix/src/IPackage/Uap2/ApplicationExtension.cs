@@ -42,9 +42,6 @@ namespace RepackageMsix.IPackage.Uap2
 
 			if (node != null)
 			{
-				// This base read is repeated by the override called on the next line, so the base
-				// parsing of the node runs twice.
-				base.ReadInXmlNodeData(node);
 				ReadInXmlNodeData(node);
 			}
 		}

@@ -52,7 +52,6 @@ namespace RepackageMsix.IPackage.Uap3
             Clear();
             if (node != null)
             {
-                base.ReadInXmlNodeData(node);
                 ReadInXmlNodeData(node);
             }
         }

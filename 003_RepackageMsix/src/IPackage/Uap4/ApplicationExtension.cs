@@ -52,9 +52,6 @@ namespace RepackageMsix.IPackage.Uap4
             Clear();
             if (node != null)
             {
-                // The override below calls base.ReadInXmlNodeData again, so base attribute
-                // handling runs twice for each node read here.
-                base.ReadInXmlNodeData(node);
                 this.ReadInXmlNodeData(node);
             }
         }

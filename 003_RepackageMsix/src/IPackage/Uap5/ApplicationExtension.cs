@@ -51,7 +51,6 @@ namespace RepackageMsix.IPackage.Uap5
             Clear();
             if (node != null)
             {
-                base.ReadInXmlNodeData(node);
                 ReadInXmlNodeData(node);
             }
         }

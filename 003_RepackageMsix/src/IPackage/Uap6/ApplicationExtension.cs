@@ -32,9 +32,6 @@ namespace RepackageMsix.IPackage.Uap6
 
 			if (node != null)
 			{
-				// ReadInXmlNodeData below calls the base reader as well, so base parsing runs
-				// twice per node.
-				base.ReadInXmlNodeData(node);
 				ReadInXmlNodeData(node);
 			}
 		}
