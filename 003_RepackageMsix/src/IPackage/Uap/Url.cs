@@ -149,13 +149,13 @@ namespace RepackageMsix.IPackage.Uap
       // If this entry only consits of an inn String value
       if (this.Value == null)
       {
-        // An empty element gives an empty InnerXml. Whether that is stored depends on the
+        // An empty element gives an empty InnerText. Whether that is stored depends on the
         // validator.
-        Value = node.InnerXml;
-        if (!node.InnerXml.Equals(Value))
+        Value = node.InnerText;
+        if (!node.InnerText.Equals(Value))
         {
           IsBadEntry = true;
-          RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, node.Name, node.InnerXml);
+          RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, node.Name, node.InnerText);
         }
       }
       
