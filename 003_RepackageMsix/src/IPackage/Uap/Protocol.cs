@@ -322,10 +322,8 @@ namespace RepackageMsix.IPackage.Uap
                             break;
 
                         case "Logo":
-                            // InnerXml is used, so markup or entities inside Logo reach the
-                            // validator as raw XML text.
-                            Logo = subNode.InnerXml;
-                            if (!subNode.InnerXml.Equals(Logo))
+                            Logo = subNode.InnerText;
+                            if (!subNode.InnerText.Equals(Logo))
                             {
                                 IsBadEntry = true;
                                 RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, subNode.Name, subNode.InnerXml);
