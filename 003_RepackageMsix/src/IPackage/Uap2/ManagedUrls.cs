@@ -93,8 +93,12 @@ namespace RepackageMsix.IPackage.Uap2
                 ns = NameSpaceDefinitions.FindByUrl(DeclareNameSpace.uri);
             }
 
-            // Comments read from the source are not written back for this element.
             XmlNode xmlNode = WriteManifestDoc.CreateNode(XmlNodeType.Element, ns.Key, "ManagedUrls", ns.Value);
+            // Comments that were read in are written back out ahead of the Url entries.
+            foreach (string comment in XmlCommentList)
+            {
+                xmlNode.AppendChild(WriteManifestDoc.CreateComment(comment));
+            }
 
 
             if (UrlList != null)
