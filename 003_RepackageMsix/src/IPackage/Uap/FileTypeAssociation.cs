@@ -354,13 +354,13 @@ namespace RepackageMsix.IPackage.Uap
 			if (DisplayName != null)
 			{
 				XmlNode Node_DisplayName = WriteManifestDoc.CreateNode(XmlNodeType.Element, nsUap.Key, "DisplayName", nsUap.Value);
-				Node_DisplayName.InnerXml = DisplayName;
+				Node_DisplayName.InnerText = DisplayName;
 				Node_FileTypeAssociation.AppendChild(Node_DisplayName);
 			}
 			if (Logo != null)
 			{
 				XmlNode Node_Logo = WriteManifestDoc.CreateNode(XmlNodeType.Element, nsUap.Key, "Logo", nsUap.Value);
-				Node_Logo.InnerXml = Logo;
+				Node_Logo.InnerText = Logo;
 				Node_FileTypeAssociation.AppendChild(Node_Logo);
 			}
 			if (Uap4_KindMap != null)
@@ -384,7 +384,7 @@ namespace RepackageMsix.IPackage.Uap
 			if (InfoTip != null)
 			{
 				XmlNode Node_InfoTip = WriteManifestDoc.CreateNode(XmlNodeType.Element, nsUap.Key, "InfoTip", nsUap.Value);
-				Node_InfoTip.InnerXml = InfoTip;
+				Node_InfoTip.InnerText = InfoTip;
 				Node_FileTypeAssociation.AppendChild(Node_InfoTip);
 			}
 			if (EditFlags != null)

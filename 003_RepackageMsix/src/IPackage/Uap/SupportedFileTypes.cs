@@ -115,7 +115,7 @@ namespace RepackageMsix.IPackage.Uap
           if (Item.FileTypeValue != null)
           {
             // Create Inner Value
-            R_Subnode1.InnerXml = Item.FileTypeValue;
+            R_Subnode1.InnerText = Item.FileTypeValue;
           }
           if (Item.ContentType != null)
           {

@@ -212,10 +212,8 @@ namespace RepackageMsix.IPackage.Uap2
 
 			System.Xml.XmlNode MyRoot = WriteManifestDoc.CreateNode(System.Xml.XmlNodeType.Element, CurrentNameSpace.Key, "Verb", CurrentNameSpace.Value);
 
-			// InnerXml parses the text as markup, so a command line holding '<' or '&' characters
-			// would be read as XML rather than kept as plain text.
 			if (ValueAsText != null)
-			{ MyRoot.InnerXml = ValueAsText; }
+			{ MyRoot.InnerText = ValueAsText; }
 
 
 			if (Id != null)
