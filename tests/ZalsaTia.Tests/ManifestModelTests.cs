@@ -111,6 +111,27 @@ namespace ZalsaTia.Tests
             Assert.Equal("Group1", Read(written, dir).man_PackageExtensions.ExtensionList_Com[0].Uap11_ResourceGroup);
         }
 
+        // Puts the extension before the Editor's first one, writes the manifest and reads the written one back.
+        private static RepackageMsix.IPackage.IPackage WriteAndReadBack(string extension)
+        {
+            string dir = TempDir();
+            string file = Path.Combine(dir, "AppxManifest.xml");
+            File.WriteAllText(file, Manifest.Replace("VERSION", "1.0.0.0").Replace("<Extensions><uap:Extension", "<Extensions>" + extension + "<uap:Extension"));
+            string written = Path.Combine(dir, "Written.xml");
+            Assert.True(Read(file, dir).WriteToManifest(written, new RepackageMsix.AppXManifestSchema()));
+            return Read(written, dir);
+        }
+
+        [Fact]
+        public void AppxManifest_WebAccountProvider_ReadsBackWithItsManagedUrls()
+        {
+            RepackageMsix.IPackage.IPackage back = WriteAndReadBack(
+                "<uap:Extension Category=\"windows.webAccountProvider\"><uap:WebAccountProvider Url=\"https://login.example.com\" BackgroundEntryPoint=\"Model.Task\">" +
+                "<uap:ManagedUrls><uap:Url>https://login.example.com/?a=1&amp;b=2</uap:Url></uap:ManagedUrls></uap:WebAccountProvider></uap:Extension>");
+            RepackageMsix.IPackage.Uap.WebAccountProvider provider = Assert.Single(back.man_Applications.ApplicationsList[0].Extensions.Uap_ExtensionsList[0].Uap_WebAccountProviderList);
+            Assert.Equal("https://login.example.com/?a=1&b=2", Assert.Single(Assert.Single(provider.ManagedUrlsList).UrlList).Value);
+        }
+
         [Fact]
         public void AppxManifest_BadVersion_MarksIdentityBad()
         {
