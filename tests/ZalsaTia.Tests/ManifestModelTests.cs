@@ -133,6 +133,17 @@ namespace ZalsaTia.Tests
         }
 
         [Fact]
+        public void AppxManifest_Uap3AppointmentDataProvider_ReadsBackWithItsCommentOnce()
+        {
+            RepackageMsix.IPackage.IPackage back = WriteAndReadBack(
+                "<uap3:Extension xmlns:uap3=\"http://schemas.microsoft.com/appx/manifest/uap/windows10/3\" Category=\"windows.appointmentDataProvider\">" +
+                "<!--calendar--><uap3:AppointmentDataProvider ServerName=\"Model.Server\" /></uap3:Extension>");
+            RepackageMsix.IPackage.Uap3.ApplicationExtension extension = Assert.Single(back.man_Applications.ApplicationsList[0].Extensions.Uap3_ExtensionsList);
+            Assert.Single(extension.Uap3_AppointmentDataProviderList);
+            Assert.Single(extension.XmlCommentList);
+        }
+
+        [Fact]
         public void AppxManifest_BadVersion_MarksIdentityBad()
         {
             Assert.True(ReadManifest(TempDir(), "1.0").man_Identity.IsBadEntry);
