@@ -144,6 +144,15 @@ namespace ZalsaTia.Tests
         }
 
         [Fact]
+        public void AppxManifest_FileTypeAssociationDisplayNameWithAmpersand_ReadsBack()
+        {
+            RepackageMsix.IPackage.IPackage back = WriteAndReadBack(
+                "<uap:Extension Category=\"windows.fileTypeAssociation\"><uap:FileTypeAssociation Name=\"qa\"><uap:DisplayName>Q&amp;A</uap:DisplayName>" +
+                "<uap:SupportedFileTypes><uap:FileType>.qa</uap:FileType></uap:SupportedFileTypes></uap:FileTypeAssociation></uap:Extension>");
+            Assert.Equal("Q&A", back.man_Applications.ApplicationsList[0].Extensions.Uap_ExtensionsList[0].Uap_FileTypeAssociationList[0].DisplayName);
+        }
+
+        [Fact]
         public void AppxManifest_BadVersion_MarksIdentityBad()
         {
             Assert.True(ReadManifest(TempDir(), "1.0").man_Identity.IsBadEntry);
