@@ -456,14 +456,6 @@ namespace RepackageMsix.IPackage.Uap
                     thisNode.AppendChild(exNode);
                 }
 
-            //Kept at end.
-            if (XmlCommentList != null)
-                foreach (string xc in XmlCommentList)
-                {
-                    XmlComment comment = WriteManifestDoc.CreateComment(xc);
-                    thisNode.AppendChild(comment);
-                }
-
             return thisNode;
         }
 
