@@ -54,7 +54,6 @@ namespace RepackageMsix.IPackage.Desktop
             this.Clear();
             if (node != null)
             {
-                base.ReadInXmlNodeData(node);
                 this.ReadInXmlNodeData(node);
             }
         }

@@ -35,9 +35,6 @@ namespace RepackageMsix.IPackage.Rescap
 
             if (node != null)
             {
-                // Together with the override's own call to the base, the base parse runs twice for
-                // each node.
-                base.ReadInXmlNodeData(node);
                 this.ReadInXmlNodeData(node);
             }
         }

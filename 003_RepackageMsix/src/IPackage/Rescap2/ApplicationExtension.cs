@@ -51,9 +51,6 @@ namespace RepackageMsix.IPackage.Rescap2
             Clear();
             if (node != null)
             {
-                // The constructor calls the base read, and then the override, which calls the base
-                // read again. So the base parsing runs twice for each node.
-                base.ReadInXmlNodeData(node);
                 ReadInXmlNodeData(node);
             }
         }

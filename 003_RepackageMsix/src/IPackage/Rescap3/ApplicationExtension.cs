@@ -50,9 +50,6 @@ namespace RepackageMsix.IPackage.Rescap3
 
             if (node != null)
             {
-                // The base data is read here, and the override below reads it a second time. So
-                // the base reading and any logging it does happen twice per node.
-                base.ReadInXmlNodeData(node);
                 ReadInXmlNodeData(node);
             }
         }

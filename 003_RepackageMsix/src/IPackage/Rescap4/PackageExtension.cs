@@ -59,7 +59,6 @@ namespace RepackageMsix.IPackage.Rescap4
             Clear();
             if (node != null)
             {
-                base.ReadInXmlNodeData(node);
                 this.ReadInXmlNodeData(node);
             }
         }
