@@ -645,9 +645,10 @@ namespace ZalsaTia.Windows
                                                             _Current_RepackageMsix.ingredients.AddToList(ins_manexternal);
                                                             _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", "Added external manifest file " + ins_manexternal.PackageName + " to the ingredients for launcher elevation.");
                                                         }
-                                                        // man_Capabilities is used without being created if
-                                                        // null here, so it must already exist when an
-                                                        // elevating exe is found.
+                                                        if (_Current_RepackageMsix.appxmanifest.IManifestPackage.man_Capabilities == null)
+                                                        {
+                                                            _Current_RepackageMsix.appxmanifest.IManifestPackage.man_Capabilities = new Capabilities(null);
+                                                        }
                                                         if (!_Current_RepackageMsix.appxmanifest.IManifestPackage.man_Capabilities.FindCapability_AllowElevation())
                                                         {
                                                             RepackageMsix.IPackage.Rescap.Capability rescap = new RepackageMsix.IPackage.Rescap.Capability(null);
@@ -1239,6 +1240,10 @@ namespace ZalsaTia.Windows
                                                             _Current_RepackageMsix.ingredients.AddToList(ins_manexternal);
                                                             _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", "Added external manifest file " + ins_manexternal.PackageName + " to the ingredients for launcher elevation.");
                                                         }
+                                                        if (_Current_RepackageMsix.appxmanifest.IManifestPackage.man_Capabilities == null)
+                                                        {
+                                                            _Current_RepackageMsix.appxmanifest.IManifestPackage.man_Capabilities = new Capabilities(null);
+                                                        }
                                                         if (!_Current_RepackageMsix.appxmanifest.IManifestPackage.man_Capabilities.FindCapability_AllowElevation())
                                                         {
                                                             RepackageMsix.IPackage.Rescap.Capability rescap = new RepackageMsix.IPackage.Rescap.Capability(null);
@@ -1449,9 +1454,10 @@ namespace ZalsaTia.Windows
                                                 // The allowElevation restricted capability is added
                                                 // at most once, because
                                                 // FindCapability_AllowElevation is tested first.
-                                                // Here man_Capabilities is used without being
-                                                // created if null, unlike the monitor branch, so it
-                                                // must already exist at this point.
+                                                if (_Current_RepackageMsix.appxmanifest.IManifestPackage.man_Capabilities == null)
+                                                {
+                                                    _Current_RepackageMsix.appxmanifest.IManifestPackage.man_Capabilities = new Capabilities(null);
+                                                }
                                                 if (!_Current_RepackageMsix.appxmanifest.IManifestPackage.man_Capabilities.FindCapability_AllowElevation())
                                                 {
                                                     RepackageMsix.IPackage.Rescap.Capability rescap = new RepackageMsix.IPackage.Rescap.Capability(null);
