@@ -227,7 +227,7 @@ namespace RepackageMsix.Analysis
                         catch { }
                     }
                     else if (subkey.KeyName.Equals("SynchronousInterface", StringComparison.InvariantCultureIgnoreCase) ||
-                        subkey.KeyName.Equals("AsychronourInterface", StringComparison.InvariantCultureIgnoreCase))
+                        subkey.KeyName.Equals("AsynchronousInterface", StringComparison.InvariantCultureIgnoreCase))
                     {
                         var ItfGuid = subkey.DefaultValueString;
                         if (ItfGuid != null)
@@ -285,7 +285,7 @@ namespace RepackageMsix.Analysis
                         ProxyStubClsid32 = guidNoBrackets;
                     }
                     else if (subkey.KeyName.Equals("SynchronousInterface", StringComparison.InvariantCultureIgnoreCase) ||
-                        subkey.KeyName.Equals("AsychronourInterface", StringComparison.InvariantCultureIgnoreCase))
+                        subkey.KeyName.Equals("AsynchronousInterface", StringComparison.InvariantCultureIgnoreCase))
                     {
                         subkey.DefaultValueString = "{" + guidNoBrackets + "}";
                         // The linked-interface branch also records and overwrites
