@@ -144,7 +144,7 @@ namespace RepackageMsix.IPackage.Com2
                 {
                     foreach (ComServer comServer in this.ComServerList)
                     {
-                        if (comServer.HasProgidDefinition(progid))
+                        if (comServer.HasProgIdDefinition(progid))
                         {
                             return true;
                         }

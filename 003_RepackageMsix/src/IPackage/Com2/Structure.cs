@@ -177,7 +177,7 @@ namespace RepackageMsix.IPackage.Com2
         /// <summary>
         /// A null progid always returns false without looking at any entry.
         /// </summary>
-        public bool HasProgidDefinition(string progid)
+        public bool HasProgIdDefinition(string progid)
         {
             if(progid!=null)
             {

@@ -451,7 +451,7 @@ namespace RepackageMsix.IPackage.Com4
 
                 foreach (Com5.InProcessServer item in Com5_InProcessServerList)
                 {
-                    if (item.HasProdIdDefinition(progid))
+                    if (item.HasProgIdDefinition(progid))
                     {
                         return true;
                     }

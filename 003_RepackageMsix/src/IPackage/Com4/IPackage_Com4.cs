@@ -132,7 +132,7 @@ namespace RepackageMsix.IPackage.Com4
             }
             return false;
         }
-        public bool HasProIdDefinition(String progid)
+        public bool HasProgIdDefinition(String progid)
         {
             if (progid != null)
             {

@@ -185,7 +185,7 @@ namespace RepackageMsix.IPackage.Com5
         /// <summary>
         /// A null progid returns false without asking any Class.
         /// </summary>
-        public bool HasProdIdDefinition(string progid)
+        public bool HasProgIdDefinition(string progid)
         {
             if (null != progid)
             {

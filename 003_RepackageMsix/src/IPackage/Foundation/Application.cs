@@ -1790,7 +1790,7 @@ public class Application
 					{
 						foreach (Com4.ApplicationExtension ext3 in Extensions.Com4_ApplicationExtensionList)
 						{
-							if (ext3.HasProIdDefinition(ProgId))
+							if (ext3.HasProgIdDefinition(ProgId))
 							{
 								return true;
 							}
