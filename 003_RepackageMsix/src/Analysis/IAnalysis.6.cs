@@ -275,7 +275,7 @@ namespace RepackageMsix.Analysis
                                                                         // manifest gives this file type a default. Otherwise
                                                                         // IsInManifestAsDefault keeps whatever value it had
                                                                         // before.
-                                                                        if (itemManifestApp.HasFileTypeRegistereInManifestWithDefault(itemAnalyzedEntrypoint.shellEntryPoint.DotExt))
+                                                                        if (itemManifestApp.HasFileTypeRegisteredInManifestWithDefault(itemAnalyzedEntrypoint.shellEntryPoint.DotExt))
                                                                         {
                                                                             // A null answer means the verb could not be resolved
                                                                             // as registered-and-default. It is treated as not
@@ -658,7 +658,7 @@ namespace RepackageMsix.Analysis
                                                                 if (itemManifestApp.HasFileTypeAndVerbRegistered(itemAnalyzedEntrypoint.shellEntryPoint.DotExt, itemAnalyzedEntrypoint.shellEntryPoint.ShellVerb))
                                                                 {
                                                                     itemAnalyzedEntrypoint.shellEntryPoint.IsInManifest = true;
-                                                                    if (itemManifestApp.HasFileTypeRegistereInManifestWithDefault(itemAnalyzedEntrypoint.shellEntryPoint.DotExt))
+                                                                    if (itemManifestApp.HasFileTypeRegisteredInManifestWithDefault(itemAnalyzedEntrypoint.shellEntryPoint.DotExt))
                                                                     {
                                                                         bool? isDefault = itemManifestApp.IsUapVerbRegisteredAndDefaultInManifest(itemAnalyzedEntrypoint.shellEntryPoint.DotExt, itemAnalyzedEntrypoint.shellEntryPoint.ShellVerb);
                                                                         if (isDefault != null)

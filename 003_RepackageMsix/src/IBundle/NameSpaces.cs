@@ -28,9 +28,9 @@ namespace RepackageMsix.IBundle
 				Key = shortref,
 				Value = url
 			};
-			// Entries go through AlphabatizeAdd rather than Add so the list stays sorted by
+			// Entries go through AlphabetizeAdd rather than Add so the list stays sorted by
 			// prefix.
-			AlphabatizeAdd(newnamespace);
+			AlphabetizeAdd(newnamespace);
 		}
 		/// <summary>
 		/// Inserts before the first existing key that sorts at or after the new key, and appends if
@@ -38,7 +38,7 @@ namespace RepackageMsix.IBundle
 		/// sorted only while every entry arrives this way; a direct Add to Namespaces breaks the
 		/// order.
 		/// </summary>
-		public void AlphabatizeAdd(NameSpace nsnew)
+		public void AlphabetizeAdd(NameSpace nsnew)
 		{
 			int ndx = 0;
 			foreach (var ns in Namespaces)

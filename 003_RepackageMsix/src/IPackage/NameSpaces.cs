@@ -37,7 +37,7 @@ namespace RepackageMsix.IPackage
 
             // The entry is inserted in sorted position rather than appended, so the order holds
             // after every add.
-            AlphabatizeAdd(newNameSpace);
+            AlphabetizeAdd(newNameSpace);
         }
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace RepackageMsix.IPackage
         /// that is not smaller, which is not necessarily its true place. This method does not check
         /// for duplicates itself.
         /// </summary>
-        public void AlphabatizeAdd(NameSpace nsnew)
+        public void AlphabetizeAdd(NameSpace nsnew)
         {
             //insert correctly
             int insertcount = 0;

@@ -46,7 +46,7 @@ namespace RepackageMsix.IPackage.Desktop10
 
 
 
-        public DataShortcuts DataShortcurtsItem { get; set; } = null;
+        public DataShortcuts DataShortcutsItem { get; set; } = null;
 
 
 
@@ -88,7 +88,7 @@ namespace RepackageMsix.IPackage.Desktop10
             base.Clear();
             Category = null;
             FolderList.Clear();
-            DataShortcurtsItem = null;
+            DataShortcutsItem = null;
             CustomEventLogList.Clear();
             IconHandlerList.Clear();
             PredefinedTriggerEventsList.Clear();
@@ -115,7 +115,7 @@ namespace RepackageMsix.IPackage.Desktop10
                 theClone.FolderList.Add(f.DeepClone());
             }
             // Clone a list singlton object and all its component lists...
-            theClone.DataShortcurtsItem = DataShortcurtsItem?.DeepClone();
+            theClone.DataShortcutsItem = DataShortcutsItem?.DeepClone();
             // Clone lists...
             foreach (CustomEventLog cel in CustomEventLogList)
             {
@@ -177,9 +177,9 @@ namespace RepackageMsix.IPackage.Desktop10
                     xmlnode.AppendChild(xmlnode_child);
                 }
             }
-            if (DataShortcurtsItem != null)
+            if (DataShortcutsItem != null)
             {
-                xmlnode.AppendChild(DataShortcurtsItem.CreateNode(WriteManifestDoc, NameSpaceDefinitions));
+                xmlnode.AppendChild(DataShortcutsItem.CreateNode(WriteManifestDoc, NameSpaceDefinitions));
             }
             if (CustomEventLogList != null)
             {
@@ -283,7 +283,7 @@ namespace RepackageMsix.IPackage.Desktop10
                             {
                                 // If there are several DataShortcuts elements, the last valid one
                                 // wins.
-                                DataShortcurtsItem = datashortcuts;
+                                DataShortcutsItem = datashortcuts;
                             }
                             break;
                         case "CustomEventLog":

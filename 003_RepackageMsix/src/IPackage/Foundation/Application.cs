@@ -977,7 +977,7 @@ public class Application
 	/// Returns the uap background color first and the uap3 inner color otherwise. Null means
 	/// neither is set.
 	/// </summary>
-	public string EffectiveBackgroundRBG
+	public string EffectiveBackgroundRGB
 	{
 		get
 		{
@@ -1017,7 +1017,7 @@ public class Application
 	{
 		get
 		{
-			string ret = EffectiveBackgroundRBG;
+			string ret = EffectiveBackgroundRGB;
 			if (ret != null && ret.Length > 0)
 			{
 				return ret;
@@ -1109,7 +1109,7 @@ public class Application
 	/// silent default takeover counts as not holding the default. An unregistered type also gives
 	/// false.
 	/// </summary>
-	public bool HasFileTypeRegistereInManifestWithDefault(string ftaname)
+	public bool HasFileTypeRegisteredInManifestWithDefault(string ftaname)
 	{
 		Uap3.FileTypeAssociation u3fta = GetRegisteredUap3FileType(ftaname);
 		if (u3fta != null)

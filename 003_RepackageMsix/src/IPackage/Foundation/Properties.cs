@@ -32,7 +32,7 @@ namespace RepackageMsix.IPackage.Foundation
         /// otherwise the old value stays and no error is raised. Callers detect rejection by
         /// reading the property back and comparing.
         /// </summary>
-        public string DisplayName { get => _DisplayName; set { if (value is null) { _DisplayName = value; } else if (GeneralTypes.Statics.Validate_ResouceReference_String(value)) { _DisplayName = value; } } }
+        public string DisplayName { get => _DisplayName; set { if (value is null) { _DisplayName = value; } else if (GeneralTypes.Statics.Validate_ResourceReference_String(value)) { _DisplayName = value; } } }
 
         // PublisherDisplayName
         private string _PublisherDisplayName = null;
@@ -40,7 +40,7 @@ namespace RepackageMsix.IPackage.Foundation
         /// Same rule as DisplayName: null clears, and a non-null value that fails validation leaves
         /// the previous value in place.
         /// </summary>
-        public string PublisherDisplayName { get => _PublisherDisplayName; set { if (value is null) { _PublisherDisplayName = value; } else if (GeneralTypes.Statics.Validate_ResouceReference_String(value)) { _PublisherDisplayName = value; } } }
+        public string PublisherDisplayName { get => _PublisherDisplayName; set { if (value is null) { _PublisherDisplayName = value; } else if (GeneralTypes.Statics.Validate_ResourceReference_String(value)) { _PublisherDisplayName = value; } } }
 
         // Description
         private string _Description = null;
