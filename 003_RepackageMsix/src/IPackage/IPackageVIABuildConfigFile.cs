@@ -266,7 +266,7 @@ namespace RepackageMsix.IPackage
             {
                 if (manifest.man_PackageExtensions != null)
                 { 
-                    Com4.ComServer comSrv = manifest.man_PackageExtensions.GetPackageC4ComServer_ComClsidDefinition(clsid);
+                    Com4.ComServer comSrv = manifest.man_PackageExtensions.GetPackageCom4ComServer_ComClsidDefinition(clsid);
                     return comSrv;
                 }
             }

@@ -692,7 +692,7 @@ namespace RepackageMsix.IPackage.Foundation
         /// Returns the first Com4 server that defines the CLSID, in list order, or null when none
         /// does.
         /// </summary>
-        public global::RepackageMsix.IPackage.Com4.ComServer? GetPackageC4ComServer_ComClsidDefinition(string Clsid)
+        public global::RepackageMsix.IPackage.Com4.ComServer? GetPackageCom4ComServer_ComClsidDefinition(string Clsid)
         {
             if (ExtensionList_Com4 != null)
             {
@@ -841,7 +841,7 @@ namespace RepackageMsix.IPackage.Foundation
             }
             return null;
         }
-        public global::RepackageMsix.IPackage.Com4.ProxyStub? Find4ProxyStubByIid(string Iid)
+        public global::RepackageMsix.IPackage.Com4.ProxyStub? FindCom4ProxyStubByIid(string Iid)
         {
             foreach (var v in ExtensionList_Com4)
             {
