@@ -256,7 +256,7 @@ namespace RepackageMsix.IPackage.Foundation
         /// call does nothing if the CLSID already has a proxy stub, if neither registry hive has
         /// the CLSID, or if neither server key exists.
         /// </summary>
-        public void AddComProxyDll(VRegClass vitualregistry, string clsid, string CurrentTempFolder)
+        public void AddComProxyDll(VRegClass virtualRegistry, string clsid, string CurrentTempFolder)
         {
             string BracketFree;
             string BracketEmbraced;
@@ -300,9 +300,9 @@ namespace RepackageMsix.IPackage.Foundation
             }
             // The machine hive is searched first. The per-user hive, keyed by the literal token
             // shown, is used only when the machine hive has no such CLSID.
-            VRegKey? CLSIDKey = vitualregistry.FindKey("REGISTRY\\MACHINE\\SOFTWARE\\Classes\\CLSID\\" + BracketEmbraced);
+            VRegKey? CLSIDKey = virtualRegistry.FindKey("REGISTRY\\MACHINE\\SOFTWARE\\Classes\\CLSID\\" + BracketEmbraced);
             if (CLSIDKey == null)
-                CLSIDKey = vitualregistry.FindKey("REGISTRY\\USER\\[{AppVCurrentUserSID}]\\Software\\Classes\\CLSID\\" + BracketEmbraced);
+                CLSIDKey = virtualRegistry.FindKey("REGISTRY\\USER\\[{AppVCurrentUserSID}]\\Software\\Classes\\CLSID\\" + BracketEmbraced);
             if (CLSIDKey != null)
             {
                 VRegKey? InprocKey = CLSIDKey.FindSubkey("InProcServer32");
@@ -380,7 +380,7 @@ namespace RepackageMsix.IPackage.Foundation
         /// the bracket-free CLSID as the display name. The appid and filepath parameters are not
         /// read in this body.
         /// </summary>
-        public void AddComProxyDll(VRegClass vitualregistry, string clsid, string appid, string filepath, String CurrentTempFolder)
+        public void AddComProxyDll(VRegClass virtualRegistry, string clsid, string appid, string filepath, String CurrentTempFolder)
         {
             string BracketFree;
             string BracketEmbraced;
@@ -416,9 +416,9 @@ namespace RepackageMsix.IPackage.Foundation
                     }
                 }
             }
-            VRegKey? CLSIDKey = vitualregistry.FindKey("REGISTRY\\MACHINE\\SOFTWARE\\Classes\\CLSID\\" + BracketEmbraced);
+            VRegKey? CLSIDKey = virtualRegistry.FindKey("REGISTRY\\MACHINE\\SOFTWARE\\Classes\\CLSID\\" + BracketEmbraced);
             if (CLSIDKey == null)
-                CLSIDKey = vitualregistry.FindKey("REGISTRY\\USER\\[{AppVCurrentUserSID}]\\Software\\Classes\\CLSID\\" + BracketEmbraced);
+                CLSIDKey = virtualRegistry.FindKey("REGISTRY\\USER\\[{AppVCurrentUserSID}]\\Software\\Classes\\CLSID\\" + BracketEmbraced);
             if (CLSIDKey != null)
             {
                 // DisplayName is looked up as a value directly on the CLSID key, not as a subkey.
@@ -493,7 +493,7 @@ namespace RepackageMsix.IPackage.Foundation
         /// are created along the way. The return value is a CRLF-separated log of what was added,
         /// and it is empty when nothing was added.
         /// </summary>
-        public string AddComInterfaceIdAndOptionallyProxyStub(string interfaceid, string comclassid2proxy, bool useUnivesralMarhaller, string displayname, string path2dll, String CurrentTempFolder, string? tlbid = null, string? xmlComment = null)
+        public string AddComInterfaceIdAndOptionallyProxyStub(string interfaceid, string comclassid2proxy, bool useUniversalMarshaller, string displayname, string path2dll, String CurrentTempFolder, string? tlbid = null, string? xmlComment = null)
         {
             string status = "";
             global::RepackageMsix.IPackage.Com.PackageExtension? PackageExtension_Register = null;
@@ -560,7 +560,7 @@ namespace RepackageMsix.IPackage.Foundation
                 // fixed version of "1.0". It does not set ProxyStubClsid. It also does not check
                 // for an existing universal-marshaler Interface, because the reuse test above
                 // requires a matching ProxyStubClsid.
-                if (useUnivesralMarhaller == true)
+                if (useUniversalMarshaller == true)
                 {
                     Interface_Register.UseUniversalMarshaler = true;
                     Interface_Register.TypelibRef = new global::RepackageMsix.IPackage.Com.TypelibRef(null);
@@ -578,7 +578,7 @@ namespace RepackageMsix.IPackage.Foundation
             }
             // No ProxyStub is created when displayname is null, even if the interface was created
             // above.
-            if (useUnivesralMarhaller == false && displayname != null)
+            if (useUniversalMarshaller == false && displayname != null)
             {
                 if (ProxyStub_Register == null)
                 {
