@@ -9,7 +9,6 @@ using RepackageMsix.Statics;
 
 namespace RepackageMsix.IPackage.Rescap
 {
-    using RepackageMsixExceptions = global::RepackageMsix.RepackageMsix;
     /// <summary>
     /// Namespace constants for restricted-capability elements. Every CreateNode in this namespace
     /// looks up the prefix by this URI.
@@ -155,7 +154,7 @@ namespace RepackageMsix.IPackage.Rescap
                             if (!attribute.Value.Equals(this.Name))
                             {
                                 this.IsBadEntry = true;
-                                RepackageMsixExceptions.DumpManifestEventToEventLog_BadValue(node.Name, attribute.Name, attribute.Value);
+                                RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, attribute.Name, attribute.Value);
                             }
                             break;
 
@@ -164,14 +163,14 @@ namespace RepackageMsix.IPackage.Rescap
                         //
                         default:
                             IsBadEntry = true;
-                            RepackageMsixExceptions.DumpManifestEventToEventLog_UnknownAttribute(attribute.Name, attribute.Value, node.Name);
+                            RepackageMsix.DumpManifestEventToEventLog_UnknownAttribute(attribute.Name, attribute.Value, node.Name);
                             break;
                     }
                 }
                 catch (Exception ex)
                 {
                     this.IsBadEntry = true;
-                    RepackageMsixExceptions.DumpManifestEventToEventLog_Exception(ex, node.Name);
+                    RepackageMsix.DumpManifestEventToEventLog_Exception(ex, node.Name);
                 }
             }
 
@@ -191,14 +190,14 @@ namespace RepackageMsix.IPackage.Rescap
                         //NOT DEFINED
                         default:
                             this.IsBadEntry = true;
-                            RepackageMsixExceptions.DumpManifestEventToEventLog_UnknownElement(node.Name, subNode.Name);
+                            RepackageMsix.DumpManifestEventToEventLog_UnknownElement(node.Name, subNode.Name);
                             break;
                     }
                 }
                 catch (Exception ex)
                 {
                     this.IsBadEntry = true;
-                    RepackageMsixExceptions.DumpManifestEventToEventLog_Exception(ex, node.Name);
+                    RepackageMsix.DumpManifestEventToEventLog_Exception(ex, node.Name);
                 }
             }
 
@@ -206,7 +205,7 @@ namespace RepackageMsix.IPackage.Rescap
             if (!VerifyRequirements())
             {
                 this.IsBadEntry = true;
-                RepackageMsixExceptions.DumpManifestEventToEventLog_Requirements(node.Name, "Missing Requirements.", node.InnerText);
+                RepackageMsix.DumpManifestEventToEventLog_Requirements(node.Name, "Missing Requirements.", node.InnerText);
             }
         }
 

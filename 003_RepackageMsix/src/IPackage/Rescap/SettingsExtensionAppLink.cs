@@ -9,7 +9,6 @@ using RepackageMsix.Statics;
 
 namespace RepackageMsix.IPackage.Rescap
 {
-    using RepackageMsixExceptions = global::RepackageMsix.RepackageMsix;
     /// <summary>
     /// TYPE: XSD COMPLEX TYPE
     /// </summary>
@@ -175,7 +174,7 @@ namespace RepackageMsix.IPackage.Rescap
                             if (!attribute.Value.Equals(this.AppActivationMode))
                             {
                                 this.IsBadEntry = true;
-                                RepackageMsixExceptions.DumpManifestEventToEventLog_BadValue(node.Name, attribute.Name, attribute.Value);
+                                RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, attribute.Name, attribute.Value);
                             }
                             break;
 
@@ -184,7 +183,7 @@ namespace RepackageMsix.IPackage.Rescap
                             if (!attribute.Value.Equals(this.DisplayName))
                             {
                                 this.IsBadEntry = true;
-                                RepackageMsixExceptions.DumpManifestEventToEventLog_BadValue(node.Name, attribute.Name, attribute.Value);
+                                RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, attribute.Name, attribute.Value);
                             }
                             break;
 
@@ -195,14 +194,14 @@ namespace RepackageMsix.IPackage.Rescap
                             // An attribute outside the schema list marks the entry bad. It is
                             // logged and not stored, so it is not written back.
                             this.IsBadEntry = true;
-                            RepackageMsixExceptions.DumpManifestEventToEventLog_UnknownAttribute(attribute.Name, attribute.Value, node.Name);
+                            RepackageMsix.DumpManifestEventToEventLog_UnknownAttribute(attribute.Name, attribute.Value, node.Name);
                             break;
                     }
                 }
                 catch (Exception ex)
                 {
                     this.IsBadEntry = true;
-                    RepackageMsixExceptions.DumpManifestEventToEventLog_Exception(ex, node.Name);
+                    RepackageMsix.DumpManifestEventToEventLog_Exception(ex, node.Name);
                 }
             }
 
@@ -223,14 +222,14 @@ namespace RepackageMsix.IPackage.Rescap
 
                         default:
                             this.IsBadEntry = true;
-                            RepackageMsixExceptions.DumpManifestEventToEventLog_UnknownElement(node.Name, subNode.Name);
+                            RepackageMsix.DumpManifestEventToEventLog_UnknownElement(node.Name, subNode.Name);
                             break;
                     }
                 }
                 catch (Exception ex)
                 {
                     this.IsBadEntry = true;
-                    RepackageMsixExceptions.DumpManifestEventToEventLog_Exception(ex, node.Name);
+                    RepackageMsix.DumpManifestEventToEventLog_Exception(ex, node.Name);
                 }
             }
 
@@ -238,7 +237,7 @@ namespace RepackageMsix.IPackage.Rescap
             if (!VerifyRequirements())
             {
                 this.IsBadEntry = true;
-                RepackageMsixExceptions.DumpManifestEventToEventLog_Requirements(node.Name, "Missing Requirements.", node.InnerText);
+                RepackageMsix.DumpManifestEventToEventLog_Requirements(node.Name, "Missing Requirements.", node.InnerText);
             }
         }
 

@@ -9,7 +9,6 @@ using RepackageMsix.Statics;
 
 namespace RepackageMsix.IPackage.Rescap
 {
-    using RepackageMsixExceptions = global::RepackageMsix.RepackageMsix;
     /// <summary>
     /// TYPE: XSD COMPLEX TYPE
     /// </summary>
@@ -111,12 +110,12 @@ namespace RepackageMsix.IPackage.Rescap
                     //NOT DEFINED
                     //
                     this.IsBadEntry = true;
-                    RepackageMsixExceptions.DumpManifestEventToEventLog_UnknownAttribute(attribute.Name, attribute.Value, node.Name);
+                    RepackageMsix.DumpManifestEventToEventLog_UnknownAttribute(attribute.Name, attribute.Value, node.Name);
                 }
                 catch (Exception ex)
                 {
                     this.IsBadEntry = true;
-                    RepackageMsixExceptions.DumpManifestEventToEventLog_Exception(ex, node.Name);
+                    RepackageMsix.DumpManifestEventToEventLog_Exception(ex, node.Name);
                 }
             }
 
@@ -147,7 +146,7 @@ namespace RepackageMsix.IPackage.Rescap
                             else
                             {
                                 this.IsBadEntry = true;
-                                RepackageMsixExceptions.DumpManifestEventToEventLog_BadValue(node.Name, subNode.Name, "Too many entries");
+                                RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, subNode.Name, "Too many entries");
                             }
                             break;
 
@@ -157,14 +156,14 @@ namespace RepackageMsix.IPackage.Rescap
                         default:
                             // Unknown children are logged here but do not set IsBadEntry, unlike
                             // unknown attributes.
-                            RepackageMsixExceptions.DumpManifestEventToEventLog_UnknownElement(node.Name, subNode.Name);
+                            RepackageMsix.DumpManifestEventToEventLog_UnknownElement(node.Name, subNode.Name);
                             break;
                     }
                 }
                 catch (Exception ex)
                 {
                     this.IsBadEntry = true;
-                    RepackageMsixExceptions.DumpManifestEventToEventLog_Exception(ex, node.Name);
+                    RepackageMsix.DumpManifestEventToEventLog_Exception(ex, node.Name);
                 }
             }
 
@@ -172,7 +171,7 @@ namespace RepackageMsix.IPackage.Rescap
             if (!VerifyRequirements())
             {
                 this.IsBadEntry = true;
-                RepackageMsixExceptions.DumpManifestEventToEventLog_Requirements(node.Name, "Missing Requirements.", node.InnerText);
+                RepackageMsix.DumpManifestEventToEventLog_Requirements(node.Name, "Missing Requirements.", node.InnerText);
             }
         }
 

@@ -9,7 +9,6 @@ using RepackageMsix.Statics;
 
 namespace RepackageMsix.IPackage.Rescap4
 {
-    using RepackageMsixExceptions = global::RepackageMsix.RepackageMsix;
     /// <summary>
     /// TYPE: XSD COMPLEX TYPE
     /// </summary>
@@ -218,7 +217,7 @@ namespace RepackageMsix.IPackage.Rescap4
                             if (!attribute.Value.Equals(this.Name))
                             {
                                 this.IsBadEntry = true;
-                                RepackageMsixExceptions.DumpManifestEventToEventLog_BadValue(node.Name, attribute.Name, attribute.Value);
+                                RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, attribute.Name, attribute.Value);
                             }
                             break;
 
@@ -227,7 +226,7 @@ namespace RepackageMsix.IPackage.Rescap4
                             if (!attribute.Value.Equals(this.ValueName))
                             {
                                 this.IsBadEntry = true;
-                                RepackageMsixExceptions.DumpManifestEventToEventLog_BadValue(node.Name, attribute.Name, attribute.Value);
+                                RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, attribute.Name, attribute.Value);
                             }
                             break;
 
@@ -236,7 +235,7 @@ namespace RepackageMsix.IPackage.Rescap4
                             if (!attribute.Value.Equals(this.ValueType))
                             {
                                 this.IsBadEntry = true;
-                                RepackageMsixExceptions.DumpManifestEventToEventLog_BadValue(node.Name, attribute.Name, attribute.Value);
+                                RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, attribute.Name, attribute.Value);
                             }
                             break;
 
@@ -245,7 +244,7 @@ namespace RepackageMsix.IPackage.Rescap4
                             if (!attribute.Value.Equals(this.Value))
                             {
                                 this.IsBadEntry = true;
-                                RepackageMsixExceptions.DumpManifestEventToEventLog_BadValue(node.Name, attribute.Name, attribute.Value);
+                                RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, attribute.Name, attribute.Value);
                             }
                             break;
 
@@ -256,14 +255,14 @@ namespace RepackageMsix.IPackage.Rescap4
                             // Attributes outside the four known names are flagged, logged and not
                             // stored.
                             this.IsBadEntry = true;
-                            RepackageMsixExceptions.DumpManifestEventToEventLog_UnknownAttribute(attribute.Name, attribute.Value, node.Name);
+                            RepackageMsix.DumpManifestEventToEventLog_UnknownAttribute(attribute.Name, attribute.Value, node.Name);
                             break;
                     }
                 }
                 catch (Exception ex)
                 {
                     this.IsBadEntry = true;
-                    RepackageMsixExceptions.DumpManifestEventToEventLog_Exception(ex, node.Name);
+                    RepackageMsix.DumpManifestEventToEventLog_Exception(ex, node.Name);
                 }
             }
 
@@ -284,14 +283,14 @@ namespace RepackageMsix.IPackage.Rescap4
                         //
                         default:
                             this.IsBadEntry = true;
-                            RepackageMsixExceptions.DumpManifestEventToEventLog_UnknownElement(node.Name, subNode.Name);
+                            RepackageMsix.DumpManifestEventToEventLog_UnknownElement(node.Name, subNode.Name);
                             break;
                     }
                 }
                 catch (Exception ex)
                 {
                     this.IsBadEntry = true;
-                    RepackageMsixExceptions.DumpManifestEventToEventLog_Exception(ex, node.Name);
+                    RepackageMsix.DumpManifestEventToEventLog_Exception(ex, node.Name);
                 }
             }
 
@@ -299,7 +298,7 @@ namespace RepackageMsix.IPackage.Rescap4
             if (!VerifyRequirements())
             {
                 this.IsBadEntry = true;
-                RepackageMsixExceptions.DumpManifestEventToEventLog_Requirements(node.Name, "Missing Requirements.", node.InnerText);
+                RepackageMsix.DumpManifestEventToEventLog_Requirements(node.Name, "Missing Requirements.", node.InnerText);
             }
         }
 

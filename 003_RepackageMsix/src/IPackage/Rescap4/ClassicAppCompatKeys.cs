@@ -9,7 +9,6 @@ using RepackageMsix.Statics;
 
 namespace RepackageMsix.IPackage.Rescap4
 {
-    using RepackageMsixExceptions = global::RepackageMsix.RepackageMsix;
     /// <summary>
     /// TYPE: XSD COMPLEX TYPE
     /// </summary>
@@ -120,12 +119,12 @@ namespace RepackageMsix.IPackage.Rescap4
                     //NOT DEFINED
                     //
                     this.IsBadEntry = true;
-                    RepackageMsixExceptions.DumpManifestEventToEventLog_UnknownAttribute(attribute.Name, attribute.Value, node.Name);
+                    RepackageMsix.DumpManifestEventToEventLog_UnknownAttribute(attribute.Name, attribute.Value, node.Name);
                 }
                 catch (Exception ex)
                 {
                     this.IsBadEntry = true;
-                    RepackageMsixExceptions.DumpManifestEventToEventLog_Exception(ex, node.Name);
+                    RepackageMsix.DumpManifestEventToEventLog_Exception(ex, node.Name);
                 }
             }
 
@@ -161,7 +160,7 @@ namespace RepackageMsix.IPackage.Rescap4
                                 else
                                 {
                                     this.IsBadEntry = true;
-                                    RepackageMsixExceptions.DumpManifestEventToEventLog_BadValue(node.Name, subNode.Name, "Too many entries");
+                                    RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, subNode.Name, "Too many entries");
                                 }
                             }
                             break;
@@ -170,14 +169,14 @@ namespace RepackageMsix.IPackage.Rescap4
                         //
                         default:
                             // Unknown children are logged without marking the collection bad.
-                            RepackageMsixExceptions.DumpManifestEventToEventLog_UnknownElement(node.Name, subNode.Name);
+                            RepackageMsix.DumpManifestEventToEventLog_UnknownElement(node.Name, subNode.Name);
                             break;
                     }
                 }
                 catch (Exception ex)
                 {
                     this.IsBadEntry = true;
-                    RepackageMsixExceptions.DumpManifestEventToEventLog_Exception(ex, node.Name);
+                    RepackageMsix.DumpManifestEventToEventLog_Exception(ex, node.Name);
                 }
             }
 
@@ -185,7 +184,7 @@ namespace RepackageMsix.IPackage.Rescap4
             if (!VerifyRequirements())
             {
                 this.IsBadEntry = true;
-                RepackageMsixExceptions.DumpManifestEventToEventLog_Requirements(node.Name, "Missing Requirements.", node.InnerText);
+                RepackageMsix.DumpManifestEventToEventLog_Requirements(node.Name, "Missing Requirements.", node.InnerText);
             }
         }
 

@@ -7,7 +7,6 @@ using RepackageMsix.IPackage.GeneralTypes;
 
 namespace RepackageMsix.IPackage.Rescap4
 {
-    using RepackageMsixExceptions = global::RepackageMsix.RepackageMsix;
     /// <summary>
     /// TYPE: XSD COMPLEX TYPE
     /// </summary>
@@ -184,7 +183,7 @@ namespace RepackageMsix.IPackage.Rescap4
                 catch (Exception ex)
                 {
                     this.IsBadEntry = true;
-                    RepackageMsixExceptions.DumpManifestEventToEventLog_Exception(ex, node.Name);
+                    RepackageMsix.DumpManifestEventToEventLog_Exception(ex, node.Name);
                 }
             }
 
@@ -204,7 +203,7 @@ namespace RepackageMsix.IPackage.Rescap4
                             if (ae.IsBadEntry)
                             {
                                 this.IsBadEntry = true;
-                                RepackageMsixExceptions.DumpManifestEventToEventLog_BadValue(node.Name, subNode.Name, subNode.InnerXml);
+                                RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, subNode.Name, subNode.InnerXml);
                             }
                             else
                             {
@@ -217,7 +216,7 @@ namespace RepackageMsix.IPackage.Rescap4
                             if (asae.IsBadEntry)
                             {
                                 this.IsBadEntry = true;
-                                RepackageMsixExceptions.DumpManifestEventToEventLog_BadValue(node.Name, subNode.Name, subNode.InnerXml);
+                                RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, subNode.Name, subNode.InnerXml);
                             }
                             else
                             {
@@ -231,7 +230,7 @@ namespace RepackageMsix.IPackage.Rescap4
                 catch (Exception ex)
                 {
                     this.IsBadEntry = true;
-                    RepackageMsixExceptions.DumpManifestEventToEventLog_Exception(ex, node.Name);
+                    RepackageMsix.DumpManifestEventToEventLog_Exception(ex, node.Name);
                 }
             }
 
@@ -239,7 +238,7 @@ namespace RepackageMsix.IPackage.Rescap4
             if (!VerifyRequirements())
             {
                 this.IsBadEntry = true;
-                RepackageMsixExceptions.DumpManifestEventToEventLog_Requirements(node.Name, "Missing Requirements.", node.InnerText);
+                RepackageMsix.DumpManifestEventToEventLog_Requirements(node.Name, "Missing Requirements.", node.InnerText);
             }
         }
 
