@@ -46,38 +46,38 @@ namespace RepackageMsix.IPackage.Desktop3
         {
             // Built from a null node, so nothing is parsed. Every field is copied over by hand
             // below.
-            ApplicationExtension Clone = new ApplicationExtension(null);
+            ApplicationExtension clone = new ApplicationExtension(null);
             // Takes the base fields from ExtensionBase.Clone. A new base property must also be
             // copied here, or clones will lose it.
-            ExtensionBase Clone2 = this.Clone();
-            Clone.IsBadEntry = Clone2.IsBadEntry;
-            Clone.XmlCommentList = new List<string>(Clone2.XmlCommentList);
-            Clone.Executable = Clone2.Executable;
-            Clone.EntryPoint = Clone2.EntryPoint;
-            Clone.RuntimeType = Clone2.RuntimeType;
-            Clone.StartPage = Clone2.StartPage;
-            Clone.ResourceGroup = Clone2.ResourceGroup;
-            Clone.Uap10_TrustLevel = Clone2.Uap10_TrustLevel;
-            Clone.Uap10_RuntimeBehavior = Clone2.Uap10_RuntimeBehavior;
-            Clone.Uap10_HostId = Clone2.Uap10_HostId;
-            Clone.Uap10_Parameters = Clone2.Uap10_Parameters;
-            Clone.Uap11_Id = Clone2.Uap11_Id;
-            Clone.Uap11_Subsystem = Clone2.Uap11_Subsystem;
-            Clone.Uap11_SupportsMultipleInstances = Clone2.Uap11_SupportsMultipleInstances;
-            Clone.Uap11_ResourceGroup = Clone2.Uap11_ResourceGroup;
-            Clone.Uap11_CurrentDirectoryPath = Clone2.Uap11_CurrentDirectoryPath;
-            Clone.Uap11_Parameters = Clone2.Uap11_Parameters;
-            Clone.Desktop7_CompatMode = Clone2.Desktop7_CompatMode;
-            Clone.Desktop7_Scope = Clone2.Desktop7_Scope;
+            ExtensionBase baseClone = this.Clone();
+            clone.IsBadEntry = baseClone.IsBadEntry;
+            clone.XmlCommentList = new List<string>(baseClone.XmlCommentList);
+            clone.Executable = baseClone.Executable;
+            clone.EntryPoint = baseClone.EntryPoint;
+            clone.RuntimeType = baseClone.RuntimeType;
+            clone.StartPage = baseClone.StartPage;
+            clone.ResourceGroup = baseClone.ResourceGroup;
+            clone.Uap10_TrustLevel = baseClone.Uap10_TrustLevel;
+            clone.Uap10_RuntimeBehavior = baseClone.Uap10_RuntimeBehavior;
+            clone.Uap10_HostId = baseClone.Uap10_HostId;
+            clone.Uap10_Parameters = baseClone.Uap10_Parameters;
+            clone.Uap11_Id = baseClone.Uap11_Id;
+            clone.Uap11_Subsystem = baseClone.Uap11_Subsystem;
+            clone.Uap11_SupportsMultipleInstances = baseClone.Uap11_SupportsMultipleInstances;
+            clone.Uap11_ResourceGroup = baseClone.Uap11_ResourceGroup;
+            clone.Uap11_CurrentDirectoryPath = baseClone.Uap11_CurrentDirectoryPath;
+            clone.Uap11_Parameters = baseClone.Uap11_Parameters;
+            clone.Desktop7_CompatMode = baseClone.Desktop7_CompatMode;
+            clone.Desktop7_Scope = baseClone.Desktop7_Scope;
             // This goes through the validating setter. The value passed validation once already,
             // so it is stored again.
             if (_Category != null)
-                Clone.Category = (string)_Category.Clone();
+                clone.Category = (string)_Category.Clone();
             foreach (CloudFiles Item in CloudFilesList)
-                Clone.CloudFilesList.Add(Item.DeepClone());
+                clone.CloudFilesList.Add(Item.DeepClone());
             foreach (AutoPlayHandler Item in AutoPlayHandlerList)
-                Clone.AutoPlayHandlerList.Add(Item.DeepClone());
-            return Clone;
+                clone.AutoPlayHandlerList.Add(Item.DeepClone());
+            return clone;
         }
 
         public bool HasClsidReference(string clsid)
