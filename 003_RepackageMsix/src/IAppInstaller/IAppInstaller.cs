@@ -161,7 +161,7 @@ namespace RepackageMsix.IAppInstaller
                         // they reach the default branch and make the read fail.
                         foreach (XmlNode xmlNode in appInstallerRootElement.ChildNodes)
                         {
-                            bool rtn0 = true;
+                            bool childValid = true;
                             try
                             {
                                 // The "s4:" cases match the literal prefix written in the file, or
@@ -172,44 +172,44 @@ namespace RepackageMsix.IAppInstaller
                                         // A repeated element replaces the earlier instance, so
                                         // only the last one is kept.
                                         MainPackageElement = new MainPackage();
-                                        rtn0 = MainPackageElement.ReadXml(xmlNode);
+                                        childValid = MainPackageElement.ReadXml(xmlNode);
                                         break;
                                     case "mainbundle":
                                         MainBundleElement = new MainBundle();
-                                        rtn0 = MainBundleElement.ReadXml(xmlNode);
+                                        childValid = MainBundleElement.ReadXml(xmlNode);
                                         break;
                                     case "dependencies":
                                         DependenciesElement = new Dependencies();
-                                        rtn0 = DependenciesElement.ReadXml(xmlNode);
+                                        childValid = DependenciesElement.ReadXml(xmlNode);
                                         break;
                                     case "optionalpackages":
                                         OptionalPackagesElement = new OptionalPackages();
-                                        rtn0 = OptionalPackagesElement.ReadXml(xmlNode);
+                                        childValid = OptionalPackagesElement.ReadXml(xmlNode);
                                         break;
                                     case "relatedpackages":
                                         RelatedPackagesElement = new RelatedPackages();
-                                        rtn0 = RelatedPackagesElement.ReadXml(xmlNode);
+                                        childValid = RelatedPackagesElement.ReadXml(xmlNode);
                                         break;
                                     case "updatesettings":
                                         UpdateSettingsElement = new UpdateSettings();
-                                        rtn0 = UpdateSettingsElement.ReadXml(xmlNode);
+                                        childValid = UpdateSettingsElement.ReadXml(xmlNode);
                                         break;
                                     case "updateuris":
                                     case "s4:updateuris":
                                         S4_UpdateUrisElement = new S4_UpdateUris();
-                                        rtn0 = S4_UpdateUrisElement.ReadXml(xmlNode);
+                                        childValid = S4_UpdateUrisElement.ReadXml(xmlNode);
                                         break;
                                     case "repairuris":
                                     case "s4:repairuris":
                                         S4_RepairUrisElement = new S4_RepairUris();
-                                        rtn0 = S4_RepairUrisElement.ReadXml(xmlNode);
+                                        childValid = S4_RepairUrisElement.ReadXml(xmlNode);
                                         break;
 
                                     default:
-                                        rtn0 = false;
+                                        childValid = false;
                                         break;
                                 }
-                                if (!rtn0) rtn = false;
+                                if (!childValid) rtn = false;
                             }
                             catch
                             {

@@ -35,7 +35,7 @@ namespace RepackageMsix.IAppInstaller
 
             foreach (XmlNode childNode in xmlNode.ChildNodes)
             {
-                bool rtn0 = true;
+                bool childValid = true;
                 try
                 {
 
@@ -55,9 +55,9 @@ namespace RepackageMsix.IAppInstaller
                 }
                 catch
                 {
-                    rtn0 = false;
+                    childValid = false;
                 }
-                rtn &= rtn0;
+                rtn &= childValid;
             }
             elementIsValid = (rtn && ValidateNode());
             return (elementIsValid);

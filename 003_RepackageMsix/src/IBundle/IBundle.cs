@@ -328,17 +328,17 @@ namespace RepackageMsix.IBundle
                     root.Attributes.Append(schemaVersion);
                 }
 
-                XmlAttribute iNamesspaces;
-                iNamesspaces = retVal.CreateAttribute("IgnorableNamespaces");
-                iNamesspaces.Value = "";
+                XmlAttribute ignorableNamespaces;
+                ignorableNamespaces = retVal.CreateAttribute("IgnorableNamespaces");
+                ignorableNamespaces.Value = "";
                 // The list is built from every declared prefix in NameSpaceDefinitions, not from
                 // the IgnorableNameSpaces read in. The default namespace adds an empty key.
                 foreach (NameSpace ns in NameSpaceDefinitions.Namespaces)
                 {
-                    if (iNamesspaces.Value.Length > 0) iNamesspaces.Value += " ";
-                    iNamesspaces.Value += ns.Key;
+                    if (ignorableNamespaces.Value.Length > 0) ignorableNamespaces.Value += " ";
+                    ignorableNamespaces.Value += ns.Key;
                 }
-                root.Attributes.Append(iNamesspaces);
+                root.Attributes.Append(ignorableNamespaces);
 
                 retVal.AppendChild(root);
 

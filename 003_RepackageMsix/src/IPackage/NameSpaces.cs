@@ -380,13 +380,13 @@ namespace RepackageMsix.IPackage
                 {
                     Current_RepackageMsix.appxmanifest.IManifestPackage.UpdateManifestMinVersion(Current_RepackageMsix, global::RepackageMsix.Statics.StaticClass.GetWinBuildVerFromString("21H2Win11"));
                 }
-                uint maxversiontested22B = global::RepackageMsix.Statics.StaticClass.GetWinBuildVerFromString("latest");
+                uint maxVersionTested = global::RepackageMsix.Statics.StaticClass.GetWinBuildVerFromString("latest");
                 // The tested version is never allowed below 22621. A "latest" value at or above
                 // 22621 passes through unchanged. Example: 22000 becomes 22621, while 26100 stays
                 // 26100.
-                if (maxversiontested22B < 22621)
+                if (maxVersionTested < 22621)
                 {
-                    maxversiontested22B = 22621;
+                    maxVersionTested = 22621;
                 }
                 //desktop8 requires at least 22621 be set as max tested version, if its higher its fine
                 if (Current_RepackageMsix.appxmanifest.IManifestPackage.man_Dependencies != null)
@@ -394,7 +394,7 @@ namespace RepackageMsix.IPackage
                     // Max-version-tested is only raised here, through SetMaxVersionTestedAtLeast.
                     // When man_Dependencies is null, nothing is written, but the namespace and the
                     // ignorable prefix above are still added.
-                    Current_RepackageMsix.appxmanifest.IManifestPackage.man_Dependencies.SetMaxVersionTestedAtLeast(maxversiontested22B.ToString());
+                    Current_RepackageMsix.appxmanifest.IManifestPackage.man_Dependencies.SetMaxVersionTestedAtLeast(maxVersionTested.ToString());
                 }
             }
 
@@ -447,19 +447,19 @@ namespace RepackageMsix.IPackage
 
                 }
                 //22621
-                uint maxversiontested22B = global::RepackageMsix.Statics.StaticClass.GetWinBuildVerFromString("latest");
+                uint maxVersionTested = global::RepackageMsix.Statics.StaticClass.GetWinBuildVerFromString("latest");
                 // The floor is the same as for desktop8: a "latest" value below 22621 becomes
                 // 22621.
-                if (maxversiontested22B < 22621)
+                if (maxVersionTested < 22621)
                 {
-                    maxversiontested22B = 22621;
+                    maxVersionTested = 22621;
                 }
                 // Declaring desktop10 marks the package as needing a MakeAppX pass. This flag is
                 // set whenever add is true, even if the namespace was already declared.
                 Current_RepackageMsix.analysis.NeedsMakeAppX = true;
                 // This call runs regardless of DoNotChangePackageMinVersion. The flag only
                 // protects the minimum version.
-                Current_RepackageMsix.appxmanifest.IManifestPackage.UpdateManifestMaxVersionTested(Current_RepackageMsix, maxversiontested22B);
+                Current_RepackageMsix.appxmanifest.IManifestPackage.UpdateManifestMaxVersionTested(Current_RepackageMsix, maxVersionTested);
 
             }
 
@@ -704,16 +704,16 @@ namespace RepackageMsix.IPackage
                     }
 
                 }
-                uint maxversiontested22B = global::RepackageMsix.Statics.StaticClass.GetWinBuildVerFromString("latest");
+                uint maxVersionTested = global::RepackageMsix.Statics.StaticClass.GetWinBuildVerFromString("latest");
                 // The fallback applies when "latest" resolves to a build below 22635. In that case
                 // the tested version is set to 22653. Otherwise the "latest" value is kept.
-                if (maxversiontested22B < 22635)
+                if (maxVersionTested < 22635)
                 {
-                    maxversiontested22B = 22653;
+                    maxVersionTested = 22653;
                 }
 
                 // This runs whether or not DoNotChangePackageMinVersion is set.
-                Current_RepackageMsix.appxmanifest.IManifestPackage.UpdateManifestMaxVersionTested(Current_RepackageMsix, maxversiontested22B);
+                Current_RepackageMsix.appxmanifest.IManifestPackage.UpdateManifestMaxVersionTested(Current_RepackageMsix, maxVersionTested);
 
 
 

@@ -102,19 +102,19 @@ namespace RepackageMsix.IPackage.Com
 			var Node_NsCom = NameSpaceDefinitions.FindByUrl(DeclareNameSpace.uri);
 			if (Node_NsCom is null) { NameSpaceDefinitions.AddToList("com", DeclareNameSpace.uri); Node_NsCom = NameSpaceDefinitions.FindByUrl(DeclareNameSpace.uri); }
 
-			var eicomserver = WriteManifestDoc.CreateNode(XmlNodeType.Element, Node_NsCom.Key, "Interface", Node_NsCom.Value);
+			var interfaceNode = WriteManifestDoc.CreateNode(XmlNodeType.Element, Node_NsCom.Key, "Interface", Node_NsCom.Value);
 
 			if (Id != null)
 			{
 				var attrib = WriteManifestDoc.CreateAttribute("Id");
 				attrib.Value = Id;
-				_ = eicomserver.Attributes.Append(attrib);
+				_ = interfaceNode.Attributes.Append(attrib);
 			}
 			if (ProxyStubClsid != null)
 			{
 				var attrib = WriteManifestDoc.CreateAttribute("ProxyStubClsid");
 				attrib.Value = ProxyStubClsid;
-				_ = eicomserver.Attributes.Append(attrib);
+				_ = interfaceNode.Attributes.Append(attrib);
 			}
 			if (UseUniversalMarshaler != null)
 			{
@@ -122,25 +122,25 @@ namespace RepackageMsix.IPackage.Com
 				// bool.ToString gives "True"/"False"; lowercasing yields the XML boolean form
 				// "true"/"false".
 				attrib.Value = UseUniversalMarshaler.ToString().ToLower();
-				_ = eicomserver.Attributes.Append(attrib);
+				_ = interfaceNode.Attributes.Append(attrib);
 			}
 			if (SynchronousInterface != null)
 			{
 				var attrib = WriteManifestDoc.CreateAttribute("SynchronousInterface");
 				attrib.Value = SynchronousInterface;
-				_ = eicomserver.Attributes.Append(attrib);
+				_ = interfaceNode.Attributes.Append(attrib);
 			}
 			if (AsynchronousInterface != null)
 			{
 				var attrib = WriteManifestDoc.CreateAttribute("AsynchronousInterface");
 				attrib.Value = AsynchronousInterface;
-				_ = eicomserver.Attributes.Append(attrib);
+				_ = interfaceNode.Attributes.Append(attrib);
 			}
 
 			if (TypelibRef != null)
 			{
-				var typeliberatenode = TypelibRef.CreateNode(WriteManifestDoc, NameSpaceDefinitions);
-				eicomserver.AppendChild(typeliberatenode);
+				var typelibNode = TypelibRef.CreateNode(WriteManifestDoc, NameSpaceDefinitions);
+				interfaceNode.AppendChild(typelibNode);
 			}
 
 			if (XmlCommentList != null)
@@ -148,10 +148,10 @@ namespace RepackageMsix.IPackage.Com
 				foreach (var item in XmlCommentList)
 				{
 					var comment = WriteManifestDoc.CreateComment(item);
-					_ = eicomserver.AppendChild(comment);
+					_ = interfaceNode.AppendChild(comment);
 				}
 			}
-			return eicomserver;
+			return interfaceNode;
 		}
 
 		// ------------------------------- Parse This Elements XML Input ---------------------------------

@@ -111,25 +111,25 @@ namespace RepackageMsix.IPackage.Com
 			// caller's Node_Ns.
 			if (Node_NsCom is null) { NameSpaceDefinitions.AddToList("com", DeclareNameSpace.uri); _ = NameSpaceDefinitions.FindByUrl(DeclareNameSpace.uri); }
 
-			var eicomserver = WriteManifestDoc.CreateNode(XmlNodeType.Element, Node_Ns.Key, "ProgId", Node_Ns.Value);
+			var progIdNode = WriteManifestDoc.CreateNode(XmlNodeType.Element, Node_Ns.Key, "ProgId", Node_Ns.Value);
 
 			if (Id != null)
 			{
 				var attrib = WriteManifestDoc.CreateAttribute("Id");
 				attrib.Value = Id;
-				_ = eicomserver.Attributes.Append(attrib);
+				_ = progIdNode.Attributes.Append(attrib);
 			}
 			if (Clsid != null)
 			{
 				var attrib = WriteManifestDoc.CreateAttribute("Clsid");
 				attrib.Value = Clsid;
-				_ = eicomserver.Attributes.Append(attrib);
+				_ = progIdNode.Attributes.Append(attrib);
 			}
 			if (CurrentVersion != null)
 			{
 				var attrib = WriteManifestDoc.CreateAttribute("CurrentVersion");
 				attrib.Value = CurrentVersion;
-				_ = eicomserver.Attributes.Append(attrib);
+				_ = progIdNode.Attributes.Append(attrib);
 			}
 
 			if (XmlCommentList != null)
@@ -137,10 +137,10 @@ namespace RepackageMsix.IPackage.Com
 				foreach (var item in XmlCommentList)
 				{
 					var comment = WriteManifestDoc.CreateComment(item);
-					_ = eicomserver.AppendChild(comment);
+					_ = progIdNode.AppendChild(comment);
 				}
 			}
-			return eicomserver;
+			return progIdNode;
 		}
 
 

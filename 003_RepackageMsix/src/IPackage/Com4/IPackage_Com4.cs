@@ -617,18 +617,18 @@ namespace RepackageMsix.IPackage.Com4
             {
                 // Whitespace is trimmed, and an empty or all-space name becomes null, so "  "
                 // gives no DisplayName attribute.
-                string disignedValue = value;
-                if (disignedValue != null)
+                string trimmedValue = value;
+                if (trimmedValue != null)
                 {
-                    disignedValue = disignedValue.Trim();
-                    if (disignedValue.Length == 0)
+                    trimmedValue = trimmedValue.Trim();
+                    if (trimmedValue.Length == 0)
                     {
-                        disignedValue = null;
+                        trimmedValue = null;
                     }
                 }
-                if ((disignedValue == null) || disignedValue.Validate_DisplayName_String())
+                if ((trimmedValue == null) || trimmedValue.Validate_DisplayName_String())
                 {
-                    _DisplayName = disignedValue;
+                    _DisplayName = trimmedValue;
                 }
             }
         }

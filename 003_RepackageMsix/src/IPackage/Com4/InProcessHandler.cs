@@ -76,27 +76,27 @@ namespace RepackageMsix.IPackage.Com4 {
                 NewNameSpace = NameSpaceDefinitions.FindByUrl(DeclareNameSpace.uri);
             }
 
-            XmlNode Part01 = WriteManifestDoc.CreateNode(XmlNodeType.Element, NewNameSpace.Key, "InProcessHandler", NewNameSpace.Value);
+            XmlNode handlerNode = WriteManifestDoc.CreateNode(XmlNodeType.Element, NewNameSpace.Key, "InProcessHandler", NewNameSpace.Value);
 
             if (this.Path != null) {
-                XmlAttribute Attribute01 = WriteManifestDoc.CreateAttribute("Path");
-                Attribute01.Value = this.Path;
-                _ = Part01.Attributes.Append(Attribute01);
+                XmlAttribute pathAttribute = WriteManifestDoc.CreateAttribute("Path");
+                pathAttribute.Value = this.Path;
+                _ = handlerNode.Attributes.Append(pathAttribute);
             }
 
             foreach (InProcessClass xml in this.ClassList) {
-                XmlNode Part02 = xml.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "Class");
-                _ = Part01.AppendChild(Part02);
+                XmlNode childNode = xml.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "Class");
+                _ = handlerNode.AppendChild(childNode);
             }
 
             foreach (InProcessServerDll xml in this.InProcessHandlerDllList) {
-                XmlNode Part02 = xml.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "InProcessHandlerDll");
-                _ = Part01.AppendChild(Part02);
+                XmlNode childNode = xml.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "InProcessHandlerDll");
+                _ = handlerNode.AppendChild(childNode);
             }
 
             foreach (InProcessClassReference xml in this.ClassReferenceList) {
-                XmlNode Part02 = xml.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "ClassReference");
-                _ = Part01.AppendChild(Part02);
+                XmlNode childNode = xml.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "ClassReference");
+                _ = handlerNode.AppendChild(childNode);
             }
 
             // Comments are written after all child elements, so their original position among the
@@ -104,11 +104,11 @@ namespace RepackageMsix.IPackage.Com4 {
             if (this.XmlCommentList != null) {
                 foreach (string XmlComment in this.XmlCommentList) {
                     XmlComment CommentNode = WriteManifestDoc.CreateComment(XmlComment);
-                    _ = Part01.AppendChild(CommentNode);
+                    _ = handlerNode.AppendChild(CommentNode);
                 }
             }
 
-            return Part01;
+            return handlerNode;
         }
         public bool HasClsidReference(string clsid) {
             foreach (InProcessClass xml in this.ClassList) {

@@ -75,27 +75,27 @@ namespace RepackageMsix.IPackage.Com4 {
                 NewNameSpace = NameSpaceDefinitions.FindByUrl(DeclareNameSpace.uri);
             }
 
-            XmlNode Part01 = WriteManifestDoc.CreateNode(XmlNodeType.Element, NewNameSpace.Key, "InProcessServer", NewNameSpace.Value);
+            XmlNode serverNode = WriteManifestDoc.CreateNode(XmlNodeType.Element, NewNameSpace.Key, "InProcessServer", NewNameSpace.Value);
 
             if (this.Path != null) {
-                XmlAttribute Attribute01 = WriteManifestDoc.CreateAttribute("Path");
-                Attribute01.Value = this.Path;
-                _ = Part01.Attributes.Append(Attribute01);
+                XmlAttribute pathAttribute = WriteManifestDoc.CreateAttribute("Path");
+                pathAttribute.Value = this.Path;
+                _ = serverNode.Attributes.Append(pathAttribute);
             }
 
             foreach (InProcessServerClass xml in this.ClassList) {
-                XmlNode Part02 = xml.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "Class");
-                _ = Part01.AppendChild(Part02);
+                XmlNode childNode = xml.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "Class");
+                _ = serverNode.AppendChild(childNode);
             }
 
             foreach (InProcessServerDll xml in this.InProcessServerDllList) {
-                XmlNode Part02 = xml.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "InProcessServerDll");
-                _ = Part01.AppendChild(Part02);
+                XmlNode childNode = xml.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "InProcessServerDll");
+                _ = serverNode.AppendChild(childNode);
             }
 
             foreach (InProcessServerClassReference xml in this.ClassReferenceList) {
-                XmlNode Part02 = xml.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "ClassReference");
-                _ = Part01.AppendChild(Part02);
+                XmlNode childNode = xml.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "ClassReference");
+                _ = serverNode.AppendChild(childNode);
             }
 
             // Comments are appended after every child element, so they do not return to their
@@ -103,11 +103,11 @@ namespace RepackageMsix.IPackage.Com4 {
             if (this.XmlCommentList != null) {
                 foreach (string XmlComment in this.XmlCommentList) {
                     XmlComment CommentNode = WriteManifestDoc.CreateComment(XmlComment);
-                    _ = Part01.AppendChild(CommentNode);
+                    _ = serverNode.AppendChild(CommentNode);
                 }
             }
 
-            return Part01;
+            return serverNode;
         }
         public bool HasClsidReference(string clsid) {
             foreach (InProcessServerClass xml in this.ClassList) {

@@ -493,19 +493,19 @@ namespace RepackageMsix.IPackage.Com4
                             {
                                 // A bad child is not stored. The class is marked bad, and the
                                 // child's own read is expected to have logged the details.
-                                ImplementedCategories ICATEGS = new ImplementedCategories(sub_node);
-                                if (ICATEGS.IsBadEntry)
+                                ImplementedCategories categories = new ImplementedCategories(sub_node);
+                                if (categories.IsBadEntry)
                                 { IsBadEntry = true; break; }
                                 else
-                                { implementedCategories=ICATEGS; }
+                                { implementedCategories=categories; }
                             }
                             break;
                         case "Conversion":
                             {
-                                Conversion convrsn = new Conversion(sub_node);
-                                if (convrsn.IsBadEntry) { IsBadEntry = true; break; }
+                                Conversion conversion = new Conversion(sub_node);
+                                if (conversion.IsBadEntry) { IsBadEntry = true; break; }
                                 else
-                                { ConversionList.Add(convrsn); }
+                                { ConversionList.Add(conversion); }
                             }
                             break;
                         case "DataFormats":
@@ -519,11 +519,11 @@ namespace RepackageMsix.IPackage.Com4
                             break;
                         case "MiscStatus":
                             {
-                                MiscStatus miscsts = new MiscStatus(sub_node);
-                                if (miscsts.IsBadEntry)
+                                MiscStatus miscStatus = new MiscStatus(sub_node);
+                                if (miscStatus.IsBadEntry)
                                 { IsBadEntry = true; break; }
                                 else
-                                { MiscStatusList.Add(miscsts); }
+                                { MiscStatusList.Add(miscStatus); }
                             }
                             break;
                         case "DefaultIcon":
@@ -537,18 +537,18 @@ namespace RepackageMsix.IPackage.Com4
                             break;
                         case "ToolboxBitmap32":
                             {
-                                ToolboxBitmap32 TLBBIT32 = new ToolboxBitmap32(sub_node);
-                                if (TLBBIT32.IsBadEntry)
+                                ToolboxBitmap32 newToolboxBitmap = new ToolboxBitmap32(sub_node);
+                                if (newToolboxBitmap.IsBadEntry)
                                 { IsBadEntry = true; break; }
-                                else { toolboxBitmap32 = TLBBIT32; }
+                                else { toolboxBitmap32 = newToolboxBitmap; }
                             }
                             break;
                         case "TypeLib":
                             {
-                                TypeLib tplb = new TypeLib(sub_node);
-                                if (tplb.IsBadEntry)
+                                TypeLib typeLib = new TypeLib(sub_node);
+                                if (typeLib.IsBadEntry)
                                 { IsBadEntry= true; break; }
-                                else { TypeLibList.Add(tplb); }
+                                else { TypeLibList.Add(typeLib); }
                             }
                             break;
                         case "Verbs":

@@ -1047,34 +1047,34 @@ namespace RepackageMsix.IPackage.Com4
         /// </summary>
         public TypeLibVersion DeepClone()
         {
-            TypeLibVersion new_typelibverison = new TypeLibVersion(null);
+            TypeLibVersion new_typelibversion = new TypeLibVersion(null);
 
             if (_VersionNumber != null)
-                new_typelibverison.VersionNumber = (string)_VersionNumber.Clone();
+                new_typelibversion.VersionNumber = (string)_VersionNumber.Clone();
 
             if (_LocaleId != null)
-                new_typelibverison.LocaleId = (string)_LocaleId.Clone();
+                new_typelibversion.LocaleId = (string)_LocaleId.Clone();
 
             if (_LibraryFlag != null)
-                new_typelibverison.LibraryFlag = (string)_LibraryFlag.Clone();
+                new_typelibversion.LibraryFlag = (string)_LibraryFlag.Clone();
 
             if (_HelpDirectory != null)
-                new_typelibverison.HelpDirectory = (string)_HelpDirectory.Clone();
+                new_typelibversion.HelpDirectory = (string)_HelpDirectory.Clone();
 
             if (_DisplayName != null)
-                new_typelibverison.DisplayName = (string)_DisplayName.Clone();
+                new_typelibversion.DisplayName = (string)_DisplayName.Clone();
 
             foreach (TypeLibPath s in Win32PathList)
             {
-                new_typelibverison.Win32PathList.Add(s.DeepClone());
+                new_typelibversion.Win32PathList.Add(s.DeepClone());
             }
 
             foreach (TypeLibPath s in Win64PathList)
             {
-                new_typelibverison.Win64PathList.Add(s.DeepClone());
+                new_typelibversion.Win64PathList.Add(s.DeepClone());
             }
 
-            return new_typelibverison;
+            return new_typelibversion;
         }
 
         public XmlNode CreateNode(XmlDocument WriteManifestDoc, NameSpaces NameSpaceDefinitions, string NodeName)

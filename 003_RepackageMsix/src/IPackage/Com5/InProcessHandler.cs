@@ -130,15 +130,15 @@ namespace RepackageMsix.IPackage.Com5
                 NDThis.Attributes.Append(a);
             }
 
-            foreach (InProcessClass hvse in ClassList)
+            foreach (InProcessClass inProcessClass in ClassList)
             {
-                System.Xml.XmlNode n = hvse.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "Class");
+                System.Xml.XmlNode n = inProcessClass.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "Class");
                 NDThis.AppendChild(n);
             }
 
-            foreach (InProcessServerDll benuh in InProcessHandlerDllList)
+            foreach (InProcessServerDll handlerDll in InProcessHandlerDllList)
             {
-                System.Xml.XmlNode n = benuh.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "InProcessHandlerDll");
+                System.Xml.XmlNode n = handlerDll.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "InProcessHandlerDll");
                 NDThis.AppendChild(n);
             }
 

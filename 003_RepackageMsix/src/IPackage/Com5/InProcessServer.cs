@@ -120,15 +120,15 @@ namespace RepackageMsix.IPackage.Com5
                 NDThis.Attributes.Append(a);
             }
 
-            foreach (InProcessServerClass hvse in ClassList)
+            foreach (InProcessServerClass inProcessClass in ClassList)
             {
-                System.Xml.XmlNode n = hvse.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "Class");
+                System.Xml.XmlNode n = inProcessClass.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "Class");
                 NDThis.AppendChild(n);
             }
 
-            foreach (InProcessServerDll benuh in InProcessServerDllList)
+            foreach (InProcessServerDll serverDll in InProcessServerDllList)
             {
-                System.Xml.XmlNode n = benuh.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "InProcessServerDll");
+                System.Xml.XmlNode n = serverDll.CreateNode(WriteManifestDoc, NameSpaceDefinitions, "InProcessServerDll");
                 NDThis.AppendChild(n);
             }
 

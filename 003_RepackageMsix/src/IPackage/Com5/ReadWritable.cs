@@ -82,7 +82,7 @@ namespace RepackageMsix.IPackage.Com5
             {
                 try
                 {
-                    string atnname = GeneralTypes.Statics.Trim_NS(at.Name);
+                    string attributeName = GeneralTypes.Statics.Trim_NS(at.Name);
                     IsBadEntry = true;
                     RepackageMsix.DumpManifestEventToEventLog_UnknownAttribute(at.Name, at.Value, node.Name);
                 }

@@ -118,8 +118,8 @@ namespace RepackageMsix.IPackage.Com5
             {
                 try
                 {
-                    string atnname = GeneralTypes.Statics.Trim_NS(at.Name);
-                    switch (atnname)
+                    string attributeName = GeneralTypes.Statics.Trim_NS(at.Name);
+                    switch (attributeName)
                     {
                         case "Path":
                             // The setter may refuse the value, so an unchanged property means the

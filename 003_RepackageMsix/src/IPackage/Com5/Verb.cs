@@ -153,8 +153,8 @@ namespace RepackageMsix.IPackage.Com5
             {
                 try
                 {
-                    string atnname = GeneralTypes.Statics.Trim_NS(at.Name);
-                    switch (atnname)
+                    string attributeName = GeneralTypes.Statics.Trim_NS(at.Name);
+                    switch (attributeName)
                     {
                         case "Id":
                             // The setter may refuse the value, so a mismatch after assigning means

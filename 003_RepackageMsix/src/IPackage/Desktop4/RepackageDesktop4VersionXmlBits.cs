@@ -835,16 +835,16 @@ namespace RepackageMsix.IPackage.Desktop4
         /// </summary>
         public bool HasFileExplorerContextMenuForFta(string fta)
         {
-            foreach (var actib in FileExplorerContextMenusList)
+            foreach (var contextMenus in FileExplorerContextMenusList)
             {
-                foreach (var itemType in actib.ItemTypeList)
+                foreach (var itemType in contextMenus.ItemTypeList)
                 {
                     if (itemType.Type.ToLower().Equals(fta.ToLower()))
                     {
                         return true;
                     }
                 }
-                foreach (var itemType in actib.Desktop5_ItemTypeList)
+                foreach (var itemType in contextMenus.Desktop5_ItemTypeList)
                 {
                     if (itemType.Type.ToLower().Equals(fta.ToLower()))
                     {

@@ -85,9 +85,9 @@ namespace RepackageMsix.IPackage.Desktop8
             {
                 // The attribute is created without a namespace, so it is written unprefixed on the
                 // prefixed element.
-                XmlAttribute newAttribueNode = WriteManifestDoc.CreateAttribute("Name");
-                newAttribueNode.Value = Name;
-                returnValue.Attributes.Append(newAttribueNode);
+                XmlAttribute newAttributeNode = WriteManifestDoc.CreateAttribute("Name");
+                newAttributeNode.Value = Name;
+                returnValue.Attributes.Append(newAttributeNode);
             }
             if (XmlCommentList != null)
             {

@@ -128,21 +128,21 @@ namespace RepackageMsix.IPackage.Desktop8
             // MaxSize.
             if (_AutoBackup != null)
             {
-                XmlAttribute newAttribueNode = WriteManifestDoc.CreateAttribute("AutoBackup");
-                newAttribueNode.Value = AutoBackup;
-                returnValue.Attributes.Append(newAttribueNode);
+                XmlAttribute newAttributeNode = WriteManifestDoc.CreateAttribute("AutoBackup");
+                newAttributeNode.Value = AutoBackup;
+                returnValue.Attributes.Append(newAttributeNode);
             }
             if (_Retention != null)
             {
-                XmlAttribute newAttribueNode = WriteManifestDoc.CreateAttribute("Retention");
-                newAttribueNode.Value = Retention;
-                returnValue.Attributes.Append(newAttribueNode);
+                XmlAttribute newAttributeNode = WriteManifestDoc.CreateAttribute("Retention");
+                newAttributeNode.Value = Retention;
+                returnValue.Attributes.Append(newAttributeNode);
             }
             if (_MaxSize != null)
             {
-                XmlAttribute newAttribueNode = WriteManifestDoc.CreateAttribute("MaxSize");
-                newAttribueNode.Value = MaxSize;
-                returnValue.Attributes.Append(newAttribueNode);
+                XmlAttribute newAttributeNode = WriteManifestDoc.CreateAttribute("MaxSize");
+                newAttributeNode.Value = MaxSize;
+                returnValue.Attributes.Append(newAttributeNode);
             }
             if (XmlCommentList != null)
             {

@@ -103,15 +103,15 @@ namespace RepackageMsix.IPackage.Desktop8
             XmlNode returnValue = WriteManifestDoc.CreateNode(XmlNodeType.Element, item.Key, "MutablePackageDirectory", item.Value);
             if (_Target != null)
             {
-                XmlAttribute newAttribueNode = WriteManifestDoc.CreateAttribute("Target");
-                newAttribueNode.Value = Target;
-                returnValue.Attributes.Append(newAttribueNode);
+                XmlAttribute newAttributeNode = WriteManifestDoc.CreateAttribute("Target");
+                newAttributeNode.Value = Target;
+                returnValue.Attributes.Append(newAttributeNode);
             }
             if (_Shared != null)
             {
-                XmlAttribute newAttribueNode = WriteManifestDoc.CreateAttribute("Shared");
-                newAttribueNode.Value = Shared;
-                returnValue.Attributes.Append(newAttribueNode);
+                XmlAttribute newAttributeNode = WriteManifestDoc.CreateAttribute("Shared");
+                newAttributeNode.Value = Shared;
+                returnValue.Attributes.Append(newAttributeNode);
             }
             if (XmlCommentList != null)
             {

@@ -92,7 +92,7 @@ namespace RepackageMsix.IPackage.Desktop8
             XmlNode returnValue = WriteManifestDoc.CreateNode(XmlNodeType.Element, item.Key, Node_Name, item.Value);
             if (_Category != null)
             {
-                XmlAttribute newAttribueNode = WriteManifestDoc.CreateAttribute("Category"); newAttribueNode.Value = Category; returnValue.Attributes.Append(newAttribueNode);
+                XmlAttribute newAttributeNode = WriteManifestDoc.CreateAttribute("Category"); newAttributeNode.Value = Category; returnValue.Attributes.Append(newAttributeNode);
             }
             AddToCreatedNode(WriteManifestDoc, NameSpaceDefinitions, item, returnValue);
             if (mutablePackageDirectories != null)

@@ -660,9 +660,9 @@ public class Application
 				NameSpaceDefinitions.AddToList("desktop11", Desktop11.DeclareNameSpace.uri);
 				foundNameSpaceD11 = NameSpaceDefinitions.FindByUrl(Desktop11.DeclareNameSpace.uri);
 			}
-			System.Xml.XmlAttribute Desktopd11Attribute = WriteManifestDoc.CreateAttribute(foundNameSpaceD11.Key, "AppLifecycleBehavior", foundNameSpaceD11.Value);
-			Desktopd11Attribute.Value = Desktop11_AppLifecycleBehavior;
-			applicationNode.Attributes.Append(Desktopd11Attribute);
+			System.Xml.XmlAttribute Desktop11Attribute = WriteManifestDoc.CreateAttribute(foundNameSpaceD11.Key, "AppLifecycleBehavior", foundNameSpaceD11.Value);
+			Desktop11Attribute.Value = Desktop11_AppLifecycleBehavior;
+			applicationNode.Attributes.Append(Desktop11Attribute);
 		}
 		// One registration covers all four TrustLevelGroup attributes. Each attribute is written
 		// only when its own value is set.
@@ -1742,11 +1742,11 @@ public class Application
 				{
 					continue;
 				}
-				foreach (Com.Interface intecface2 in comInterface2.Com_InterfaceList)
+				foreach (Com.Interface interface2 in comInterface2.Com_InterfaceList)
 				{
-					if (intecface2.Id == Iid)
+					if (interface2.Id == Iid)
 					{
-						return intecface2;
+						return interface2;
 					}
 				}
 			}

@@ -145,9 +145,9 @@ namespace RepackageMsix.IPackage.Uap
             // elements, so their original position among children is not kept.
             if (XmlCommentList != null)
             {
-                foreach (string lstsi in XmlCommentList)
+                foreach (string commentText in XmlCommentList)
                 {
-                    XmlComment comment = WriteManifestDoc.CreateComment(lstsi);
+                    XmlComment comment = WriteManifestDoc.CreateComment(commentText);
                     node.AppendChild(comment);
                 }
             }
@@ -382,9 +382,9 @@ namespace RepackageMsix.IPackage.Uap
             }
             if (XmlCommentList != null)
             {
-                foreach (string lstsi in XmlCommentList)
+                foreach (string commentText in XmlCommentList)
                 {
-                    XmlComment comment = WriteManifestDoc.CreateComment(lstsi);
+                    XmlComment comment = WriteManifestDoc.CreateComment(commentText);
                     node.AppendChild(comment);
                 }
             }
@@ -525,9 +525,9 @@ namespace RepackageMsix.IPackage.Uap
             }
             if (XmlCommentList != null)
             {
-                foreach (string lstsi in XmlCommentList)
+                foreach (string commentText in XmlCommentList)
                 {
-                    XmlComment comment = WriteManifestDoc.CreateComment(lstsi);
+                    XmlComment comment = WriteManifestDoc.CreateComment(commentText);
                     node.AppendChild(comment);
                 }
             }
@@ -622,9 +622,9 @@ namespace RepackageMsix.IPackage.Uap
             }
             if (XmlCommentList != null)
             {
-                foreach (string lstsi in XmlCommentList)
+                foreach (string commentText in XmlCommentList)
                 {
-                    XmlComment comment = WriteManifestDoc.CreateComment(lstsi);
+                    XmlComment comment = WriteManifestDoc.CreateComment(commentText);
                     node.AppendChild(comment);
                 }
             }
@@ -806,9 +806,9 @@ namespace RepackageMsix.IPackage.Uap
             }
             if (XmlCommentList != null)
             {
-                foreach (string lstsi in XmlCommentList)
+                foreach (string commentText in XmlCommentList)
                 {
-                    XmlComment comment = WriteManifestDoc.CreateComment(lstsi);
+                    XmlComment comment = WriteManifestDoc.CreateComment(commentText);
                     node.AppendChild(comment);
                 }
             }
@@ -1017,9 +1017,9 @@ namespace RepackageMsix.IPackage.Uap
             }
             if (XmlCommentList != null)
             {
-                foreach (string lstsi in XmlCommentList)
+                foreach (string commentText in XmlCommentList)
                 {
-                    XmlComment comment = WriteManifestDoc.CreateComment(lstsi);
+                    XmlComment comment = WriteManifestDoc.CreateComment(commentText);
                     node.AppendChild(comment);
                 }
             }
