@@ -19,7 +19,7 @@ namespace RepackageMsix.Analysis
         public string ProxyStubClsid32 { get; set; }
         public string TypelibGuid { get; set; }
         public string ForwardInterface { get; set; }
-        public VRegKey ForwardIfVGegKey { get; set; }
+        public VRegKey ForwardIfVRegKey { get; set; }
         public string Version { get; set; }
 
         public bool IsPresentInManifest { get; set; }

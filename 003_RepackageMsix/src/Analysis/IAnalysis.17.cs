@@ -202,7 +202,7 @@ namespace RepackageMsix.Analysis
             AnalyzedComInterfaceList = Analyze_ComInterfaces(ingredients, currentAppXManifest);
             // Each COM interface that forwards to another interface is linked to the registry key
             // of that target interface. The GUID match ignores case. The inner loop stops at the
-            // first match. If no interface in the list has the forwarded GUID, ForwardIfVGegKey is
+            // first match. If no interface in the list has the forwarded GUID, ForwardIfVRegKey is
             // left as it was.
             foreach (AnalyzedComInterface ci in AnalyzedComInterfaceList)
             {
@@ -213,7 +213,7 @@ namespace RepackageMsix.Analysis
                     {
                         if (cj.InterfaceGuid.Equals(ci.ForwardInterface,StringComparison.OrdinalIgnoreCase))
                         {
-                            ci.ForwardIfVGegKey = cj._RegKey;
+                            ci.ForwardIfVRegKey = cj._RegKey;
                             break;
                         }
                     }

@@ -27,9 +27,9 @@ namespace ZalsaTia.UserControls
         {
             bool rs = false;
             string ComIfGuid = RepackageMsix.Statics.StaticClass.Guid_RemoveBracketsLowerCase(analCI.InterfaceGuid);
-            if (analCI.ForwardIfVGegKey != null)
+            if (analCI.ForwardIfVRegKey != null)
             {
-                VRegKey typelibKey = analCI.ForwardIfVGegKey.FindSubkey("TypeLib");
+                VRegKey typelibKey = analCI.ForwardIfVRegKey.FindSubkey("TypeLib");
                 if (typelibKey != null)
                 {
                     string TypelibGuid = typelibKey.DefaultValueString;

@@ -717,9 +717,9 @@ namespace ZalsaTia.UserControls
                                             notifyChanged = true;
                                         }
                                     }
-                                    else if (aci.ForwardInterface != null && aci.ForwardIfVGegKey != null)
+                                    else if (aci.ForwardInterface != null && aci.ForwardIfVRegKey != null)
                                     {
-                                        VRegKey fwdtl = aci.ForwardIfVGegKey.FindSubkey("TypeLib");
+                                        VRegKey fwdtl = aci.ForwardIfVRegKey.FindSubkey("TypeLib");
                                         if (fwdtl != null)
                                         {
                                             if (fwdtl.DefaultValueString != null)
