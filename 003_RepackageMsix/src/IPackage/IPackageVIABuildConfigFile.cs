@@ -813,10 +813,10 @@ namespace RepackageMsix.IPackage
         {
             if (typelib != null)
             {
-                string typelib2 = (string)typelib;
+                string typelib2 = typelib;
                 if (typelib.StartsWith("{"))
                 {
-                    typelib2 = (string)typelib.Substring(1, typelib.Length - 2);
+                    typelib2 = typelib.Substring(1, typelib.Length - 2);
                 }
                 if (man_PackageExtensions != null)
                 {

@@ -243,7 +243,7 @@ namespace RepackageMsix.IPackage.Desktop7
                             // assignment means validation failed; for example, an invalid
                             // StartupType leaves the property null, and null does not equal the
                             // attribute text.
-                            Desktop6_Name = (string)attribute.Value;
+                            Desktop6_Name = attribute.Value;
                             if (!(attribute.Value.Equals(Desktop6_Name)))
                             {
                                 IsBadEntry = true;
@@ -252,7 +252,7 @@ namespace RepackageMsix.IPackage.Desktop7
                             }
                             break;
                         case "StartupType":
-                            StartupType = (string)attribute.Value;
+                            StartupType = attribute.Value;
                             if (!(attribute.Value.Equals(StartupType)))
                             {
                                 IsBadEntry = true;
@@ -261,7 +261,7 @@ namespace RepackageMsix.IPackage.Desktop7
                             }   
                             break;
                         case "StartAccount":
-                            Desktop6_StartAccount = (string)attribute.Value;
+                            Desktop6_StartAccount = attribute.Value;
                             if (!(attribute.Value.Equals(Desktop6_StartAccount)))
                             {
                                 IsBadEntry = true;
@@ -270,7 +270,7 @@ namespace RepackageMsix.IPackage.Desktop7
                             }
                             break;
                         case "Arguments":
-                            Arguments = (string)attribute.Value;
+                            Arguments = attribute.Value;
                             if (!(attribute.Value.Equals(Arguments)))
                             {
                                 IsBadEntry = true;

@@ -178,7 +178,7 @@ namespace RepackageMsix.IPackage.Desktop7
                     switch (GeneralTypes.Statics.Trim_NS(attribute.Name))
                     {
                         case "Name":
-                            Name = (string)attribute.Value;
+                            Name = attribute.Value;
                             // A difference after assignment means the setter rejected the value.
                             // For example, Recursive="maybe" is bad only when Convert_To_Boolean
                             // returns null or throws for it.
@@ -190,7 +190,7 @@ namespace RepackageMsix.IPackage.Desktop7
                             }
                             break;
                         case "File":
-                            File = (string)attribute.Value;
+                            File = attribute.Value;
                             if (!(attribute.Value.Equals(File)))
                             {
                                 IsBadEntry = true;
@@ -199,7 +199,7 @@ namespace RepackageMsix.IPackage.Desktop7
                             }
                             break;
                         case "Recursive":
-                            Recursive = (string)attribute.Value;
+                            Recursive = attribute.Value;
                             if (!(attribute.Value.Equals(Recursive)))
                             {
                                 IsBadEntry = true;

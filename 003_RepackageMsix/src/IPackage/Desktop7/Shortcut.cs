@@ -322,7 +322,7 @@ namespace RepackageMsix.IPackage.Desktop7
                     switch (GeneralTypes.Statics.Trim_NS(attribute.Name))
                     {
                         case "File":
-                            File = (string)attribute.Value;
+                            File = attribute.Value;
                             if (!(attribute.Value.Equals(File)))
                             {
                                 IsBadEntry = true;
@@ -331,7 +331,7 @@ namespace RepackageMsix.IPackage.Desktop7
                             }
                             break;
                         case "Icon":
-                            Icon = (string)attribute.Value;
+                            Icon = attribute.Value;
                             if (!(attribute.Value.Equals(Icon)))
                             {
                                 IsBadEntry = true;
@@ -340,7 +340,7 @@ namespace RepackageMsix.IPackage.Desktop7
                             }
                             break;
                         case "Arguments":
-                            Arguments = (string)attribute.Value;
+                            Arguments = attribute.Value;
                             if (!(attribute.Value.Equals(Arguments)))
                             {
                                 IsBadEntry = true;
@@ -349,7 +349,7 @@ namespace RepackageMsix.IPackage.Desktop7
                             }
                             break;
                         case "PinToStartMenu":
-                            PinToStartMenu = (string)attribute.Value;
+                            PinToStartMenu = attribute.Value;
                             if (!(attribute.Value.Equals(PinToStartMenu)))
                             {
                                 IsBadEntry = true;
@@ -358,7 +358,7 @@ namespace RepackageMsix.IPackage.Desktop7
                             }
                             break;
                         case "ExcludeFromShowInNewInstall":
-                            ExcludeFromShowInNewInstall = (string)attribute.Value;
+                            ExcludeFromShowInNewInstall = attribute.Value;
                             if (!(attribute.Value.Equals(ExcludeFromShowInNewInstall)))
                             {
                                 IsBadEntry = true;
@@ -372,7 +372,7 @@ namespace RepackageMsix.IPackage.Desktop7
                             // Description.
                             if (attribute.Name.StartsWith("Desktop10:", StringComparison.OrdinalIgnoreCase))
                             {
-                                Desktop10_Description = (string)attribute.Value;
+                                Desktop10_Description = attribute.Value;
                                 if (!(attribute.Value.Equals(Desktop10_Description)))
                                 {
                                     IsBadEntry = true;
@@ -382,7 +382,7 @@ namespace RepackageMsix.IPackage.Desktop7
                             }
                             else
                             {
-                                Description = (string)attribute.Value;
+                                Description = attribute.Value;
                                 if (!(attribute.Value.Equals(Description)))
                                 {
                                     IsBadEntry = true;
@@ -394,7 +394,7 @@ namespace RepackageMsix.IPackage.Desktop7
                         // Any DisplayName attribute, prefixed or not, is stored as the desktop10
                         // DisplayName and is written back with the desktop10 prefix.
                         case "DisplayName":
-                            Desktop10_DisplayName = (string)attribute.Value;
+                            Desktop10_DisplayName = attribute.Value;
                             if (!(attribute.Value.Equals(Desktop10_DisplayName)))
                             {
                                 IsBadEntry = true;

@@ -76,7 +76,7 @@ namespace RepackageMsix.IPackage.Foundation
         {
             // The element is created with no namespace URI, so it takes its place under whatever
             // default namespace the parent document sets up.
-            XmlNode AppNode1 = (XmlNode)WriteManifestDoc.CreateNode(XmlNodeType.Element, "Extensions", null);
+            XmlNode AppNode1 = WriteManifestDoc.CreateNode(XmlNodeType.Element, "Extensions", null);
             if (XmlCommentList != null)
             {
                 foreach (String Comment in XmlCommentList)

@@ -249,7 +249,7 @@ namespace RepackageMsix.IPackage.Uap4
             if (Category != null)
             {
                 XmlAttribute xa = WriteManifestDoc.CreateAttribute("Category");
-                xa.Value = (string)Category;
+                xa.Value = Category;
                 topNode.Attributes.Append(xa);
             }
             // Base attributes are added after Category, so Category comes first in the written
