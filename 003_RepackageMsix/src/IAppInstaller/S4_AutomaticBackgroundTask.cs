@@ -27,16 +27,12 @@ namespace RepackageMsix.IAppInstaller
 
         public XmlNode WriteToXml(XmlDocument xDoc)
         {
-            XmlNode rootNode = xDoc.CreateElement("s4", "AutomaticBackgroundTask", @"http://schemas.microsoft.com/appx/appinstaller/2021");
-
-            return rootNode;
+            return xDoc.CreateElement("s4", "AutomaticBackgroundTask", @"http://schemas.microsoft.com/appx/appinstaller/2021");
         }
 
         private bool ValidateNode()
         {
-            bool valid = true;
-
-            return valid;
+            return true;
         }
     }
 }

@@ -294,8 +294,7 @@ namespace RepackageMsix.IBundle.Bundle2013
                             // Offset null, so the requirements check fails as well.
                             try
                             {
-                                ulong Offset1 = ulong.Parse(attr.Value);
-                                Offset = Offset1;
+                                Offset = ulong.Parse(attr.Value);
                             }
                             catch
                             {
@@ -306,8 +305,7 @@ namespace RepackageMsix.IBundle.Bundle2013
                         case "Size":
                             try
                             {
-                                ulong Size1 = ulong.Parse(attr.Value);
-                                Size = Size1;
+                                Size = ulong.Parse(attr.Value);
                             }
                             catch
                             {

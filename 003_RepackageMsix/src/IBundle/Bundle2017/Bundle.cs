@@ -33,15 +33,11 @@ namespace RepackageMsix.IBundle.Bundle2017
         /// </summary>
         public Bundle DeepClone()
         {
-            var c = new Bundle(null);
-
-            return c;
+            return new Bundle(null);
         }
         public XmlNode CreateNode(XmlDocument WriteManifestDoc, NameSpaces NameSpaceDefinitions, string Node_Name, NameSpace Node_Ns)
         {
-            var node = WriteManifestDoc.CreateNode(XmlNodeType.Element, Node_Ns.Key, Node_Name, Node_Ns.Value);
-
-            return node;
+            return WriteManifestDoc.CreateNode(XmlNodeType.Element, Node_Ns.Key, Node_Name, Node_Ns.Value);
 
         }
         private void ReadInXmlNodeData(XmlNode node)

@@ -46,10 +46,7 @@ namespace RepackageMsix.IBundle.Bundle2018
         /// </summary>
         public Bundle DeepClone()
         {
-            Bundle retVal = new Bundle(null);
-
-
-            return retVal;
+            return new Bundle(null);
         }
 
         /// <summary>
@@ -57,9 +54,7 @@ namespace RepackageMsix.IBundle.Bundle2018
         /// </summary>
         public XmlNode CreateNode(XmlDocument WriteManifestDoc, NameSpaces NameSpaceDefinitions, string Node_Name, NameSpace Node_Ns)
         {
-            XmlNode newNode_Bundle = WriteManifestDoc.CreateNode(XmlNodeType.Element, Node_Ns.Key, Node_Name, Node_Ns.Value);
-
-            return newNode_Bundle;
+            return WriteManifestDoc.CreateNode(XmlNodeType.Element, Node_Ns.Key, Node_Name, Node_Ns.Value);
         }
 
 

@@ -71,8 +71,7 @@ namespace RepackageMsix.IBundle.Bundle2018
                         case "Default":
                             try
                             {
-                                bool TempBool = Convert.ToBoolean(att.Value);
-                                this.Default = TempBool;
+                                this.Default = Convert.ToBoolean(att.Value);
                             }
                             catch { this.Default = null; }
                             break;

@@ -199,13 +199,11 @@ namespace RepackageMsix.IPackage.Desktop7
 
         public bool HasClsidReference(string clsid)
         {
-            bool isWanted = false;
-            return isWanted;
+            return false;
         }
         public bool HasClsidDefinition(string clsid)
         {
-            bool hasClsidDef = false;
-            return hasClsidDef;
+            return false;
         }
 
         /// <summary>

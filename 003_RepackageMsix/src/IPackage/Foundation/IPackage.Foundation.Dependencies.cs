@@ -656,8 +656,7 @@ namespace RepackageMsix.IPackage.Foundation
         {
             // Only these two lists are summed. Uap17, uap4, uap5, uap7 and external dependency
             // lists are capped separately, or not at all, by their own checks.
-            int count = PackageDependencyList.Count + Uap13_HostRuntimeDependencyList.Count;
-            return count;
+            return PackageDependencyList.Count + Uap13_HostRuntimeDependencyList.Count;
         }
     }
 

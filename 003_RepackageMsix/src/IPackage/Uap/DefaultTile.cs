@@ -300,8 +300,7 @@ namespace RepackageMsix.IPackage.Uap
         /// </summary>
         private bool VerifyRequirements()
         {
-            bool good = true;
-            return good;
+            return true;
         }
     }
 }

@@ -161,8 +161,7 @@ namespace RepackageMsix.IPackage.Uap
         /// </summary>
         private bool VerifyRequirements()
         {
-            bool good = true;
-            return good;
+            return true;
         }
     }
 }

@@ -205,8 +205,7 @@ namespace RepackageMsix.IPackage.Uap
 		/// </summary>
 		public Boolean HasClsidReference(String clsid)
 		{
-			var retVal = false;
-			return retVal;
+			return false;
 		}
 
 		/// <summary>
@@ -214,8 +213,7 @@ namespace RepackageMsix.IPackage.Uap
 		/// </summary>
 		public Boolean HasClsidDefinition(String clsid)
 		{
-			var retVal = false;
-			return retVal;
+			return false;
 		}
 
 		public XmlNode CreateNode(XmlDocument WriteManifestDoc, NameSpaces NameSpaceDefinitions, String Node_Name)

@@ -129,14 +129,12 @@ namespace RepackageMsix.IPackage.Uap
 		/// </summary>
 		public Boolean HasClsidReference(String clsid)
 		{
-			var retVal = false;
-			return retVal;
+			return false;
 		}
 
 		public Boolean HasClsidDefinition(String clsid)
 		{
-			var retVal = false;
-			return retVal;
+			return false;
 		}
 
 		public XmlNode CreateNode(XmlDocument WriteManifestDoc, NameSpaces NameSpaceDefinitions, String Node_Name)

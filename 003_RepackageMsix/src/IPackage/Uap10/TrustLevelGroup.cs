@@ -412,9 +412,7 @@ namespace RepackageMsix.IPackage.Uap10
         {
             // Nothing is checked here yet, so this always passes even when TrustLevel or HostId is
             // missing.
-            bool HasRequiredElements = true;
-
-            return (HasRequiredElements);
+            return true;
         }
     }
 }

@@ -192,9 +192,7 @@ namespace RepackageMsix.IPackage.Uap4
 		private bool VerifyRequirements()
 		{
 			// Nothing is required, so an empty SharedFonts element passes.
-			bool DoesPass = true;
-
-			return DoesPass;
+			return true;
 		}
 	}
 
