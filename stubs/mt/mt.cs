@@ -1,5 +1,5 @@
 // Stands in for mt.exe (the Windows SDK manifest tool) off Windows, for the one call the analysis
-// makes (IAnalysis.10.cs): mt.exe -inputresource:"<file>";#<id> -out:"<file>"
+// makes (IAnalysis.ExesComAndVirtualization.cs): mt.exe -inputresource:"<file>";#<id> -out:"<file>"
 // It copies the RT_MANIFEST resource with that id out of the PE file's resource section;
 // exit code 0 when written, 31 when the file has no such manifest or is no PE file.
 // Built together with stubs/ResourceLib/ResourceLib.cs, whose PeResources reads the resource section.
