@@ -1,4 +1,3 @@
-using RepackageMsix.Analyis;
 using RepackageMsix.IPackage.Desktop6;
 using RepackageMsix.IPackage.Foundation;
 using System.Collections.Generic;

@@ -131,7 +131,7 @@ namespace RepackageMsix.Analysis
         public List<AnalyzedPkgDef> AnalyzedPkdDefList { get; set; } = new List<AnalyzedPkgDef>();
         public List<AnalyzedVC_RuntimeFile> AnalyzedVCRuntimeFileList { get; set; } = new List<AnalyzedVC_RuntimeFile>();
         public List<AnalyzedFileWithUiAccess> AnalyzedFileWithUiAccessList { get; set; } = new List<AnalyzedFileWithUiAccess>();
-        public List<Analyis.AnalyzedAppVScript> AnalyzedAppVScriptList { get; set; } = new List<Analyis.AnalyzedAppVScript>();
+        public List<AnalyzedAppVScript> AnalyzedAppVScriptList { get; set; } = new List<AnalyzedAppVScript>();
         public List<AnalyzedDotNetDependency> AnalyzedDotNetDepedenciesDetectedList { get; set; } = new List<AnalyzedDotNetDependency>();
         /// <summary>
         /// This is built with a null argument, so it exists even when no Java version has been

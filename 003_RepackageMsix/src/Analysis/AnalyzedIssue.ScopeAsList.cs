@@ -12,7 +12,6 @@ using System.Security.Policy;
 using System.Windows;
 using System.Windows.Documents;
 using RepackageMsix.Analysis.RegistrationFreeCom;
-using RepackageMsix.Analyis;
 using RepackageMsix.Interfaces;
 using System.Linq;
 using System.Security.Cryptography;

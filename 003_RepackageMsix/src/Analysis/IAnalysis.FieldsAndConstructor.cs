@@ -60,7 +60,7 @@ namespace RepackageMsix.Analysis
         public List<AnalyzedCOMRecord> AnalyzedComRecordListInformational { get; set; } = new List<AnalyzedCOMRecord>();
         public AnalyzedAllControlPanelApplets Analyzed_AllControlPanelApplets { get; set; } = new AnalyzedAllControlPanelApplets();
         public List<AnalyzedPkgDef> Analyzed_PkdDefList { get; set; } = new List<AnalyzedPkgDef>();
-        public List<Analyis.AnalyzedAppVScript> Analyzed_AppVScriptList { get; set; } = new List<Analyis.AnalyzedAppVScript>();
+        public List<AnalyzedAppVScript> Analyzed_AppVScriptList { get; set; } = new List<AnalyzedAppVScript>();
         public List<AnalyzedDotNetDependency> Analyzed_DotNetDependenciesList { get; set; } = new List<AnalyzedDotNetDependency>();
         public List<Interfaces.StartMenuItem> AnalyzedShortcutsMissingButFixableViaPsfList { get; set; } = new List<Interfaces.StartMenuItem>();
         public List<AnalyzedStartMenuFolder> AnalyzedStartMenuFolderList { get; set; } = new List<AnalyzedStartMenuFolder>();

@@ -1,4 +1,3 @@
-using RepackageMsix.Analyis;
 using RepackageMsix.IPackage;
 using RepackageMsix.IPackage.Foundation;
 using RepackageMsix.IPackage.GeneralTypes;

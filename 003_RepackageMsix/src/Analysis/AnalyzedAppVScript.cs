@@ -3,7 +3,7 @@ using System.IO;
 using System.Xml;
 
 
-namespace RepackageMsix.Analyis
+namespace RepackageMsix.Analysis
     {
     /// <summary>
     /// Script settings read from one script XML element. Fields whose element or attribute is

@@ -1,4 +1,4 @@
-namespace RepackageMsix.Analyis
+namespace RepackageMsix.Analysis
 {
     /// <summary>
     /// Add and publish events pair with remove and unpublish, and start events with terminate and

@@ -1,4 +1,4 @@
-namespace RepackageMsix.Analyis
+namespace RepackageMsix.Analysis
 {
     /// <summary>
     /// Starts at 1, so a default of 0 is not a valid source.
