@@ -159,12 +159,12 @@ namespace RepackageMsix.Analysis
                     {
                         switch (peinfo.AnalyzedExeManifest.ManifestUIAccess)
                         {
-                            case ManifestUIAcccesses.NotSpecified:
+                            case ManifestUIAccesses.NotSpecified:
                             default:
                                 return "Not Specified";
-                            case ManifestUIAcccesses.False:
+                            case ManifestUIAccesses.False:
                                 return "false";
-                            case ManifestUIAcccesses.True:
+                            case ManifestUIAccesses.True:
                                 return "true";
                         }
                     }
@@ -285,10 +285,10 @@ namespace RepackageMsix.Analysis
                                                 switch (reader.GetAttribute("uiAccess").ToString().ToUpper())
                                                 {
                                                     case "FALSE":
-                                                        peinfo.AnalyzedExeManifest.ManifestUIAccess = ManifestUIAcccesses.False;
+                                                        peinfo.AnalyzedExeManifest.ManifestUIAccess = ManifestUIAccesses.False;
                                                         break;
                                                     case "TRUE":
-                                                        peinfo.AnalyzedExeManifest.ManifestUIAccess = ManifestUIAcccesses.True;
+                                                        peinfo.AnalyzedExeManifest.ManifestUIAccess = ManifestUIAccesses.True;
                                                         break;
                                                     default:
                                                         break;

@@ -389,11 +389,11 @@ namespace RepackageMsix.Analysis
                     {
                         switch(this.peinfo.AnalyzedExeManifest.ManifestUIAccess)
                         {
-                            case ManifestUIAcccesses.True:
+                            case ManifestUIAccesses.True:
                                 return "true";
-                            case ManifestUIAcccesses.False:
+                            case ManifestUIAccesses.False:
                                 return "false";
-                            case ManifestUIAcccesses.NotSpecified:
+                            case ManifestUIAccesses.NotSpecified:
                             default:
                                 return "Not Specified";
                         }

@@ -12,7 +12,7 @@ namespace RepackageMsix.PeInfo
         public string ActiveCodePage { get; set; }
 
         public ManifestRunLevels ManifestHasElevation;
-        public ManifestUIAcccesses ManifestUIAccess = ManifestUIAcccesses.NotSpecified;
+        public ManifestUIAccesses ManifestUIAccess = ManifestUIAccesses.NotSpecified;
         public System.Collections.Generic.List<AnalyzedExeManifestDependencyAssembly> dependentAssemblyList = new System.Collections.Generic.List<AnalyzedExeManifestDependencyAssembly>();
 
         /// <summary>
@@ -79,13 +79,13 @@ namespace RepackageMsix.PeInfo
                     // send uiAccess if it is specifically defined
                     switch(ManifestUIAccess)
                     {
-                    case ManifestUIAcccesses.False:
+                    case ManifestUIAccesses.False:
                             writer.WriteAttributeString("uiAccess", "false");
                         break;
-                    case ManifestUIAcccesses.True:
+                    case ManifestUIAccesses.True:
                         writer.WriteAttributeString("uiAccess", "true");
                         break;
-                    case ManifestUIAcccesses.NotSpecified:
+                    case ManifestUIAccesses.NotSpecified:
                         // write none for not specified
                         break;
                     }

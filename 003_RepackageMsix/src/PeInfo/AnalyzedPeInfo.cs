@@ -542,10 +542,10 @@ namespace RepackageMsix.PeInfo
                                                         switch (o.ToString().ToUpper())
                                                         {
                                                             case "FALSE": 
-                                                                analexemani.ManifestUIAccess = ManifestUIAcccesses.False;
+                                                                analexemani.ManifestUIAccess = ManifestUIAccesses.False;
                                                                 break;
                                                             case "TRUE":
-                                                                analexemani.ManifestUIAccess = ManifestUIAcccesses.True;
+                                                                analexemani.ManifestUIAccess = ManifestUIAccesses.True;
                                                                 break;
                                                             default:
                                                                 break;
@@ -593,10 +593,10 @@ namespace RepackageMsix.PeInfo
                                                         switch (o.ToString().ToUpper())
                                                         {
                                                             case "FALSE":
-                                                                analexemani.ManifestUIAccess = ManifestUIAcccesses.False;
+                                                                analexemani.ManifestUIAccess = ManifestUIAccesses.False;
                                                                 break;
                                                             case "TRUE":
-                                                                analexemani.ManifestUIAccess = ManifestUIAcccesses.True;
+                                                                analexemani.ManifestUIAccess = ManifestUIAccesses.True;
                                                                 break;
                                                             default:
                                                                 break;

@@ -3,7 +3,7 @@ namespace RepackageMsix.PeInfo
     /// <summary>
     /// 99 keeps NotSpecified apart from the boolean values 0 and 1.
     /// </summary>
-    public enum ManifestUIAcccesses
+    public enum ManifestUIAccesses
     {
         False               = 0,
         True                = 1,
