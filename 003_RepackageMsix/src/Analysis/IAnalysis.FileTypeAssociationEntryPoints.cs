@@ -219,13 +219,13 @@ namespace RepackageMsix.Analysis
 
                     if (sub != null)
                     {
-                        VRegKey? thing1 = sub.FindSubkey("DefaultIcon");
-                        if (thing1 != null)
+                        VRegKey? defaultIconKey = sub.FindSubkey("DefaultIcon");
+                        if (defaultIconKey != null)
                         {
                             // DefaultIcon is overwritten by each ProgID found and never reset. A
                             // later source without its own icon therefore inherits the icon of the
                             // previous one, not the extension's own icon.
-                            DefaultIcon = thing1.DefaultValueString;
+                            DefaultIcon = defaultIconKey.DefaultValueString;
                         }
                         List<RegistryEntryPoint> PidEntries = GetFTaShellEntriesFromPid(sub, fta.KeyName);
                         foreach (RegistryEntryPoint rep in PidEntries)
@@ -257,10 +257,10 @@ namespace RepackageMsix.Analysis
                 VRegKey? ftaTargetpkey = StaticClass.FindPotentialProgIdFromFTA(fta, defaultPid);
                 if (ftaTargetpkey != null)
                 {
-                    VRegKey? thing1 = ftaTargetpkey.FindSubkey("DefaultIcon");
-                    if (thing1 != null)
+                    VRegKey? defaultIconKey = ftaTargetpkey.FindSubkey("DefaultIcon");
+                    if (defaultIconKey != null)
                     {
-                        DefaultIcon = thing1.DefaultValueString;
+                        DefaultIcon = defaultIconKey.DefaultValueString;
                     }
                     List<RegistryEntryPoint> PidEntries = GetFTaShellEntriesFromPid(ftaTargetpkey, fta.KeyName);
                     foreach (RegistryEntryPoint rep in PidEntries)
@@ -311,10 +311,10 @@ namespace RepackageMsix.Analysis
                             VRegKey? thisapp = vkeyApps.FindSubkey(sub.KeyName);
                             if (thisapp != null)
                             {
-                                VRegKey? thing1 = thisapp.FindSubkey("DefaultIcon");
-                                if (thing1 != null)
+                                VRegKey? defaultIconKey = thisapp.FindSubkey("DefaultIcon");
+                                if (defaultIconKey != null)
                                 {
-                                    DefaultIcon = thing1.DefaultValueString;
+                                    DefaultIcon = defaultIconKey.DefaultValueString;
                                 }
 
                                 VRegKey? vkeyAppShell = thisapp.FindSubkey("Shell");
@@ -388,10 +388,10 @@ namespace RepackageMsix.Analysis
 
                     if (sub != null)
                     {
-                        VRegKey? thing1 = sub.FindSubkey("DefaultIcon");
-                        if (thing1 != null)
+                        VRegKey? defaultIconKey = sub.FindSubkey("DefaultIcon");
+                        if (defaultIconKey != null)
                         {
-                            DefaultIcon = thing1.DefaultValueString;
+                            DefaultIcon = defaultIconKey.DefaultValueString;
                         }
                         List<RegistryEntryPoint> PidEntries = GetFTaShellEntriesFromPid(sub, fta.KeyName);
                         foreach (RegistryEntryPoint rep in PidEntries)
@@ -419,10 +419,10 @@ namespace RepackageMsix.Analysis
                 VRegKey? ftaTargetpkey = StaticClass.FindPotentialProgIdFromFTA(fta, defaultPid);
                 if (ftaTargetpkey != null)
                 {
-                    VRegKey? thing1 = ftaTargetpkey.FindSubkey("DefaultIcon");
-                    if (thing1 != null)
+                    VRegKey? defaultIconKey = ftaTargetpkey.FindSubkey("DefaultIcon");
+                    if (defaultIconKey != null)
                     {
-                        DefaultIcon = thing1.DefaultValueString;
+                        DefaultIcon = defaultIconKey.DefaultValueString;
                     }
                     List<RegistryEntryPoint> PidEntries = GetFTaShellEntriesFromPid(ftaTargetpkey, fta.KeyName);
                     foreach (RegistryEntryPoint rep in PidEntries)
@@ -467,10 +467,10 @@ namespace RepackageMsix.Analysis
                             VRegKey? thisapp = vkeyApps.FindSubkey(sub.KeyName);
                             if (thisapp != null)
                             {
-                                VRegKey? thing1 = thisapp.FindSubkey("DefaultIcon");
-                                if (thing1 != null)
+                                VRegKey? defaultIconKey = thisapp.FindSubkey("DefaultIcon");
+                                if (defaultIconKey != null)
                                 {
-                                    DefaultIcon = thing1.DefaultValueString;
+                                    DefaultIcon = defaultIconKey.DefaultValueString;
                                 }
 
                                 VRegKey? vkeyAppShell = thisapp.FindSubkey("Shell");
