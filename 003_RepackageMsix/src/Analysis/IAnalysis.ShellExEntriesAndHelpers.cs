@@ -151,40 +151,40 @@ namespace RepackageMsix.Analysis
                                     // value adds nothing.
                                     if (filepath != null && filepath.Length > 0)
                                     {
-                                        RegistryFTAShellExEntryPoint rf_hy = new RegistryFTAShellExEntryPoint(Wow6432, filepath, _Ingredients);
-                                        rf_hy.filepathtodll = filepath;
-                                        rf_hy.DotExt = fta_name;
-                                        rf_hy.FromPid = pid_name;
-                                        rf_hy.ExtensionTypeOrGuid = vregsu.KeyName;
-                                        rf_hy.Clsid = keyname;
+                                        RegistryFTAShellExEntryPoint shellExEntryPoint = new RegistryFTAShellExEntryPoint(Wow6432, filepath, _Ingredients);
+                                        shellExEntryPoint.filepathtodll = filepath;
+                                        shellExEntryPoint.DotExt = fta_name;
+                                        shellExEntryPoint.FromPid = pid_name;
+                                        shellExEntryPoint.ExtensionTypeOrGuid = vregsu.KeyName;
+                                        shellExEntryPoint.Clsid = keyname;
                                         if (vreg_appid != null)
                                         {
-                                            rf_hy.AppID = StaticClass.Reg_DataArrayToString(vreg_appid.Data);
+                                            shellExEntryPoint.AppID = StaticClass.Reg_DataArrayToString(vreg_appid.Data);
                                         }
                                         if (vreg_disp != null)
                                         {
-                                            rf_hy.DisplayName = StaticClass.Reg_DataArrayToString(vreg_disp.Data);
+                                            shellExEntryPoint.DisplayName = StaticClass.Reg_DataArrayToString(vreg_disp.Data);
                                         }
                                         if (vreg_thread != null)
                                         {
-                                            string temp_mm = StaticClass.Reg_DataArrayToString(vreg_thread.Data);
+                                            string threadingModel = StaticClass.Reg_DataArrayToString(vreg_thread.Data);
                                             // Apartment and Single map to STA, and Free maps to
                                             // MTA. Both and any other value are kept as written,
                                             // in the original case.
-                                            switch (temp_mm.ToUpper())
+                                            switch (threadingModel.ToUpper())
                                             {
                                                 case "APARTMENT":
-                                                    rf_hy.ThreadingModel = "STA";
+                                                    shellExEntryPoint.ThreadingModel = "STA";
                                                     break;
                                                 case "FREE":
-                                                    rf_hy.ThreadingModel = "MTA";
+                                                    shellExEntryPoint.ThreadingModel = "MTA";
                                                     break;
                                                 case "SINGLE":
-                                                    rf_hy.ThreadingModel = "STA";
+                                                    shellExEntryPoint.ThreadingModel = "STA";
                                                     break;
                                                 case "BOTH":
                                                 default:
-                                                    rf_hy.ThreadingModel = temp_mm;
+                                                    shellExEntryPoint.ThreadingModel = threadingModel;
                                                     break;
                                             }
                                         }
@@ -192,9 +192,9 @@ namespace RepackageMsix.Analysis
                                         {
                                             // With no ThreadingModel value, the handler is
                                             // recorded as STA.
-                                            rf_hy.ThreadingModel = "STA";
+                                            shellExEntryPoint.ThreadingModel = "STA";
                                         }
-                                        lg.Add(rf_hy);
+                                        lg.Add(shellExEntryPoint);
                                     }
                                 }
 
@@ -206,17 +206,17 @@ namespace RepackageMsix.Analysis
                                 if (vreg_exe != null)
                                 {
                                     string filepath = vreg_exe.DefaultValueString;
-                                    RegistryFTAShellExEntryPoint rf_hy = new RegistryFTAShellExEntryPoint(Wow6432, filepath, _Ingredients);
-                                    rf_hy.filepathtoexe = filepath;
-                                    rf_hy.DotExt = fta_name;
-                                    rf_hy.FromPid = pid_name;
-                                    rf_hy.ExtensionTypeOrGuid = vregsu.KeyName;
-                                    rf_hy.Clsid = keyname;
+                                    RegistryFTAShellExEntryPoint shellExEntryPoint = new RegistryFTAShellExEntryPoint(Wow6432, filepath, _Ingredients);
+                                    shellExEntryPoint.filepathtoexe = filepath;
+                                    shellExEntryPoint.DotExt = fta_name;
+                                    shellExEntryPoint.FromPid = pid_name;
+                                    shellExEntryPoint.ExtensionTypeOrGuid = vregsu.KeyName;
+                                    shellExEntryPoint.Clsid = keyname;
                                     if (vreg_appid != null)
                                     {
-                                        rf_hy.AppID = StaticClass.Reg_DataArrayToString(vreg_appid.Data);
+                                        shellExEntryPoint.AppID = StaticClass.Reg_DataArrayToString(vreg_appid.Data);
                                     }
-                                    lg.Add(rf_hy);
+                                    lg.Add(shellExEntryPoint);
                                 }
 
 
@@ -226,8 +226,8 @@ namespace RepackageMsix.Analysis
                 }
                 else if (IsAShellExName(valuestring))
                 {
-                    RegistryFTAShellExEntryPoint rf_hy = new RegistryFTAShellExEntryPoint(Wow6432, null, null);
-                    rf_hy.ExtensionTypeOrGuid = valuestring;
+                    RegistryFTAShellExEntryPoint shellExEntryPoint = new RegistryFTAShellExEntryPoint(Wow6432, null, null);
+                    shellExEntryPoint.ExtensionTypeOrGuid = valuestring;
                 }
                 else
                 {
@@ -256,15 +256,15 @@ namespace RepackageMsix.Analysis
                                             VRegKey vreg_clsid = vreg_classes.FindSubkey("CLSID");
                                             if (vreg_clsid != null)
                                             {
-                                                VRegKey vreg_mm = vreg_clsid.FindSubkey(keyname);
-                                                if (vreg_mm != null)
+                                                VRegKey handlerClsidKey = vreg_clsid.FindSubkey(keyname);
+                                                if (handlerClsidKey != null)
                                                 {
-                                                    VRegItem vreg_disp = vreg_mm.FindSubItem("DisplayName");
-                                                    VRegItem vreg_appid = vreg_mm.FindSubItem("AppID");
-                                                    VRegKey vreg_dll = vreg_mm.FindSubkey("InprocServer32");
+                                                    VRegItem vreg_disp = handlerClsidKey.FindSubItem("DisplayName");
+                                                    VRegItem vreg_appid = handlerClsidKey.FindSubItem("AppID");
+                                                    VRegKey vreg_dll = handlerClsidKey.FindSubkey("InprocServer32");
                                                     if (vreg_dll == null)
                                                     {
-                                                        vreg_dll = vreg_mm.FindSubkey("InprocHandler");
+                                                        vreg_dll = handlerClsidKey.FindSubkey("InprocHandler");
                                                     }
                                                     if (vreg_dll != null)
                                                     {
@@ -272,47 +272,47 @@ namespace RepackageMsix.Analysis
                                                         VRegItem vreg_thread = vreg_dll.FindSubItem("ThreadingModel");
                                                         if (filepath != null && filepath.Length > 0)
                                                         {
-                                                            RegistryFTAShellExEntryPoint rf_hy = new RegistryFTAShellExEntryPoint(Wow6432, filepath, _Ingredients);
-                                                            rf_hy.filepathtodll = filepath;
-                                                            rf_hy.DotExt = fta_name;
-                                                            rf_hy.FromPid = pid_name;
-                                                            rf_hy.ExtensionTypeOrGuid = vregsu.KeyName;
+                                                            RegistryFTAShellExEntryPoint shellExEntryPoint = new RegistryFTAShellExEntryPoint(Wow6432, filepath, _Ingredients);
+                                                            shellExEntryPoint.filepathtodll = filepath;
+                                                            shellExEntryPoint.DotExt = fta_name;
+                                                            shellExEntryPoint.FromPid = pid_name;
+                                                            shellExEntryPoint.ExtensionTypeOrGuid = vregsu.KeyName;
                                                             // The CLSID is taken from the found key's name
                                                             // rather than from the default value text.
-                                                            rf_hy.Clsid = vreg_mm.KeyName;
+                                                            shellExEntryPoint.Clsid = handlerClsidKey.KeyName;
                                                             if (vreg_appid != null)
                                                             {
-                                                                rf_hy.AppID = StaticClass.Reg_DataArrayToString(vreg_appid.Data);
+                                                                shellExEntryPoint.AppID = StaticClass.Reg_DataArrayToString(vreg_appid.Data);
                                                             }
                                                             if (vreg_disp != null)
                                                             {
-                                                                rf_hy.DisplayName = StaticClass.Reg_DataArrayToString(vreg_disp.Data);
+                                                                shellExEntryPoint.DisplayName = StaticClass.Reg_DataArrayToString(vreg_disp.Data);
                                                             }
                                                             if (vreg_thread != null)
                                                             {
-                                                                string temp_mm = StaticClass.Reg_DataArrayToString(vreg_thread.Data);
-                                                                switch (temp_mm.ToUpper())
+                                                                string threadingModel = StaticClass.Reg_DataArrayToString(vreg_thread.Data);
+                                                                switch (threadingModel.ToUpper())
                                                                 {
                                                                     case "APARTMENT":
-                                                                        rf_hy.ThreadingModel = "STA";
+                                                                        shellExEntryPoint.ThreadingModel = "STA";
                                                                         break;
                                                                     case "FREE":
-                                                                        rf_hy.ThreadingModel = "MTA";
+                                                                        shellExEntryPoint.ThreadingModel = "MTA";
                                                                         break;
                                                                     case "SINGLE":
-                                                                        rf_hy.ThreadingModel = "STA";
+                                                                        shellExEntryPoint.ThreadingModel = "STA";
                                                                         break;
                                                                     case "BOTH":
                                                                     default:
-                                                                        rf_hy.ThreadingModel = temp_mm;
+                                                                        shellExEntryPoint.ThreadingModel = threadingModel;
                                                                         break;
                                                                 }
                                                             }
                                                             else
                                                             {
-                                                                rf_hy.ThreadingModel = "STA";
+                                                                shellExEntryPoint.ThreadingModel = "STA";
                                                             }
-                                                            lg.Add(rf_hy);
+                                                            lg.Add(shellExEntryPoint);
                                                         }
                                                     }
                                                 }
@@ -448,30 +448,30 @@ namespace RepackageMsix.Analysis
         }
         /// <summary>
         /// Picks whichever of two paths holds the higher "\app-&lt;version&gt;" folder. Any
-        /// exception falls through to returning test2.
+        /// exception falls through to returning secondPath.
         /// </summary>
-        private string SquirrelLatestVersion(string test1, string test2)
+        private string SquirrelLatestVersion(string firstPath, string secondPath)
         {
             try
             {
                 bool found1 = false;
                 bool found2 = false;
-                if (test1 != null)
+                if (firstPath != null)
                 {
-                    if (test1.Contains("\\app"))
+                    if (firstPath.Contains("\\app"))
                     {
                         found1 = true;
                     }
                 }
-                if (test2 != null)
+                if (secondPath != null)
                 {
-                    if (test2.Contains("\\app"))
+                    if (secondPath.Contains("\\app"))
                     {
                         found2 = true;
                     }
                 }
 
-                // A path containing "\app" wins over one without it. If neither has it, test2 is
+                // A path containing "\app" wins over one without it. If neither has it, secondPath is
                 // returned, even when it is null.
                 if (found1)
                 {
@@ -480,36 +480,36 @@ namespace RepackageMsix.Analysis
                         // Skip past "\app-" (5 characters) to the start of the version. For
                         // "C:\x\app-1.2.3\a.exe" the version read is "1.2.3". If no backslash
                         // follows the version, IndexOf gives -1, Substring throws, and the catch
-                        // below returns test2.
-                        int t1 = test1.LastIndexOf("\\app-") + 5;
-                        int t2 = test2.LastIndexOf("\\app-") + 5;
-                        int tt1 = test1.Substring(t1).IndexOf("\\");
-                        int tt2 = test2.Substring(t2).IndexOf("\\");
-                        string verstring1 = test1.Substring(t1, tt1);
-                        string verstring2 = test2.Substring(t2, tt2);
+                        // below returns secondPath.
+                        int t1 = firstPath.LastIndexOf("\\app-") + 5;
+                        int t2 = secondPath.LastIndexOf("\\app-") + 5;
+                        int tt1 = firstPath.Substring(t1).IndexOf("\\");
+                        int tt2 = secondPath.Substring(t2).IndexOf("\\");
+                        string verstring1 = firstPath.Substring(t1, tt1);
+                        string verstring2 = secondPath.Substring(t2, tt2);
                         // This is true only when verstring1 is strictly higher. Equal versions
-                        // therefore return test2.
+                        // therefore return secondPath.
                         bool comparef1 = CompareVersionStrings(verstring1, verstring2);
                         if (comparef1)
                         {
-                            return test1;
+                            return firstPath;
                         }
                         else
                         {
-                            return test2;
+                            return secondPath;
                         }
                     }
                     {
-                        return test1;
+                        return firstPath;
                     }
                 }
                 else
                 {
-                    return test2;
+                    return secondPath;
                 }
             }
             catch { }
-            return test2;
+            return secondPath;
         }
         /// <summary>
         /// Returns true only when ver1 is strictly greater than ver2, for example "2.10.0" against
@@ -649,34 +649,34 @@ namespace RepackageMsix.Analysis
         {
             if (_VRegistry != null)
             {
-                VRegKey mm1 = _VRegistry.FindKey(@"REGISTRY\MACHINE\SOFTWARE\Classes\CLSID\" + sProgId);
-                if (mm1 != null)
+                VRegKey foundKey = _VRegistry.FindKey(@"REGISTRY\MACHINE\SOFTWARE\Classes\CLSID\" + sProgId);
+                if (foundKey != null)
                 {
-                    return mm1;
+                    return foundKey;
                 }
             }
             if (_VRegistry != null)
             {
-                VRegKey mm1 = _VRegistry.FindKey(@"REGISTRY\MACHINE\SOFTWARE\Classes\WOW6432Node\CLSID\" + sProgId);
-                if (mm1 != null)
+                VRegKey foundKey = _VRegistry.FindKey(@"REGISTRY\MACHINE\SOFTWARE\Classes\WOW6432Node\CLSID\" + sProgId);
+                if (foundKey != null)
                 {
-                    return mm1;
+                    return foundKey;
                 }
             }
             if (_VRegistry != null)
             {
-                VRegKey mm1 = _VRegistry.FindKey(@"REGISTRY\USER\[{AppVCurrentUserSID}]\SOFTWARE\Classes\CLSID\" + sProgId);
-                if (mm1 != null)
+                VRegKey foundKey = _VRegistry.FindKey(@"REGISTRY\USER\[{AppVCurrentUserSID}]\SOFTWARE\Classes\CLSID\" + sProgId);
+                if (foundKey != null)
                 {
-                    return mm1;
+                    return foundKey;
                 }
             }
             if (_VRegistry != null)
             {
-                VRegKey mm1 = _VRegistry.FindKey(@"REGISTRY\USER\[{AppVCurrentUserSID}]\SOFTWARE\Classes\WOW6432Node\CLSID\" + sProgId);
-                if (mm1 != null)
+                VRegKey foundKey = _VRegistry.FindKey(@"REGISTRY\USER\[{AppVCurrentUserSID}]\SOFTWARE\Classes\WOW6432Node\CLSID\" + sProgId);
+                if (foundKey != null)
                 {
-                    return mm1;
+                    return foundKey;
                 }
             }
             return null;
@@ -690,34 +690,34 @@ namespace RepackageMsix.Analysis
         {
             if (_VRegistry != null)
             {
-                VRegKey mm1 = _VRegistry.FindKey(@"REGISTRY\MACHINE\SOFTWARE\Classes\TypeLib\" + sTypeLibGuid);
-                if (mm1 != null)
+                VRegKey foundKey = _VRegistry.FindKey(@"REGISTRY\MACHINE\SOFTWARE\Classes\TypeLib\" + sTypeLibGuid);
+                if (foundKey != null)
                 {
-                    return mm1;
+                    return foundKey;
                 }
             }
             if (_VRegistry != null)
             {
-                VRegKey mm1 = _VRegistry.FindKey(@"REGISTRY\MACHINE\SOFTWARE\Classes\WOW6432Node\TypeLib\" + sTypeLibGuid);
-                if (mm1 != null)
+                VRegKey foundKey = _VRegistry.FindKey(@"REGISTRY\MACHINE\SOFTWARE\Classes\WOW6432Node\TypeLib\" + sTypeLibGuid);
+                if (foundKey != null)
                 {
-                    return mm1;
+                    return foundKey;
                 }
             }
             if (_VRegistry != null)
             {
-                VRegKey mm1 = _VRegistry.FindKey(@"REGISTRY\USER\[{AppVCurrentUserSID}]\SOFTWARE\Classes\TypeLib\" + sTypeLibGuid);
-                if (mm1 != null)
+                VRegKey foundKey = _VRegistry.FindKey(@"REGISTRY\USER\[{AppVCurrentUserSID}]\SOFTWARE\Classes\TypeLib\" + sTypeLibGuid);
+                if (foundKey != null)
                 {
-                    return mm1;
+                    return foundKey;
                 }
             }
             if (_VRegistry != null)
             {
-                VRegKey mm1 = _VRegistry.FindKey(@"REGISTRY\USER\[{AppVCurrentUserSID}]\SOFTWARE\Classes\WOW6432Node\TypeLib\" + sTypeLibGuid);
-                if (mm1 != null)
+                VRegKey foundKey = _VRegistry.FindKey(@"REGISTRY\USER\[{AppVCurrentUserSID}]\SOFTWARE\Classes\WOW6432Node\TypeLib\" + sTypeLibGuid);
+                if (foundKey != null)
                 {
-                    return mm1;
+                    return foundKey;
                 }
             }
             return null;
@@ -730,34 +730,34 @@ namespace RepackageMsix.Analysis
         {
             if (_VRegistry != null)
             {
-                VRegKey mm1 = _VRegistry.FindKey(@"REGISTRY\MACHINE\SOFTWARE\Classes\CLSID\" + sClsid);
-                if (mm1 != null)
+                VRegKey foundKey = _VRegistry.FindKey(@"REGISTRY\MACHINE\SOFTWARE\Classes\CLSID\" + sClsid);
+                if (foundKey != null)
                 {
-                    return mm1;
+                    return foundKey;
                 }
             }
             if (_VRegistry != null)
             {
-                VRegKey mm1 = _VRegistry.FindKey(@"REGISTRY\MACHINE\SOFTWARE\Classes\WOW6432Node\CLSID\" + sClsid);
-                if (mm1 != null)
+                VRegKey foundKey = _VRegistry.FindKey(@"REGISTRY\MACHINE\SOFTWARE\Classes\WOW6432Node\CLSID\" + sClsid);
+                if (foundKey != null)
                 {
-                    return mm1;
+                    return foundKey;
                 }
             }
             if (_VRegistry != null)
             {
-                VRegKey mm1 = _VRegistry.FindKey(@"REGISTRY\USER\[{AppVCurrentUserSID}]\SOFTWARE\Classes\CLSID\" + sClsid);
-                if (mm1 != null)
+                VRegKey foundKey = _VRegistry.FindKey(@"REGISTRY\USER\[{AppVCurrentUserSID}]\SOFTWARE\Classes\CLSID\" + sClsid);
+                if (foundKey != null)
                 {
-                    return mm1;
+                    return foundKey;
                 }
             }
             if (_VRegistry != null)
             {
-                VRegKey mm1 = _VRegistry.FindKey(@"REGISTRY\USER\[{AppVCurrentUserSID}]\SOFTWARE\Classes\WOW6432Node\CLSID\" + sClsid);
-                if (mm1 != null)
+                VRegKey foundKey = _VRegistry.FindKey(@"REGISTRY\USER\[{AppVCurrentUserSID}]\SOFTWARE\Classes\WOW6432Node\CLSID\" + sClsid);
+                if (foundKey != null)
                 {
-                    return mm1;
+                    return foundKey;
                 }
             }
             return null;
