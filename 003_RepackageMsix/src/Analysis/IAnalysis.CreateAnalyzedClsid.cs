@@ -362,10 +362,10 @@ namespace RepackageMsix.Analysis
                         case "inprochandler":
                             analyzed.isInProcHandler = true;
 
-                            var temp2 = new SplitFilePathAndArguments(curKey.DefaultValueString);
-                            analyzed.filepath = StaticClass.ConvertRegistryRelativeToVFSRelativeFilePath(temp2.FilePath);
+                            var inprocHandler = new SplitFilePathAndArguments(curKey.DefaultValueString);
+                            analyzed.filepath = StaticClass.ConvertRegistryRelativeToVFSRelativeFilePath(inprocHandler.FilePath);
                             analyzed.filepath = UpdateClsIdFilePath(analyzed.filepath);
-                            analyzed.localServerArgs = temp2.Arguments;
+                            analyzed.localServerArgs = inprocHandler.Arguments;
 
 
                             if (analyzed.filepath != null)
@@ -436,10 +436,10 @@ namespace RepackageMsix.Analysis
                         case "localserver32":
                             analyzed.isLocalServer = true;
 
-                            var temp3 = new SplitFilePathAndArguments(curKey.DefaultValueString);
-                            analyzed.filepath = StaticClass.ConvertRegistryRelativeToVFSRelativeFilePath(temp3.FilePath);
+                            var localServer = new SplitFilePathAndArguments(curKey.DefaultValueString);
+                            analyzed.filepath = StaticClass.ConvertRegistryRelativeToVFSRelativeFilePath(localServer.FilePath);
                             analyzed.filepath = UpdateClsIdFilePath(analyzed.filepath);
-                            analyzed.localServerArgs = temp3.Arguments;
+                            analyzed.localServerArgs = localServer.Arguments;
 
 
                             if (analyzed.filepath != null)
