@@ -195,8 +195,8 @@ namespace RepackageMsix.Analysis
                     try
                     {
 
-                        string val1 = @"Package created by MSIX Packaging Tool";
-                        string val2 = @"Created by ZalsaTia version ";
+                        string msixPackagingToolComment = @"Package created by MSIX Packaging Tool";
+                        string zalsaTiaComment = @"Created by ZalsaTia version ";
 
                         XmlNodeList commentList1 = _Current_AppXManifest.ManifestDocument.SelectNodes("//comment()");
 
@@ -208,14 +208,14 @@ namespace RepackageMsix.Analysis
                         foreach (XmlComment comment in commentList1)
                         {
 
-                            if (comment.Value.Contains(val1))
+                            if (comment.Value.Contains(msixPackagingToolComment))
                             {
                                 XmlAttribute packageMSIXPackagingToolAttr = xdoc.CreateAttribute("MicrosoftMSIXPackagingTool");
                                 packageMSIXPackagingToolAttr.Value = "true";
 
                                 packageSourceRootElement.Attributes.Append(packageMSIXPackagingToolAttr);
                             }
-                            else if(comment.Value.Contains(val2))
+                            else if(comment.Value.Contains(zalsaTiaComment))
                             {
                                 XmlAttribute packageZalsaTiaAttr = xdoc.CreateAttribute("ZalsaTia");
                                 packageZalsaTiaAttr.Value = "true";
