@@ -26,7 +26,6 @@ namespace RepackageMsix.Analysis
             // When FtaComManApp is set, verb matching below only runs for manifest apps whose
             // executable name contains "psfftacom". When it is null, every manifest app is
             // checked.
-            var TESTcomApp = FtaComManApp;
             List<RegistryEntryPoint> RegAppList = GetEntryPointsFromFTA(_VRegistry, fta);
 
             // Only process if it's not supposed to be secret....
@@ -60,7 +59,7 @@ namespace RepackageMsix.Analysis
                             bool isVerbFixable = false;
                             // A null executable name here would throw, because ExecutableNoFolder
                             // is lowercased with no null check.
-                            if (TESTcomApp == null || manifestAPP.ExecutableNoFolder.ToLower().Contains("psfftacom"))   // Make sure we're not doing a COM lookup...
+                            if (FtaComManApp == null || manifestAPP.ExecutableNoFolder.ToLower().Contains("psfftacom"))   // Make sure we're not doing a COM lookup...
                             {
                                 // fta verb id fix?
                                 if (StaticClass.CleanupVerbId(rep.shellEntryPoint.ShellVerb).Equals(rep.shellEntryPoint.ShellVerb,                                                    StringComparison.OrdinalIgnoreCase) == false)
