@@ -114,7 +114,7 @@ namespace RepackageMsix.Analysis
                                         // app. Anything else is always recorded as unsupportable.
                                         if (StaticClass.IsStandardFTA(fta.KeyName))
                                         {
-                                            AnalyzedFtaShellCommandIssue New = new AnalyzedFtaShellCommandIssue
+                                            AnalyzedFtaShellCommandIssue shellCommandIssue = new AnalyzedFtaShellCommandIssue
                                             {
                                                 AfsciType = AFSCI_Type.AddToExistingManifestApp,
                                                 Rfse = rep,
@@ -124,29 +124,29 @@ namespace RepackageMsix.Analysis
                                             // The duplicate-name check runs first, and the verb id
                                             // check runs only when there is no duplicate. Only one
                                             // reason is stored in WhyUnsupportable.
-                                            var TestN = DetectDuplicateFtaNameForPotentialAFSCI(New); //Get existing assignment to same non .#### fta
-                                            if (TestN == null)
+                                            var unsupportableReason = DetectDuplicateFtaNameForPotentialAFSCI(shellCommandIssue); //Get existing assignment to same non .#### fta
+                                            if (unsupportableReason == null)
                                             {
-                                                TestN = DetectUnfixableFtaVerbId(New);  // Check for bad FTA verb ID......
+                                                unsupportableReason = DetectUnfixableFtaVerbId(shellCommandIssue);  // Check for bad FTA verb ID......
                                             }
                                             // The precedence is: a reason for being unsupportable
                                             // wins over verb fixability, and verb fixability wins
                                             // over a plain add.
-                                            if (TestN != null)
+                                            if (unsupportableReason != null)
                                             {
-                                                New.AfsciType = AFSCI_Type.UnsupportableCurrently;
-                                                New.WhyUnsupportable = TestN;
+                                                shellCommandIssue.AfsciType = AFSCI_Type.UnsupportableCurrently;
+                                                shellCommandIssue.WhyUnsupportable = unsupportableReason;
                                             }
                                             else if (isVerbFixable == true)
                                             {
-                                                New.AfsciType = AFSCI_Type.AddWithVerbChange;
+                                                shellCommandIssue.AfsciType = AFSCI_Type.AddWithVerbChange;
                                             }
-                                            FTAAnalyzedShellCommandIssueList.Add(New);
+                                            FTAAnalyzedShellCommandIssueList.Add(shellCommandIssue);
                                         }
                                         else
                                         {
                                             // Special FTA....
-                                            AnalyzedFtaShellCommandIssue New = new AnalyzedFtaShellCommandIssue
+                                            AnalyzedFtaShellCommandIssue shellCommandIssue = new AnalyzedFtaShellCommandIssue
                                             {
                                                 AfsciType = AFSCI_Type.UnsupportableCurrently,
                                                 WhyUnsupportable = "Special FTA not supported yet for Shell",
@@ -154,7 +154,7 @@ namespace RepackageMsix.Analysis
                                                 Apep = PotentialAppContainer,
                                                 RelevantManapp = manifestAPP
                                             };
-                                            FTAAnalyzedShellCommandIssueList.Add(New);
+                                            FTAAnalyzedShellCommandIssueList.Add(shellCommandIssue);
                                         }
                                     }
                                     // Once a command matches, the loop stops scanning the
@@ -204,33 +204,33 @@ namespace RepackageMsix.Analysis
                                                 rep.shellEntryPoint.IsInManifest = false;
                                                 if (StaticClass.IsStandardFTA(fta.KeyName))
                                                 {
-                                                    AnalyzedFtaShellCommandIssue New = new AnalyzedFtaShellCommandIssue
+                                                    AnalyzedFtaShellCommandIssue shellCommandIssue = new AnalyzedFtaShellCommandIssue
                                                     {
                                                         AfsciType = AFSCI_Type.AddToExistingManifestApp,
                                                         Rfse = rep,
                                                         Apep = PotentialAppContainer,
                                                         RelevantManapp = manifestAPP
                                                     };
-                                                    var TestN = DetectDuplicateFtaNameForPotentialAFSCI(New);
-                                                    if (TestN == null)
+                                                    var unsupportableReason = DetectDuplicateFtaNameForPotentialAFSCI(shellCommandIssue);
+                                                    if (unsupportableReason == null)
                                                     {
-                                                        TestN = DetectUnfixableFtaVerbId(New);
+                                                        unsupportableReason = DetectUnfixableFtaVerbId(shellCommandIssue);
                                                     }
-                                                    if (TestN != null)
+                                                    if (unsupportableReason != null)
                                                     {
-                                                        New.AfsciType = AFSCI_Type.UnsupportableCurrently;
-                                                        New.WhyUnsupportable = TestN;
+                                                        shellCommandIssue.AfsciType = AFSCI_Type.UnsupportableCurrently;
+                                                        shellCommandIssue.WhyUnsupportable = unsupportableReason;
                                                     }
                                                     else if (isVerbFixable == true)
                                                     {
-                                                        New.AfsciType = AFSCI_Type.AddWithVerbChange;
+                                                        shellCommandIssue.AfsciType = AFSCI_Type.AddWithVerbChange;
                                                     }
-                                                    FTAAnalyzedShellCommandIssueList.Add(New);
+                                                    FTAAnalyzedShellCommandIssueList.Add(shellCommandIssue);
                                                 }
                                                 else
                                                 {
                                                     // Special FTA....
-                                                    AnalyzedFtaShellCommandIssue New = new AnalyzedFtaShellCommandIssue
+                                                    AnalyzedFtaShellCommandIssue shellCommandIssue = new AnalyzedFtaShellCommandIssue
                                                     {
                                                         AfsciType = AFSCI_Type.UnsupportableCurrently,
                                                         WhyUnsupportable = "Special FTA not supported yet for Shell",
@@ -238,7 +238,7 @@ namespace RepackageMsix.Analysis
                                                         Apep = PotentialAppContainer,
                                                         RelevantManapp = manifestAPP
                                                     };
-                                                    FTAAnalyzedShellCommandIssueList.Add(New);
+                                                    FTAAnalyzedShellCommandIssueList.Add(shellCommandIssue);
                                                 }
                                             }
 
@@ -286,7 +286,7 @@ namespace RepackageMsix.Analysis
                         NewPoint.RelevantFtaEntryPointList.Add(rep);
                         // Matching below uses the plain file name, so the first manifest app or
                         // JSON app with the same executable name is taken, regardless of folder.
-                        string ABC = StaticClass.GetFileName(rep.shellEntryPoint.GetFilepath);  // Non VFS relative file name (actual application name)
+                        string appFileName = StaticClass.GetFileName(rep.shellEntryPoint.GetFilepath);  // Non VFS relative file name (actual application name)
 
                         // man_Applications may be null for a manifest with no applications. In
                         // that case only the PSF JSON side is filled.
@@ -295,7 +295,7 @@ namespace RepackageMsix.Analysis
                             foreach (Application app in _Current_AppXManifest.IManifestPackage.man_Applications
                                 .ApplicationsList)
                             {
-                                if (app.ExecutableNoFolder.Equals(ABC, StringComparison.OrdinalIgnoreCase))
+                                if (app.ExecutableNoFolder.Equals(appFileName, StringComparison.OrdinalIgnoreCase))
                                 {
                                     NewPoint.RelevantManifestApplicationList.Add(app);
                                     break;
@@ -311,10 +311,10 @@ namespace RepackageMsix.Analysis
                                 {
                                     // JSON apps are matched by the id derived from the file name
                                     // through ConvertNameToJsonID, not by path.
-                                    if (PsfJson.PsfJson.ConvertNameToJsonID(ABC).Equals(papp.id))
+                                    if (PsfJson.PsfJson.ConvertNameToJsonID(appFileName).Equals(papp.id))
                                     {
                                         NewPoint.RelevantJsonApplicationList.Add(papp);
-                                        var PATABC = StaticClass.GetFileNameNoExe(papp.executableNoFolder);
+                                        var appNameNoExe = StaticClass.GetFileNameNoExe(papp.executableNoFolder);
                                         foreach (PsfJson.JConfig_Process jproc in _Current_PsfJson.jconfig.processes)
                                         {
                                             // Each PSF process executable is treated as an
@@ -323,7 +323,7 @@ namespace RepackageMsix.Analysis
                                             // matches anywhere in the name is used. A pattern that
                                             // is not a valid regex throws here.
                                             Regex r = new Regex(jproc.executable,  RegexOptions.ECMAScript);
-                                            MatchCollection m1 = r.Matches(PATABC);
+                                            MatchCollection m1 = r.Matches(appNameNoExe);
                                             if (m1 != null && m1.Count > 0)
                                             {
                                                 NewPoint.RelevantJsonProcess = jproc;
@@ -740,7 +740,7 @@ namespace RepackageMsix.Analysis
                             if (previewex != null)
                             {
                                 // Check for dups, but only for previewhandlers...
-                                bool dothetest = false;
+                                bool isDuplicatePreview = false;
                                 foreach (AnalyzedFtaShellEx_PreviewHandler_EntryPoint pehtest in previewex
                                     .ShexAnalyzed_PreviewHandler_IssueList)
                                 {
@@ -755,13 +755,13 @@ namespace RepackageMsix.Analysis
                                                 true &&
                                                 preg1.Clsid.Equals(preg2.Clsid, StringComparison.OrdinalIgnoreCase) == true)
                                             {
-                                                dothetest = true;
+                                                isDuplicatePreview = true;
                                             }
                                         }
                                     }
                                 }
 
-                                if (dothetest == true)
+                                if (isDuplicatePreview == true)
                                 {
                                     break;
                                 }
@@ -883,28 +883,28 @@ namespace RepackageMsix.Analysis
                             {
                                 DragEx.entrypointfile = RFSEP.filepathtoexe;
                             }
-                            AnalyzedPeInfo TestP = null;
+                            AnalyzedPeInfo entryPeInfo = null;
                             // The entry point path is turned from registry-relative into
                             // VFS-relative so the matching package ingredient can be found. With
                             // no ingredient, IsClassic keeps its default.
                             Ingredient ig = _Ingredients.FindIngredientByPackageName(StaticClass.ConvertRegistryRelativeToVFSRelativeFilePath(DragEx.entrypointfile));
                             if (ig != null)
                             {
-                                TestP = ig.peinfo;
-                                if (TestP == null)
+                                entryPeInfo = ig.peinfo;
+                                if (entryPeInfo == null)
                                 {
                                     // An ingredient without cached PE info is analyzed from its
                                     // source file so the .NET check can run.
-                                    TestP = new AnalyzedPeInfo(ig.SourceName);
+                                    entryPeInfo = new AnalyzedPeInfo(ig.SourceName);
                                 }
                             }
 
-                            if (TestP != null)  // Not always passed in...
+                            if (entryPeInfo != null)  // Not always passed in...
                             {
 
                                 // A native (non-.NET) binary is treated as a classic drag-and-drop
                                 // handler.
-                                if (TestP.isDotNet == false)
+                                if (entryPeInfo.isDotNet == false)
                                 {
                                     DragEx.IsClassic = true;
                                 }
@@ -1275,19 +1275,19 @@ namespace RepackageMsix.Analysis
 
                     if (added == true)
                     {
-                        AnalyzedFtaShellExEntryPoint TestShellExt =
+                        AnalyzedFtaShellExEntryPoint potentialShellExt =
                             new AnalyzedFtaShellExEntryPoint();
                         if (RFSEP.filepathtodll != null)
                         {
-                            TestShellExt.entrypointfile = RFSEP.filepathtodll;
+                            potentialShellExt.entrypointfile = RFSEP.filepathtodll;
                         }
                         else if (RFSEP.filepathtoexe != null)
                         {
-                            TestShellExt.entrypointfile = RFSEP.filepathtoexe;
+                            potentialShellExt.entrypointfile = RFSEP.filepathtoexe;
                         }
 
-                        TestShellExt.RegistryFTAShellExEntryPointList.Add(RFSEP);
-                        AnalyzedPotentialShellExtesionsList.Add(TestShellExt);
+                        potentialShellExt.RegistryFTAShellExEntryPointList.Add(RFSEP);
+                        AnalyzedPotentialShellExtesionsList.Add(potentialShellExt);
                     }
                 }
             }
