@@ -989,31 +989,31 @@ namespace RepackageMsix.Analysis
                                 c.Direction.Equals(a.Dir, StringComparison.OrdinalIgnoreCase) &&
                                 c.IPProtocol.Equals(a.GetIpProtocol, StringComparison.OrdinalIgnoreCase))
                             {
-                                bool AreAlikeStuff = true;
+                                bool rulesMatch = true;
 
                                 // Check the ManifestRule for matching ports and addresses
                                 if (!fmr.HasMatchingLPortList(a.LPortList))
                                 {
-                                    AreAlikeStuff = false;
+                                    rulesMatch = false;
                                 }
                                 if (!fmr.HasMatchingLPort2_10List(a.LPort2_10List))
                                 {
-                                    AreAlikeStuff = false;
+                                    rulesMatch = false;
                                 }
                                 if (!fmr.HasMatchingRPortList(a.RPortList))
                                 {
-                                    AreAlikeStuff = false;
+                                    rulesMatch = false;
                                 }
                                 if (!fmr.HasMatchingRPort2_10List(a.RPort2_10List))
                                 {
-                                    AreAlikeStuff = false;
+                                    rulesMatch = false;
                                 }
                                 if (!fmr.HasMatchingRA6List(a.RA6List))
                                 {
-                                    AreAlikeStuff = false;
+                                    rulesMatch = false;
                                 }
 
-                                if (AreAlikeStuff)
+                                if (rulesMatch)
                                 {
                                     fmr.IsInRegistry = true;
                                 }
