@@ -26,11 +26,11 @@ namespace RepackageMsix.Analysis
                 // Separate counters are declared for the switch-section loops that need them. They
                 // are declared outside the switch because case sections share a single scope, and
                 // each counter is reset to zero before it is used.
-                int rev;
-                int rev0;
-                int rev1;
-                int rev2;
-                int rev4;
+                int fixableTypelibCount;
+                int replaceableRuntimeCount;
+                int fixableInterfaceCount;
+                int unfixableTypelibCount;
+                int unfixableInterfaceCount;
                 switch (IssueType)
                 {
 
@@ -341,15 +341,15 @@ namespace RepackageMsix.Analysis
                     case AnalyzedIssueType.IssueTypeVCRuntime:
                         // Only replaceable runtime files are counted. Entries that cannot be
                         // replaced stay in the list but are left out of this number.
-                        rev0 = 0;
+                        replaceableRuntimeCount = 0;
                         foreach (AnalyzedVC_RuntimeFile vc in AnalyzedVCRuntimeFileList)
                         {
                             if (vc.IsReplaceable)
                             {
-                                rev0++;
+                                replaceableRuntimeCount++;
                             }
                         }
-                        return rev0.ToString() + " VC++ Runtime replaceable redistributables(Click to Expand)";
+                        return replaceableRuntimeCount.ToString() + " VC++ Runtime replaceable redistributables(Click to Expand)";
                     case AnalyzedIssueType.IssueType_HasJava:
                         // This is a fixed string with a leading space and no count in front of it.
                         return " Java Runtime detected, may want to block newer versions(Click to Expand)";
@@ -367,57 +367,57 @@ namespace RepackageMsix.Analysis
                         // The typelib fixable and not-fixable titles count the same list through
                         // two separate flags, GetIsNotFixable here and GetIsFixable in the fixable
                         // case.
-                        rev2 = 0;
+                        unfixableTypelibCount = 0;
                         foreach (AnalyzedComTypelib act in AnalyzedTypeLibList)
                         {
                             if (act.GetIsNotFixable)
                             {
-                                rev2++;
+                                unfixableTypelibCount++;
                             }
                         }
-                        return rev2.ToString() + " COM TypeLibs not fixable. (Click to Expand)";
+                        return unfixableTypelibCount.ToString() + " COM TypeLibs not fixable. (Click to Expand)";
                     case AnalyzedIssueType.IssueType_ComProgIdLackingManifestRegistrationUnFixable:
                         return AnalyzedNonfixable_Com_ProgIdRegistrations_IssueList.Count + " COM ProgIds not fixable. (Click to Expand)";
                     case AnalyzedIssueType.IssueType_ComInterfaceLackingManifestRegistrationUnFixable:
                         // The COM interface not-fixable count filters on GetIsNotFixable. The
                         // fixable case further down uses GetIsFixable on the same list.
-                        rev4 = 0;
+                        unfixableInterfaceCount = 0;
                         foreach (AnalyzedComInterface aci in AnalyzedComInterfaceList)
                         {
                             if (aci.GetIsNotFixable)
                             {
-                                rev4++;
+                                unfixableInterfaceCount++;
                             }
                         }
-                        return rev4.ToString() + " COM Interfaces lacking ProgId/Typelib. (Click to Expand)";
+                        return unfixableInterfaceCount.ToString() + " COM Interfaces lacking ProgId/Typelib. (Click to Expand)";
                     case AnalyzedIssueType.IssueType_ComClsidLackingManifestRegistration:
                         return AnalyzedNonfixable_Com_Registrations_IssueList.Count + "  COM CLSIDs not fixable. (Click to Expand)";
                     case AnalyzedIssueType.IssueType_ComTypelibNeedingManifestRegistrationFixable:
                         // This counts typelibs flagged by GetIsFixable. It mirrors the not-fixable
                         // count above.
-                        rev = 0;
+                        fixableTypelibCount = 0;
                         foreach (AnalyzedComTypelib act in AnalyzedTypeLibList)
                         {
                             if (act.GetIsFixable)
                             {
-                                rev++;
+                                fixableTypelibCount++;
                             }
                         }
-                        return rev.ToString() + " COM TypeLibs missing from AppXManifest. (Click to Expand)";
+                        return fixableTypelibCount.ToString() + " COM TypeLibs missing from AppXManifest. (Click to Expand)";
                     case AnalyzedIssueType.IssueType_ComProgIdNeedingManifestRegistrationFixable:
                         return AnalyzedFixable_Com_ProgIdRegistrations_IssueList.Count + " COM ProgIds missing from AppXManifest. (Click to Expand)";
                     case AnalyzedIssueType.IssueType_ComInterfaceNeedingManifestRegistrationFixable:
                         // This counts interfaces flagged by GetIsFixable. It mirrors the
                         // not-fixable interface count above.
-                        rev1 = 0;
+                        fixableInterfaceCount = 0;
                         foreach (AnalyzedComInterface aci in AnalyzedComInterfaceList)
                         {
                             if (aci.GetIsFixable)
                             {
-                                rev1++;
+                                fixableInterfaceCount++;
                             }
                         }
-                        return rev1.ToString() + " COM Interfaces need to be added. (Click to Expand)";
+                        return fixableInterfaceCount.ToString() + " COM Interfaces need to be added. (Click to Expand)";
                     case AnalyzedIssueType.IssueType_ComClsidNeedingManifestRegistration:
                         // The CLSID titles count their own dedicated lists directly, with no
                         // filtering.
