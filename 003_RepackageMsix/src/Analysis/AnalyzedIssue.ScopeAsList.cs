@@ -34,7 +34,7 @@ namespace RepackageMsix.Analysis
                 // The result list is created empty on each call. Nothing is cached between reads,
                 // so the output always reflects the analysis lists as they are at the moment of
                 // the call.
-                List<string> rr = new List<string> { };
+                List<string> lines = new List<string> { };
                 // These eight flags are only used by the IssueTypeVCRuntime branch. Each one
                 // records whether at least one replaceable runtime file, of a given bitness, falls
                 // into a given replacement group. They start false so that a group with no files
@@ -51,21 +51,21 @@ namespace RepackageMsix.Analysis
                 switch (IssueType)
                 {
                     case AnalyzedIssueType.IssueTypeUnknown:
-                        rr.Add("Unknown.");
+                        lines.Add("Unknown.");
                         break;
 
                     case AnalyzedIssueType.IssueType_Fix_MasterPackager:
-                        rr.Add("Guids in the AppXManifest file are case sensitive and Master Packager uses lower case whereas all other packagers use upper case.  We'll adjust.");
+                        lines.Add("Guids in the AppXManifest file are case sensitive and Master Packager uses lower case whereas all other packagers use upper case.  We'll adjust.");
 
                         break;
 
                     case AnalyzedIssueType.IssueType_Fix_AdvancedInstaller:
-                        rr.Add("If you want to apply our PSF you must remove theirs first.");
+                        lines.Add("If you want to apply our PSF you must remove theirs first.");
 
                         break;
 
                     case AnalyzedIssueType.IssueType_Fix_RemoveShortcutsToDesktopFromAppXManifest:
-                        rr.Add("Tool configuration asked to remove these " + AnalyzedShortcutToDesktopInManifest_IssueList.Count + " desktop shortcuts.");
+                        lines.Add("Tool configuration asked to remove these " + AnalyzedShortcutToDesktopInManifest_IssueList.Count + " desktop shortcuts.");
                         foreach (AnalyzedShortcutToDesktopInManifest analyzedIssue in AnalyzedShortcutToDesktopInManifest_IssueList)
                         {
                             // The display name is used when it is present and not empty. Otherwise
@@ -73,30 +73,30 @@ namespace RepackageMsix.Analysis
                             // produces one line.
                             if (analyzedIssue.d7Shortcut.Desktop10_DisplayName != null && analyzedIssue.d7Shortcut.Desktop10_DisplayName.Length > 0)
                             {
-                                rr.Add("    " + analyzedIssue.d7Shortcut.Desktop10_DisplayName);
+                                lines.Add("    " + analyzedIssue.d7Shortcut.Desktop10_DisplayName);
                             }
                             else
-                                rr.Add("    " + analyzedIssue.d7Shortcut.File);
+                                lines.Add("    " + analyzedIssue.d7Shortcut.File);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_Fix_ShortNamesInCom:
-                        rr.Add("There are COM registrations that used Short name format of some folder/files.");
+                        lines.Add("There are COM registrations that used Short name format of some folder/files.");
                         foreach (AnalyzedCOMShortName analyzedIssue in Analyzed_COMShortNameList)
                         {
                             // The key's default value takes priority over the item data. If both
                             // are null, that registration adds no line at all.
                             if (analyzedIssue.VRegKey != null)
                             {
-                                rr.Add("    " + analyzedIssue.VRegKey.DefaultValueString);
+                                lines.Add("    " + analyzedIssue.VRegKey.DefaultValueString);
                             }
                             else
                             if (analyzedIssue.VRegItem != null)
                             {
-                                rr.Add("    " + StaticClass.Reg_DataArrayToString(analyzedIssue.VRegItem.Data));
+                                lines.Add("    " + StaticClass.Reg_DataArrayToString(analyzedIssue.VRegItem.Data));
                             }
                         }
-                        rr.Add("Short Names are not portable. Registry entries will need to 16-be replaced with the normal names.");
+                        lines.Add("Short Names are not portable. Registry entries will need to 16-be replaced with the normal names.");
 
                         break;
 
@@ -105,12 +105,12 @@ namespace RepackageMsix.Analysis
                         // place of entries.
                         if (Analyzed_Squirrel_Data_IssueList.Count == 0)
                         {
-                            rr.Add("Although the presense of Squirrel is detected, there is no action possible to this package.");
-                            rr.Add("Possibly making sure to launch the app and wait for update while packaging might help.");
+                            lines.Add("Although the presense of Squirrel is detected, there is no action possible to this package.");
+                            lines.Add("Possibly making sure to launch the app and wait for update while packaging might help.");
                         }
                         else
                         {
-                            rr.Add("The following entrypoint exes should be bypassed to avoid triggering entrypoints:");
+                            lines.Add("The following entrypoint exes should be bypassed to avoid triggering entrypoints:");
                             foreach (AnalyzedSquirrel_Data asd in Analyzed_Squirrel_Data_IssueList)
                             {
                                 // A null Json_Application marks a manifest replacement. A non-null
@@ -118,32 +118,32 @@ namespace RepackageMsix.Analysis
                                 // that entry is named after "On:".
                                 if (asd.Json_Application == null)
                                 {
-                                    rr.Add(" Manifest Replace:" + asd.Entry_Exe_Path + " With:" + asd.Replacement_Exe_Path);
+                                    lines.Add(" Manifest Replace:" + asd.Entry_Exe_Path + " With:" + asd.Replacement_Exe_Path);
                                 }
                                 else
                                 {
-                                    rr.Add(" Json Replace:" + asd.Entry_Exe_Path + " With:" + asd.Replacement_Exe_Path + " On:" + asd.Json_Application);
+                                    lines.Add(" Json Replace:" + asd.Entry_Exe_Path + " With:" + asd.Replacement_Exe_Path + " On:" + asd.Json_Application);
                                 }
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_IncorrectVFSMappings:
-                        rr.Add("The following VFS Mappings are incorrect and need fixing:");
+                        lines.Add("The following VFS Mappings are incorrect and need fixing:");
                         foreach (AnalyzedVFSMapping analyzedVFSMapping in AnalyzedVFSMappingsList)
                         {
                             // Each bad path is printed without indentation, and its bad entries
                             // follow indented beneath it.
-                            rr.Add(analyzedVFSMapping.BadPath);
+                            lines.Add(analyzedVFSMapping.BadPath);
                             foreach (string sr in analyzedVFSMapping.BadEntries)
                             {
-                                rr.Add("   " + sr);
+                                lines.Add("   " + sr);
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_ShortCut_LinkToURL:
-                        rr.Add("The following lnk files are shortcuts to URLs and need fixing via PSF:");
+                        lines.Add("The following lnk files are shortcuts to URLs and need fixing via PSF:");
                         // This reuses the missing-target shortcut list. Only lnk items whose link
                         // or target is a URL, url file or website file are shown, so other items
                         // in that list are left out.
@@ -156,7 +156,7 @@ namespace RepackageMsix.Analysis
                                 {
                                     if (item.Lnkfile.IsLinkToUrl || item.Lnkfile.TargetOfLnkWasUrlFile || item.Lnkfile.TargetOfLnkWasWebsiteFile)
                                     {
-                                        rr.Add(item.GetMenuItemName + " ==> " + item.Lnkfile.TargetPath);
+                                        lines.Add(item.GetMenuItemName + " ==> " + item.Lnkfile.TargetPath);
                                     }
                                 }
                             }
@@ -164,15 +164,15 @@ namespace RepackageMsix.Analysis
                         break;
 
                     case AnalyzedIssueType.IssueType_MultipleStartMenuShortcutsNeedFolderOrganization:
-                        rr.Add("The following applications need folders added for the Start Menu in the AppXManifest:");
+                        lines.Add("The following applications need folders added for the Start Menu in the AppXManifest:");
                         foreach (Application sr in AnalyzedMultipleStartMenuShortcutsNeedFolderOrganizationList)
                         {
-                            rr.Add("    Application: " + sr.Id);
+                            lines.Add("    Application: " + sr.Id);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_RemoveUninstallers:
-                        rr.Add("The following uninstallers will be removed:");
+                        lines.Add("The following uninstallers will be removed:");
                         if (AnalyzedUninstallerList.Count > 0)
                         {
                             // For each uninstaller, its manifest apps, Start Menu entries and
@@ -182,46 +182,46 @@ namespace RepackageMsix.Analysis
                             {
                                 foreach (Application item in au.ManifestApplicationList)
                                 {
-                                    rr.Add("    Manifest app: " +  item.Executable);
+                                    lines.Add("    Manifest app: " +  item.Executable);
                                 }
                                 foreach (StartMenuItem item in au.StartMenuItemList)
                                 {
-                                    rr.Add("    StartMenu name: " + item.GetMenuItemName);
+                                    lines.Add("    StartMenu name: " + item.GetMenuItemName);
                                 }
                                 foreach (Ingredient item in au.IngredientReferenceList)
                                 {
-                                    rr.Add("    File: " + item.PackageName);
+                                    lines.Add("    File: " + item.PackageName);
                                 }
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_AppUsedFoldersInStartMenu:
-                        rr.Add("The following Start Menu Folders are used by the application and need fixing:");
+                        lines.Add("The following Start Menu Folders are used by the application and need fixing:");
                         foreach (AnalyzedStartMenuFolder sr in AnalyzedStartMenuFolderList)
                         {
-                            rr.Add(sr.FullFolder + "\\" + sr.Shortcut);
+                            lines.Add(sr.FullFolder + "\\" + sr.Shortcut);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueTypeFontsNeedingManifestSupport:
-                        rr.Add("The following Fonts are not published in the AppXManifest and need fixing:");
+                        lines.Add("The following Fonts are not published in the AppXManifest and need fixing:");
                         foreach (Ingredient id in IngredientList)
                         {
-                            rr.Add(id.PackageName);
+                            lines.Add(id.PackageName);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueTypeFTA_Type_NotSupported:
-                        rr.Add("The following Filetypes are reserved and cannot be used:");
+                        lines.Add("The following Filetypes are reserved and cannot be used:");
                         foreach (string s in AnalyzedFTA_Type_NotSupportedList)
                         {
-                            rr.Add(s);
+                            lines.Add(s);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueTypeFTAsNeedingShellManifestSupportFixable:
-                        rr.Add("The following FTAs have 'Shell Menu's that is/are incompletely published in the AppXManifest and may need fixing:");
+                        lines.Add("The following FTAs have 'Shell Menu's that is/are incompletely published in the AppXManifest and may need fixing:");
                         foreach (AnalyzedFtaShellCommandIssue item in FTAAnalyzedShellCommandIssueList)
                         {
                             // Unsupportable entries are skipped here and are reported by the
@@ -232,12 +232,12 @@ namespace RepackageMsix.Analysis
                                 switch (item.AfsciType)
                                 {
                                     case AFSCI_Type.AddToExistingManifestApp:
-                                        rr.Add("   Fta " + item.Rfse.shellEntryPoint.DotExt + " Shell command " + item.Rfse.shellEntryPoint.ShellVerb
+                                        lines.Add("   Fta " + item.Rfse.shellEntryPoint.DotExt + " Shell command " + item.Rfse.shellEntryPoint.ShellVerb
                                             + " MISSING for " + item.Rfse.shellEntryPoint.GetFilepath);
                                         break;
 
                                     case AFSCI_Type.AddWithVerbChange:
-                                        rr.Add("   Fta " + item.Rfse.shellEntryPoint.DotExt + " Shell command " + item.Rfse.shellEntryPoint.ShellVerb +
+                                        lines.Add("   Fta " + item.Rfse.shellEntryPoint.DotExt + " Shell command " + item.Rfse.shellEntryPoint.ShellVerb +
                                             " Requires Verb Change " + item.Rfse.shellEntryPoint.GetFilepath);
                                         break;
                                 }
@@ -248,7 +248,7 @@ namespace RepackageMsix.Analysis
                         // non-empty.
                         if (FTA_AnalyzedRegistryFTAShellEntrypointList.Count > 0)
                         {
-                            rr.Add("The following FTAs have 'Shell Menu's that are incorrectly published in the AppXManifest as default FTAs:");
+                            lines.Add("The following FTAs have 'Shell Menu's that are incorrectly published in the AppXManifest as default FTAs:");
                             foreach (RegistryEntryPoint zEntryPoint in FTA_AnalyzedRegistryFTAShellEntrypointList)
                             {
                                 // An entry is listed only if a shell entry is present and that
@@ -257,7 +257,7 @@ namespace RepackageMsix.Analysis
                                 {
                                     if (!zEntryPoint.shellEntryPoint.IsInManifest)
                                     {
-                                        rr.Add("   Fta " + zEntryPoint.shellEntryPoint.DotExt + " Shell command " + zEntryPoint.shellEntryPoint.ShellVerb
+                                        lines.Add("   Fta " + zEntryPoint.shellEntryPoint.DotExt + " Shell command " + zEntryPoint.shellEntryPoint.ShellVerb
                                             + " for " + zEntryPoint.shellEntryPoint.GetFilepath);
                                     }
                                 }
@@ -270,29 +270,29 @@ namespace RepackageMsix.Analysis
                         // registry block below is still evaluated on its own.
                         if (FTAAnalyzedShellCommandIssueList.Count > 0)
                         {
-                            rr.Add("The following FTAs have 'Shell Menu's that is/are incompletely published in the AppXManifest but cannot be fixed because " + WhyIssueNotFixable + " :");
+                            lines.Add("The following FTAs have 'Shell Menu's that is/are incompletely published in the AppXManifest but cannot be fixed because " + WhyIssueNotFixable + " :");
                             foreach (AnalyzedFtaShellCommandIssue item in FTAAnalyzedShellCommandIssueList)
                             {
                                 // Only unsupportable entries are listed, each followed by its own
                                 // reason line.
                                 if (item.AfsciType == AFSCI_Type.UnsupportableCurrently)
                                 {
-                                    rr.Add("   Fta " + item.Rfse.shellEntryPoint.DotExt + " Shell command " + item.Rfse.shellEntryPoint.ShellVerb
+                                    lines.Add("   Fta " + item.Rfse.shellEntryPoint.DotExt + " Shell command " + item.Rfse.shellEntryPoint.ShellVerb
                                         + " NOT SUPPORTED for " + item.Rfse.shellEntryPoint.GetFilepath);
-                                    rr.Add("            Reason: " + item.WhyUnsupportable);
+                                    lines.Add("            Reason: " + item.WhyUnsupportable);
                                 }
                             }
                         }
                         if (FTA_AnalyzedRegistryFTAShellEntrypointList.Count > 0)
                         {
-                            rr.Add("The following FTAs have 'Shell Menu's that are incorrectly published in the AppXManifest as default FTAs:");
+                            lines.Add("The following FTAs have 'Shell Menu's that are incorrectly published in the AppXManifest as default FTAs:");
                             foreach (RegistryEntryPoint zEntryPoint in FTA_AnalyzedRegistryFTAShellEntrypointList)
                             {
                                 if (zEntryPoint.IsShellPresent)
                                 {
                                     if (!zEntryPoint.shellEntryPoint.IsInManifest)
                                     {
-                                        rr.Add("   Fta " + zEntryPoint.shellEntryPoint.DotExt + " Shell command " + zEntryPoint.shellEntryPoint.ShellVerb
+                                        lines.Add("   Fta " + zEntryPoint.shellEntryPoint.DotExt + " Shell command " + zEntryPoint.shellEntryPoint.ShellVerb
                                             + " for " + zEntryPoint.shellEntryPoint.GetFilepath);
                                     }
                                 }
@@ -301,7 +301,7 @@ namespace RepackageMsix.Analysis
                         break;
 
                     case AnalyzedIssueType.IssueTypeShellEx_ContextMenu_NeedingManifestSupportFixable:
-                        rr.Add("The following Shell Extension 'Context Menu's is/are not published in the AppXManifest and need fixing:");
+                        lines.Add("The following Shell Extension 'Context Menu's is/are not published in the AppXManifest and need fixing:");
                         foreach (AnalyzedFtaShellEx_ContextMenu_EntryPoint i in ShexAnalyzed_ContentMenu_IssueList)
                         {
                             foreach (RegistryFTAShellExEntryPoint j in i.RegistryFTAShellExEntryPointList)
@@ -324,7 +324,7 @@ namespace RepackageMsix.Analysis
                                             s = s + " \tWow6432";
                                         }
                                         s = s + " \tName=" + j.ExtensionTypeOrGuid + " \tClsid=" + j.Clsid + " \tFile=" + j.filepath;
-                                        rr.Add(s);
+                                        lines.Add(s);
                                     }
                                 }
                             }
@@ -332,7 +332,7 @@ namespace RepackageMsix.Analysis
                         break;
 
                     case AnalyzedIssueType.IssueTypeShellEx_ContextMenu_NeedingManifestSupportUnFixable:
-                        rr.Add("The following Shell Extension 'Context Menu's is/are not published in the AppXManifest and cannot fix:");
+                        lines.Add("The following Shell Extension 'Context Menu's is/are not published in the AppXManifest and cannot fix:");
                         foreach (AnalyzedFtaShellEx_ContextMenu_EntryPoint i in ShexAnalyzed_ContentMenu_IssueList)
                         {
                             foreach (RegistryFTAShellExEntryPoint j in i.RegistryFTAShellExEntryPointList)
@@ -347,7 +347,7 @@ namespace RepackageMsix.Analysis
                                             s = s + " \tWow6432";
                                         }
                                         s = s + " \tName=" + j.ExtensionTypeOrGuid + " \tClsid=" + j.Clsid + " \tFile=" + j.filepath;
-                                        rr.Add(s);
+                                        lines.Add(s);
                                     }
                                 }
                             }
@@ -355,7 +355,7 @@ namespace RepackageMsix.Analysis
                         break;
 
                     case AnalyzedIssueType.IssueTypeShellEx_PropertyHandler_NeedingManifestSupportFixable:
-                        rr.Add("The following Shell Extension 'Property Handler's is/are not published in the AppXManifest and need fixing:");
+                        lines.Add("The following Shell Extension 'Property Handler's is/are not published in the AppXManifest and need fixing:");
                         foreach (AnalyzedFtaShellEx_PropertyHandler_EntryPoint i in ShexAnalyzed_PropertyHandler_IssueList)
                         {
                             foreach (RegistryFTAShellExEntryPoint j in i.RegistryFTAShellExEntryPointList)
@@ -370,7 +370,7 @@ namespace RepackageMsix.Analysis
                                             s = s + " \tWow6432";
                                         }
                                         s = s + " \tName=" + j.ExtensionTypeOrGuid + " \tClsid=" + j.Clsid + " \tFile=" + j.filepath;
-                                        rr.Add(s);
+                                        lines.Add(s);
                                     }
                                 }
                             }
@@ -378,7 +378,7 @@ namespace RepackageMsix.Analysis
                         break;
 
                     case AnalyzedIssueType.IssueTypeShellEx_PropertyHandler_NeedingManifestSupportUnFixable:
-                        rr.Add("The following Shell Extension 'Property Handler's is/are not published in the AppXManifest and cannot be fixed:");
+                        lines.Add("The following Shell Extension 'Property Handler's is/are not published in the AppXManifest and cannot be fixed:");
                         foreach (AnalyzedFtaShellEx_PropertyHandler_EntryPoint i in ShexAnalyzed_PropertyHandler_IssueList)
                         {
                             foreach (RegistryFTAShellExEntryPoint j in i.RegistryFTAShellExEntryPointList)
@@ -393,7 +393,7 @@ namespace RepackageMsix.Analysis
                                             s = s + " \tWow6432";
                                         }
                                         s = s + " \tName=" + j.ExtensionTypeOrGuid + " \tClsid=" + j.Clsid + " \tFile=" + j.filepath;
-                                        rr.Add(s);
+                                        lines.Add(s);
                                     }
                                 }
                             }
@@ -401,43 +401,43 @@ namespace RepackageMsix.Analysis
                         break;
 
                     case AnalyzedIssueType.IssueType_PropertyMetaDataHandler_NeedingManifestSupportFixable:
-                        rr.Add("The following Shell Extension 'Property Metadata Handler's is/are not published in the AppXManifest and need fixing:");
+                        lines.Add("The following Shell Extension 'Property Metadata Handler's is/are not published in the AppXManifest and need fixing:");
                         foreach (Analyzed_PropertyMetadataHandler_EntryPoint i in Analyzed_PropertyMetadataHandler_IssueList)
                         {
                             if (!i.HasMatchingManifestEntry)
                             {
                                 string s = "fta=" + i.FileType;
                                 s = s + " \tProgId=" + i.progId + " \tClsid=" + i.ComGuid + " \tEntrypoint=" + i.entrypointfile;
-                                rr.Add(s);
+                                lines.Add(s);
                             }
                         }
                         // The shared surrogate note is added only when the list holds two or more
                         // handler entries. Zero or one entry adds no note.
                         if (1<Analyzed_PropertyMetadataHandler_IssueList.Count)
                         {
-                            rr.Add("Note: MSIX does not yet provide for the same Com Surrogate GUID used in different applications in the AppXManifest. Multiples will be migrated to a single application. ");
+                            lines.Add("Note: MSIX does not yet provide for the same Com Surrogate GUID used in different applications in the AppXManifest. Multiples will be migrated to a single application. ");
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_PropertyMetaDataHandler_NeedingManifestSupportUnFixable:
-                        rr.Add("The following Shell Extension 'Property Metadata Handler's is/are not published in the AppXManifest and cannot be fixed:");
+                        lines.Add("The following Shell Extension 'Property Metadata Handler's is/are not published in the AppXManifest and cannot be fixed:");
                         foreach (Analyzed_PropertyMetadataHandler_EntryPoint i in Analyzed_PropertyMetadataHandler_IssueList)
                         {
                             if (!i.HasMatchingManifestEntry)
                             {
                                 string s = "fta=" + i.FileType;
                                 s = s + " \tProgId=" + i.progId + " \tClsid=" + i.ComGuid + " \tEntrypoint=" + i.entrypointfile;
-                                rr.Add(s);
+                                lines.Add(s);
                             }
                         }
                         if (1 < Analyzed_PropertyMetadataHandler_IssueList.Count)
                         {
-                            rr.Add("Note: MSIX does not yet provide for the same Com Surrogate GUID used in different applications in the AppXManifest. Multiples will be migrated to a single application. ");
+                            lines.Add("Note: MSIX does not yet provide for the same Com Surrogate GUID used in different applications in the AppXManifest. Multiples will be migrated to a single application. ");
                         }
                         break;
 
                     case AnalyzedIssueType.IssueTypeShellEx_ThumbnailHandler_NeedingManifestSupportFixable:
-                        rr.Add("The following Shell Extension 'Thumbnail Handler's is/are not published in the AppXManifest and need fixing:");
+                        lines.Add("The following Shell Extension 'Thumbnail Handler's is/are not published in the AppXManifest and need fixing:");
                         foreach (AnalyzedFtaShellEx_ThumbnailHandler_EntryPoint i in ShexAnalyzed_ThumbnailHandler_IssueList)
                         {
                             foreach (RegistryFTAShellExEntryPoint j in i.RegistryFTAShellExEntryPointList)
@@ -452,7 +452,7 @@ namespace RepackageMsix.Analysis
                                             s = s + " \tWow6432";
                                         }
                                         s = s + " \tName=" + j.ExtensionTypeOrGuid + " \tClsid=" + j.Clsid + " \tFile=" + j.filepath;
-                                        rr.Add(s);
+                                        lines.Add(s);
                                     }
                                 }
                             }
@@ -461,12 +461,12 @@ namespace RepackageMsix.Analysis
                         // or more thumbnail handler entries exist.
                         if (1 < ShexAnalyzed_ThumbnailHandler_IssueList.Count)
                         {
-                            rr.Add("Note: MSIX does not yet provide for the same Com Surrogate GUID used in different applications in the AppXManifest. Multiples will be migrated to a single application. ");
+                            lines.Add("Note: MSIX does not yet provide for the same Com Surrogate GUID used in different applications in the AppXManifest. Multiples will be migrated to a single application. ");
                         }
                         break;
 
                     case AnalyzedIssueType.IssueTypeShellEx_ThumbnailHandler_NeedingManifestSupportUnFixable:
-                        rr.Add("The following Shell Extension 'Thumbnail Handler's is/are not published in the AppXManifest but cannot be fixed:");
+                        lines.Add("The following Shell Extension 'Thumbnail Handler's is/are not published in the AppXManifest but cannot be fixed:");
                         foreach (AnalyzedFtaShellEx_ThumbnailHandler_EntryPoint i in ShexAnalyzed_ThumbnailHandler_IssueList)
                         {
                             foreach (RegistryFTAShellExEntryPoint j in i.RegistryFTAShellExEntryPointList)
@@ -481,19 +481,19 @@ namespace RepackageMsix.Analysis
                                             s = s + " \tWow6432";
                                         }
                                         s = s + " \tName=" + j.ExtensionTypeOrGuid + " \tClsid=" + j.Clsid + " \tFile=" + j.filepath;
-                                        rr.Add(s);
+                                        lines.Add(s);
                                     }
                                 }
                             }
                         }
                         if (1 < ShexAnalyzed_ThumbnailHandler_IssueList.Count)
                         {
-                            rr.Add("Note: MSIX does not yet provide for the same Com Surrogate GUID used in different applications in the AppXManifest. Multiples will be migrated to a single application. ");
+                            lines.Add("Note: MSIX does not yet provide for the same Com Surrogate GUID used in different applications in the AppXManifest. Multiples will be migrated to a single application. ");
                         }
                         break;
 
                     case AnalyzedIssueType.IssueTypeShellEx_PreviewHandler_NeedingManifestSupportFixable:
-                        rr.Add("The following Shell Extension 'Preview Handler's is/are not published in the AppXManifest and need fixing:");
+                        lines.Add("The following Shell Extension 'Preview Handler's is/are not published in the AppXManifest and need fixing:");
                         foreach (AnalyzedFtaShellEx_PreviewHandler_EntryPoint i in ShexAnalyzed_PreviewHandler_IssueList)
                         {
                             foreach (RegistryFTAShellExEntryPoint j in i.RegistryFTAShellExEntryPointList)
@@ -508,7 +508,7 @@ namespace RepackageMsix.Analysis
                                             s = s + " \tWow6432";
                                         }
                                         s = s + " \tName=" + j.ExtensionTypeOrGuid + " \tClsid=" + j.Clsid + " \tFile=" + j.filepath;
-                                        rr.Add(s);
+                                        lines.Add(s);
                                     }
                                 }
                             }
@@ -516,7 +516,7 @@ namespace RepackageMsix.Analysis
                         break;
 
                     case AnalyzedIssueType.IssueTypeShellEx_PreviewHandler_NeedingManifestSupportUnFixable:
-                        rr.Add("The following Shell Extension 'Preview Handler's is/are not published in the AppXManifest and cannot fix:");
+                        lines.Add("The following Shell Extension 'Preview Handler's is/are not published in the AppXManifest and cannot fix:");
                         foreach (AnalyzedFtaShellEx_PreviewHandler_EntryPoint i in ShexAnalyzed_PreviewHandler_IssueList)
                         {
                             foreach (RegistryFTAShellExEntryPoint j in i.RegistryFTAShellExEntryPointList)
@@ -534,7 +534,7 @@ namespace RepackageMsix.Analysis
                                             s = s + " \tWow6432";
                                         }
                                         s = s + " \tName=" + j.ExtensionTypeOrGuid + " \tClsid=" + j.Clsid + " \tFile=" + j.filepath;
-                                        rr.Add(s);
+                                        lines.Add(s);
                                     }
                                 }
                             }
@@ -542,7 +542,7 @@ namespace RepackageMsix.Analysis
                         break;
 
                     case AnalyzedIssueType.IssueTypeShellEx_DropHandler_NeedingManifestSupportUnFixable:
-                        rr.Add("The following Shell Extension 'Drop Handler's is/are not yet supported in the AppXManifest:");
+                        lines.Add("The following Shell Extension 'Drop Handler's is/are not yet supported in the AppXManifest:");
                         foreach (AnalyzedFtaShellEx_DropHandler_EntryPoint i in ShexAnalyzed_DropHandler_IssueList)
                         {
                             foreach (RegistryFTAShellExEntryPoint j in i.RegistryFTAShellExEntryPointList)
@@ -557,7 +557,7 @@ namespace RepackageMsix.Analysis
                                             s = s + " \tWow6432";
                                         }
                                         s = s + " \tName=" + j.ExtensionTypeOrGuid + " \tClsid=" + j.Clsid + " \tFile=" + j.filepath;
-                                        rr.Add(s);
+                                        lines.Add(s);
                                     }
                                 }
                             }
@@ -565,7 +565,7 @@ namespace RepackageMsix.Analysis
                         break;
 
                     case AnalyzedIssueType.IssueTypeShellEx_InfoHandler_NeedingManifestSupportUnFixable:
-                        rr.Add("The following Shell Extension 'InfoTip Handler's is/are not supported in the AppXManifest:");
+                        lines.Add("The following Shell Extension 'InfoTip Handler's is/are not supported in the AppXManifest:");
                         foreach (AnalyzedFtaShellEx_InfoHandler_EntryPoint i in ShexAnalyzed_InfoHandler_IssueList)
                         {
                             foreach (RegistryFTAShellExEntryPoint j in i.RegistryFTAShellExEntryPointList)
@@ -580,14 +580,14 @@ namespace RepackageMsix.Analysis
                                         s = s + " \tWow6432";
                                     }
                                     s = s + " \tName=" + j.ExtensionTypeOrGuid + " \tClsid=" + j.Clsid + " \tFile=" + j.filepath;
-                                    rr.Add(s);
+                                    lines.Add(s);
                                 }
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueTypeShellEx_DataHandler_NeedingManifestSupportUnFixable:
-                        rr.Add("The following Shell Extension 'Data Handler's is/are not supported in the AppXManifest:");
+                        lines.Add("The following Shell Extension 'Data Handler's is/are not supported in the AppXManifest:");
                         foreach (AnalyzedFtaShellEx_DataHandler_EntryPoint i in ShexAnalyzed_DataHandler_IssueList)
                         {
                             foreach (RegistryFTAShellExEntryPoint j in i.RegistryFTAShellExEntryPointList)
@@ -600,14 +600,14 @@ namespace RepackageMsix.Analysis
                                         s = s + " \tWow6432";
                                     }
                                     s = s + " \tName=" + j.ExtensionTypeOrGuid + " \tClsid=" + j.Clsid + " \tFile=" + j.filepath;
-                                    rr.Add(s);
+                                    lines.Add(s);
                                 }
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueTypeShellEx_DragAndDropHandler_NeedingManifestSupportFixable:
-                        rr.Add("The following Shell Extension 'Drag-and-Drop Handler's is/are not published in the AppXManifest and need fixing:");
+                        lines.Add("The following Shell Extension 'Drag-and-Drop Handler's is/are not published in the AppXManifest and need fixing:");
                         foreach (AnalyzedFtaShellEx_DragAndDropHandler_EntryPoint i in ShexAnalyzed_DragAndDropHandler_IssueList)
                         {
                             foreach (RegistryFTAShellExEntryPoint j in i.RegistryFTAShellExEntryPointList)
@@ -620,14 +620,14 @@ namespace RepackageMsix.Analysis
                                         s = s + " \tWow6432";
                                     }
                                     s = s + " \tName=" + j.ExtensionTypeOrGuid + " \tClsid=" + j.Clsid + " \tFile=" + j.filepath;
-                                    rr.Add(s);
+                                    lines.Add(s);
                                 }
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueTypeShellEx_DragAndDropHandler_NeedingManifestSupportUnFixable:
-                        rr.Add("The following Shell Extension 'Drag and Drop Handler's to special FTAs are not yet supportable by the manifest:");
+                        lines.Add("The following Shell Extension 'Drag and Drop Handler's to special FTAs are not yet supportable by the manifest:");
                         foreach (AnalyzedFtaShellEx_DropHandler_EntryPoint i in ShexAnalyzed_DropHandler_IssueList)
                         {
                             foreach (RegistryFTAShellExEntryPoint j in i.RegistryFTAShellExEntryPointList)
@@ -643,14 +643,14 @@ namespace RepackageMsix.Analysis
                                         s = s + " \tWow6432";
                                     }
                                     s = s + " \tName=" + j.ExtensionTypeOrGuid + " \tClsid=" + j.Clsid + " \tFile=" + j.filepath;
-                                    rr.Add(s);
+                                    lines.Add(s);
                                 }
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueTypeShellEx_IconHandler_NeedingManifestSupportFixable:
-                        rr.Add("The following Shell Extension 'Icon Handler's is/are supported in the AppXManifest:");
+                        lines.Add("The following Shell Extension 'Icon Handler's is/are supported in the AppXManifest:");
                         foreach (AnalyzedFtaShellEx_IconHandler_EntryPoint i in ShexAnalyzed_IconHandler_IssueList)
                         {
                             foreach (RegistryFTAShellExEntryPoint j in i.RegistryFTAShellExEntryPointList)
@@ -663,14 +663,14 @@ namespace RepackageMsix.Analysis
                                         s = s + " \tWow6432";
                                     }
                                     s = s + " \tName=" + j.ExtensionTypeOrGuid + " \tClsid=" + j.Clsid + " \tFile=" + j.filepath;
-                                    rr.Add(s);
+                                    lines.Add(s);
                                 }
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueTypeShellEx_IconHandler_NeedingManifestSupportUnFixable:
-                        rr.Add("The following Shell Extension 'Icon Handler's is/are not supported in the AppXManifest:");
+                        lines.Add("The following Shell Extension 'Icon Handler's is/are not supported in the AppXManifest:");
                         foreach (AnalyzedFtaShellEx_IconHandler_EntryPoint i in ShexAnalyzed_IconHandler_IssueList)
                         {
                             foreach (RegistryFTAShellExEntryPoint j in i.RegistryFTAShellExEntryPointList)
@@ -683,14 +683,14 @@ namespace RepackageMsix.Analysis
                                         s = s + " \tWow6432";
                                     }
                                     s = s + " \tName=" + j.ExtensionTypeOrGuid + " \tClsid=" + j.Clsid + " \tFile=" + j.filepath;
-                                    rr.Add(s);
+                                    lines.Add(s);
                                 }
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueTypeShellEx_CopyhookHandler_NeedingManifestSupportUnFixable:
-                        rr.Add("The following Shell Extension 'CopyHook Handler's is/are not supported in the AppXManifest:");
+                        lines.Add("The following Shell Extension 'CopyHook Handler's is/are not supported in the AppXManifest:");
                         foreach (AnalyzedFtaShellEx_CopyhookHandler_EntryPoint i in ShexAnalyzed_CopyhookHandler_IssueList)
                         {
                             foreach (RegistryFTAShellExEntryPoint j in i.RegistryFTAShellExEntryPointList)
@@ -703,14 +703,14 @@ namespace RepackageMsix.Analysis
                                         s = s + " \tWow6432";
                                     }
                                     s = s + " \tName=" + j.ExtensionTypeOrGuid + " \tClsid=" + j.Clsid + " \tFile=" + j.filepath;
-                                    rr.Add(s);
+                                    lines.Add(s);
                                 }
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueTypeShellEx_ColumnHandler_NeedingManifestSupportUnFixable:
-                        rr.Add("The following Shell Extension 'Column Provider's is/are not supported in the AppXManifest:");
+                        lines.Add("The following Shell Extension 'Column Provider's is/are not supported in the AppXManifest:");
                         foreach (AnalyzedFtaShellEx_ColumnHandler_EntryPoint i in ShexAnalyzed_ColumnHandler_IssueList)
                         {
                             foreach (RegistryFTAShellExEntryPoint j in i.RegistryFTAShellExEntryPointList)
@@ -723,14 +723,14 @@ namespace RepackageMsix.Analysis
                                         s = s + " \tWow6432";
                                     }
                                     s = s + " \tName=" + j.ExtensionTypeOrGuid + " \tClsid=" + j.Clsid + " \tFile=" + j.filepath;
-                                    rr.Add(s);
+                                    lines.Add(s);
                                 }
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueTypeShellEx_PropertySheetHandler_NeedingManifestSupportUnFixable:
-                        rr.Add("The following Shell Extension 'PropertySheet' Providers is/are not supported in the AppXManifest:");
+                        lines.Add("The following Shell Extension 'PropertySheet' Providers is/are not supported in the AppXManifest:");
                         foreach (AnalyzedFtaShellEx_PropertySheetHandler_EntryPoint i in ShexAnalyzed_PropertySheetHandler_IssueList)
                         {
                             foreach (RegistryFTAShellExEntryPoint j in i.RegistryFTAShellExEntryPointList)
@@ -743,14 +743,14 @@ namespace RepackageMsix.Analysis
                                         s = s + " \tWow6432";
                                     }
                                     s = s + " \tName=" + j.ExtensionTypeOrGuid + " \tClsid=" + j.Clsid + " \tFile=" + j.filepath;
-                                    rr.Add(s);
+                                    lines.Add(s);
                                 }
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueTypeShellEx_PinToTaskbarHandler_NeedingManifestSupport:
-                        rr.Add("The following Shell Extension 'Pin To Taskbar's is/are not supported in the AppXManifest:");
+                        lines.Add("The following Shell Extension 'Pin To Taskbar's is/are not supported in the AppXManifest:");
                         foreach (AnalyzedFtaShellEx_PinToTaskbarHandler_EntryPoint i in ShexAnalyzed_PinToTaskbarHandler_IssueList)
                         {
                             foreach (RegistryFTAShellExEntryPoint j in i.RegistryFTAShellExEntryPointList)
@@ -763,14 +763,14 @@ namespace RepackageMsix.Analysis
                                         s = s + " \tWow6432";
                                     }
                                     s = s + " \tName=" + j.ExtensionTypeOrGuid + " \tClsid=" + j.Clsid + " \tFile=" + j.filepath;
-                                    rr.Add(s);
+                                    lines.Add(s);
                                 }
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueTypeShellEx_PinToStartMenuHandler_NeedingManifestSupport:
-                        rr.Add("The following Shell Extension Pin To 'Start Menu's is/are not supported in the AppXManifest:");
+                        lines.Add("The following Shell Extension Pin To 'Start Menu's is/are not supported in the AppXManifest:");
                         foreach (AnalyzedFtaShellEx_PinToStartMenuHandler_EntryPoint i in ShexAnalyzed_PinToStartMenuHandler_IssueList)
                         {
                             foreach (RegistryFTAShellExEntryPoint j in i.RegistryFTAShellExEntryPointList)
@@ -783,14 +783,14 @@ namespace RepackageMsix.Analysis
                                         s = s + " \tWow6432";
                                     }
                                     s = s + " \tName=" + j.ExtensionTypeOrGuid + " \tClsid=" + j.Clsid + " \tFile=" + j.filepath;
-                                    rr.Add(s);
+                                    lines.Add(s);
                                 }
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueTypeShellEx_ImageHandler_NeedingManifestSupportUnFixable:
-                        rr.Add("The following Shell Extension 'Image Handler's is/are not supported in the AppXManifest:");
+                        lines.Add("The following Shell Extension 'Image Handler's is/are not supported in the AppXManifest:");
                         foreach (AnalyzedFtaShellEx_ImageHandler_EntryPoint i in ShexAnalyzed_ImageHandler_IssueList)
                         {
                             foreach (RegistryFTAShellExEntryPoint j in i.RegistryFTAShellExEntryPointList)
@@ -803,14 +803,14 @@ namespace RepackageMsix.Analysis
                                         s = s + " \tWow6432";
                                     }
                                     s = s + " \tName=" + j.ExtensionTypeOrGuid + " \tClsid=" + j.Clsid + " \tFile=" + j.filepath;
-                                    rr.Add(s);
+                                    lines.Add(s);
                                 }
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueTypeShellEx_StructuredStorageHandler_NeedingManifestSupport:
-                        rr.Add("The following Shell Extension 'Structured Storage' is/are not supported in the AppXManifest:");
+                        lines.Add("The following Shell Extension 'Structured Storage' is/are not supported in the AppXManifest:");
                         foreach (AnalyzedFtaShellEx_StructuredStorageHandler_EntryPoint i in ShexAnalyzed_StructuredStorageHandler_IssueList)
                         {
                             foreach (RegistryFTAShellExEntryPoint j in i.RegistryFTAShellExEntryPointList)
@@ -823,14 +823,14 @@ namespace RepackageMsix.Analysis
                                         s = s + " \tWow6432";
                                     }
                                     s = s + " \tName=" + j.ExtensionTypeOrGuid + " \tClsid=" + j.Clsid + " \tFile=" + j.filepath;
-                                    rr.Add(s);
+                                    lines.Add(s);
                                 }
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_ControlPanelApplet_NeedingManifestSupportFixable:
-                        rr.Add("The following Control Panel Applet may be supported in the AppXManifest:");
+                        lines.Add("The following Control Panel Applet may be supported in the AppXManifest:");
                         foreach(AnalyzedControlPanelApplet ii in AnalyzedControlPanelApplet_IssueListFixable)
                         {
                             // Applets already in the manifest are skipped, so only missing ones
@@ -838,24 +838,24 @@ namespace RepackageMsix.Analysis
                             if (!ii.IsInManifest)
                             {
                                 string s = "Name=" + ii.NamespaceGuid + " \tDefault=" + ii.DefaultName;
-                                rr.Add(s);
+                                lines.Add(s);
                             }
                         }
                         break;
                     case AnalyzedIssueType.IssueType_ControlPanelApplet_NeedingManifestSupportUnFixable:
-                        rr.Add("The following Control Panel Applet are not supported in the AppXManifest:");
+                        lines.Add("The following Control Panel Applet are not supported in the AppXManifest:");
                         foreach(AnalyzedControlPanelApplet ii in AnalyzedControlPanelApplet_IssueListUnFixable)
                         {
                             if (!ii.IsInManifest)
                             {
                                 string s = "Name=" + ii.NamespaceGuid + " \tDefault=" + ii.DefaultName;
-                                rr.Add(s);
+                                lines.Add(s);
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_Protocol_NeedingManifestSupport:
-                        rr.Add("The following Protocol Handlers are not published in the AppXManifest and need fixing:");
+                        lines.Add("The following Protocol Handlers are not published in the AppXManifest and need fixing:");
                         foreach (AnalyzedProtocol_EntryPoint ii in Analyzed_Protocol_IssueList)
                         {
                             // Each protocol line shows the Clsid and File when a protocols
@@ -873,57 +873,57 @@ namespace RepackageMsix.Analysis
                             {
                                 s = s + " \tCommand=" + ii.Registry_ProgIdProtocol_EntryPoint.OpenCommandLine;
                             }
-                            rr.Add(s);
+                            lines.Add(s);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_UnnecessaryFiles_ForRemoval:
-                        rr.Add("The following files/folders in the package are unnecessary and suitable for removal:");
+                        lines.Add("The following files/folders in the package are unnecessary and suitable for removal:");
 
                         foreach (Ingredient item in AnalyzedFilesForRemoval)
                         {
-                            rr.Add(item.PackageName);
+                            lines.Add(item.PackageName);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_UnnecessaryRegistry_ForRemoval:
-                        rr.Add("The following registry items in the package are unnecessary and suitable for removal:");
+                        lines.Add("The following registry items in the package are unnecessary and suitable for removal:");
 
                         foreach (string item in AnalyzedRegistryForRemoval)
                         {
-                            rr.Add(item);
+                            lines.Add(item);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_UnnecessarySchemas_ForRemoval:
-                        rr.Add("The following schema items in the package are unnecessary/incorrect and suitable for removal:");
+                        lines.Add("The following schema items in the package are unnecessary/incorrect and suitable for removal:");
 
                         foreach (NameSpace ns in AnalyzedSchemasForRemoval)
                         {
-                            rr.Add(ns.Key + ":" + ns.Value);
+                            lines.Add(ns.Key + ":" + ns.Value);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_PathToLoaderSearchOrderFixable:
-                        rr.Add("The following folders were extracted from the Path variable and may require a LoaderSearchOrder manifest fix");
+                        lines.Add("The following folders were extracted from the Path variable and may require a LoaderSearchOrder manifest fix");
                         foreach (string s in AnalyzedPathToLoaderSearchOrderListFixable)
                         {
-                            rr.Add("      " + s);
+                            lines.Add("      " + s);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_PathToLoaderSearchOrderUnFixable:
-                        rr.Add("The captured Path variable contained all folders from the captured system's Path variable, not just those that were added.");
-                        rr.Add("The following folders were added to the Path variable, but are not good candidates for LoaderSearchOrder manifest fix.");
+                        lines.Add("The captured Path variable contained all folders from the captured system's Path variable, not just those that were added.");
+                        lines.Add("The following folders were added to the Path variable, but are not good candidates for LoaderSearchOrder manifest fix.");
                         foreach (string s in AnalyzedPathToLoaderSearchOrderListUnFixable)
                         {
-                            rr.Add("      " + s);
+                            lines.Add("      " + s);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_AppPaths_Needing_LoaderSearchOrderFixable:
                         string i1 = "The following processes might require LoaderSearchOrder manifest fix";
-                        rr.Add(i1);
+                        lines.Add(i1);
                         bool wci1 = false;
                         string wwi1 = null;
                         foreach(AnalyzedAppPath afir in Analyzed_AppPaths_Dll_IssueListFixable)
@@ -938,21 +938,21 @@ namespace RepackageMsix.Analysis
                             // Each process gets a header line with its directory count. Its
                             // directories are then listed in two passes, so normal candidates
                             // always come before low-priority ones.
-                            rr.Add(afir.ExeName + " DirectoryCount=" + afir.GetCountOfDirectoriesToFix);
+                            lines.Add(afir.ExeName + " DirectoryCount=" + afir.GetCountOfDirectoriesToFix);
                             foreach(AppPathDirectory apd in afir.Directories)
                             {
                                 // A directory is listed only if it is a candidate, is inside the
                                 // package, and is not already in the LoaderSearchOrder list.
                                 if (apd.IsCandidateForLSO && apd.IsInPackage && !apd.IsInLSO)
                                 {
-                                    rr.Add("\t" + apd.Directory);
+                                    lines.Add("\t" + apd.Directory);
                                 }
                             }
                             foreach (AppPathDirectory apd in afir.Directories)
                             {
                                 if (apd.IsLowPriorityCandidateForLSO && apd.IsInPackage && !apd.IsInLSO)
                                 {
-                                    rr.Add("\t" + apd.Directory + " (Low priority)");
+                                    lines.Add("\t" + apd.Directory + " (Low priority)");
                                 }
                             }
                         }
@@ -960,16 +960,16 @@ namespace RepackageMsix.Analysis
                         // reason. Otherwise nothing extra is added.
                         if (wci1)
                         {
-                            rr.Add(wwi1);
+                            lines.Add(wwi1);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_AppPaths_Needing_LoaderSearchOrderUnFixable:
                         string i2 = "The following processes might require LoaderSearchOrder manifest fix, but there is a limit of only 5 slots available in the list.";
-                        rr.Add(i2);
+                        lines.Add(i2);
                         foreach (AnalyzedAppPath afir in Analyzed_AppPaths_Dll_IssueListUnFixable)
                         {
-                            rr.Add(afir.ExeName + " DirectoryCount=" + afir.GetCountOfDirectoriesToFix);
+                            lines.Add(afir.ExeName + " DirectoryCount=" + afir.GetCountOfDirectoriesToFix);
                             foreach (AppPathDirectory apd in afir.Directories)
                             {
                                 // The checks form an else-if chain, so each directory is reported
@@ -977,17 +977,17 @@ namespace RepackageMsix.Analysis
                                 // passes all three checks adds no line.
                                 if (!apd.IsInPackage)
                                 {
-                                    rr.Add("\tNotInPackage: " + apd.Directory);
+                                    lines.Add("\tNotInPackage: " + apd.Directory);
                                 }
                                 else
                                 if (!apd.IsCandidateForLSO)
                                 {
-                                    rr.Add("\tNotACandidate: " + apd.Directory);
+                                    lines.Add("\tNotACandidate: " + apd.Directory);
                                 }
                                 else
                                 if (apd.IsInLSO)
                                 {
-                                    rr.Add("\tAlreadyPresent: " + apd.Directory);
+                                    lines.Add("\tAlreadyPresent: " + apd.Directory);
                                 }
                             }
                         }
@@ -995,25 +995,25 @@ namespace RepackageMsix.Analysis
 
                     case AnalyzedIssueType.IssueType_AppPaths_Needing_ExecutionAliasFixable:
                         string i1b = "The following processes might need ExecutionAlias manifest fix";
-                        rr.Add(i1b);
+                        lines.Add(i1b);
                         foreach (AnalyzedAppPath afir in Analyzed_AppPaths_Exe_IssueList)
                         {
-                            rr.Add(afir.ExeName + " --> " + afir.VariablizedRelativePackagePath);
+                            lines.Add(afir.ExeName + " --> " + afir.VariablizedRelativePackagePath);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_AppPaths_Needing_ExecutionAliasUnFixable:
                         string i2b = "The following processes might need ExecutionAlias manifest fix, but target is not in package, at least as specified";
-                        rr.Add(i2b);
+                        lines.Add(i2b);
                         foreach (AnalyzedAppPath afir in Analyzed_AppPaths_Exe_IssueList)
                         {
-                            rr.Add(afir.ExeName + " --> " + afir.VariablizedRelativePackagePath);
-                            rr.Add("Reason not fixable: " + afir.WhyNotFixable);
+                            lines.Add(afir.ExeName + " --> " + afir.VariablizedRelativePackagePath);
+                            lines.Add("Reason not fixable: " + afir.WhyNotFixable);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_EventProvider_NeedingManifestSupport:
-                        rr.Add("The following ETW Manifests were found");
+                        lines.Add("The following ETW Manifests were found");
                         foreach (AnalyzedEventHandlerManFile aehmf in Analyzed_EventHandlerManFile_IssueList)
                         {
                             string s = aehmf.ManFileNamePackage;
@@ -1023,12 +1023,12 @@ namespace RepackageMsix.Analysis
                             {
                                 s = s + " " + aehmf.Provider.Name;
                             }
-                            rr.Add(s);
+                            lines.Add(s);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_AddFirewallRulesToManifest:
-                        rr.Add("The following Firewall rules were found in the registry that may be fixed.");
+                        lines.Add("The following Firewall rules were found in the registry that may be fixed.");
                         foreach (AnalyzedFirewallRegistryRule afr in Analyzed_FirewallRegistryRule_IssueList)
                         {
                             // Only rules missing from the manifest and not marked unfixable are
@@ -1058,13 +1058,13 @@ namespace RepackageMsix.Analysis
                                     s = s + " RemotePorts=" + afr.GetRemotePorts;
                                 }
                                 s = s + " Name=" + afr.Name;
-                                rr.Add(s);
+                                lines.Add(s);
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_AddFirewallRuleUnfixible:
-                        rr.Add("The following Firewall rules were found in the registry but cannot be fixed.");
+                        lines.Add("The following Firewall rules were found in the registry but cannot be fixed.");
                         foreach (AnalyzedFirewallRegistryRule afr in Analyzed_FirewallRegistryRule_IssueList)
                         {
                             if (!afr.IsInManifest && afr.IsNotFixable)
@@ -1089,18 +1089,18 @@ namespace RepackageMsix.Analysis
                                 }
                                 s = s + " Name=" + afr.Name;
                                 s = s + " Why=" + afr.WhyNotFixable;
-                                rr.Add(s);
+                                lines.Add(s);
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_RemoveFirewallRulesFromManifest:
-                        rr.Add("The following Firewall rules were found in the AppXManifest to be removed.");
+                        lines.Add("The following Firewall rules were found in the AppXManifest to be removed.");
                         foreach (AnalyzedFirewallManifestRules afm in Analyzed_FirewallManifestRules_IssueList)
                         {
                             // Each manifest executable is followed by its rules, indented. Port
                             // bounds are added only when they are non-null.
-                            rr.Add("Executable=" + afm.MRules.Executable);
+                            lines.Add("Executable=" + afm.MRules.Executable);
                             foreach (FirewallRules_Rule rule in afm.MRules.FirewallRules_RuleList)
                             {
                                 string s = "    Direction=" + rule.Direction + " Profile=" + rule.Profile;
@@ -1120,7 +1120,7 @@ namespace RepackageMsix.Analysis
                                 {
                                     s = s + " RemotePortMax=" + rule.RemotePortMax;
                                 }
-                                rr.Add(s);
+                                lines.Add(s);
                             }
                         }
                         break;
@@ -1128,38 +1128,38 @@ namespace RepackageMsix.Analysis
                     case AnalyzedIssueType.IssueType_MissingFile:
                         // Font files get their own label so they can be told apart from other
                         // missing files in the same list.
-                        rr.Add("The following manifest entries reference files not in the ingredients and should be removed:");
+                        lines.Add("The following manifest entries reference files not in the ingredients and should be removed:");
                         foreach (AnalyzedMissingFile amf in Analyzed_MissingFiles)
                         {
                             if (amf.IsMissingFont)
                             {
-                                rr.Add(" Missing font file: " + amf.FilePath);
+                                lines.Add(" Missing font file: " + amf.FilePath);
                             }
                             else
                             {
-                                rr.Add(" Missing file: " + amf.FilePath);
+                                lines.Add(" Missing file: " + amf.FilePath);
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_ShortCut_LinkToMissingTarget:
-                        rr.Add("The following shortcuts are linked to missing targets (possibly an exluded file):");
+                        lines.Add("The following shortcuts are linked to missing targets (possibly an exluded file):");
                         foreach (StartMenuItem item in AnalyzedShortcutsToMissingTargetList)
                         {
-                            rr.Add(item.GetMenuItemName + " to target " + item.GetEffectiveTarget);
+                            lines.Add(item.GetMenuItemName + " to target " + item.GetEffectiveTarget);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueTypePkgDef:
-                        rr.Add("The following files with file type extension .pkgdef were found.");
+                        lines.Add("The following files with file type extension .pkgdef were found.");
                         foreach(AnalyzedPkgDef apd in AnalyzedPkdDefList)
                         {
-                            rr.Add("    " + apd.relativeFilePath);
+                            lines.Add("    " + apd.relativeFilePath);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueTypeAppVScriptDetected:
-                        rr.Add("App-V Scripts detected.  These must be dealt with manually.");
+                        lines.Add("App-V Scripts detected.  These must be dealt with manually.");
                         foreach (AnalyzedAppVScript aBson in AnalyzedAppVScriptList)
                         {
                             string i1r = "    ";
@@ -1226,7 +1226,7 @@ namespace RepackageMsix.Analysis
                                 i1r = i1r + "Arguments=\"" + aBson.Arguments + "\" ";
                             }
 
-                            rr.Add(i1r);
+                            lines.Add(i1r);
                         }
                         break;
 
@@ -1305,40 +1305,40 @@ namespace RepackageMsix.Analysis
                             }
                             catch { }
                         }
-                        rr.Add("The following actions will be performed by this fixup:");
+                        lines.Add("The following actions will be performed by this fixup:");
                         // The non-short-circuit | on two bools gives the same result as ||. Each
                         // group line appears once if either bitness needs it, so mixed 32/64-bit
                         // files do not produce duplicate lines.
                         if( vc32runtime110next | vc64runtime110next)
                         {
-                            rr.Add("   Remove files from package and add PackageDependency for Microsoft.VCLibs.110.00.UWPDesktop.");
+                            lines.Add("   Remove files from package and add PackageDependency for Microsoft.VCLibs.110.00.UWPDesktop.");
                         }
                         if (vc32runtime120next | vc64runtime120next)
                         {
-                            rr.Add("   Remove files from package and add PackageDependency for Microsoft.VCLibs.120.00.UWPDesktop.");
+                            lines.Add("   Remove files from package and add PackageDependency for Microsoft.VCLibs.120.00.UWPDesktop.");
                         }
                         if (vc32runtime140next | vc64runtime140next)
                         {
-                            rr.Add("   Remove files from package and add PackageDependency for Microsoft.VCLibs.140.00.UWPDesktop.");
+                            lines.Add("   Remove files from package and add PackageDependency for Microsoft.VCLibs.140.00.UWPDesktop.");
                         }
                         // Files with no known replacement get a warning instead of a dependency
                         // line, because they will be removed without anything added in their
                         // place.
                         if (vc32runtime140before | vc64runtime140before)
                         {
-                            rr.Add("   Remove files only.  No PackageDependency exists for older VC Runtimes.  Client systems would need native install of these VC Runtimes if removed.");
+                            lines.Add("   Remove files only.  No PackageDependency exists for older VC Runtimes.  Client systems would need native install of these VC Runtimes if removed.");
                         }
-                        rr.Add("See 'VC Runtimes' tab for detected file details.");
+                        lines.Add("See 'VC Runtimes' tab for detected file details.");
                         break;
 
                     case AnalyzedIssueType.IssueTypeVCRuntimeNewer:
-                        rr.Add("The vendor added a newer version of VCRuntime files in private folders that are newer than the VCRuntimes placed in the SystemX## folders for the PSF.");
-                        rr.Add("This may lead to a runtime issue or crash.");
-                        rr.Add("The best solution is to use the optional fixup to remove VCRuntimes from the package, and then deploy the latest version to client systems externally.");
+                        lines.Add("The vendor added a newer version of VCRuntime files in private folders that are newer than the VCRuntimes placed in the SystemX## folders for the PSF.");
+                        lines.Add("This may lead to a runtime issue or crash.");
+                        lines.Add("The best solution is to use the optional fixup to remove VCRuntimes from the package, and then deploy the latest version to client systems externally.");
                         break;
 
                     case AnalyzedIssueType.IssueType_DotNetDepedenciesDetected:
-                        rr.Add("The following .Net Runtimes may be needed to support this package:");
+                        lines.Add("The following .Net Runtimes may be needed to support this package:");
                         bool flag_Microsoft = false;
                         bool flag_DotNet = false;
                         bool flag_MultipleDotNetSpread = false;
@@ -1361,7 +1361,7 @@ namespace RepackageMsix.Analysis
                             {
                                 s = s + " - has .Net Runtime in package";
                             }
-                            rr.Add(s);
+                            lines.Add(s);
 
                             // Major version above 4, or exactly 3, is counted as a DotNet runtime.
                             // Major 4, 2 and any other value fall to the Framework branch. For
@@ -1395,35 +1395,35 @@ namespace RepackageMsix.Analysis
                         }
                         if (flag_Microsoft)
                         {
-                            rr.Add(".Net Frameworks are installed from Microsoft Downloads center or OS Optional Features.");
+                            lines.Add(".Net Frameworks are installed from Microsoft Downloads center or OS Optional Features.");
                         }
                         if (flag_DotNet)
                         {
-                            rr.Add("DotNet Runtimes are framework packages. An example command to add would be 'winget install Microsoft.DotNet.DesktopRuntime.9.0'");
+                            lines.Add("DotNet Runtimes are framework packages. An example command to add would be 'winget install Microsoft.DotNet.DesktopRuntime.9.0'");
                         }
                         if (flag_MultipleDotNetSpread)
                         {
                             // MinnetVersion and MaxnetVersion are non-null here, because the
                             // spread flag can only be set after at least two runtime-range entries
                             // have updated them.
-                            rr.Add("Note: When multiple versions from.Net 5 and above appear, the client system will need a .Net Runtime version at or above the the latest version of that range " + MinnetVersion.ToString() + " - " + MaxnetVersion.ToString() + " and not each version listed within that range.");
+                            lines.Add("Note: When multiple versions from.Net 5 and above appear, the client system will need a .Net Runtime version at or above the the latest version of that range " + MinnetVersion.ToString() + " - " + MaxnetVersion.ToString() + " and not each version listed within that range.");
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_DotNetDesktopRuntimeRequiermentDetected:
-                        rr.Add("Components from Windows App SDK were detected in the package.");
-                        rr.Add("This means that the system where this package is installed needs a version of the .Net DotNetRuntime package.");
-                        rr.Add("Unfortunately we cannot add this as a PackageDependency in the AppXManifest.");
-                        rr.Add("The dependency must be manually applied to the client machine.");
-                        rr.Add("We are currently unable to determine which Microsoft.DotNet.DesktopRuntime.* version that is required.");
-                        rr.Add("Check vendor documentation, the app may prompt the user for the version needed also.");
+                        lines.Add("Components from Windows App SDK were detected in the package.");
+                        lines.Add("This means that the system where this package is installed needs a version of the .Net DotNetRuntime package.");
+                        lines.Add("Unfortunately we cannot add this as a PackageDependency in the AppXManifest.");
+                        lines.Add("The dependency must be manually applied to the client machine.");
+                        lines.Add("We are currently unable to determine which Microsoft.DotNet.DesktopRuntime.* version that is required.");
+                        lines.Add("Check vendor documentation, the app may prompt the user for the version needed also.");
 
                         bool debugFlag = false;
                         bool frameworkFlag = false;
                         foreach (AnalyzedDotNetDependency issue in AnalyzedDotNetDepedenciesDetectedList)
                         {
                             string s = "    " + issue.GetNamedVersion;
-                            rr.Add(s);
+                            lines.Add(s);
                             // This split differs from the one in the previous case. Here only
                             // major 2 and 4 count as Framework, and every other major, including 3
                             // and 5 and above, counts as a runtime.
@@ -1438,24 +1438,24 @@ namespace RepackageMsix.Analysis
                         }
                         if (frameworkFlag)
                         {
-                            rr.Add(".Net Frameworks are installed from Microsoft Downloads center or OS Optional Features.");
+                            lines.Add(".Net Frameworks are installed from Microsoft Downloads center or OS Optional Features.");
                         }
                         if (debugFlag)
                         {
-                            rr.Add("DotNet Runtimes are framework packages. An example command to add would be 'winget install Microsoft.DotNet.DesktopRuntime.9.0'");
+                            lines.Add("DotNet Runtimes are framework packages. An example command to add would be 'winget install Microsoft.DotNet.DesktopRuntime.9.0'");
                         }
                         break;
 
                     case AnalyzedIssueType.IssueTypeUnsupportedExecutable:
-                        rr.Add("Components won't run without an emulator like DosBox or on an ARM processor.");
+                        lines.Add("Components won't run without an emulator like DosBox or on an ARM processor.");
                         foreach (AnalyzedUnsupportedExecutable aue in AnalyzedUnsupportedExecutableList)
                         {
-                            rr.Add("    " + aue.Type + ": " + aue.GetPackagePath);
+                            lines.Add("    " + aue.Type + ": " + aue.GetPackagePath);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueTypeRunOnceRegistryEntryNotSupportable:
-                        rr.Add("RunOnce registry entries were captured but will never be run.");
+                        lines.Add("RunOnce registry entries were captured but will never be run.");
                         foreach (AnalyzedRunOnceRegistryEntry ai in AnalyzedRunOnceRegistryEntryList)
                         {
                             string s = "    ";
@@ -1474,12 +1474,12 @@ namespace RepackageMsix.Analysis
                                 s = s + "Wow6432Node ";
                             }
                             s = s + ai.ItemName + " : " + ai.ItemValue;
-                            rr.Add(s);
+                            lines.Add(s);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueTypeRunRegistryEntryNotFixed:
-                        rr.Add("Run registry entries were captured but will never be run.");
+                        lines.Add("Run registry entries were captured but will never be run.");
                         foreach (AnalyzedRunRegistryEntry ai in AnalyzedRunRegistryEntryList)
                         {
                             string s = "    ";
@@ -1499,20 +1499,20 @@ namespace RepackageMsix.Analysis
                                 s = s + "Wow6432Node ";
                             }
                             s = s + ai.ItemName + " : " + ai.ItemValue;
-                            rr.Add(s);
+                            lines.Add(s);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_BadOopsInPackage:
-                        rr.Add("The following files could not be extracted from the package:");
+                        lines.Add("The following files could not be extracted from the package:");
                         foreach (Ingredient i in AnalyzedBadOppsInPackageList)
                         {
-                            rr.Add("    " + i.PackageName);
+                            lines.Add("    " + i.PackageName);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_PlaceholderForNoIssues:
-                        rr.Add("No issues have been detected, or they have been addressed.");
+                        lines.Add("No issues have been detected, or they have been addressed.");
                         break;
 
                     case AnalyzedIssueType.IssueType_BadLnk_Desktop7Shortcut:
@@ -1522,14 +1522,14 @@ namespace RepackageMsix.Analysis
                         {
                             if (aDs.IsPresentInManifest && aDs.HasBadLnk)
                             {
-                                rr.Add(" Desktop7:Shortcut has bad lnk " + aDs.GetRelativeShortcutPath);
+                                lines.Add(" Desktop7:Shortcut has bad lnk " + aDs.GetRelativeShortcutPath);
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_SingleStartMenuHasFolder:
-                        rr.Add("The original install used a folder in the start menu,but now there is just one shortcut.");
-                        rr.Add("This fixup will remove the folder and move the shortcut to the root.");
+                        lines.Add("The original install used a folder in the start menu,but now there is just one shortcut.");
+                        lines.Add("This fixup will remove the folder and move the shortcut to the root.");
                         break;
 
                     case AnalyzedIssueType.IssueType_ShortcutDuplication:
@@ -1539,7 +1539,7 @@ namespace RepackageMsix.Analysis
                         {
                             if (aDs.IsPresentInManifest)
                             {
-                                rr.Add(" Desktop7:Shortcut has bad should be removed " + aDs.GetEffectiveDisplayName);
+                                lines.Add(" Desktop7:Shortcut has bad should be removed " + aDs.GetEffectiveDisplayName);
                             }
                         }
                         break;
@@ -1549,49 +1549,49 @@ namespace RepackageMsix.Analysis
                         // nothing.
                         foreach(AnalyzedAppVEmptyFolder ae in AnalyzedAppVEmptyFolders_IssueList)
                         {
-                            rr.Add(" "+ae.FolderPackageRelativePath);
+                            lines.Add(" "+ae.FolderPackageRelativePath);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_CandidateLoaderSearchOrder:
-                        rr.Add("The following paths have dlls that should be added to the LoaderSearchOrderList");
+                        lines.Add("The following paths have dlls that should be added to the LoaderSearchOrderList");
                         foreach(string asLso in AnalyzedCandidateForLoaderSearchOrderList)
                         {
-                            rr.Add("  " + asLso);
+                            lines.Add("  " + asLso);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_MissingStartupExtension:
-                        rr.Add("The Desktop/Uap5 Extension StartupTask is needed for the app to automatically start upon login.");
+                        lines.Add("The Desktop/Uap5 Extension StartupTask is needed for the app to automatically start upon login.");
                         foreach (AnalyzedShortcutNeedingStartupExtension i in Analyzed_ShortcutNeedingStartupExtension)
                         {
                             // An entry can carry a Start Menu item, a desktop item, or both. Each
                             // non-null one adds its own target line.
                             if (i.item != null)
                             {
-                                rr.Add(" " + i.item.Lnkfile.TargetPath);
+                                lines.Add(" " + i.item.Lnkfile.TargetPath);
                             }
                             if (i.dItem != null)
                             {
-                                rr.Add(" " + i.dItem.Lnkfile.TargetPath);
+                                lines.Add(" " + i.dItem.Lnkfile.TargetPath);
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_AddSplashScreen:
-                        rr.Add("One or more applications in the AppXManifest are without SplashScreens.");
+                        lines.Add("One or more applications in the AppXManifest are without SplashScreens.");
                         break;
 
                     case AnalyzedIssueType.IssueType_RegistrationFreeCom_NeedingManifestSupport:
-                        rr.Add("One or more Registration Free COM objects are missing from AppXManifest.");
+                        lines.Add("One or more Registration Free COM objects are missing from AppXManifest.");
                         foreach (AnalyzedRegistrationFreeComs aanrf in Analyzed_RegistrationFreeComs_IssueList)
                         {
                             foreach (RegistrationFreeCom.Component_Manifest acm in aanrf.ComponentManifests)
                             {
-                                rr.Add("From file = " + acm.PackageRelativeFilename);
+                                lines.Add("From file = " + acm.PackageRelativeFilename);
                                 foreach (RegistrationFreeCom.AssemblyFile acf in acm.AssemblyFileList)
                                 {
-                                    rr.Add("  For assembly = " + acf.Name);
+                                    lines.Add("  For assembly = " + acf.Name);
                                     foreach (RegistrationFreeCom.AssemblyFileComClass accc in acf.comclassList)
                                     {
                                         // Entries with a null id are skipped, as are those already
@@ -1600,7 +1600,7 @@ namespace RepackageMsix.Analysis
                                         {
                                             if (!accc.found_comclass_in_appxmanifest)
                                             {
-                                                rr.Add("    CLSID = " + accc.clsid);
+                                                lines.Add("    CLSID = " + accc.clsid);
                                             }
                                         }
                                     }
@@ -1610,7 +1610,7 @@ namespace RepackageMsix.Analysis
                                         {
                                             if (!aift.found_typelib_in_appxmanifest)
                                             {
-                                                rr.Add("    TypeLib = " + aift.tlbid);
+                                                lines.Add("    TypeLib = " + aift.tlbid);
                                             }
                                         }
                                     }
@@ -1624,7 +1624,7 @@ namespace RepackageMsix.Analysis
                                     {
                                         if (!accipsc.found_proxystub_in_appxmanifest)
                                         {
-                                            rr.Add("    ProxyInterface = " + accipsc.Iid);
+                                            lines.Add("    ProxyInterface = " + accipsc.Iid);
                                         }
                                     }
                                 }
@@ -1636,7 +1636,7 @@ namespace RepackageMsix.Analysis
                                     {
                                         if (!accipsc.found_proxystub_in_appxmanifest)
                                         {
-                                            rr.Add("    ProxyInterface = " + accipsc.Iid);
+                                            lines.Add("    ProxyInterface = " + accipsc.Iid);
                                         }
                                     }
                                 }
@@ -1649,46 +1649,46 @@ namespace RepackageMsix.Analysis
                         // leaves this case with no lines.
                         if (AnalyzedExeCandidatesForExecutionAlias.IngredientReferenceList.Count > 0)
                         {
-                            rr.Add("The following Exe files are candidates for ExecutionAlias:");
+                            lines.Add("The following Exe files are candidates for ExecutionAlias:");
                             foreach (Ingredient ingredient in AnalyzedExeCandidatesForExecutionAlias.IngredientReferenceList)
                             {
-                                rr.Add("   " + ingredient.PackageName);
+                                lines.Add("   " + ingredient.PackageName);
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_HasInternalAppInstallerSetting:
-                        rr.Add("An AppInstaller update setting is present inside the package/Manifest. This may be removed.");
+                        lines.Add("An AppInstaller update setting is present inside the package/Manifest. This may be removed.");
                         // When the issue object is null, only the first sentence is shown.
                         if (Analyzed_InternalAppInstaller_Issue != null)
                         {
                             if (Analyzed_InternalAppInstaller_Issue.EffectiveUpdateUri != null)
                             {
-                                rr.Add("   URI=" + Analyzed_InternalAppInstaller_Issue.EffectiveUpdateUri);
+                                lines.Add("   URI=" + Analyzed_InternalAppInstaller_Issue.EffectiveUpdateUri);
                             }
                             // The hours, activation and prompt lines are shown only under an
                             // OnLaunch setting. Each one is skipped when its value is null.
                             if (Analyzed_InternalAppInstaller_Issue.OnLaunchPresent)
                             {
-                                rr.Add("   OnLaunch setting is present.");
+                                lines.Add("   OnLaunch setting is present.");
                                 if (Analyzed_InternalAppInstaller_Issue.UpdateHours != null)
                                 {
-                                    rr.Add("      TimeBetweenUpdates=" + Analyzed_InternalAppInstaller_Issue.UpdateHours + " hours.");
+                                    lines.Add("      TimeBetweenUpdates=" + Analyzed_InternalAppInstaller_Issue.UpdateHours + " hours.");
                                 }
                                 if (Analyzed_InternalAppInstaller_Issue.UpdateBlocksActivation != null)
                                 {
-                                    rr.Add("      UpdateBlocksActivation? " + Analyzed_InternalAppInstaller_Issue.UpdateBlocksActivation);
+                                    lines.Add("      UpdateBlocksActivation? " + Analyzed_InternalAppInstaller_Issue.UpdateBlocksActivation);
                                 }
                                 if (Analyzed_InternalAppInstaller_Issue.UpdateShowPrompt != null)
                                 {
-                                    rr.Add("      Show prompt on update? " + Analyzed_InternalAppInstaller_Issue.UpdateShowPrompt);
+                                    lines.Add("      Show prompt on update? " + Analyzed_InternalAppInstaller_Issue.UpdateShowPrompt);
                                 }
                             }
                             if (Analyzed_InternalAppInstaller_Issue.ForceUpdateFromAnyVersion != null)
                             {
-                                rr.Add("   Force update from any version? " + Analyzed_InternalAppInstaller_Issue.ForceUpdateFromAnyVersion);
+                                lines.Add("   Force update from any version? " + Analyzed_InternalAppInstaller_Issue.ForceUpdateFromAnyVersion);
                             }
-                            rr.Add("This fixup will remove the setting from the AppXManifest to prevent automatic updates.  It does not touch the file.");
+                            lines.Add("This fixup will remove the setting from the AppXManifest to prevent automatic updates.  It does not touch the file.");
 
                         }
                         break;
@@ -1696,86 +1696,86 @@ namespace RepackageMsix.Analysis
                         // A null issue object makes this case add no lines.
                         if (Analyzed_InternalAppInstaller_Issue != null)
                         {
-                            rr.Add("An AppInstaller file is present inside the package with file path=" + Analyzed_InternalAppInstaller_Issue.RelativePath);
-                            rr.Add("It is only used if there is a setting referencing the file in the AppXManifest.");
+                            lines.Add("An AppInstaller file is present inside the package with file path=" + Analyzed_InternalAppInstaller_Issue.RelativePath);
+                            lines.Add("It is only used if there is a setting referencing the file in the AppXManifest.");
                             // The update settings are listed only when the file is referenced in
                             // the manifest. Otherwise a single line states that they have no
                             // effect.
                             if (Analyzed_InternalAppInstaller_Issue.IsPresentInManifest)
                             {
-                                rr.Add("It is also referenced in the AppXManifest.");
-                                rr.Add("We are not providing an automated fix for this issue at this time, but you may choose to disable the updates by performing one of these steps:");
-                                rr.Add("   Go to the C.Files tab, right click Edit the file, removing the updater elements.");
-                                rr.Add("   Go to the AppXManifest and remove the 'uap:AutoUpdate' element under 'Properties'; there is an Optional fixup to do this for you.");
-                                rr.Add("The settings that affect updates in this file are as follows:");
+                                lines.Add("It is also referenced in the AppXManifest.");
+                                lines.Add("We are not providing an automated fix for this issue at this time, but you may choose to disable the updates by performing one of these steps:");
+                                lines.Add("   Go to the C.Files tab, right click Edit the file, removing the updater elements.");
+                                lines.Add("   Go to the AppXManifest and remove the 'uap:AutoUpdate' element under 'Properties'; there is an Optional fixup to do this for you.");
+                                lines.Add("The settings that affect updates in this file are as follows:");
 
                                 if (Analyzed_InternalAppInstaller_Issue.EffectiveUpdateUri != null)
                                 {
-                                    rr.Add("   URI=" + Analyzed_InternalAppInstaller_Issue.EffectiveUpdateUri);
+                                    lines.Add("   URI=" + Analyzed_InternalAppInstaller_Issue.EffectiveUpdateUri);
                                 }
                                 if (Analyzed_InternalAppInstaller_Issue.OnLaunchPresent)
                                 {
-                                    rr.Add("   OnLaunch setting is present.");
+                                    lines.Add("   OnLaunch setting is present.");
                                     if (Analyzed_InternalAppInstaller_Issue.UpdateHours != null)
                                     {
-                                        rr.Add("      TimeBetweenUpdates=" + Analyzed_InternalAppInstaller_Issue.UpdateHours + " hours.");
+                                        lines.Add("      TimeBetweenUpdates=" + Analyzed_InternalAppInstaller_Issue.UpdateHours + " hours.");
                                     }
                                     if (Analyzed_InternalAppInstaller_Issue.UpdateBlocksActivation != null)
                                     {
-                                        rr.Add("      UpdateBlocksActivation? " + Analyzed_InternalAppInstaller_Issue.UpdateBlocksActivation);
+                                        lines.Add("      UpdateBlocksActivation? " + Analyzed_InternalAppInstaller_Issue.UpdateBlocksActivation);
                                     }
                                     if (Analyzed_InternalAppInstaller_Issue.UpdateShowPrompt != null)
                                     {
-                                        rr.Add("      Show prompt on update? " + Analyzed_InternalAppInstaller_Issue.UpdateShowPrompt);
+                                        lines.Add("      Show prompt on update? " + Analyzed_InternalAppInstaller_Issue.UpdateShowPrompt);
                                     }
                                 }
                                 if (Analyzed_InternalAppInstaller_Issue.ForceUpdateFromAnyVersion != null)
                                 {
-                                    rr.Add("   Force update from any version? " + Analyzed_InternalAppInstaller_Issue.ForceUpdateFromAnyVersion);
+                                    lines.Add("   Force update from any version? " + Analyzed_InternalAppInstaller_Issue.ForceUpdateFromAnyVersion);
                                 }
                             }
                             else
                             {
-                                rr.Add("This file is NOT currently referenced in the AppXManifest, and therefore any settings present are not in effect.");
+                                lines.Add("This file is NOT currently referenced in the AppXManifest, and therefore any settings present are not in effect.");
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_HasServiceWithFilePathBasedArgument_NeedingAdjustment:
-                        rr.Add("This option will parse the registry style variable and change the AppXManifest entry using a package relative path.");
+                        lines.Add("This option will parse the registry style variable and change the AppXManifest entry using a package relative path.");
                         foreach (Service service in Analyzed_d6Service)
                         {
-                            rr.Add("   " + service.Name);
+                            lines.Add("   " + service.Name);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_UiAccessDetected:
-                        rr.Add("This fix will add the restricted capability 'uiAccess' to the manifest, needed for the following exe files:");
+                        lines.Add("This fix will add the restricted capability 'uiAccess' to the manifest, needed for the following exe files:");
                         foreach (AnalyzedFileWithUiAccess fwua in AnalyzedFileWithUiAccessList)
                         {
-                            rr.Add("    " + fwua.ingredient.PackageName);
+                            lines.Add("    " + fwua.ingredient.PackageName);
                         }
-                        rr.Add("NOTE: Manual package manipulation may be required to cause the exe to be started using native pathing.");
-                        rr.Add("      See info button on recommended fix for more information.");
+                        lines.Add("NOTE: Manual package manipulation may be required to cause the exe to be started using native pathing.");
+                        lines.Add("      See info button on recommended fix for more information.");
 
                         break;
 
                     case AnalyzedIssueType.IssueType_IncorrectFTADefault:
-                        rr.Add("This fix will restore the following FTA Shell Integrations with Verbs to be defined, but without being the default.");
+                        lines.Add("This fix will restore the following FTA Shell Integrations with Verbs to be defined, but without being the default.");
                         foreach (AnalyzedFtaShellInCorrectlySetDefault aFt in FTA_AnalyzedRegistryFTAShellInCorrectlySetDefaultList)
                         {
-                            rr.Add("    " + aFt.registryEntryPoint.shellEntryPoint.DotExt+ " for " + aFt.registryEntryPoint.shellEntryPoint.filepathandarguments);
+                            lines.Add("    " + aFt.registryEntryPoint.shellEntryPoint.DotExt+ " for " + aFt.registryEntryPoint.shellEntryPoint.filepathandarguments);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_VB6DllNeededForCOMRegistrations:
-                        rr.Add("The application is registering some COM CLSID and/or Interfaces that point to msvbvm60.dll");
-                        rr.Add("This file is part of the native OS and not part of the package, preventing the registration in the AppXManifest");
-                        rr.Add("The fix will be to add the file into the package, allowing the other registrations to complete.");
+                        lines.Add("The application is registering some COM CLSID and/or Interfaces that point to msvbvm60.dll");
+                        lines.Add("This file is part of the native OS and not part of the package, preventing the registration in the AppXManifest");
+                        lines.Add("The fix will be to add the file into the package, allowing the other registrations to complete.");
                         break;
 
                     case AnalyzedIssueType.IssueType_ComTypelibNeedingManifestRegistrationFixable:
-                        rr.Add("This fix will add the following TypeLibs to the AppXManifest.");
+                        lines.Add("This fix will add the following TypeLibs to the AppXManifest.");
                         foreach (AnalyzedComTypelib aCt in AnalyzedTypeLibList)
                         {
                             // Only typelibs missing from the manifest and not marked unfixable are
@@ -1799,30 +1799,30 @@ namespace RepackageMsix.Analysis
                                 {
                                     s = s + " \tWin64=" + aCt.Win64Path;
                                 }
-                                rr.Add(s);
+                                lines.Add(s);
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_MSIXAPPX_FileDetectedInPackage:
-                        rr.Add("The following AppX/Msix files were detected in the package.");
-                        rr.Add("This indicates that the original installer may have installed them (and contents were likely excluded), or.");
-                        rr.Add("the app intends to install them at runtime.  Neither of these work.");
+                        lines.Add("The following AppX/Msix files were detected in the package.");
+                        lines.Add("This indicates that the original installer may have installed them (and contents were likely excluded), or.");
+                        lines.Add("the app intends to install them at runtime.  Neither of these work.");
                         foreach (AnalyzedAppXMsixFileInPackage aafip in AnalyzedAppXMsixFilesInPackageLists.AnalyzedAppXFileInPackageList)
                         {
-                            rr.Add(aafip.PackagePath);
+                            lines.Add(aafip.PackagePath);
                         }
                         foreach (AnalyzedAppXMsixFileInPackage aafip in AnalyzedAppXMsixFilesInPackageLists.AnalyzedMsixFileInPackageList)
                         {
-                            rr.Add(aafip.PackagePath);
+                            lines.Add(aafip.PackagePath);
                         }
-                        rr.Add("These are often modern extensions replacing the older extensions that apps used to use.");
-                        rr.Add("It may be possible for you to manually bring content from those packages AppXManifest.xml files into this one.");
-                        rr.Add("You may also need to bring along a file if the content requires it.");
+                        lines.Add("These are often modern extensions replacing the older extensions that apps used to use.");
+                        lines.Add("It may be possible for you to manually bring content from those packages AppXManifest.xml files into this one.");
+                        lines.Add("You may also need to bring along a file if the content requires it.");
                         break;
 
                     case AnalyzedIssueType.IssueType_ComTypelibLackingManifestRegistrationUnFixable:
-                        rr.Add("Unable to fix the following TypeLibs because of incomplete original registration or missing file.");
+                        lines.Add("Unable to fix the following TypeLibs because of incomplete original registration or missing file.");
                         foreach (AnalyzedComTypelib aCt in AnalyzedTypeLibList)
                         {
                             // This takes the same list as the fixable case, filtered to unfixable
@@ -1843,13 +1843,13 @@ namespace RepackageMsix.Analysis
                                 {
                                     s = s + " \tWin64=" + aCt.Win64Path;
                                 }
-                                rr.Add(s);
+                                lines.Add(s);
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_ComProgIdNeedingManifestRegistrationFixable:
-                        rr.Add("This fix will add the following Com ProgIds to the AppXManifest.");
+                        lines.Add("This fix will add the following Com ProgIds to the AppXManifest.");
                         foreach (AnalyzedComProgId aCp in AnalyzedFixable_Com_ProgIdRegistrations_IssueList)
                         {
                             string s = "    " + aCp.ProgId;
@@ -1857,12 +1857,12 @@ namespace RepackageMsix.Analysis
                             {
                                 s = s + " \tfor clsid: " + aCp.CLSID;
                             }
-                            rr.Add(s);
+                            lines.Add(s);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_ComProgIdLackingManifestRegistrationUnFixable:
-                        rr.Add("Unable to fix the following Com ProgIDs.");
+                        lines.Add("Unable to fix the following Com ProgIDs.");
                         foreach (AnalyzedComProgId aCp in AnalyzedNonfixable_Com_ProgIdRegistrations_IssueList)
                         {
                             string s = "    " + aCp.ProgId;
@@ -1874,21 +1874,21 @@ namespace RepackageMsix.Analysis
                             {
                                 s = s + " \t" + aCp.WhyNotFixable;
                             }
-                            rr.Add(s);
+                            lines.Add(s);
                         }
-                        rr.Add("     If any are not a 'incorrect format', it might be possible to fix these by adding the missing Com:ProgId entries to the AppXManifest, in the relevant ComServer element.");
+                        lines.Add("     If any are not a 'incorrect format', it might be possible to fix these by adding the missing Com:ProgId entries to the AppXManifest, in the relevant ComServer element.");
                         break;
 
                     case AnalyzedIssueType.IssueType_ComInterfaceNeedingManifestRegistrationFixable:
-                        rr.Add("This category covers COM Interfaces that are in the registry, but missing AppXManifest support.");
-                        rr.Add("This fix will manufacture the following COM Interfaces by using a Universal Marshaller Proxy:");
+                        lines.Add("This category covers COM Interfaces that are in the registry, but missing AppXManifest support.");
+                        lines.Add("This fix will manufacture the following COM Interfaces by using a Universal Marshaller Proxy:");
                         foreach (AnalyzedComInterface acic in AnalyzedComInterfaceList)
                         {
                             // A blank spacer line comes before each interface, so every entry's
                             // lines are visually separated.
                             if (!acic.IsPresentInManifest && !acic.IsNotFixable)
                             {
-                                rr.Add("      ");
+                                lines.Add("      ");
                                 string s = "    " + acic.InterfaceGuid;
                                 if (acic.IsFromWowRegistration)
                                 {
@@ -1905,45 +1905,45 @@ namespace RepackageMsix.Analysis
                                 {
                                     s = s + "\tProxy=" + acic.ProxyStubClsid + " or " + acic.ProxyStubClsid32;
                                 }
-                                rr.Add(s);
+                                lines.Add(s);
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_ComInterfaceLackingManifestRegistrationUnFixable:
-                        rr.Add("This category covers COM Interfaces that are in the registry, missing AppXManifest support, but cannot be fixed.");
-                        rr.Add("The cause is often the vendor installer having incomplete or inaccurate registrations,");
-                        rr.Add("but it may also indicate a partial capture of background update to the system or other application.");
-                        rr.Add("The following COM Interfaces were found but cannot be added to the AppXManifest:");
+                        lines.Add("This category covers COM Interfaces that are in the registry, missing AppXManifest support, but cannot be fixed.");
+                        lines.Add("The cause is often the vendor installer having incomplete or inaccurate registrations,");
+                        lines.Add("but it may also indicate a partial capture of background update to the system or other application.");
+                        lines.Add("The following COM Interfaces were found but cannot be added to the AppXManifest:");
                         foreach (AnalyzedComInterface acic in AnalyzedComInterfaceList)
                         {
                             if (!acic.IsPresentInManifest && acic.IsNotFixable)
                             {
-                                rr.Add("      ");
+                                lines.Add("      ");
                                 string s = "    If=" + acic.InterfaceGuid;
                                 if (acic.IsFromWowRegistration)
                                 {
                                     s = s + " \tWow6432";
                                 }
                                 s = s + " \tVersion=" + acic.Version;
-                                rr.Add(s);
-                                rr.Add("      Typelib=" + acic.TypelibGuid);
+                                lines.Add(s);
+                                lines.Add("      Typelib=" + acic.TypelibGuid);
                                 // For unfixable interfaces the proxy details and the cause each
                                 // get their own line, rather than being appended to the interface
                                 // line.
                                 if (acic.IsProxy4Universal == true)
-                                { rr.Add(" \tUniversalProxy requested"); }
+                                { lines.Add(" \tUniversalProxy requested"); }
                                 else
                                 {
-                                    rr.Add("\tProxy=" + acic.ProxyStubClsid + " or " + acic.ProxyStubClsid32);
+                                    lines.Add("\tProxy=" + acic.ProxyStubClsid + " or " + acic.ProxyStubClsid32);
                                 }
-                                rr.Add("      CAUSE: " + acic.WhyNotFixable);
+                                lines.Add("      CAUSE: " + acic.WhyNotFixable);
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_ComClsidNeedingManifestRegistration:
-                        rr.Add("The following COM Clsids are missing in the AppXManifest:");
+                        lines.Add("The following COM Clsids are missing in the AppXManifest:");
                         foreach (AnalyzedClsid ac in AnalyzedFixable_Com_Registrations_IssueList)
                         {
                             string s = "   " + ac.clsid_guid + " '" + ac.display_name + "'";
@@ -1970,7 +1970,7 @@ namespace RepackageMsix.Analysis
                             }
                             // s is reset here and reused to build the second line for the same
                             // clsid.
-                            rr.Add(s); s = "       ";
+                            lines.Add(s); s = "       ";
                             if (ac.isWow)
                             {
                                 s = s + " (32bit)";
@@ -1995,7 +1995,7 @@ namespace RepackageMsix.Analysis
                             {
                                 s = s + " w/Elevation";
                             }
-                            rr.Add(s);
+                            lines.Add(s);
 
                             // The secondary entry, when present, is printed as its own line with
                             // the same bitness, version, path and elevation layout as the primary.
@@ -2021,7 +2021,7 @@ namespace RepackageMsix.Analysis
                                 {
                                     s = s + " w/Elevation";
                                 }
-                                rr.Add(s);
+                                lines.Add(s);
                             }
 
                             // Managed details print one line per non-null field, so a field that
@@ -2032,25 +2032,25 @@ namespace RepackageMsix.Analysis
                                 {
                                     s = "       ";
                                     s = s + " Assembly=" + ac.managedAssembly;
-                                    rr.Add(s);
+                                    lines.Add(s);
                                 }
                                 if (ac.managedCodebase != null)
                                 {
                                     s = "       ";
                                     s = s + " Codebase=" + ac.managedCodebase;
-                                    rr.Add(s);
+                                    lines.Add(s);
                                 }
                                 if (ac.managedRuntimeVersion != null)
                                 {
                                     s = "       ";
                                     s = s + " Runtime=" + ac.managedRuntimeVersion;
-                                    rr.Add(s);
+                                    lines.Add(s);
                                 }
                                 if (ac.managedClass != null)
                                 {
                                     s = "       ";
                                     s = s + " Class=" + ac.managedClass;
-                                    rr.Add(s);
+                                    lines.Add(s);
                                 }
                             }
                             if (ac.SecondaryAcidEntry != null)
@@ -2061,31 +2061,31 @@ namespace RepackageMsix.Analysis
                                 if (ac.SecondaryAcidEntry.IsManaged)
                                 {
                                     s = "       Secondary:";
-                                    rr.Add(s);
+                                    lines.Add(s);
 
                                     if (ac.SecondaryAcidEntry.managedAssembly != null)
                                     {
                                         s = "          ";
                                         s = s + " Assembly=" + ac.SecondaryAcidEntry.managedAssembly;
-                                        rr.Add(s);
+                                        lines.Add(s);
                                     }
                                     if (ac.SecondaryAcidEntry.managedCodebase != null)
                                     {
                                         s = "          ";
                                         s = s + " Codebase=" + ac.SecondaryAcidEntry.managedCodebase;
-                                        rr.Add(s);
+                                        lines.Add(s);
                                     }
                                     if (ac.SecondaryAcidEntry.managedRuntimeVersion != null)
                                     {
                                         s = "          ";
                                         s = s + " Runtime=" + ac.SecondaryAcidEntry.managedRuntimeVersion;
-                                        rr.Add(s);
+                                        lines.Add(s);
                                     }
                                     if (ac.SecondaryAcidEntry.managedClass != null)
                                     {
                                         s = "          ";
                                         s = s + " Class=" + ac.SecondaryAcidEntry.managedClass;
-                                        rr.Add(s);
+                                        lines.Add(s);
                                     }
                                 }
                             }
@@ -2102,20 +2102,20 @@ namespace RepackageMsix.Analysis
                             // present, so no line of bare indentation is emitted.
                             if (ac.progId != null || ac.typelib != null)
                             {
-                                rr.Add(s);
+                                lines.Add(s);
                             }
                             if (ac.isInProcess32WithExe)
                             {
-                                rr.Add("       CAUSE: Regstered EXE file for InProcServer32 loading.");
+                                lines.Add("       CAUSE: Regstered EXE file for InProcServer32 loading.");
                             }
                         }
                         // This ordering note always ends the list, even when no clsids were
                         // listed.
-                        rr.Add("This item should be done after processing missing extensions that use COM such as shell extensions.");
+                        lines.Add("This item should be done after processing missing extensions that use COM such as shell extensions.");
                         break;
 
                     case AnalyzedIssueType.IssueType_ComClsidTypeLibNeedingAntiDisregardation:
-                        rr.Add("The following COM Clsids are missing in the AppXManifest:");
+                        lines.Add("The following COM Clsids are missing in the AppXManifest:");
                         foreach (AnalyzedClsid ac in AnalyzedFixable_Com_And_ProgId_AntiDisRegardation_IssueList)
                         {
                             // ProgId and Typelib go on the same line as the clsid here. Unlike the
@@ -2130,27 +2130,27 @@ namespace RepackageMsix.Analysis
                             {
                                 s = s + " Typelib=" + ac.typelib;
                             }
-                            rr.Add(s);
+                            lines.Add(s);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_ComClsidLackingManifestRegistration:
-                        rr.Add("This category covers COM Clsids that are in the registry, missing AppXManifest support, but cannot be fixed.");
-                        rr.Add("The cause is sometimes the vendor installer placing incomplete or incorrect registrations.");
-                        rr.Add("This may be due to changes over time, coding mistakes, or not following documentation.");
-                        rr.Add("It may also be intended things such as an AppId back-reference or non-COM usage.");
-                        rr.Add("But it may also indicate a partial capture of background update to the system or other application.");
-                        rr.Add("The following COM Clsids cannot be added to the AppXManifest:");
+                        lines.Add("This category covers COM Clsids that are in the registry, missing AppXManifest support, but cannot be fixed.");
+                        lines.Add("The cause is sometimes the vendor installer placing incomplete or incorrect registrations.");
+                        lines.Add("This may be due to changes over time, coding mistakes, or not following documentation.");
+                        lines.Add("It may also be intended things such as an AppId back-reference or non-COM usage.");
+                        lines.Add("But it may also indicate a partial capture of background update to the system or other application.");
+                        lines.Add("The following COM Clsids cannot be added to the AppXManifest:");
                         foreach (AnalyzedClsid ac in AnalyzedNonfixable_Com_Registrations_IssueList)
                         {
                             // A blank spacer line comes before each unfixable clsid.
-                            rr.Add("       ");
+                            lines.Add("       ");
                             string s = "   " + ac.clsid_guid + " '" + ac.display_name + "' path=\"" + ac.GetFilePath + "\"";
                             if (ac.localServerArgs != null)
                             {
                                 s = s + " args=\""+ ac.localServerArgs+"\"";
                             }
-                            rr.Add(s);
+                            lines.Add(s);
                             s = "       ";
                             if (ac.version != null)
                             {
@@ -2209,32 +2209,32 @@ namespace RepackageMsix.Analysis
                             {
                                 s = s + " w/Elevation";
                             }
-                            rr.Add(s);
+                            lines.Add(s);
                             if (ac.IsManaged)
                             {
                                 if (ac.managedAssembly != null)
                                 {
                                     s = "       ";
                                     s = s + " Assembly=" + ac.managedAssembly;
-                                    rr.Add(s);
+                                    lines.Add(s);
                                 }
                                 if (ac.managedCodebase != null)
                                 {
                                     s = "       ";
                                     s = s + " Codebase=" + ac.managedCodebase;
-                                    rr.Add(s);
+                                    lines.Add(s);
                                 }
                                 if (ac.managedRuntimeVersion != null)
                                 {
                                     s = "       ";
                                     s = s + " Runtime=" + ac.managedRuntimeVersion;
-                                    rr.Add(s);
+                                    lines.Add(s);
                                 }
                                 if (ac.managedClass != null)
                                 {
                                     s = "       ";
                                     s = s + " Class=" + ac.managedClass;
-                                    rr.Add(s);
+                                    lines.Add(s);
                                 }
                             }
                             s = "       ";
@@ -2248,7 +2248,7 @@ namespace RepackageMsix.Analysis
                             }
                             if (ac.progId != null || ac.typelib != null)
                             {
-                                rr.Add(s);
+                                lines.Add(s);
                             }
                             // Control panel fields are added only when non-null. The line is still
                             // added even if all three are null.
@@ -2267,24 +2267,24 @@ namespace RepackageMsix.Analysis
                                 {
                                     s = s + "TasksFileUrl=" + ac.ControlPanelTasksFileUrl;
                                 }
-                                rr.Add(s);
+                                lines.Add(s);
 
                             }
                             // Exactly one CAUSE line is written per clsid. The fixed
                             // EXE-in-InProcServer32 text takes priority over WhyNotFixable.
                             if (ac.isInProcess32WithExe)
                             {
-                                rr.Add("       CAUSE: Regstered EXE file for InProcServer32 loading.");
+                                lines.Add("       CAUSE: Regstered EXE file for InProcServer32 loading.");
                             }
                             else
                             {
-                                rr.Add("       CAUSE: " + ac.WhyNotFixable);
+                                lines.Add("       CAUSE: " + ac.WhyNotFixable);
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_ComClsidExeRegisteredViaInprocServer:
-                        rr.Add("The following COM CLSIDs are registered via InProcServer32 but are EXE and should be fixed:");
+                        lines.Add("The following COM CLSIDs are registered via InProcServer32 but are EXE and should be fixed:");
                         foreach (AnalyzedClsid ac in AnalyzedFixable_Com_InProcServerWith_Exe_IssueList)
                         {
                             string s = "   " + ac.clsid_guid + " '" + ac.display_name + "'";
@@ -2308,7 +2308,7 @@ namespace RepackageMsix.Analysis
                             {
                                 s = s + " Service";
                             }
-                            rr.Add(s);
+                            lines.Add(s);
                             s = "       ";
                             if (ac.isWow)
                             {
@@ -2328,7 +2328,7 @@ namespace RepackageMsix.Analysis
                             {
                                 s = s + " w/Elevation";
                             }
-                            rr.Add(s);
+                            lines.Add(s);
 
                             if (ac.SecondaryAcidEntry != null)
                             {
@@ -2351,7 +2351,7 @@ namespace RepackageMsix.Analysis
                                 {
                                     s = s + " w/Elevation";
                                 }
-                                rr.Add(s);
+                                lines.Add(s);
                             }
                             if (ac.IsManaged)
                             {
@@ -2359,25 +2359,25 @@ namespace RepackageMsix.Analysis
                                 {
                                     s = "       ";
                                     s = s + " Assembly=" + ac.managedAssembly;
-                                    rr.Add(s);
+                                    lines.Add(s);
                                 }
                                 if (ac.managedCodebase != null)
                                 {
                                     s = "       ";
                                     s = s + " Codebase=" + ac.managedCodebase;
-                                    rr.Add(s);
+                                    lines.Add(s);
                                 }
                                 if (ac.managedRuntimeVersion != null)
                                 {
                                     s = "       ";
                                     s = s + " Runtime=" + ac.managedRuntimeVersion;
-                                    rr.Add(s);
+                                    lines.Add(s);
                                 }
                                 if (ac.managedClass != null)
                                 {
                                     s = "       ";
                                     s = s + " Class=" + ac.managedClass;
-                                    rr.Add(s);
+                                    lines.Add(s);
                                 }
                             }
                             if (ac.SecondaryAcidEntry != null)
@@ -2385,31 +2385,31 @@ namespace RepackageMsix.Analysis
                                 if (ac.SecondaryAcidEntry.IsManaged)
                                 {
                                     s = "       Secondary:";
-                                    rr.Add(s);
+                                    lines.Add(s);
 
                                     if (ac.SecondaryAcidEntry.managedAssembly != null)
                                     {
                                         s = "          ";
                                         s = s + " Assembly=" + ac.SecondaryAcidEntry.managedAssembly;
-                                        rr.Add(s);
+                                        lines.Add(s);
                                     }
                                     if (ac.SecondaryAcidEntry.managedCodebase != null)
                                     {
                                         s = "          ";
                                         s = s + " Codebase=" + ac.SecondaryAcidEntry.managedCodebase;
-                                        rr.Add(s);
+                                        lines.Add(s);
                                     }
                                     if (ac.SecondaryAcidEntry.managedRuntimeVersion != null)
                                     {
                                         s = "          ";
                                         s = s + " Runtime=" + ac.SecondaryAcidEntry.managedRuntimeVersion;
-                                        rr.Add(s);
+                                        lines.Add(s);
                                     }
                                     if (ac.SecondaryAcidEntry.managedClass != null)
                                     {
                                         s = "          ";
                                         s = s + " Class=" + ac.SecondaryAcidEntry.managedClass;
-                                        rr.Add(s);
+                                        lines.Add(s);
                                     }
                                 }
                             }
@@ -2424,30 +2424,30 @@ namespace RepackageMsix.Analysis
                             }
                             if (ac.progId != null || ac.typelib != null)
                             {
-                                rr.Add(s);
+                                lines.Add(s);
                             }
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_WebView2RequiementDetected:
-                        rr.Add("WebView2 was detected in the package.  This fix will add the following:");
-                        rr.Add("\tAdd Package Dependency for Microsoft.Web.WebView2.0");
-                        rr.Add("\tEnsure Package Capapility for InternetClient is expressed");
+                        lines.Add("WebView2 was detected in the package.  This fix will add the following:");
+                        lines.Add("\tAdd Package Dependency for Microsoft.Web.WebView2.0");
+                        lines.Add("\tEnsure Package Capapility for InternetClient is expressed");
                         break;
 
                     case AnalyzedIssueType.IssueType_ActiveCodePageNeedDetected:
-                        rr.Add("The following Application Executables need Active Code Page support:");
+                        lines.Add("The following Application Executables need Active Code Page support:");
                         foreach(AnalyzedActiveCodePage acp in AnalyzedActiveCodePage_IssueList)
                         {
-                            rr.Add("    " + acp.ingredient.PackageName);
+                            lines.Add("    " + acp.ingredient.PackageName);
                         }
                         break;
 
                     case AnalyzedIssueType.IssueType_IsCandidateFor_InstalledLocationVirtualization:
-                        rr.Add("Adding this to the manifest allows package configuration files to be created/updated without use of FRF/MFR.");
-                        rr.Add("This option is intended for apps that write configuration data to the installation folder using the System.Configuration API.");
-                        rr.Add("This virtualization feature is underdocumented by Microsoft, but might help apps that write their configuration using the System.Configuration API.");
-                        rr.Add("This fix may be compatible with the FRF/MFR, but testing is advised.");
+                        lines.Add("Adding this to the manifest allows package configuration files to be created/updated without use of FRF/MFR.");
+                        lines.Add("This option is intended for apps that write configuration data to the installation folder using the System.Configuration API.");
+                        lines.Add("This virtualization feature is underdocumented by Microsoft, but might help apps that write their configuration using the System.Configuration API.");
+                        lines.Add("This fix may be compatible with the FRF/MFR, but testing is advised.");
                         break;
 
                     case AnalyzedIssueType.IssueType_IsCandidateFor_DisableElectronSandbox:
@@ -2457,115 +2457,115 @@ namespace RepackageMsix.Analysis
                         {
                             if (ae.SquirrelDetected)
                             {
-                                rr.Add("Evidence of Squirrel in the package indicates this is likely an Electron app.");
+                                lines.Add("Evidence of Squirrel in the package indicates this is likely an Electron app.");
                             }
                             if (ae.ElectronAsarDetected)
                             {
-                                rr.Add("Evidence of ASAR files in the package indicates that this is likely an Electron app.");
+                                lines.Add("Evidence of ASAR files in the package indicates that this is likely an Electron app.");
                             }
                             else
                             {
-                                rr.Add("It is difficult to detect if an app is electron based, but it should have no impact to add this to non-Electron apps.");
+                                lines.Add("It is difficult to detect if an app is electron based, but it should have no impact to add this to non-Electron apps.");
                             }
                         }
                         // These closing lines are always added, even when the Electron list is
                         // empty.
-                        rr.Add("The fix adds a new environment variable to the package to disable the sandbox for Electron based apps.");
-                        rr.Add("This fix requires the EnvVarFixup of the PSF to have been added previously.");
-                        rr.Add("Electron based apps have their own sandbox which is incompatible with MSIX and should be disabled.");
+                        lines.Add("The fix adds a new environment variable to the package to disable the sandbox for Electron based apps.");
+                        lines.Add("This fix requires the EnvVarFixup of the PSF to have been added previously.");
+                        lines.Add("Electron based apps have their own sandbox which is incompatible with MSIX and should be disabled.");
                         break;
 
                     case AnalyzedIssueType.IssueType_EnablePsfRuntimeDebugging:
-                        rr.Add("PsfDebugLevel is set to LogLevel_Launching (2) by default.");
-                        rr.Add("This fix will increase the logging level to LogLevel_DebugIntermediate (4).");
+                        lines.Add("PsfDebugLevel is set to LogLevel_Launching (2) by default.");
+                        lines.Add("This fix will increase the logging level to LogLevel_DebugIntermediate (4).");
                         break;
 
                     case AnalyzedIssueType.IssueType_DisablePsfRuntimeDebugging:
-                        rr.Add("PsfDebugLevel is set to LogLevel_DebugIntermediate (4) currently.");
-                        rr.Add("This fix will decrease the logging level back to the default value LogLevel_Launching (2).");
+                        lines.Add("PsfDebugLevel is set to LogLevel_DebugIntermediate (4) currently.");
+                        lines.Add("This fix will decrease the logging level back to the default value LogLevel_Launching (2).");
                         break;
 
                     case AnalyzedIssueType.IssueType_DisableMultipleInstancesOnApps:
-                        rr.Add("This fix will mark all applications to prevent the end-user from running a second instance while the first is running in the user session.");
+                        lines.Add("This fix will mark all applications to prevent the end-user from running a second instance while the first is running in the user session.");
                         break;
 
                     case AnalyzedIssueType.IssueType_TerminateChildren:
-                        rr.Add("This fix will mark all applications in the package such that when the target application exits, all child apps are terminated.");
-                        rr.Add("There is no warning dialog to the user, nor possibility to save any data in the child app.");
+                        lines.Add("This fix will mark all applications in the package such that when the target application exits, all child apps are terminated.");
+                        lines.Add("There is no warning dialog to the user, nor possibility to save any data in the child app.");
                         break;
 
                     case AnalyzedIssueType.IssueType_IsCandidateFor_packageWriteRedirectionCompatibilityShim:
-                        rr.Add("Adding this to the manifest allows package files to be updated without use of FRF/MFR.");
-                        rr.Add("This does not apply to VFS\\AppData or VFS\\LocalAppData or VFS\\Common AppData.");
+                        lines.Add("Adding this to the manifest allows package files to be updated without use of FRF/MFR.");
+                        lines.Add("This does not apply to VFS\\AppData or VFS\\LocalAppData or VFS\\Common AppData.");
                         break;
 
                     case AnalyzedIssueType.IssueType_IsCandidateFor_CopyDllsToSystemFolders:
-                        rr.Add("Copying package dlls to the System32/SysWow64 folders is an alternative solution to dll not found issues.");
-                        rr.Add("Do this instead of PSF DynamicLibraryFixup or LoaderSearchOrder.");
+                        lines.Add("Copying package dlls to the System32/SysWow64 folders is an alternative solution to dll not found issues.");
+                        lines.Add("Do this instead of PSF DynamicLibraryFixup or LoaderSearchOrder.");
                         break;
 
                     case AnalyzedIssueType.IssueType_IsCandidateFor_CopyDllsToPkgRoot:
-                        rr.Add("Copying package dlls to the package root folder is an alternative solution to dll not found issues.");
-                        rr.Add("Only applicable when all dlls are same bitness; you may still want PSF DynamicLibraryFixup or LoaderSearchOrder.");
+                        lines.Add("Copying package dlls to the package root folder is an alternative solution to dll not found issues.");
+                        lines.Add("Only applicable when all dlls are same bitness; you may still want PSF DynamicLibraryFixup or LoaderSearchOrder.");
                         break;
 
                     case AnalyzedIssueType.IssueType_IsCandidateFor_AllowElevation_Capability:
-                        rr.Add("Add the 'Allow Elevation' capability to the manifest.");
-                        rr.Add("Needed when the entry app is not elevated but want to launch an elevated child.");
+                        lines.Add("Add the 'Allow Elevation' capability to the manifest.");
+                        lines.Add("Needed when the entry app is not elevated but want to launch an elevated child.");
                         break;
 
                     case AnalyzedIssueType.IssueType_AddCapability_InternetClient:
-                        rr.Add("Add the 'Internet Client' capability to the manifest.");
-                        rr.Add("Needed when the app uses WebView2 and other modern web APIs.");
+                        lines.Add("Add the 'Internet Client' capability to the manifest.");
+                        lines.Add("Needed when the app uses WebView2 and other modern web APIs.");
                         break;
 
                     case AnalyzedIssueType.IssueType_AddCapability_InternetClientServer:
-                        rr.Add("Add the 'Internet ClientServer' capability to the manifest.");
-                        rr.Add("May be needed when the app includes it's own web server.");
+                        lines.Add("Add the 'Internet ClientServer' capability to the manifest.");
+                        lines.Add("May be needed when the app includes it's own web server.");
                         break;
 
                     case AnalyzedIssueType.IssueType_AddFileSystemWriteVirtualization:
-                        rr.Add("Adds the VirtualizationManifestSchema to the list of referenced schemas and IgnorableNameapsces.");
-                        rr.Add("Adds the unvirtualizaedResources restricted capability.");
-                        rr.Add("Adds the desktop6:FileSystemWriteVirtualization element to Properties.");
-                        rr.Add("Adds the FileSystemWriteVirtualization element to Properties.");
-                        rr.Add("Adds the local and remote appdata folders as exclusions.");
+                        lines.Add("Adds the VirtualizationManifestSchema to the list of referenced schemas and IgnorableNameapsces.");
+                        lines.Add("Adds the unvirtualizaedResources restricted capability.");
+                        lines.Add("Adds the desktop6:FileSystemWriteVirtualization element to Properties.");
+                        lines.Add("Adds the FileSystemWriteVirtualization element to Properties.");
+                        lines.Add("Adds the local and remote appdata folders as exclusions.");
                         break;
 
                     case AnalyzedIssueType.IssueType_AddRegistryWriteVirtualization:
-                        rr.Add("Adds the VirtualizationManifestSchema to the list of referenced schemas and IgnorableNameapsces.");
-                        rr.Add("Adds the unvirtualizaedResources restricted capability.");
-                        rr.Add("Adds the desktop6:FileSystemWriteVirtualization element to Properties.");
-                        rr.Add("Adds the RegistryWriteVirtualization element to Properties.");
-                        rr.Add("Adds the Explorer\\ComDlg32 key as exclusion.");
+                        lines.Add("Adds the VirtualizationManifestSchema to the list of referenced schemas and IgnorableNameapsces.");
+                        lines.Add("Adds the unvirtualizaedResources restricted capability.");
+                        lines.Add("Adds the desktop6:FileSystemWriteVirtualization element to Properties.");
+                        lines.Add("Adds the RegistryWriteVirtualization element to Properties.");
+                        lines.Add("Adds the Explorer\\ComDlg32 key as exclusion.");
                         break;
 
                     case AnalyzedIssueType.IssueType_AddUpdateWhileInUse:
-                        rr.Add("If a package is updated while the user is running the app, the behavior changed in the 24h2 version of windows.");
-                        rr.Add("The new behavior is that installation of a package update will be processed immediately, even if the app is in use.");
-                        rr.Add("This means the running app will be terminated without notice to the user.");
-                        rr.Add("The 25h2 OS version supports a new element, uap17:UpdateWhileInUse, which will cause the update to be deferred if in use.");
-                        rr.Add("The new element is ignored on prior operating systems.");
+                        lines.Add("If a package is updated while the user is running the app, the behavior changed in the 24h2 version of windows.");
+                        lines.Add("The new behavior is that installation of a package update will be processed immediately, even if the app is in use.");
+                        lines.Add("This means the running app will be terminated without notice to the user.");
+                        lines.Add("The 25h2 OS version supports a new element, uap17:UpdateWhileInUse, which will cause the update to be deferred if in use.");
+                        lines.Add("The new element is ignored on prior operating systems.");
                         break;
 
                     case AnalyzedIssueType.IssueType_HasJava:
                         // Builds text such as "8.0U391" from the major, minor and update fields.
-                        rr.Add("Java Version " + AnalyzedJavaVersion.majorVersion + "." + AnalyzedJavaVersion.minorVersion + "U" + AnalyzedJavaVersion.updateVersion + " detected.");
-                        rr.Add("This fix is only available as part of adding the PSF with RegLegacyFixup to the package.");
+                        lines.Add("Java Version " + AnalyzedJavaVersion.majorVersion + "." + AnalyzedJavaVersion.minorVersion + "U" + AnalyzedJavaVersion.updateVersion + " detected.");
+                        lines.Add("This fix is only available as part of adding the PSF with RegLegacyFixup to the package.");
                         break;
 
                     // Any type not handled above shows the same text as IssueTypeUnknown.
                     default:
-                        rr.Add("Unknown.");
+                        lines.Add("Unknown.");
                         break;
                 }
                 // The fixability line is appended after every case, including Unknown and the
                 // placeholder for no issues, whenever IssueNotFixableAtCurrent is set.
                 if (IssueNotFixableAtCurrent)
                 {
-                    rr.Add("Overall, this issue is not fully fixable at this time. Reasons include: " + WhyIssueNotFixable);
+                    lines.Add("Overall, this issue is not fully fixable at this time. Reasons include: " + WhyIssueNotFixable);
                 }
-                return rr;
+                return lines;
             }
         }
     }
