@@ -105,51 +105,51 @@ namespace RepackageMsix.Analysis
             double _progressseed = 65.0;
             double _percent_start = start * 100.0;
             double _percent_end = end * 100.0;
-            double _percentDipsersement = (_percent_end - _percent_start) / _progressseed;
-            int _percentdispersementfactor = 0;
+            double _percentPerStep = (_percent_end - _percent_start) / _progressseed;
+            int _progressStep = 0;
             LastStrings.LastAnalyzeProcessedFile = "Analyzing possible Package Source issues...";
             // The cast to int comes before the division by 100, so this is integer division and
-            // fractional percentages are dropped. _percentdispersementfactor is post-incremented
+            // fractional percentages are dropped. _progressStep is post-incremented
             // on every report, so each stage moves one step forward. Stages that skip their report
             // do not move the bar.
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             Analyze_FindPackageSource(ingredients);
             CheckIfAdvancedInstallerPackage(ingredients);
             CheckIfMasterPakager(currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Desktop Shortcuts...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             // The desktop shortcut removal check runs only when RemoveDesktopShortcuts is set. The
             // same flag is passed later to the duplicate and Desktop7 shortcut checks.
             if (RemoveDesktopShortcuts) CheckIfShortcutToDesktopForRemovalFromManifest(currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Json...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             Analyze_FindJsonFile(ingredients);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing File Filters for recommended file cleanup...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             Analyze_UnneededFiles(_Ingredients, FileFilters);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Registry Filters for recommended registry cleanup...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             Analyze_UnneededRegistry(RegistryFilters);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Uninstallers...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile , 4);
             // Uninstallers are examined only when the caller asked to remove them from the
             // package.
             if(RemoveUninstallersFromPackage) AnalyzeUninstallers(currentAppXManifest, ingredients);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Assets...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             _Assets = new Interfaces.IAssets(ingredients, currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing COM Registrations for Short Names...";
-            if (bgw!=null && bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw!=null && bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             CheckIfComShortNames();
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Manifest Applications...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             Analyze_ManifestApplications(currentAppXManifest);
             // FtaComManApp is only looked up when the manifest has applications. Otherwise it
@@ -157,45 +157,45 @@ namespace RepackageMsix.Analysis
             if (currentAppXManifest.IManifestPackage.man_Applications != null)
                 FtaComManApp = IPackage.IPackage.FindManifestApplicationWithPsfFtaCom(currentAppXManifest.IManifestPackage);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing exes: bitness, manifests, dependencies, and heritage...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             Analyzed_Exes();
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Dlls: bitness, manifests, dependencies, and heritage...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             // HaveCopiedDllsAlready is passed through, so the DLL pass can account for DLLs that
             // were already copied.
             Analyze_Dll_Bitness(ingredients, HaveCopiedDllsAlready);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing for 16-bit components...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             Analyzed_16BitExecutables();
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Winmd files: Activatable classes for managed in-process dlls...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             Analyze_Winmd(ingredients, currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Shortcuts...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             Analyze_Shortcuts(currentAppXManifest, AutoFixStartMenuFolders);
             // Duplicate shortcuts are checked right after the main shortcut pass, using the same
             // manifest state.
             Analyze_DuplicateShortcuts(currentAppXManifest, RemoveDesktopShortcuts);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Json against Entrypoints...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             Analyze_PsfJsonToEntrypoints();
             // The VB6 DLL recommendation is removed after the Json entry-point pass, so it cannot
             // stay in the recommended list even if an earlier stage added it.
             RemoveFromThisList(AnalyzedIssueRecommendedList, AnalyzedIssueType.IssueType_VB6DllNeededForCOMRegistrations );
             LastStrings.LastAnalyzeProcessedFile = "Analyzing COM Typelibs...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             // Assignment replaces the typelib list from this run. It does not merge with earlier
             // contents.
             AnalyzedTypelibList = Analyze_Typelibs(ingredients, currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing COM Interfaces...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             // This replaces the list rather than appending to it, so the forward-link pass below
             // only sees interfaces found in this run.
@@ -220,18 +220,18 @@ namespace RepackageMsix.Analysis
                 }
             }
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Missing COM Registrations...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             // FileFilters is passed again here, so missing CLSID detection uses the same filters
             // as the file cleanup pass.
             Analyze_MissingComClsidRegistrations(ingredients, currentAppXManifest, FileFilters);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Missing COM ProgID...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             Analyze_MissingComProgIdRegistrations(currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing COM 'Record'...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             Analyze_MissingComRecordRegistrations(currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Registry FTA Shell\\Ex...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             List<AnalyzedFtaShellCommandIssue> AnalyzedVerbsList = new List<AnalyzedFtaShellCommandIssue>();
             List<Interfaces.RegistryEntryPoint> AnalyzedRegistryDefaultsList = new List<Interfaces.RegistryEntryPoint>();
@@ -276,7 +276,7 @@ namespace RepackageMsix.Analysis
                 }
             }
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Registry FTA RegisteredApplications";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             // The list is cleared before it is filled, so repeated population cannot duplicate
             // entries. An issue is raised only when at least one incorrect default is found.
@@ -290,58 +290,58 @@ namespace RepackageMsix.Analysis
                 OrderedAddToRecommendedList(_issue);
             }
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Registry FTA Shell Extensions...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             Analyze_FTA_ShellEx_Manifest_Application(currentAppXManifest);
             Analyze_FTA_ShellEx_Manifest_Package(currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing FTA Registry Shell Extensions Context Menu versus Manifest...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             Analyze_ShellEx_vs_RegistryContextMenu();
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Property Metadata Handlers...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             Analyze_Property_MetadataHandler();
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Control Panel Applets...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             Analyze_ControlPanelApplets(ingredients, currentAppXManifest, AutoFixCPAs);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Protocol Handlers...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             Analyze_Protocols(ingredients, currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing fonts...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             Analyze_Fonts(ingredients, currentAppXManifest, AutoFixFonts);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Environment Variables...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             Analyze_Env();
             LastStrings.LastAnalyzeProcessedFile = "Analyzing AppPaths...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             Analyze_AppPaths(currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Dlls path...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             Analyze_DllPaths(currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Services...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             Analyze_Services(currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing embedded appx/msix files in package...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             Analyze_MSIXAPPX_FilesDetectedInPackage(ingredients);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing ETW Manifests...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             Analyze_EtwManifests();
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Firewall...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             Analyze_Firewall( AutoAddFirewallRules, AutoRemoveFirewallRules );
             LastStrings.LastAnalyzeProcessedFile = "Analyzing VCRuntimes...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             // VC runtime analysis runs only when the runtime file list is empty at this point. A
             // non-empty list is left as it is and is not re-analyzed.
@@ -350,34 +350,34 @@ namespace RepackageMsix.Analysis
                Analyze_VCRuntimes(ingredients, AutoFixVcRuntimes);
             }
             LastStrings.LastAnalyzeProcessedFile = "Analyzing DotNet Runtime Dependencies...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             // .NET dependency analysis is skipped when there are no ingredients at all.
             if (ingredients.IngredientList.Count > 0) Analyze_DotNetDependencies(ingredients);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Squirrel...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             Analyze_Squirrel(currentJson); 
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Electron...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             Analyze_Electron(currentJson);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Java...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             Analyzed_Java();
             LastStrings.LastAnalyzeProcessedFile = "Analyzing if PsfNeeded...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             // The PSF need and PSF debug level checks both read currentJson, which is assumed to
             // be in its final state after the Squirrel and Electron passes above.
             Analyze_NeedPsf(currentAppXManifest, currentJson);
             Analyze_PsfDebugLevel(currentJson);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Splash Screens...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             Analyze_SplashScreens(currentAppXManifest, AddSplashFileName);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Exe Elevation from manifests...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             // A missing Capabilities element is treated the same as a missing capability. The Auto
             // flag only decides whether the issue is recommended or optional. The issue itself is
             // always raised when the capability is absent.
@@ -406,7 +406,7 @@ namespace RepackageMsix.Analysis
                 else OrderedAddToOptionalList(_issue);
             }
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Encodings...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             // The code page list is replaced by this run's result. A recommendation is added only
             // when it is non-empty.
             Analyzed_ActiveCodePage_IssueList = Analyze_ActiveCodePages(ingredients, currentAppXManifest, currentJson);
@@ -416,69 +416,69 @@ namespace RepackageMsix.Analysis
                 OrderedAddToRecommendedList(_issue);
             }
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Schemas...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             Analyzed_Schemas(currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Registration-free COM...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Internal AppInstaller presense...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             Analyze_InternalAppInstaller(currentAppXManifest, currentInternalAppInstaller);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing WriteRedirection...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             Analyze_NeedFor_ModifiableApp_MultablePackageDirectories(currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing InstallationLocationVirtualization...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             Analyze_NeedFor_ILV(currentAppXManifest, AutoOverrideIlv);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing WriteVirtualization...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
             Analyze_NeedFor_WriteVirtualizations(currentAppXManifest, AutoFixFileSystemWriteVirtualization, AutoFixRegistryWriteVirtualization);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Missing Files...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             Analyze_MissingFiles(ingredients, currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing File Paths...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             Analyzed_Utf16Paths(ingredients);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing PortableApps...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             Analyzed_ConvertedPortableApp(ingredients);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing App-V Conversion...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             Analyzed_ConvertedFromAppV(ingredients, FileFilters);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Shortcuts...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             Analyzed_Desktop7Shortcuts(ingredients, currentAppXManifest, RemoveDesktopShortcuts);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing PkgDef files...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             Analyzed_PkgDefFiles(ingredients);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Incorrect VFS Mappings...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             Analyze_VFSMappings(ingredients);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Input Files...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             Analyzed_BadOopsFiles();
             LastStrings.LastAnalyzeProcessedFile = "Analyzing LoaderSearchOrder...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             Analyze_CandidateLoaderSearchOrder(ingredients, currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Create Other Optional Fixups...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             Create_OtherOptionalFixups(currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Detect Run/RunOnce Keys...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             Analyze_Run_Once_Keys(AutoFixRunKeys);
             LastStrings.LastAnalyzeProcessedFile = "Detect Exes for ExecutionAlias...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             Analyze_ExesForExecutionAlias(ingredients, currentAppXManifest, AutoAddCandidateExesForApplicationAlias);
             LastStrings.LastAnalyzeProcessedFile = "Detect UpdateWhileInUse...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             Analyze_UpdateWhileInUse(currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Create Output Analysis File...";
-            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentDipsersement * _percentdispersementfactor++) / 100);
+            if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             // The report is written only when a report object and file name were supplied and the
             // initial document has not been created yet, so a second analysis does not create it
             // again.
