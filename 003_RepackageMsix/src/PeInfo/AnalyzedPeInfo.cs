@@ -343,7 +343,7 @@ namespace RepackageMsix.PeInfo
 
         public AnalyzedExeManifest GetManifest(string filepath)
         {
-            AnalyzedExeManifest analexemani = new AnalyzedExeManifest();
+            AnalyzedExeManifest exeManifest = new AnalyzedExeManifest();
             bool bGotManifest = false;
 
             // FIRST - Try Desktop .Net-specific loader
@@ -363,7 +363,7 @@ namespace RepackageMsix.PeInfo
                             {
                                 using (var manifestStream = assembly.GetManifestResourceStream(resname))
                                 {
-                                    ProcessManifestStream(manifestStream, analexemani);
+                                    ProcessManifestStream(manifestStream, exeManifest);
                                     bGotManifest = true;
                                 }
                             }
@@ -404,7 +404,7 @@ namespace RepackageMsix.PeInfo
                                     try
                                     {
                                         // At this point we call routines to extract pertinent details from xml
-                                        ProcessManifestStream(memStream, analexemani);
+                                        ProcessManifestStream(memStream, exeManifest);
                                         bGotManifest = true;
                                     }
                                     catch (Exception ex)
@@ -437,7 +437,7 @@ namespace RepackageMsix.PeInfo
                             {
                                 if (fs != null)
                                 {
-                                    ProcessManifestStream(fs, analexemani);
+                                    ProcessManifestStream(fs, exeManifest);
                                 }
                             }
                             // The temporary file is deleted only after a successful read. If
@@ -449,16 +449,16 @@ namespace RepackageMsix.PeInfo
                 }
                 catch { }
             }
-            return analexemani;
+            return exeManifest;
         }
 
-        private void ProcessManifestStream(Stream ms, AnalyzedExeManifest analexemani)
+        private void ProcessManifestStream(Stream ms, AnalyzedExeManifest exeManifest)
         {
             using (XmlReader reader = XmlReader.Create(ms))
             {
                 // Marks the manifest as internal as soon as the reader is created, before any
                 // element is read. A stream that later fails to parse still keeps this type.
-                analexemani.ManifestType = ManifestTypes.Internal; // assume successful if file is open
+                exeManifest.ManifestType = ManifestTypes.Internal; // assume successful if file is open
                 while (reader.Read())
                 {
                     switch (reader.NodeType)
@@ -479,28 +479,28 @@ namespace RepackageMsix.PeInfo
                                     case "ASSEMBLYIDENTITY":
                                         if (reader.HasAttributes)
                                         {
-                                            AnalyzedExeManifestDependencyAssembly AEMDA = new AnalyzedExeManifestDependencyAssembly();
+                                            AnalyzedExeManifestDependencyAssembly dependencyAssembly = new AnalyzedExeManifestDependencyAssembly();
                                             try
                                             {
-                                                AEMDA.Type = reader.GetAttribute("type");
-                                                AEMDA.Name = reader.GetAttribute("name");
-                                                AEMDA.Version = reader.GetAttribute("version");
+                                                dependencyAssembly.Type = reader.GetAttribute("type");
+                                                dependencyAssembly.Name = reader.GetAttribute("name");
+                                                dependencyAssembly.Version = reader.GetAttribute("version");
                                                 try
                                                 {
-                                                    AEMDA.ProcessorArchitecture = reader.GetAttribute("processorArchitecture");
+                                                    dependencyAssembly.ProcessorArchitecture = reader.GetAttribute("processorArchitecture");
                                                 }
                                                 catch { }
                                                 try
                                                 {
-                                                    AEMDA.PublicKeyToken = reader.GetAttribute("publicKeyToken");
+                                                    dependencyAssembly.PublicKeyToken = reader.GetAttribute("publicKeyToken");
                                                 }
                                                 catch { }
                                                 try
                                                 {
-                                                    AEMDA.Language = reader.GetAttribute("language");
+                                                    dependencyAssembly.Language = reader.GetAttribute("language");
                                                 }
                                                 catch { }
-                                                analexemani.dependentAssemblyList.Add(AEMDA);
+                                                exeManifest.dependentAssemblyList.Add(dependencyAssembly);
                                             }
                                             catch { }
                                         }
@@ -520,13 +520,13 @@ namespace RepackageMsix.PeInfo
                                                         switch (o.ToString().ToUpper())
                                                         {
                                                             case "ASINVOKER":
-                                                                analexemani.ManifestHasElevation = ManifestRunLevels.AsInvoker; 
+                                                                exeManifest.ManifestHasElevation = ManifestRunLevels.AsInvoker; 
                                                                 break;
                                                             case "HIGHESTAVAILABLE":
-                                                                analexemani.ManifestHasElevation = ManifestRunLevels.HighestAvailable;
+                                                                exeManifest.ManifestHasElevation = ManifestRunLevels.HighestAvailable;
                                                                 break;
                                                             case "REQUIREADMINISTRATOR":
-                                                                analexemani.ManifestHasElevation = ManifestRunLevels.RequireAdministrator;
+                                                                exeManifest.ManifestHasElevation = ManifestRunLevels.RequireAdministrator;
                                                                 break;
                                                             default:
                                                                 break;
@@ -542,10 +542,10 @@ namespace RepackageMsix.PeInfo
                                                         switch (o.ToString().ToUpper())
                                                         {
                                                             case "FALSE": 
-                                                                analexemani.ManifestUIAccess = ManifestUIAccesses.False;
+                                                                exeManifest.ManifestUIAccess = ManifestUIAccesses.False;
                                                                 break;
                                                             case "TRUE":
-                                                                analexemani.ManifestUIAccess = ManifestUIAccesses.True;
+                                                                exeManifest.ManifestUIAccess = ManifestUIAccesses.True;
                                                                 break;
                                                             default:
                                                                 break;
@@ -571,13 +571,13 @@ namespace RepackageMsix.PeInfo
                                                         switch (o.ToString().ToUpper())
                                                         {
                                                             case "ASINVOKER":
-                                                                analexemani.ManifestHasElevation = ManifestRunLevels.AsInvoker;
+                                                                exeManifest.ManifestHasElevation = ManifestRunLevels.AsInvoker;
                                                                 break;
                                                             case "HIGHESTAVAILABLE":
-                                                                analexemani.ManifestHasElevation = ManifestRunLevels.HighestAvailable;
+                                                                exeManifest.ManifestHasElevation = ManifestRunLevels.HighestAvailable;
                                                                 break;
                                                             case "REQUIREADMINISTRATOR":
-                                                                analexemani.ManifestHasElevation = ManifestRunLevels.RequireAdministrator;
+                                                                exeManifest.ManifestHasElevation = ManifestRunLevels.RequireAdministrator;
                                                                 break;
                                                             default:
                                                                 break;
@@ -593,10 +593,10 @@ namespace RepackageMsix.PeInfo
                                                         switch (o.ToString().ToUpper())
                                                         {
                                                             case "FALSE":
-                                                                analexemani.ManifestUIAccess = ManifestUIAccesses.False;
+                                                                exeManifest.ManifestUIAccess = ManifestUIAccesses.False;
                                                                 break;
                                                             case "TRUE":
-                                                                analexemani.ManifestUIAccess = ManifestUIAccesses.True;
+                                                                exeManifest.ManifestUIAccess = ManifestUIAccesses.True;
                                                                 break;
                                                             default:
                                                                 break;
@@ -612,8 +612,8 @@ namespace RepackageMsix.PeInfo
                                         // Uses the node's own value if it has one. Otherwise it
                                         // reads the inner XML, which moves the reader past the
                                         // element.
-                                        if (reader.HasValue) analexemani.ActiveCodePage = reader.Value;
-                                        else try { string str = reader.ReadInnerXml(); analexemani.ActiveCodePage = str; } catch { }
+                                        if (reader.HasValue) exeManifest.ActiveCodePage = reader.Value;
+                                        else try { string str = reader.ReadInnerXml(); exeManifest.ActiveCodePage = str; } catch { }
                                         break;
                                     default: break;
                                 } // switch
