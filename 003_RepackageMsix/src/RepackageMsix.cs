@@ -310,10 +310,10 @@ namespace RepackageMsix
         /// </summary>
         public Ingredient FindIngredient_ByPackageName(string packagename)
         {
-            foreach (Ingredient foo in ingredients.IngredientList)
+            foreach (Ingredient ingredient in ingredients.IngredientList)
             {
-                if (foo.PackageName.ToUpper().Equals(packagename.ToUpper()))
-                    return foo;
+                if (ingredient.PackageName.ToUpper().Equals(packagename.ToUpper()))
+                    return ingredient;
             }
             return null;
         }
@@ -324,10 +324,10 @@ namespace RepackageMsix
         /// </summary>
         public Ingredient FindIngredient_ByPackageFileName(string packagefilename)
         {
-            foreach (Ingredient foo in ingredients.IngredientList)
+            foreach (Ingredient ingredient in ingredients.IngredientList)
             {
-                if (foo.PackageName.ToUpper().EndsWith(packagefilename.ToUpper()))
-                    return foo;
+                if (ingredient.PackageName.ToUpper().EndsWith(packagefilename.ToUpper()))
+                    return ingredient;
             }
             return null;
         }
@@ -1504,35 +1504,35 @@ namespace RepackageMsix
                 LogStringBuilder.Clear();
                 // A missing package manifest is taken to mean a bundle. The bundle manifest is
                 // looked for at the root, then under AppxMetaData.
-                Ingredient appxmInar = ingredients.FindIngredientByPackageName("AppXManifest.Xml");
-                if (appxmInar != null)
+                Ingredient manifestIngredient = ingredients.FindIngredientByPackageName("AppXManifest.Xml");
+                if (manifestIngredient != null)
                 {
-                    LastStrings.LastAnalyzeProcessedFile = "Processing: " + appxmInar.SourceName;
+                    LastStrings.LastAnalyzeProcessedFile = "Processing: " + manifestIngredient.SourceName;
                     DumpToEventlog(80, LastStrings.LastAnalyzeProcessedFile, 2);
 
-                    appxmanifest = new AppXManifest(appxmInar.SourceName, this._TempFolder);
-                    DebugOpenLog += "\n\tUNPACKED: " + appxmInar.SourceName;
+                    appxmanifest = new AppXManifest(manifestIngredient.SourceName, this._TempFolder);
+                    DebugOpenLog += "\n\tUNPACKED: " + manifestIngredient.SourceName;
                 }
                 else
                 {
                     DumpToEventlog(80, "Not Found: " + appxmanifestSB.ToString(), 2);
 
-                    Ingredient appxmmInar = ingredients.FindIngredientByPackageName("AppXBundleManifest.xml");
-                    if (appxmmInar != null)
+                    Ingredient bundleManifestIngredient = ingredients.FindIngredientByPackageName("AppXBundleManifest.xml");
+                    if (bundleManifestIngredient != null)
                     {
                         IsActuallyABundle = true;
                     }
                     else
                     {
-                        appxmmInar = ingredients.FindIngredientByPackageName("AppxMetaData\\AppXBundleManifest.Xml");
-                        if (appxmmInar != null)
+                        bundleManifestIngredient = ingredients.FindIngredientByPackageName("AppxMetaData\\AppXBundleManifest.Xml");
+                        if (bundleManifestIngredient != null)
                         {
                             IsActuallyABundle = true;
                         }
                     }
-                    if (appxmmInar != null)
+                    if (bundleManifestIngredient != null)
                     {
-                        bundleappxmanifest = new BundleAppXManifest(appxmmInar.SourceName);
+                        bundleappxmanifest = new BundleAppXManifest(bundleManifestIngredient.SourceName);
                     }
                 }
 
@@ -1689,16 +1689,16 @@ namespace RepackageMsix
                         worker.ReportProgress(14000);
                     }
                     //  See if we obtain the PSF version.
-                    Ingredient psfDatax = ingredients.FindIngredientByPackageNameNoFolder(s_psfRuntimeX64);
-                    if (psfDatax == null)
+                    Ingredient psfRuntimeIngredient = ingredients.FindIngredientByPackageNameNoFolder(s_psfRuntimeX64);
+                    if (psfRuntimeIngredient == null)
                     {
-                        psfDatax = ingredients.FindIngredientByPackageNameNoFolder(s_psfRuntimeX86);
+                        psfRuntimeIngredient = ingredients.FindIngredientByPackageNameNoFolder(s_psfRuntimeX86);
                     }
                     // PsfVersion is kept from the first package opened with this instance, because
                     // Clear does not reset it.
-                    if ((psfDatax != null) && (PsfVersion == null))
+                    if ((psfRuntimeIngredient != null) && (PsfVersion == null))
                     {
-                        FileVersionInfo ver = FileVersionInfo.GetVersionInfo(psfDatax.SourceName);
+                        FileVersionInfo ver = FileVersionInfo.GetVersionInfo(psfRuntimeIngredient.SourceName);
                         if (ver != null)
                         {
                             if (ver.ProductVersion != null)
