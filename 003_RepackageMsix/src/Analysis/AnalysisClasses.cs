@@ -906,7 +906,7 @@ namespace RepackageMsix.Analysis.RegistrationFreeCom
     public class AssemblyFileComClass
     {
         public string clsid { get; set; }
-        public string descrption { get; set; }
+        public string description { get; set; }
         public string name { get; set; }
         public string progid { get; set; }
         public string threadingmodel { get; set; }

@@ -56,7 +56,7 @@ namespace RepackageMsix.Analysis
                         {
                             if (!(c is XmlElement ce)) continue;
                             if (ce.LocalName == "comClass")
-                                file.comclassList.Add(new AssemblyFileComClass { clsid = Attr(ce, "clsid"), descrption = Attr(ce, "description"), name = Attr(ce, "name"), progid = Attr(ce, "progid"), threadingmodel = Attr(ce, "threadingModel"), tlbid = Attr(ce, "tlbid") });
+                                file.comclassList.Add(new AssemblyFileComClass { clsid = Attr(ce, "clsid"), description = Attr(ce, "description"), name = Attr(ce, "name"), progid = Attr(ce, "progid"), threadingmodel = Attr(ce, "threadingModel"), tlbid = Attr(ce, "tlbid") });
                             else if (ce.LocalName == "typelib")
                                 file.typelibList.Add(new AssemblyFileTypelib { tlbid = Attr(ce, "tlbid"), version = Attr(ce, "version"), helpdir = Attr(ce, "helpdir"), resourceid = Attr(ce, "resourceid"), flags = Attr(ce, "flags") });
                             else if (ce.LocalName == "windowClass")
