@@ -616,7 +616,7 @@ namespace RepackageMsix.Analysis
 
         public string ExeName { get; set; }
 
-        public Application RelivantManApp { get; set; }
+        public Application RelevantManApp { get; set; }
 
         public List<AppPathDirectory> Directories { get; set; } = [];
 
@@ -628,7 +628,7 @@ namespace RepackageMsix.Analysis
         {
             VariablizedRelativePackagePath = variablizedPackagePath;
             ExeName = exename;
-            RelivantManApp = manapp;
+            RelevantManApp = manapp;
             if (multidirectories.Contains(';'))
             {
                 string[] paths = multidirectories.Split(';');
