@@ -49,11 +49,11 @@ namespace RepackageMsix.Analysis
         /// Opens and parses the file right away, so any IO or metadata exception is thrown from the
         /// constructor.
         /// </summary>
-        public AnalyzedWinmd(Ingredient ingredient, string assocatedWinPEPackagePath)
+        public AnalyzedWinmd(Ingredient ingredient, string associatedWinPEPackagePath)
             {
             ingredientWinmd = ingredient;
             WinmdSourceFilePath = ingredient.SourceName;
-            AssociatedWinPEPackagePath = assocatedWinPEPackagePath;
+            AssociatedWinPEPackagePath = associatedWinPEPackagePath;
             IsValidWinmd = ProcessWinmdFile(WinmdSourceFilePath);
             }
 
