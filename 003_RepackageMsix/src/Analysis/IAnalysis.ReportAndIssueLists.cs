@@ -305,7 +305,7 @@ public partial class IAnalysis
 	/// Saves the whole report to the given path. False is returned if no report exists or the save
 	/// throws.
 	/// </summary>
-	public Boolean SaveRerportToExternalFile(String path)
+	public Boolean SaveReportToExternalFile(String path)
 	{
 		try
 		{
