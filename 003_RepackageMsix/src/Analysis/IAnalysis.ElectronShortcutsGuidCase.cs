@@ -471,7 +471,7 @@ namespace RepackageMsix.Analysis
         /// <summary>
         /// Queues a pre-PSF fix when the manifest scan reports an uppercase COM GUID.
         /// </summary>
-        private void CheckIfMasterPakager(AppXManifest appXManifest)
+        private void CheckIfMasterPackager(AppXManifest appXManifest)
         {
             if (LookForUppercaseGuidsInManifest(appXManifest))
             {

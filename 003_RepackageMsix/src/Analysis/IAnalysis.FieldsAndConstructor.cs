@@ -115,7 +115,7 @@ namespace RepackageMsix.Analysis
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             Analyze_FindPackageSource(ingredients);
             CheckIfAdvancedInstallerPackage(ingredients);
-            CheckIfMasterPakager(currentAppXManifest);
+            CheckIfMasterPackager(currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Desktop Shortcuts...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
