@@ -961,7 +961,7 @@ namespace RepackageMsix.Analysis
         /// unfixable too. Only values written with braces are compared. Interfaces already marked
         /// unfixable keep their earlier reason.
         /// </summary>
-        private void AnalyzeInvaldClsidsAffectingInterfaces()
+        private void AnalyzeInvalidClsidsAffectingInterfaces()
         {
             foreach (AnalyzedClsid clsid in this.AnalyzedAll_ComClsid_RegistrationsList.UnregisteredNonfixableList)
             {
