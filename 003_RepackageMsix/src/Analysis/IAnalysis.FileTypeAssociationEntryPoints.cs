@@ -514,7 +514,7 @@ namespace RepackageMsix.Analysis
             if (ftashellex != null)
             {
                 //Get any FtaShellExs
-                foreach (RegistryFTAShellExEntryPoint refsep1 in GetShelExEntriesFromShellEx(ftashellex, pid, dotext))
+                foreach (RegistryFTAShellExEntryPoint refsep1 in GetShellExEntriesFromShellEx(ftashellex, pid, dotext))
                 {
                     bool isResultsPreview = refsep1.GetExtensionTypeString.StartsWith("Preview");
                     // When a handler is already listed, the later entry is dropped, but a non-null
@@ -539,7 +539,7 @@ namespace RepackageMsix.Analysis
                 if (ftashellex != null)
                 {
                     //Get any FtaShellExs
-                    foreach (RegistryFTAShellExEntryPoint refsep1 in GetShelExEntriesFromShellEx(ftashellex, pid, dotext))
+                    foreach (RegistryFTAShellExEntryPoint refsep1 in GetShellExEntriesFromShellEx(ftashellex, pid, dotext))
                     {
                         bool isResultsPreview = refsep1.GetExtensionTypeString.StartsWith("Preview");
                         RegistryFTAShellExEntryPoint? refsep = FindRegFtaShellExEntryPoint(refsep1.DotExt, refsep1.ExtensionTypeOrGuid, refsep1.filepath, refsep1.filepathtodll, results);
@@ -572,7 +572,7 @@ namespace RepackageMsix.Analysis
                         {
                             // For OpenWithProgIds the ProgID's own key name is passed as pid, so
                             // these entries record which ProgID supplied them.
-                            foreach (RegistryFTAShellExEntryPoint refsep2 in GetShelExEntriesFromShellEx(ftashellex, sub.KeyName, dotext))
+                            foreach (RegistryFTAShellExEntryPoint refsep2 in GetShellExEntriesFromShellEx(ftashellex, sub.KeyName, dotext))
                             {
                                 bool isResultsPreview = refsep2.GetExtensionTypeString.StartsWith("Preview");
                                 RegistryFTAShellExEntryPoint? refsep = FindRegFtaShellExEntryPoint(refsep2.DotExt, refsep2.ExtensionTypeOrGuid, refsep2.filepath, refsep2.filepathtodll, results);
@@ -604,7 +604,7 @@ namespace RepackageMsix.Analysis
                     if (vkeyFtaShellEx != null)
                     {
                         //Get any FtaShellExs
-                        List<RegistryFTAShellExEntryPoint> FtaShellEntries = GetShelExEntriesFromShellEx(vkeyFtaShellEx, ftaTargetpkey.KeyName, dotext);
+                        List<RegistryFTAShellExEntryPoint> FtaShellEntries = GetShellExEntriesFromShellEx(vkeyFtaShellEx, ftaTargetpkey.KeyName, dotext);
                         foreach (RegistryFTAShellExEntryPoint refsep in FtaShellEntries)
                         {
                             // Entries from the default ProgID's ShellEx are appended without the

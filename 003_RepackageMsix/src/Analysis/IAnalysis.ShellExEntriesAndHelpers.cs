@@ -39,7 +39,7 @@ namespace RepackageMsix.Analysis
         /// Builds entry points for each handler under a shellex key. A CLSID can yield one entry
         /// for an in-process DLL and another for a LocalServer32 EXE.
         /// </summary>
-        private List<RegistryFTAShellExEntryPoint> GetShelExEntriesFromShellEx(VRegKey shellex, string pid_name, string fta_name)
+        private List<RegistryFTAShellExEntryPoint> GetShellExEntriesFromShellEx(VRegKey shellex, string pid_name, string fta_name)
         {
             List<RegistryFTAShellExEntryPoint> lg = new List<RegistryFTAShellExEntryPoint>();
 
