@@ -741,7 +741,7 @@ namespace RepackageMsix.Analysis
         /// through redirection: no VFS AppData folders and no redirection fixup binary. The issue
         /// is marked fixed if the manifest already declares the capability.
         /// </summary>
-        private void Analyze_NeedFor_ModifiableApp_MultablePackageDirectories(AppXManifest currentAppXManifest)
+        private void Analyze_NeedFor_ModifiableApp_MutablePackageDirectories(AppXManifest currentAppXManifest)
         {
             try
             {

@@ -429,7 +429,7 @@ namespace RepackageMsix.Analysis
             LastStrings.LastAnalyzeProcessedFile = "Analyzing WriteRedirection...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
-            Analyze_NeedFor_ModifiableApp_MultablePackageDirectories(currentAppXManifest);
+            Analyze_NeedFor_ModifiableApp_MutablePackageDirectories(currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing InstallationLocationVirtualization...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
