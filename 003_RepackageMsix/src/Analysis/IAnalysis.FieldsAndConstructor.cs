@@ -283,7 +283,7 @@ namespace RepackageMsix.Analysis
             AnalyzedFtaShellInCorrectlySetDefaultList.Clear();
             // This depends on the registry defaults gathered by
             // Analyze_FTA_Shell_ShellEx_FromRegistry above.
-            Analyze_FTA_Shell_RegisterredApplications(AnalyzedFtaShellInCorrectlySetDefaultList, AnalyzedRegistryDefaultsList);
+            Analyze_FTA_Shell_RegisteredApplications(AnalyzedFtaShellInCorrectlySetDefaultList, AnalyzedRegistryDefaultsList);
             if (AnalyzedFtaShellInCorrectlySetDefaultList.Count > 0)
             {
                 AnalyzedIssue _issue = new AnalyzedIssue(AnalyzedIssueType.IssueType_IncorrectFTADefault, AnalyzedFtaShellInCorrectlySetDefaultList);

@@ -126,10 +126,10 @@ namespace RepackageMsix.Analysis
 
                     //Register Stanadrd Apps
                     //REGISTRY\MACHINE\SOFTWARE\RegisteredApplications
-                    VRegKey keyHKLMRegisterredApps = _VRegistry.FindKey(@"REGISTRY\MACHINE\SOFTWARE\RegisteredApplications");
-                    if (keyHKLMRegisterredApps != null)
+                    VRegKey keyHKLMRegisteredApps = _VRegistry.FindKey(@"REGISTRY\MACHINE\SOFTWARE\RegisteredApplications");
+                    if (keyHKLMRegisteredApps != null)
                     {
-                        foreach (var itemHKLMRegAppSK in keyHKLMRegisterredApps.SubItems)
+                        foreach (var itemHKLMRegAppSK in keyHKLMRegisteredApps.SubItems)
                         {
                             // Each registered application is handled in its own try block, so an
                             // exception in one application's associations or reconciliation is
@@ -155,28 +155,28 @@ namespace RepackageMsix.Analysis
                                 if (regAppName.Length > 0)
                                 {
                                     //"REGISTRY\MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\vlc.exe\FileAssociations
-                                    VRegKey keyHKLMRegisterredAppPath = _VRegistry.FindKey(@"REGISTRY\MACHINE\" + regAppName);
-                                    if (keyHKLMRegisterredAppPath != null)
+                                    VRegKey keyHKLMRegisteredAppPath = _VRegistry.FindKey(@"REGISTRY\MACHINE\" + regAppName);
+                                    if (keyHKLMRegisteredAppPath != null)
                                     {
-                                        VRegKey keyHKLMRegisterredAppPathSK = keyHKLMRegisterredAppPath.FindSubkey("FileAssociations");
-                                        if (keyHKLMRegisterredAppPathSK != null)
+                                        VRegKey keyHKLMRegisteredAppPathSK = keyHKLMRegisteredAppPath.FindSubkey("FileAssociations");
+                                        if (keyHKLMRegisteredAppPathSK != null)
                                         {
-                                            foreach (var itemHKLMRegisterredAppPathSK in keyHKLMRegisterredAppPathSK.SubItems)
+                                            foreach (var itemHKLMRegisteredAppPathSK in keyHKLMRegisteredAppPathSK.SubItems)
                                             {
                                                 // In FileAssociations the value name is the file
                                                 // type, such as ".txt", and the value data is the
                                                 // ProgID. Both are passed on so each verb can be
                                                 // tied back to its extension.
-                                                string regAppPathType = itemHKLMRegisterredAppPathSK.Name;
+                                                string regAppPathType = itemHKLMRegisteredAppPathSK.Name;
                                                 string regAppPathName = "";
                                                 // Same string-type filter as for the registered
                                                 // application value: a FileAssociations value must
                                                 // be REG_SZ, REG_EXPAND_SZ or REG_MULTI_SZ to yield
                                                 // a ProgID. Any other type leaves regAppPathName
                                                 // empty, and that association is ignored.
-                                                if (((itemHKLMRegisterredAppPathSK.DataType & 0xFF) == 1) || ((itemHKLMRegisterredAppPathSK.DataType & 0xFF) == 2) || ((itemHKLMRegisterredAppPathSK.DataType & 0xFF) == 7))
+                                                if (((itemHKLMRegisteredAppPathSK.DataType & 0xFF) == 1) || ((itemHKLMRegisteredAppPathSK.DataType & 0xFF) == 2) || ((itemHKLMRegisteredAppPathSK.DataType & 0xFF) == 7))
                                                 {
-                                                    regAppPathName = Statics.StaticClass.Reg_DataArrayToString(itemHKLMRegisterredAppPathSK.Data);
+                                                    regAppPathName = Statics.StaticClass.Reg_DataArrayToString(itemHKLMRegisteredAppPathSK.Data);
                                                 }
                                                 if (regAppPathName.Length > 0)
                                                 {
@@ -184,14 +184,14 @@ namespace RepackageMsix.Analysis
                                                     // looked up under the machine-wide Classes key. A
                                                     // ProgID that is not present in the capture yields
                                                     // nothing.
-                                                    VRegKey keyRegisterredAppPathType = _VRegistry.FindKey(@"REGISTRY\MACHINE\SOFTWARE\Classes\" + regAppPathName);
-                                                    if (keyRegisterredAppPathType != null)
+                                                    VRegKey keyRegisteredAppPathType = _VRegistry.FindKey(@"REGISTRY\MACHINE\SOFTWARE\Classes\" + regAppPathName);
+                                                    if (keyRegisteredAppPathType != null)
                                                     {
                                                         // Each returned entry pairs the ProgID's shell verbs
                                                         // with the file type taken from the FileAssociations
                                                         // value name. Entries without a shellEntryPoint are
                                                         // skipped below.
-                                                        foreach (var rep in GetFTaShellEntriesFromPid(keyRegisterredAppPathType, regAppPathType))
+                                                        foreach (var rep in GetFTaShellEntriesFromPid(keyRegisteredAppPathType, regAppPathType))
                                                         {
                                                             if (rep.shellEntryPoint != null)
                                                             {
@@ -207,7 +207,7 @@ namespace RepackageMsix.Analysis
                                                                     // the verb. Every verb found under the same ProgID
                                                                     // therefore gets the same icon, or null when the key
                                                                     // has no DefaultIcon.
-                                                                    VRegKey defkey = keyRegisterredAppPathType.FindSubkey("DefaultIcon");
+                                                                    VRegKey defkey = keyRegisteredAppPathType.FindSubkey("DefaultIcon");
                                                                     if (defkey != null)
                                                                         defIcon = defkey.DefaultValueString;
                                                                     rep.DefaultIcon = defIcon;
@@ -543,10 +543,10 @@ namespace RepackageMsix.Analysis
                     }
 
                     //Register User
-                    VRegKey keyHKCURegisterredApps = _VRegistry.FindKey(@"REGISTRY\USER\[{AppVCurrentUserSID}]\SOFTWARE\RegisteredApplications");
-                    if (keyHKCURegisterredApps != null)
+                    VRegKey keyHKCURegisteredApps = _VRegistry.FindKey(@"REGISTRY\USER\[{AppVCurrentUserSID}]\SOFTWARE\RegisteredApplications");
+                    if (keyHKCURegisteredApps != null)
                     {
-                        foreach (var itemHKCURegAppSK in keyHKCURegisterredApps.SubItems)
+                        foreach (var itemHKCURegAppSK in keyHKCURegisteredApps.SubItems)
                         {
                             // One failing per-user registered application is logged and does not
                             // stop the others.
@@ -570,32 +570,32 @@ namespace RepackageMsix.Analysis
                                     // For the per-user hive, the relative capabilities path is
                                     // resolved under the captured current-user SID placeholder,
                                     // not under MACHINE.
-                                    VRegKey keyHKCURegisterredAppPath = _VRegistry.FindKey(@"REGISTRY\USER\[{AppVCurrentUserSID}]\" + regAppName);
-                                    if (keyHKCURegisterredAppPath != null)
+                                    VRegKey keyHKCURegisteredAppPath = _VRegistry.FindKey(@"REGISTRY\USER\[{AppVCurrentUserSID}]\" + regAppName);
+                                    if (keyHKCURegisteredAppPath != null)
                                     {
-                                        VRegKey keyHKCURegisterredAppPathSK = keyHKCURegisterredAppPath.FindSubkey("FileAssociations");
-                                        if (keyHKCURegisterredAppPathSK != null)
+                                        VRegKey keyHKCURegisteredAppPathSK = keyHKCURegisteredAppPath.FindSubkey("FileAssociations");
+                                        if (keyHKCURegisteredAppPathSK != null)
                                         {
-                                            foreach (var itemHKCURegisterredAppPathSK in keyHKCURegisterredAppPathSK.SubItems)
+                                            foreach (var itemHKCURegisteredAppPathSK in keyHKCURegisteredAppPathSK.SubItems)
                                             {
-                                                string regAppPathType = itemHKCURegisterredAppPathSK.Name;
+                                                string regAppPathType = itemHKCURegisteredAppPathSK.Name;
                                                 string regAppPathName = "";
                                                 // Same string-type filter as the machine-wide pass:
                                                 // only REG_SZ, REG_EXPAND_SZ and REG_MULTI_SZ data
                                                 // becomes a ProgID name.
-                                                if (((itemHKCURegisterredAppPathSK.DataType & 0xFF) == 1) || ((itemHKCURegisterredAppPathSK.DataType & 0xFF) == 2) || ((itemHKCURegisterredAppPathSK.DataType & 0xFF) == 7))
+                                                if (((itemHKCURegisteredAppPathSK.DataType & 0xFF) == 1) || ((itemHKCURegisteredAppPathSK.DataType & 0xFF) == 2) || ((itemHKCURegisteredAppPathSK.DataType & 0xFF) == 7))
                                                 {
-                                                    regAppPathName = Statics.StaticClass.Reg_DataArrayToString(itemHKCURegisterredAppPathSK.Data);
+                                                    regAppPathName = Statics.StaticClass.Reg_DataArrayToString(itemHKCURegisteredAppPathSK.Data);
                                                 }
                                                 if (regAppPathName.Length > 0)
                                                 {
                                                     // A per-user association resolves its ProgID under
                                                     // the user's own SOFTWARE\Classes, not under the
                                                     // machine Classes key.
-                                                    VRegKey keyRegisterredAppPathType = _VRegistry.FindKey(@"REGISTRY\USER\[{AppVCurrentUserSID}]\SOFTWARE\Classes\" + regAppPathName);
-                                                    if (keyRegisterredAppPathType != null)
+                                                    VRegKey keyRegisteredAppPathType = _VRegistry.FindKey(@"REGISTRY\USER\[{AppVCurrentUserSID}]\SOFTWARE\Classes\" + regAppPathName);
+                                                    if (keyRegisteredAppPathType != null)
                                                     {
-                                                        foreach (var rep in GetFTaShellEntriesFromPid(keyRegisterredAppPathType, regAppPathType))
+                                                        foreach (var rep in GetFTaShellEntriesFromPid(keyRegisteredAppPathType, regAppPathType))
                                                         {
                                                             // As in the machine-wide pass, a restricted type is
                                                             // recorded as not supported, and other per-user verbs
@@ -608,7 +608,7 @@ namespace RepackageMsix.Analysis
                                                                 // The icon comes from the ProgID's DefaultIcon
                                                                 // default value, or stays null when that subkey is
                                                                 // absent.
-                                                                VRegKey defkey = keyRegisterredAppPathType.FindSubkey("DefaultIcon");
+                                                                VRegKey defkey = keyRegisteredAppPathType.FindSubkey("DefaultIcon");
                                                                 if (defkey != null)
                                                                     defIcon = defkey.DefaultValueString;
                                                                 rep.DefaultIcon = defIcon;
@@ -903,7 +903,7 @@ namespace RepackageMsix.Analysis
         /// captured registry does not mark as that type's default verb. Entries without a shell are
         /// skipped.
         /// </summary>
-        private void Analyze_FTA_Shell_RegisterredApplications(List<AnalyzedFtaShellInCorrectlySetDefault> AnalyzedFtaShelInCorrectlySetDefaultList, List<RegistryEntryPoint> FTA_AnalyzedEntrypointList)
+        private void Analyze_FTA_Shell_RegisteredApplications(List<AnalyzedFtaShellInCorrectlySetDefault> AnalyzedFtaShelInCorrectlySetDefaultList, List<RegistryEntryPoint> FTA_AnalyzedEntrypointList)
         {
             foreach (var rep in FTA_AnalyzedEntrypointList)
             {
