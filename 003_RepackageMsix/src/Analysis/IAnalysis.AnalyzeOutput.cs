@@ -589,13 +589,13 @@ namespace RepackageMsix.Analysis
 
                         //  Shell
 
-                        if (AnalyzedPotentialShellExtesionsList != null)
+                        if (AnalyzedPotentialShellExtensionsList != null)
                         {
-                            if (AnalyzedPotentialShellExtesionsList.Count > 0)
+                            if (AnalyzedPotentialShellExtensionsList.Count > 0)
                             {
                                 XmlElement SellextRootElement = xdoc.CreateElement("ShellExtensions");
 
-                                foreach (AnalyzedFtaShellExEntryPoint ftaShellEX in AnalyzedPotentialShellExtesionsList)
+                                foreach (AnalyzedFtaShellExEntryPoint ftaShellEX in AnalyzedPotentialShellExtensionsList)
                                 {
                                     foreach (RegistryFTAShellExEntryPoint shellEX in ftaShellEX.RegistryFTAShellExEntryPointList)
                                     {

@@ -22,7 +22,7 @@ namespace RepackageMsix.Analysis
         public List<AnalyzedShortcutToDesktopInManifest> AnalyzedShortcutToDesktopInManifestList = new List<AnalyzedShortcutToDesktopInManifest>();
         public List<string> AnalyzedFTA_Type_NotSupportedList { get; set; } = new List<string>();
         public List<AnalyzedPotentialEntryPoints> AnalyzedPotentialEntryPointsList { get; set; } = new List<AnalyzedPotentialEntryPoints>();
-        public List<Interfaces.AnalyzedFtaShellExEntryPoint> AnalyzedPotentialShellExtesionsList { get; set; } = new List<Interfaces.AnalyzedFtaShellExEntryPoint>();
+        public List<Interfaces.AnalyzedFtaShellExEntryPoint> AnalyzedPotentialShellExtensionsList { get; set; } = new List<Interfaces.AnalyzedFtaShellExEntryPoint>();
         public List<Analyzed_PropertyMetadataHandler_EntryPoint> Analyzed_PropertyMetadataHandlerList { get; set; } = new List<Analyzed_PropertyMetadataHandler_EntryPoint>();
         public List<AnalyzedFtaShellEx_DropHandler_EntryPoint> Analyzed_DropHandlerList { get; set; } = new List<AnalyzedFtaShellEx_DropHandler_EntryPoint>();
         public List<AnalyzedFtaShellEx_InfoHandler_EntryPoint> Analyzed_InfoHandlerList { get; set; } = new List<AnalyzedFtaShellEx_InfoHandler_EntryPoint>();

@@ -18,7 +18,7 @@ namespace RepackageMsix.Analysis
         /// Matches one FTA key's shell verbs against every potential entry point and manifest app,
         /// then checks its shell extension handlers against the manifest extensions, recording gaps
         /// as issues. Appends to both passed lists and to AnalyzedPotentialEntryPointsList and
-        /// AnalyzedPotentialShellExtesionsList, and may add issues through
+        /// AnalyzedPotentialShellExtensionsList, and may add issues through
         /// OrderedAddToRecommendedList and OrderedAddToUnfixableList.
         /// </summary>
         void AnalyzeProcessFoundFtaKey(VRegClass _VRegistry, VRegKey fta, List<AnalyzedFtaShellCommandIssue> FTAAnalyzedShellCommandIssueList, List<RegistryEntryPoint> FTA_AnalyzedEntrypointList)
@@ -1260,7 +1260,7 @@ namespace RepackageMsix.Analysis
                     // path, or its exe path when there is no DLL. Handlers served by the same
                     // binary share one entry.
                     bool added = true;
-                    foreach (AnalyzedFtaShellExEntryPoint it in AnalyzedPotentialShellExtesionsList)
+                    foreach (AnalyzedFtaShellExEntryPoint it in AnalyzedPotentialShellExtensionsList)
                     {
                         // An existing entry's entrypointfile may be null. Such an entry is
                         // created when a handler has neither a DLL nor an exe path.
@@ -1287,7 +1287,7 @@ namespace RepackageMsix.Analysis
                         }
 
                         potentialShellExt.RegistryFTAShellExEntryPointList.Add(RFSEP);
-                        AnalyzedPotentialShellExtesionsList.Add(potentialShellExt);
+                        AnalyzedPotentialShellExtensionsList.Add(potentialShellExt);
                     }
                 }
             }

@@ -650,7 +650,7 @@ public partial class IAnalysis
 		AnalyzedIssueUnfixedInfoList.Clear();
 		AnalyzedFTA_Type_NotSupportedList.Clear();
 		AnalyzedPotentialEntryPointsList.Clear();
-		AnalyzedPotentialShellExtesionsList.Clear();
+		AnalyzedPotentialShellExtensionsList.Clear();
 		Analyzed_PropertyMetadataHandlerList.Clear();
 		Analyzed_DropHandlerList.Clear();
 		Analyzed_InfoHandlerList.Clear();

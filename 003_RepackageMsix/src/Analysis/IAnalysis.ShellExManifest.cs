@@ -20,7 +20,7 @@ namespace RepackageMsix.Analysis
                 // The outer loop runs per shell extension, so the whole manifest is walked once
                 // for each one. Cost grows with the number of extensions times the number of
                 // handlers.
-                foreach (var ftaitem in AnalyzedPotentialShellExtesionsList)
+                foreach (var ftaitem in AnalyzedPotentialShellExtensionsList)
                 {
                     // A manifest with no Applications element contributes nothing here.
                     // Package-level extensions are handled by the Package method instead.
@@ -405,7 +405,7 @@ namespace RepackageMsix.Analysis
         {
             try
             {
-                foreach (var ftaitem in AnalyzedPotentialShellExtesionsList)
+                foreach (var ftaitem in AnalyzedPotentialShellExtensionsList)
                 {
                     // If either the package extensions or the registry is missing, nothing is
                     // matched. The check is repeated for each extension even though it never
@@ -449,7 +449,7 @@ namespace RepackageMsix.Analysis
         {
             try
             {
-                foreach (var ftaitem in AnalyzedPotentialShellExtesionsList)
+                foreach (var ftaitem in AnalyzedPotentialShellExtensionsList)
                 {
                     foreach (var regitem in ftaitem.RegistryFTAShellExEntryPointList)
                     {

@@ -24,7 +24,7 @@ namespace ZalsaTia.UserControls
         {
             InitializeComponent();
             Current_RepackageMsix = currentpkg;
-            EntryPointDllOverView.ItemsSource = currentpkg.analysis.AnalyzedPotentialShellExtesionsList;
+            EntryPointDllOverView.ItemsSource = currentpkg.analysis.AnalyzedPotentialShellExtensionsList;
         }
         private void UserControl_SizeChanged(object sender, SizeChangedEventArgs e)
         {

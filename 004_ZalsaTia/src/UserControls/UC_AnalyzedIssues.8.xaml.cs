@@ -532,7 +532,7 @@ namespace ZalsaTia.UserControls
                                             // are not reported again as missing. Both comparisons
                                             // are exact and case-sensitive.
                                             foreach (AnalyzedFtaShellExEntryPoint potEnt1
-                                                in Current_RepackageMsix.analysis.AnalyzedPotentialShellExtesionsList)
+                                                in Current_RepackageMsix.analysis.AnalyzedPotentialShellExtensionsList)
                                             {
                                                 if (potEnt1.entrypointfile.Equals(analyzedFtaShellEx2.filepath))
                                                 {
