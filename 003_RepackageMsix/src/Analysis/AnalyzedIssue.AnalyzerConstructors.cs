@@ -248,7 +248,7 @@ namespace RepackageMsix.Analysis
             {
                 if (!element.IsFixed)
                 {
-                    AnalyzedPkdDefList.Add(element);
+                    AnalyzedPkgDefList.Add(element);
                 }
             }
         }

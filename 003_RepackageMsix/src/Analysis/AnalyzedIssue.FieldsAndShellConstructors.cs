@@ -128,7 +128,7 @@ namespace RepackageMsix.Analysis
         public List<AnalyzedComInterface> AnalyzedComInterfaceList { get; set; } = new List<AnalyzedComInterface>();
         public List<AnalyzedComProgId> AnalyzedFixable_Com_ProgIdRegistrations_IssueList { get; set; } = new List<AnalyzedComProgId>();
         public List<AnalyzedComProgId> AnalyzedNonfixable_Com_ProgIdRegistrations_IssueList { get; set; } = new List<AnalyzedComProgId>();
-        public List<AnalyzedPkgDef> AnalyzedPkdDefList { get; set; } = new List<AnalyzedPkgDef>();
+        public List<AnalyzedPkgDef> AnalyzedPkgDefList { get; set; } = new List<AnalyzedPkgDef>();
         public List<AnalyzedVC_RuntimeFile> AnalyzedVCRuntimeFileList { get; set; } = new List<AnalyzedVC_RuntimeFile>();
         public List<AnalyzedFileWithUiAccess> AnalyzedFileWithUiAccessList { get; set; } = new List<AnalyzedFileWithUiAccess>();
         public List<AnalyzedAppVScript> AnalyzedAppVScriptList { get; set; } = new List<AnalyzedAppVScript>();

@@ -1152,7 +1152,7 @@ namespace RepackageMsix.Analysis
 
                     case AnalyzedIssueType.IssueTypePkgDef:
                         lines.Add("The following files with file type extension .pkgdef were found.");
-                        foreach(AnalyzedPkgDef apd in AnalyzedPkdDefList)
+                        foreach(AnalyzedPkgDef apd in AnalyzedPkgDefList)
                         {
                             lines.Add("    " + apd.relativeFilePath);
                         }

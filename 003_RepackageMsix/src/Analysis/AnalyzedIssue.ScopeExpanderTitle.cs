@@ -434,7 +434,7 @@ namespace RepackageMsix.Analysis
                         // The count is put in the middle of the sentence, not in front of it.
                         return "The need to add Uap7:Property with Uap8:ActiveCodePage in " + AnalyzedActiveCodePage_IssueList.Count + " AppXManifest Applications needed. (Click to Expand)";
                     case AnalyzedIssueType.IssueTypePkgDef:
-                        return AnalyzedPkdDefList.Count + " .pkgdef files were found.";
+                        return AnalyzedPkgDefList.Count + " .pkgdef files were found.";
                     case AnalyzedIssueType.IssueTypeAppVScriptDetected:
                         return AnalyzedAppVScriptList.Count + " App-V script detected (Click to Expand).";
                     case AnalyzedIssueType.IssueTypeUnsupportedExecutable:

@@ -59,7 +59,7 @@ namespace RepackageMsix.Analysis
         public List<AnalyzedComProgId> AnalyzedComProgIdListUnFixable { get; set; } = new List<AnalyzedComProgId>();
         public List<AnalyzedCOMRecord> AnalyzedComRecordListInformational { get; set; } = new List<AnalyzedCOMRecord>();
         public AnalyzedAllControlPanelApplets Analyzed_AllControlPanelApplets { get; set; } = new AnalyzedAllControlPanelApplets();
-        public List<AnalyzedPkgDef> Analyzed_PkdDefList { get; set; } = new List<AnalyzedPkgDef>();
+        public List<AnalyzedPkgDef> Analyzed_PkgDefList { get; set; } = new List<AnalyzedPkgDef>();
         public List<AnalyzedAppVScript> Analyzed_AppVScriptList { get; set; } = new List<AnalyzedAppVScript>();
         public List<AnalyzedDotNetDependency> Analyzed_DotNetDependenciesList { get; set; } = new List<AnalyzedDotNetDependency>();
         public List<Interfaces.StartMenuItem> AnalyzedShortcutsMissingButFixableViaPsfList { get; set; } = new List<Interfaces.StartMenuItem>();

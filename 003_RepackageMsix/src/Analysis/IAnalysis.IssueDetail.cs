@@ -1451,7 +1451,7 @@ namespace RepackageMsix.Analysis
 
                     break;
                 case AnalyzedIssueType.IssueTypePkgDef:
-                    th_Count.Value = issue.AnalyzedPkdDefList.Count().ToString() + " files of type .PkgDef detected. It is unknown if these require manifest support and this is just a warning.";
+                    th_Count.Value = issue.AnalyzedPkgDefList.Count().ToString() + " files of type .PkgDef detected. It is unknown if these require manifest support and this is just a warning.";
                     break;
                 case AnalyzedIssueType.IssueTypeAppVScriptDetected:
                     th_Count.Value = issue.AnalyzedAppVScriptList.Count().ToString();

@@ -691,7 +691,7 @@ public partial class IAnalysis
 		AnalyzedComProgIdListFixable.Clear();
 		AnalyzedComProgIdListUnFixable.Clear();
 		Analyzed_AllControlPanelApplets.Clear();
-		Analyzed_PkdDefList.Clear();
+		Analyzed_PkgDefList.Clear();
 		Analyzed_AppVScriptList.Clear();
 		Analyzed_DotNetDependenciesList.Clear();
 		AnalyzedShortcutsMissingButFixableViaPsfList.Clear();

@@ -536,15 +536,15 @@ namespace RepackageMsix.Analysis
                     if (ingredient.PackageName.ToLower().EndsWith(".pkgdef"))
                     {
                         AnalyzedPkgDef a = new AnalyzedPkgDef() { relativeFilePath = ingredient.PackageName };
-                        Analyzed_PkdDefList.Add(a);
+                        Analyzed_PkgDefList.Add(a);
 
                     }
 
                 }
 
-                if (Analyzed_PkdDefList.Count > 0)
+                if (Analyzed_PkgDefList.Count > 0)
                 {
-                    AnalyzedIssue a = new AnalyzedIssue(AnalyzedIssueType.IssueTypePkgDef, Analyzed_PkdDefList);
+                    AnalyzedIssue a = new AnalyzedIssue(AnalyzedIssueType.IssueTypePkgDef, Analyzed_PkgDefList);
                     a.IssueNotFixableAtCurrent = true;
                     a.WhyIssueNotFixable = "Under investigation.";
                     OrderedAddToUnfixableList(a);
