@@ -42,7 +42,7 @@ namespace RepackageMsix
         {
             get
             {
-                if ((this.DataType & 0x00020000) != 0)
+                if ((this.DataType & (uint)VREG_VALUETYPES.ThisValueNameIsDeleted) != 0)
                 {
                     return true;
                 }

@@ -63,7 +63,7 @@ namespace RepackageMsix
                 {
                     foreach (VRegItem item in this.SubItems)
                     {
-                        if (item.Name.Equals("@") && (item.DataType & 0x00040000) != 0)        // Default value
+                        if (item.Name.Equals("@") && (item.DataType & (uint)VREG_VALUETYPES.ParentKeyIsOverrideLocal) != 0)        // Default value
                         {
                             return true;
                         }
@@ -84,7 +84,7 @@ namespace RepackageMsix
                 {
                     foreach (VRegItem item in this.SubItems)
                     {
-                        if (item.Name.Equals("@") && (item.DataType & 0x00010000) != 0)        // Default value
+                        if (item.Name.Equals("@") && (item.DataType & (uint)VREG_VALUETYPES.ParentKeyIsDeleted) != 0)        // Default value
                         {
                             return true;
                         }
