@@ -574,7 +574,7 @@ namespace RepackageMsix
         {
             byte[] dvfile = StaticClass.Reg_StringToDataArray(value);
 
-            return M_AddOrUpdateItem(parentkey, name, 1, dvfile, (uint)dvfile.Length);
+            return M_AddOrUpdateItem(parentkey, name, (uint)VREG_VALUETYPES.REG_SZ, dvfile, (uint)dvfile.Length);
         }
         /// <summary>
         /// Updates the tree and the hive together. The name "@" stands for the key's default value,
@@ -676,7 +676,7 @@ namespace RepackageMsix
             foreach (VRegItem sub in cKey.SubItems)
             {
                 // if it is a string type of datatype
-                if (((sub.DataType & 0xFF) == 1) || ((sub.DataType & 0xFF) == 2) || ((sub.DataType & 0xFF) == 7))
+                if (((sub.DataType & 0xFF) == (uint)VREG_VALUETYPES.REG_SZ) || ((sub.DataType & 0xFF) == (uint)VREG_VALUETYPES.REG_EXPAND_SZ) || ((sub.DataType & 0xFF) == (uint)VREG_VALUETYPES.REG_MULTI_SZ))
                 {
                     // the value must be found within, so it is important for it to be the same length
                     if (sub.DataLen == dataold.Length)

@@ -105,8 +105,8 @@ namespace RepackageMsix
                 {
                     if (item.Name.Equals("@"))
                     {
-                        if ((item.DataType & 0xff) == 0) { return ""; }
-                        if ((item.DataType & 0xff) == 1 || (item.DataType&0xff) == 2 || (item.DataType & 0xff) == 7)
+                        if ((item.DataType & 0xff) == (uint)VREG_VALUETYPES.REG_NONE) { return ""; }
+                        if ((item.DataType & 0xff) == (uint)VREG_VALUETYPES.REG_SZ || (item.DataType&0xff) == (uint)VREG_VALUETYPES.REG_EXPAND_SZ || (item.DataType & 0xff) == (uint)VREG_VALUETYPES.REG_MULTI_SZ)
                         {
                             return Statics.StaticClass.Reg_DataArrayToString(item.Data);
                         }
@@ -120,8 +120,8 @@ namespace RepackageMsix
                 {
                     if (item.Name.Equals("@"))
                     {
-                        if ((item.DataType & 0xff) == 0) { return; }
-                        if ((item.DataType & 0xff) == 1 || (item.DataType & 0xff) == 2 || (item.DataType & 0xff) == 7)
+                        if ((item.DataType & 0xff) == (uint)VREG_VALUETYPES.REG_NONE) { return; }
+                        if ((item.DataType & 0xff) == (uint)VREG_VALUETYPES.REG_SZ || (item.DataType & 0xff) == (uint)VREG_VALUETYPES.REG_EXPAND_SZ || (item.DataType & 0xff) == (uint)VREG_VALUETYPES.REG_MULTI_SZ)
                         {
                             byte[] data = Statics.StaticClass.Reg_StringToDataArray(value);
                             item.SetValue(item.DataType, data, (UInt32)data.Length);

@@ -147,7 +147,7 @@ namespace RepackageMsix.Analysis
                                     // registry string types REG_SZ, REG_EXPAND_SZ and
                                     // REG_MULTI_SZ. Values of any other type leave regAppName
                                     // empty, and the entry is skipped.
-                                    if (((itemHKLMRegAppSK.DataType & 0xFF) == 1) || ((itemHKLMRegAppSK.DataType & 0xFF) == 2) || ((itemHKLMRegAppSK.DataType & 0xFF) == 7))
+                                    if (((itemHKLMRegAppSK.DataType & 0xFF) == (uint)VREG_VALUETYPES.REG_SZ) || ((itemHKLMRegAppSK.DataType & 0xFF) == (uint)VREG_VALUETYPES.REG_EXPAND_SZ) || ((itemHKLMRegAppSK.DataType & 0xFF) == (uint)VREG_VALUETYPES.REG_MULTI_SZ))
                                     {
                                         regAppName = Statics.StaticClass.Reg_DataArrayToString(itemHKLMRegAppSK.Data);
                                     }
@@ -174,7 +174,7 @@ namespace RepackageMsix.Analysis
                                                 // be REG_SZ, REG_EXPAND_SZ or REG_MULTI_SZ to yield
                                                 // a ProgID. Any other type leaves regAppPathName
                                                 // empty, and that association is ignored.
-                                                if (((itemHKLMRegisteredAppPathSK.DataType & 0xFF) == 1) || ((itemHKLMRegisteredAppPathSK.DataType & 0xFF) == 2) || ((itemHKLMRegisteredAppPathSK.DataType & 0xFF) == 7))
+                                                if (((itemHKLMRegisteredAppPathSK.DataType & 0xFF) == (uint)VREG_VALUETYPES.REG_SZ) || ((itemHKLMRegisteredAppPathSK.DataType & 0xFF) == (uint)VREG_VALUETYPES.REG_EXPAND_SZ) || ((itemHKLMRegisteredAppPathSK.DataType & 0xFF) == (uint)VREG_VALUETYPES.REG_MULTI_SZ))
                                                 {
                                                     regAppPathName = Statics.StaticClass.Reg_DataArrayToString(itemHKLMRegisteredAppPathSK.Data);
                                                 }
@@ -560,7 +560,7 @@ namespace RepackageMsix.Analysis
                                     // Low-byte test for the three registry string types, as in the
                                     // machine-wide pass; the default value "@" is excluded just
                                     // above.
-                                    if (((itemHKCURegAppSK.DataType & 0xFF) == 1) || ((itemHKCURegAppSK.DataType & 0xFF) == 2) || ((itemHKCURegAppSK.DataType & 0xFF) == 7))
+                                    if (((itemHKCURegAppSK.DataType & 0xFF) == (uint)VREG_VALUETYPES.REG_SZ) || ((itemHKCURegAppSK.DataType & 0xFF) == (uint)VREG_VALUETYPES.REG_EXPAND_SZ) || ((itemHKCURegAppSK.DataType & 0xFF) == (uint)VREG_VALUETYPES.REG_MULTI_SZ))
                                     {
                                         regAppName = Statics.StaticClass.Reg_DataArrayToString(itemHKCURegAppSK.Data);
                                     }
@@ -583,7 +583,7 @@ namespace RepackageMsix.Analysis
                                                 // Same string-type filter as the machine-wide pass:
                                                 // only REG_SZ, REG_EXPAND_SZ and REG_MULTI_SZ data
                                                 // becomes a ProgID name.
-                                                if (((itemHKCURegisteredAppPathSK.DataType & 0xFF) == 1) || ((itemHKCURegisteredAppPathSK.DataType & 0xFF) == 2) || ((itemHKCURegisteredAppPathSK.DataType & 0xFF) == 7))
+                                                if (((itemHKCURegisteredAppPathSK.DataType & 0xFF) == (uint)VREG_VALUETYPES.REG_SZ) || ((itemHKCURegisteredAppPathSK.DataType & 0xFF) == (uint)VREG_VALUETYPES.REG_EXPAND_SZ) || ((itemHKCURegisteredAppPathSK.DataType & 0xFF) == (uint)VREG_VALUETYPES.REG_MULTI_SZ))
                                                 {
                                                     regAppPathName = Statics.StaticClass.Reg_DataArrayToString(itemHKCURegisteredAppPathSK.Data);
                                                 }
