@@ -164,7 +164,7 @@ namespace RepackageMsix
         public void ReadFile(String filename)
         {
 
-            if (OROpenHive(filename, out HiveHandle) == (uint)0)
+            if (OROpenHive(filename, out HiveHandle) == 0)
             {
                 // Buffer size in characters for the key name; OREnumKey rewrites this length, so
                 // it is reset before every call.
@@ -175,7 +175,7 @@ namespace RepackageMsix
                 ulong timestamp = 0;
                 // Index 0 only: any further top-level keys of the hive are not loaded into the
                 // tree.
-                if (OREnumKey(HiveHandle, index, KeyName, ref KeyNameLen, null, ref ClassNameLen, ref timestamp) == (uint)0)
+                if (OREnumKey(HiveHandle, index, KeyName, ref KeyNameLen, null, ref ClassNameLen, ref timestamp) == 0)
                 {
                     TopKey = new VRegKey(KeyName.ToString(), timestamp, null);
                     TopKey.IsRootKey = true;
@@ -392,7 +392,7 @@ namespace RepackageMsix
                 UInt32 dwOptions = 0;
                 UInt32 dwDisposition = 0;
 
-                if (ORCreateKey(KeyHandlePar, name, null, dwOptions, null, out KeyHandle, ref dwDisposition) == (uint)0)
+                if (ORCreateKey(KeyHandlePar, name, null, dwOptions, null, out KeyHandle, ref dwDisposition) == 0)
                 {
                     ORCloseKey(KeyHandle);
 
