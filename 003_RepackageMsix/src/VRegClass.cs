@@ -241,7 +241,7 @@ namespace RepackageMsix
                 // is the expected answer, and a zero-length value that returns 0 here is not added
                 // to the tree.
                 result = OREnumValue(ParentKeyHandle, k, valuenameKey, ref valuenameLen, ref valuetype, data, ref datalen);
-                if (result == 0xea)
+                if (result == (uint)ERRORCODES.ERROR_MORE_DATA)
                 {
                     // Second call with a buffer of the reported size, e.g. a value of 14 bytes
                     // gets a 14-byte array.
