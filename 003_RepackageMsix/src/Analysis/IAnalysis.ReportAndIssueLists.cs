@@ -252,7 +252,7 @@ public partial class IAnalysis
 				// The element is built fully before it is attached to the root. The file is only
 				// marked dirty here. AnalysisReport_UpdateFile writes it out.
 				OutputReport.FileNeedsReSaving = true;
-				OutputReport.ReportRootElement.AppendChild((XmlNode)el);
+				OutputReport.ReportRootElement.AppendChild(el);
 			}
 		}
 		catch

@@ -99,7 +99,7 @@ namespace RepackageMsix.PeInfo
             byte[] buff;
             // Reads at most the first 16384 bytes. The reserve field has to fall inside this
             // window, because only these bytes are patched and written back.
-            int size = (int)16384; // 16KB buffer incorporates all headers
+            int size = 16384; // 16KB buffer incorporates all headers
             if (fi.Length < size) size = (int)fi.Length;
             using (BinaryReader reader = new BinaryReader(File.OpenRead(pathname)))
             {
