@@ -1292,7 +1292,7 @@ namespace RepackageMsix
                                 if (rv < 0)
                                 {
                                     DumpToEventlog(5, "Unpack file extraction issue on " + packageFilenameSB.ToString(), (int)TMEventIDs.GeneralError);
-                                    DebugOpenLog += "\n****************************************  " + rv.ToString("x").ToString() + "  *************************************************";
+                                    DebugOpenLog += "\n****************************************  " + rv.ToString("x") + "  *************************************************";
                                 }
                                 if (packageFilenameSB.Length > 0)
                                 {
@@ -2049,8 +2049,7 @@ namespace RepackageMsix
         private string TranslateBracketToRootForm(string targetstring)
         {
             int ss = targetstring.IndexOf('}');
-            string rootTargetString = @"Root\VFS\" + targetstring.Substring(2, ss - 2) + targetstring.Substring(ss + 2);
-            return rootTargetString;
+            return @"Root\VFS\" + targetstring.Substring(2, ss - 2) + targetstring.Substring(ss + 2);
         }
 
         /// <summary>
