@@ -867,7 +867,7 @@ namespace RepackageMsix
                     worker.ReportProgress(20);
                 }
                 //  Registry file
-                Ingredient registry = FindIngredient_ByPackageName("Registry.dat");
+                Ingredient registry = FindIngredient_ByPackageName(s_registry);
                 if (registry != null)
                 {
                     //  first copy old packageFilename to backup
