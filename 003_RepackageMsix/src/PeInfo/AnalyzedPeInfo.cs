@@ -181,21 +181,21 @@ namespace RepackageMsix.PeInfo
                                         // A managed image with a PE32+ optional header is 64-bit
                                         // even though its machine field says i386.
                                         if (pea.pecoff_header.HasPE32Plus) bitwin.exebittype = ExeBitType.x64; // unusual!
-                                        else if ((pea.pecoff_header.Cor20.Flags & 0x00000002) != 0)
+                                        else if ((pea.pecoff_header.Cor20.Flags & (uint)COR20HEADER_FLAGS.COMIMAGE_FLAGS_32BITREQUIRED) != 0)
                                         {
-                                            if ((pea.pecoff_header.Cor20.Flags & 0x00020000) != 0) { bitwin.prefer32bit = true; bitwin.exebittype = ExeBitType.x86; }
+                                            if ((pea.pecoff_header.Cor20.Flags & (uint)COR20HEADER_FLAGS.COMIMAGE_FLAGS_32BITPREFERRED) != 0) { bitwin.prefer32bit = true; bitwin.exebittype = ExeBitType.x86; }
                                             else bitwin.exebittype = ExeBitType.x86;
                                         }
-                                        else if ((pea.pecoff_header.Cor20.Flags & 0x00020000) != 0) { bitwin.prefer32bit = true; bitwin.exebittype = ExeBitType.AnyCPU; }
+                                        else if ((pea.pecoff_header.Cor20.Flags & (uint)COR20HEADER_FLAGS.COMIMAGE_FLAGS_32BITPREFERRED) != 0) { bitwin.prefer32bit = true; bitwin.exebittype = ExeBitType.AnyCPU; }
                                         else bitwin.exebittype = ExeBitType.AnyCPU;
                                     }
                                     else
                                     {
                                         // Either 32-bit flag marks the image as preferring 32-bit
                                         // in this branch.
-                                        if ((pea.pecoff_header.Cor20.Flags & 0x00000002) != 0 || (pea.pecoff_header.Cor20.Flags & 0x00020000) != 0) bitwin.prefer32bit = true;
-                                        if ((pea.pecoff_header.Cor20.Flags & 0x00000002) != 0) bitwin.exebittype = ExeBitType.x86;
-                                        else if ((pea.pecoff_header.Cor20.Flags & 0x00000001) != 0) bitwin.exebittype = ExeBitType.AnyCPU;
+                                        if ((pea.pecoff_header.Cor20.Flags & (uint)COR20HEADER_FLAGS.COMIMAGE_FLAGS_32BITREQUIRED) != 0 || (pea.pecoff_header.Cor20.Flags & (uint)COR20HEADER_FLAGS.COMIMAGE_FLAGS_32BITPREFERRED) != 0) bitwin.prefer32bit = true;
+                                        if ((pea.pecoff_header.Cor20.Flags & (uint)COR20HEADER_FLAGS.COMIMAGE_FLAGS_32BITREQUIRED) != 0) bitwin.exebittype = ExeBitType.x86;
+                                        else if ((pea.pecoff_header.Cor20.Flags & (uint)COR20HEADER_FLAGS.COMIMAGE_FLAGS_ILONLY) != 0) bitwin.exebittype = ExeBitType.AnyCPU;
                                         else
                                         {
                                             // Left as Unknown unless the path shows a native-image
@@ -237,17 +237,17 @@ namespace RepackageMsix.PeInfo
                                     if (pea.pecoff_header.HasOptionalHeader)
                                     {
                                         if (pea.pecoff_header.HasPE32Plus) bitwin.exebittype = ExeBitType.x64;
-                                        else if ((pea.pecoff_header.Cor20.Flags & 0x00000002) != 0)
+                                        else if ((pea.pecoff_header.Cor20.Flags & (uint)COR20HEADER_FLAGS.COMIMAGE_FLAGS_32BITREQUIRED) != 0)
                                         {
-                                            if ((pea.pecoff_header.Cor20.Flags & 0x00020000) != 0) { bitwin.prefer32bit = true; bitwin.exebittype = ExeBitType.x86; }
+                                            if ((pea.pecoff_header.Cor20.Flags & (uint)COR20HEADER_FLAGS.COMIMAGE_FLAGS_32BITPREFERRED) != 0) { bitwin.prefer32bit = true; bitwin.exebittype = ExeBitType.x86; }
                                             else bitwin.exebittype = ExeBitType.x86;
                                         }
-                                        else if ((pea.pecoff_header.Cor20.Flags & 0x00020000) != 0) { bitwin.prefer32bit = true; bitwin.exebittype = ExeBitType.AnyCPU; }
+                                        else if ((pea.pecoff_header.Cor20.Flags & (uint)COR20HEADER_FLAGS.COMIMAGE_FLAGS_32BITPREFERRED) != 0) { bitwin.prefer32bit = true; bitwin.exebittype = ExeBitType.AnyCPU; }
                                         else bitwin.exebittype = ExeBitType.AnyCPU;
                                     }
-                                    else if ((pea.pecoff_header.Cor20.Flags & 0x00000002) != 0) bitwin.exebittype = ExeBitType.x86;
-                                    else if ((pea.pecoff_header.Cor20.Flags & 0x00000001) != 0) bitwin.exebittype = ExeBitType.AnyCPU;
-                                    else if ((pea.pecoff_header.Cor20.Flags & 0x00000004) != 0) bitwin.exebittype = ExeBitType.AnyCPU; // x64/AnyCPU - reconcile later
+                                    else if ((pea.pecoff_header.Cor20.Flags & (uint)COR20HEADER_FLAGS.COMIMAGE_FLAGS_32BITREQUIRED) != 0) bitwin.exebittype = ExeBitType.x86;
+                                    else if ((pea.pecoff_header.Cor20.Flags & (uint)COR20HEADER_FLAGS.COMIMAGE_FLAGS_ILONLY) != 0) bitwin.exebittype = ExeBitType.AnyCPU;
+                                    else if ((pea.pecoff_header.Cor20.Flags & (uint)COR20HEADER_FLAGS.COMIMAGE_FLAGS_IL_LIBRARY) != 0) bitwin.exebittype = ExeBitType.AnyCPU; // x64/AnyCPU - reconcile later
                                     else bitwin.exebittype = ExeBitType.x64;
                                     DotRuntimeVersion = GetRuntimeVersion(PathName);
                                 }
