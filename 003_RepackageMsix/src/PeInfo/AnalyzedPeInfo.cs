@@ -169,7 +169,7 @@ namespace RepackageMsix.PeInfo
                         machineType = pea.pecoff_header.machine;
                         switch (pea.pecoff_header.machine)
                         {
-                            case 0x014C:   // i386
+                            case (ushort)IMAGE_MACHINETYPES.I386:   // i386
                                 // A CLI header means managed code. Its flags then decide between
                                 // x86 and AnyCPU, because a 32-bit machine field alone does not
                                 // tell them apart.
@@ -224,13 +224,13 @@ namespace RepackageMsix.PeInfo
                                     if (DotRuntimeVersion != null && DotRuntimeVersion.Major > 4) isDotNet = true;
                                 }
                                 break;
-                            case 0x01C0:   // arm
-                            case 0x01C4:   // armnt
+                            case (ushort)IMAGE_MACHINETYPES.ARM:   // arm
+                            case (ushort)IMAGE_MACHINETYPES.ARMNT:   // armnt
                                 // ARM and ARMNT images are both 32-bit, so they are reported in
                                 // the x86 bucket.
                                 bitwin.exebittype = ExeBitType.x86;
                                 break;
-                            case 0x8664:   // amd64
+                            case (ushort)IMAGE_MACHINETYPES.AMD64:   // amd64
                                 if (pea.pecoff_header.Cor20 != null)
                                 {
                                     isDotNet = true;
@@ -259,11 +259,11 @@ namespace RepackageMsix.PeInfo
                                     if (DotRuntimeVersion != null && DotRuntimeVersion.Major > 4) isDotNet = true;
                                 }
                                 break;
-                            case 0x0200:   // ia64
+                            case (ushort)IMAGE_MACHINETYPES.IA64:   // ia64
                                 // IA64 and ARM64 are both 64-bit and are reported as x64.
                                 bitwin.exebittype = ExeBitType.x64;
                                 break;
-                            case 0xAA64:   // arm64
+                            case (ushort)IMAGE_MACHINETYPES.ARM64:   // arm64
                                 bitwin.exebittype = ExeBitType.x64;
                                 break;
                             // Unknown machine values leave exebittype at whatever BitWin starts
