@@ -276,17 +276,17 @@ namespace RepackageMsix.PeInfo
                         if (pea.pecoff_header.OH_Wnotplus != null)
                             switch (pea.pecoff_header.OH_Wnotplus.Subsystem)
                             {
-                                case 0x0001: bitwin.exewintype = ExeWinType.Native; break;
-                                case 0x0002: bitwin.exewintype = ExeWinType.Gui; break;
-                                case 0x0003: bitwin.exewintype = ExeWinType.Console; break;
+                                case (ushort)IMAGE_WINDOWS_SUBSYSTEM.NATIVE: bitwin.exewintype = ExeWinType.Native; break;
+                                case (ushort)IMAGE_WINDOWS_SUBSYSTEM.WINDOWS_GUI: bitwin.exewintype = ExeWinType.Gui; break;
+                                case (ushort)IMAGE_WINDOWS_SUBSYSTEM.WINDOWS_CUI: bitwin.exewintype = ExeWinType.Console; break;
                                 default: break;
                             }
                         else if (pea.pecoff_header.OH_Wplus != null)
                             switch (pea.pecoff_header.OH_Wplus.Subsystem)
                             {
-                                case 0x0001: bitwin.exewintype = ExeWinType.Native; break;
-                                case 0x0002: bitwin.exewintype = ExeWinType.Gui; break;
-                                case 0x0003: bitwin.exewintype = ExeWinType.Console; break;
+                                case (ushort)IMAGE_WINDOWS_SUBSYSTEM.NATIVE: bitwin.exewintype = ExeWinType.Native; break;
+                                case (ushort)IMAGE_WINDOWS_SUBSYSTEM.WINDOWS_GUI: bitwin.exewintype = ExeWinType.Gui; break;
+                                case (ushort)IMAGE_WINDOWS_SUBSYSTEM.WINDOWS_CUI: bitwin.exewintype = ExeWinType.Console; break;
                                 default: break;
                             }
                     }
