@@ -26,7 +26,7 @@ namespace RepackageMsix
             }
             else
             {
-                RepackageMsix.DumpToEventlog(1, "Content_Types Schema: Unexpected exception occurred finding resource: Content_Types", 1);
+                RepackageMsix.DumpToEventlog(1, "Content_Types Schema: Unexpected exception occurred finding resource: Content_Types", (int)RepackageMsix.TMEventIDs.GeneralError);
             }
         }
 

@@ -54,7 +54,7 @@ namespace RepackageMsix
             }
             catch (Exception exc)
             {
-                RepackageMsix.DumpToEventlog(1, "Ingredients write exception: " + exc.Message, 1);
+                RepackageMsix.DumpToEventlog(1, "Ingredients write exception: " + exc.Message, (int)RepackageMsix.TMEventIDs.GeneralError);
             }
         }
         /// <summary>
@@ -118,7 +118,7 @@ namespace RepackageMsix
                 }
                 catch (Exception exc)
                 {
-                    RepackageMsix.DumpToEventlog(1, "Ingredients RemoveFromList exception: " + exc.Message, 1);
+                    RepackageMsix.DumpToEventlog(1, "Ingredients RemoveFromList exception: " + exc.Message, (int)RepackageMsix.TMEventIDs.GeneralError);
                     result = false;
                 }
             }
@@ -541,7 +541,7 @@ namespace RepackageMsix
             }
             catch (Exception exc)
             {
-                RepackageMsix.DumpToEventlog(1, "Ingredients GetListOfSiblings exception: " + exc.Message, 1);
+                RepackageMsix.DumpToEventlog(1, "Ingredients GetListOfSiblings exception: " + exc.Message, (int)RepackageMsix.TMEventIDs.GeneralError);
             }
             return result;
         }
@@ -569,7 +569,7 @@ namespace RepackageMsix
             }
             catch (Exception exc)
             {
-                RepackageMsix.DumpToEventlog(1, "Ingredients GetListOfSiblingIngredients exception: " + exc.Message, 1);
+                RepackageMsix.DumpToEventlog(1, "Ingredients GetListOfSiblingIngredients exception: " + exc.Message, (int)RepackageMsix.TMEventIDs.GeneralError);
             }
             return result;
         }

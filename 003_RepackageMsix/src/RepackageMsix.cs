@@ -405,7 +405,7 @@ namespace RepackageMsix
                         msg = signProcess.StartInfo.FileName + " " + secretArgLog;
 
                         DebugSaveLog += "\n" + msg + "\n";
-                        DumpToEventlog(80, msg, 2);
+                        DumpToEventlog(80, msg, (int)TMEventIDs.GeneralInfo);
 
                         signProcess.Start();
                         // stderr is read to the end before WaitForExit. Waiting first could block
@@ -431,7 +431,7 @@ namespace RepackageMsix
                         msg = signProcess.StartInfo.FileName + " returns exit code: 0x" + signProcess.ExitCode.ToString("X");
 
                         DebugSaveLog += "\n" + msg + "\n";
-                        DumpToEventlog(85, msg, 2);
+                        DumpToEventlog(85, msg, (int)TMEventIDs.GeneralInfo);
 
                     }
                     break;
@@ -461,7 +461,7 @@ namespace RepackageMsix
                         msg = signProcess.StartInfo.FileName + " " + signProcess.StartInfo.Arguments;
 
                         DebugSaveLog += "\n" + msg + "\n";
-                        DumpToEventlog(80, msg, 2);
+                        DumpToEventlog(80, msg, (int)TMEventIDs.GeneralInfo);
 
                         signProcess.Start();
                         string errorOutput = signProcess.StandardError.ReadToEnd();
@@ -484,7 +484,7 @@ namespace RepackageMsix
                         msg = signProcess.StartInfo.FileName + " returns exit code: 0x" + signProcess.ExitCode.ToString("X");
 
                         DebugSaveLog += "\n" + msg + "\n";
-                        DumpToEventlog(85, msg, 2);
+                        DumpToEventlog(85, msg, (int)TMEventIDs.GeneralInfo);
 
                     }
                     break;
@@ -525,7 +525,7 @@ namespace RepackageMsix
                         msg = signProcess.StartInfo.FileName + " " + secretArgLog;
 
                         DebugSaveLog += "\n" + msg + "\n";
-                        DumpToEventlog(80, msg, 2);
+                        DumpToEventlog(80, msg, (int)TMEventIDs.GeneralInfo);
 
                         signProcess.Start();
                         string errorOutput = signProcess.StandardError.ReadToEnd();
@@ -548,7 +548,7 @@ namespace RepackageMsix
                         msg = signProcess.StartInfo.FileName + " returns exit code: 0x" + signProcess.ExitCode.ToString("X");
 
                         DebugSaveLog += "\n" + msg + "\n";
-                        DumpToEventlog(85, msg, 2);
+                        DumpToEventlog(85, msg, (int)TMEventIDs.GeneralInfo);
                     }
                     break;
                 case 3:     //  custom signing command
@@ -571,7 +571,7 @@ namespace RepackageMsix
                         msg = signProcess.StartInfo.FileName + " " + secretArgLog;
 
                         DebugSaveLog += "\n" + msg + "\n";
-                        DumpToEventlog(80, msg, 2);
+                        DumpToEventlog(80, msg, (int)TMEventIDs.GeneralInfo);
 
                         signProcess.Start();
                         string errorOutput = signProcess.StandardError.ReadToEnd();
@@ -594,7 +594,7 @@ namespace RepackageMsix
                         msg = signProcess.StartInfo.FileName + " returns exit code: 0x" + signProcess.ExitCode.ToString("X");
                         DebugSaveLog += "\n" + msg + "\n";
 
-                        DumpToEventlog(85, msg, 2);
+                        DumpToEventlog(85, msg, (int)TMEventIDs.GeneralInfo);
                     }
                     break;
             }
@@ -784,7 +784,7 @@ namespace RepackageMsix
                 string msg = "Manifest backup complete.";
                 DebugSaveLog += "\n" + msg + "\n";
                 msg = "Manifest save with backup result = " + bSaveOk.ToString();
-                DumpToEventlog(80, msg, 2);
+                DumpToEventlog(80, msg, (int)TMEventIDs.GeneralInfo);
                 DebugSaveLog += msg + "\n";
                 if (worker != null)
                 {
@@ -825,7 +825,7 @@ namespace RepackageMsix
                         }
                         File.Copy(json.SourceName, fi.FullName);
                         DebugSaveLog += "\nBackup copy of json file saved.\n";
-                        DumpToEventlog(80, "Backup copy of json file saved.", 2);
+                        DumpToEventlog(80, "Backup copy of json file saved.", (int)TMEventIDs.GeneralInfo);
 
                     }
                     catch (Exception ex)
@@ -842,7 +842,7 @@ namespace RepackageMsix
                     }
                     msg = "Json file saved result = " + bJSONSaveOk.ToString();
                     DebugSaveLog += msg + "\n";
-                    DumpToEventlog(80, msg, 2);
+                    DumpToEventlog(80, msg, (int)TMEventIDs.GeneralInfo);
                 }
                 else if (psfJson != null)
                 {
@@ -854,13 +854,13 @@ namespace RepackageMsix
                     }
                     msg = "\nJson file saved result = " + bJSONSaveOk.ToString();
                     DebugSaveLog += "\n" + msg + "\n";
-                    DumpToEventlog(80, msg, 2);
+                    DumpToEventlog(80, msg, (int)TMEventIDs.GeneralInfo);
                 }
                 else
                 {
                     msg = "No json file required.";
                     DebugSaveLog += "\n" + msg + "\n";
-                    DumpToEventlog(80, msg, 2);
+                    DumpToEventlog(80, msg, (int)TMEventIDs.GeneralInfo);
                 }
                 if (worker != null)
                 {
@@ -883,7 +883,7 @@ namespace RepackageMsix
                     }
                     File.Copy(registry.SourceName, fi.FullName);
                     DebugSaveLog += "\nBackup copy of Registry file created.\n";
-                    DumpToEventlog(80, "Backup copy of Registry file created.", 2);
+                    DumpToEventlog(80, "Backup copy of Registry file created.", (int)TMEventIDs.GeneralInfo);
                     //  then save the new packageFilename
                     bool bRegistrySaveOk = virtualregistry.WriteFile(registry.SourceName);
                     if (!bRegistrySaveOk)
@@ -892,7 +892,7 @@ namespace RepackageMsix
                     }
                     msg = "Registry file saved result = " + bRegistrySaveOk.ToString();
                     DebugSaveLog += msg + "\n";
-                    DumpToEventlog(80, msg, 2);
+                    DumpToEventlog(80, msg, (int)TMEventIDs.GeneralInfo);
                 }
                 if (worker != null)
                 {
@@ -917,7 +917,7 @@ namespace RepackageMsix
                         repackProcess.StartInfo.RedirectStandardError = true;
 
                         DebugSaveLog += "\n" + repackProcess.StartInfo.FileName + " " + repackProcess.StartInfo.Arguments + "\n";
-                        DumpToEventlog(80, repackProcess.StartInfo.FileName + " " + repackProcess.StartInfo.Arguments, 2);
+                        DumpToEventlog(80, repackProcess.StartInfo.FileName + " " + repackProcess.StartInfo.Arguments, (int)TMEventIDs.GeneralInfo);
                     }
                     else
                     {
@@ -931,7 +931,7 @@ namespace RepackageMsix
                         repackProcess.StartInfo.RedirectStandardError = true;
 
                         DebugSaveLog += "\n" + repackProcess.StartInfo.FileName + " " + repackProcess.StartInfo.Arguments + "\n";
-                        DumpToEventlog(80, repackProcess.StartInfo.FileName + " " + repackProcess.StartInfo.Arguments, 2);
+                        DumpToEventlog(80, repackProcess.StartInfo.FileName + " " + repackProcess.StartInfo.Arguments, (int)TMEventIDs.GeneralInfo);
                     }
                     repackProcess.Start();
 
@@ -1056,7 +1056,7 @@ namespace RepackageMsix
 
                         case 0xC00CE169: DebugSaveLog += "Error " + repackProcess.ExitCode.ToString("X") + " is an AppXManifest file schema validation error.\n"; break;
                     }
-                    DumpToEventlog(80, msg, 2);
+                    DumpToEventlog(80, msg, (int)TMEventIDs.GeneralInfo);
                     if (worker != null)
                     {
                         worker.ReportProgress(80);
@@ -1113,7 +1113,7 @@ namespace RepackageMsix
                     imageProcess.StartInfo.RedirectStandardError = true;
 
                     DebugSaveLog += "\n" + imageProcess.StartInfo.FileName + " " + imageProcess.StartInfo.Arguments + "\n";
-                    DumpToEventlog(80, imageProcess.StartInfo.FileName + " " + imageProcess.StartInfo.Arguments, 2);
+                    DumpToEventlog(80, imageProcess.StartInfo.FileName + " " + imageProcess.StartInfo.Arguments, (int)TMEventIDs.GeneralInfo);
                     imageProcess.Start();
                     string standardOutput = imageProcess.StandardOutput.ReadToEnd();
                     string errorOutput = imageProcess.StandardError.ReadToEnd();
@@ -1128,14 +1128,14 @@ namespace RepackageMsix
                     }
                     msg = imageProcess.StartInfo.FileName + " returns exit code: 0x" + imageProcess.ExitCode.ToString("X");
                     DebugSaveLog += "\n" + msg + "\n";
-                    DumpToEventlog(80, msg, 2);
+                    DumpToEventlog(80, msg, (int)TMEventIDs.GeneralInfo);
                     if (imageProcess.ExitCode != 0)
                     {
                         bPackingError = true;
                         DebugSaveLog += "***** ERROR IN CREATING IMAGE.\n";
                     }
                 }
-                DumpToEventlog(90, "Save Complete.", 2);
+                DumpToEventlog(90, "Save Complete.", (int)TMEventIDs.GeneralInfo);
                 if (worker != null)
                 {
                     worker.ReportProgress(100);
@@ -1218,7 +1218,7 @@ namespace RepackageMsix
                 OutputReportAnalysis.BaseTempPath = _TempFolder;
                 string msg = "Temp Folder is " + _TempFolder;
                 DebugOpenLog += "\n\t" + msg;
-                DumpToEventlog(5, msg, 2);
+                DumpToEventlog(5, msg, (int)TMEventIDs.GeneralInfo);
                 // Ingredients are rooted at the temp folder, and every PackageName is the path
                 // relative to it.
                 ingredients = new Ingredients(_TempFolder);
@@ -1229,7 +1229,7 @@ namespace RepackageMsix
                 DebugOpenLog += "\n\t" + di.FullName + " Exists=" + di.Exists.ToString() + " Att=" + di.Attributes.ToString();
 
                 DebugOpenLog += LogStringBuilder.ToString();
-                DumpToEventlog(80, "UnPack: " + LogStringBuilder.ToString(), 2);
+                DumpToEventlog(80, "UnPack: " + LogStringBuilder.ToString(), (int)TMEventIDs.GeneralInfo);
 
                 //  The normal .Net class is used to unpack the package first.
                 if (worker != null)
@@ -1261,7 +1261,7 @@ namespace RepackageMsix
 
                         IntPtr meReader = CreateUnPackageClass(AppVFilenameSB, BaseUnpackFolder, LogStringBuilder);
                         DebugOpenLog += LogStringBuilder.ToString();
-                        DumpToEventlog(80, "UnPack: " + LogStringBuilder.ToString(), 2);
+                        DumpToEventlog(80, "UnPack: " + LogStringBuilder.ToString(), (int)TMEventIDs.GeneralInfo);
 
                         fileCount = GetFileCount(meReader);
                         msg = "Total Files in package=0x" + fileCount.ToString("x");
@@ -1298,7 +1298,7 @@ namespace RepackageMsix
                                 {
                                     LastStrings.LastExtractProcessedFile = "Extracted: " + packageFilenameSB.ToString();
 
-                                    DumpToEventlog(80, LastStrings.LastExtractProcessedFile, 2);
+                                    DumpToEventlog(80, LastStrings.LastExtractProcessedFile, (int)TMEventIDs.GeneralInfo);
 
                                 }
                             }
@@ -1364,7 +1364,7 @@ namespace RepackageMsix
                                 }
                                 else
                                 {
-                                    DumpToEventlog(80, "Not Found: " + s_appxsignature, 2);
+                                    DumpToEventlog(80, "Not Found: " + s_appxsignature, (int)TMEventIDs.GeneralInfo);
                                 }
                             }
                             catch (Exception ex3)
@@ -1386,7 +1386,7 @@ namespace RepackageMsix
                                 }
                                 else
                                 {
-                                    DumpToEventlog(80, "Not Found: " + s_codeintegrity, 2);
+                                    DumpToEventlog(80, "Not Found: " + s_codeintegrity, (int)TMEventIDs.GeneralInfo);
                                 }
                             }
                             catch (Exception ex3)
@@ -1497,7 +1497,7 @@ namespace RepackageMsix
                 }
                 // msg still holds the temp folder text set at the start of UnPack2, not a new
                 // message.
-                DumpToEventlog(20, msg, 2);
+                DumpToEventlog(20, msg, (int)TMEventIDs.GeneralInfo);
                 //  Get AppXManifest
                 StringBuilder appxmanifestSB = new StringBuilder(2048);
                 appxmanifestSB.Clear();
@@ -1508,14 +1508,14 @@ namespace RepackageMsix
                 if (manifestIngredient != null)
                 {
                     LastStrings.LastAnalyzeProcessedFile = "Processing: " + manifestIngredient.SourceName;
-                    DumpToEventlog(80, LastStrings.LastAnalyzeProcessedFile, 2);
+                    DumpToEventlog(80, LastStrings.LastAnalyzeProcessedFile, (int)TMEventIDs.GeneralInfo);
 
                     appxmanifest = new AppXManifest(manifestIngredient.SourceName, this._TempFolder);
                     DebugOpenLog += "\n\tUNPACKED: " + manifestIngredient.SourceName;
                 }
                 else
                 {
-                    DumpToEventlog(80, "Not Found: " + appxmanifestSB.ToString(), 2);
+                    DumpToEventlog(80, "Not Found: " + appxmanifestSB.ToString(), (int)TMEventIDs.GeneralInfo);
 
                     Ingredient bundleManifestIngredient = ingredients.FindIngredientByPackageName("AppXBundleManifest.xml");
                     if (bundleManifestIngredient != null)
@@ -1548,7 +1548,7 @@ namespace RepackageMsix
                     try
                     {
                         LastStrings.LastAnalyzeProcessedFile = "Processing: " + regDat.SourceName;
-                        DumpToEventlog(80, LastStrings.LastAnalyzeProcessedFile, 2);
+                        DumpToEventlog(80, LastStrings.LastAnalyzeProcessedFile, (int)TMEventIDs.GeneralInfo);
 
                         virtualregistry = new VRegClass();
                         virtualregistry.ReadFile(regDat.SourceName);
@@ -1571,7 +1571,7 @@ namespace RepackageMsix
                     try
                     {
                         LastStrings.LastAnalyzeProcessedFile = "Processing: " + appInstaller.SourceName;
-                        DumpToEventlog(80, LastStrings.LastAnalyzeProcessedFile, 2);
+                        DumpToEventlog(80, LastStrings.LastAnalyzeProcessedFile, (int)TMEventIDs.GeneralInfo);
 
                         internalAppInstaller = new InternalAppInstaller();
                         internalAppInstaller.ReadFromIngredient(appInstaller);
@@ -1594,7 +1594,7 @@ namespace RepackageMsix
                     try
                     {
                         LastStrings.LastAnalyzeProcessedFile = "Processing: " + appxsig.SourceName;
-                        DumpToEventlog(80, LastStrings.LastAnalyzeProcessedFile, 2);
+                        DumpToEventlog(80, LastStrings.LastAnalyzeProcessedFile, (int)TMEventIDs.GeneralInfo);
                     }
                     catch (Exception ex)
                     {
@@ -1603,7 +1603,7 @@ namespace RepackageMsix
                 }
                 else
                 {
-                    DumpToEventlog(80, "Not Found: " + s_appxsignature, 2);
+                    DumpToEventlog(80, "Not Found: " + s_appxsignature, (int)TMEventIDs.GeneralInfo);
                 }
 
                 if (worker != null)
@@ -1618,7 +1618,7 @@ namespace RepackageMsix
                     try
                     {
                         LastStrings.LastAnalyzeProcessedFile = "Processing: " + codeintegrity.SourceName;
-                        DumpToEventlog(80, LastStrings.LastAnalyzeProcessedFile, 2);
+                        DumpToEventlog(80, LastStrings.LastAnalyzeProcessedFile, (int)TMEventIDs.GeneralInfo);
                     }
                     catch (Exception ex)
                     {
@@ -1627,7 +1627,7 @@ namespace RepackageMsix
                 }
                 else
                 {
-                    DumpToEventlog(80, "Not Found: " + s_codeintegrity, 2);
+                    DumpToEventlog(80, "Not Found: " + s_codeintegrity, (int)TMEventIDs.GeneralInfo);
                 }
 
                 if (worker != null)
@@ -1642,7 +1642,7 @@ namespace RepackageMsix
                     try
                     {
                         LastStrings.LastAnalyzeProcessedFile = "Processing: " + blockmap.SourceName;
-                        DumpToEventlog(80, LastStrings.LastAnalyzeProcessedFile, 2);
+                        DumpToEventlog(80, LastStrings.LastAnalyzeProcessedFile, (int)TMEventIDs.GeneralInfo);
                     }
                     catch (Exception ex)
                     {
@@ -1651,7 +1651,7 @@ namespace RepackageMsix
                 }
                 else
                 {
-                    DumpToEventlog(80, "Not Found: " + s_blockmap, 2);
+                    DumpToEventlog(80, "Not Found: " + s_blockmap, (int)TMEventIDs.GeneralInfo);
                 }
 
                 if (worker != null)
@@ -1664,7 +1664,7 @@ namespace RepackageMsix
                 if (jsonUnpacked != null)
                 {
                     LastStrings.LastAnalyzeProcessedFile = "Processing: " + jsonUnpacked.SourceName;
-                    DumpToEventlog(80, LastStrings.LastAnalyzeProcessedFile, 2);
+                    DumpToEventlog(80, LastStrings.LastAnalyzeProcessedFile, (int)TMEventIDs.GeneralInfo);
 
                     psfJson = new PsfJson.PsfJson();
                     // A config that fails to parse leaves psfJson null. Pack then treats the
@@ -1718,7 +1718,7 @@ namespace RepackageMsix
                     worker.ReportProgress(14000);
                 }
                 bIsUnpacked = true;
-                DumpToEventlog(80, "Open file complete.", 2);
+                DumpToEventlog(80, "Open file complete.", (int)TMEventIDs.GeneralInfo);
             }
             catch (Exception ex)
             {
@@ -1977,7 +1977,7 @@ namespace RepackageMsix
                         AutoAddCandidateExesForApplicationAlias, AutoFixFonts, AutoAddFirewallRules, AutoRemoveFirewallRules,
                         this.LastStrings, worker, start, end, HaveCopiedDllsAlready, NoFilesHaveChanged, OutputReportAnalysis);
                 LastStrings.LastAnalyzeProcessedFile = "Analysis Completed.";
-                DumpToEventlog(80, LastStrings.LastAnalyzeProcessedFile, 2);
+                DumpToEventlog(80, LastStrings.LastAnalyzeProcessedFile, (int)TMEventIDs.GeneralInfo);
                 if (worker != null)
                 {
                     worker.ReportProgress(end);

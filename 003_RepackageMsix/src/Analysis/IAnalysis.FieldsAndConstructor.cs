@@ -118,39 +118,39 @@ namespace RepackageMsix.Analysis
             CheckIfMasterPackager(currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Desktop Shortcuts...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             // The desktop shortcut removal check runs only when RemoveDesktopShortcuts is set. The
             // same flag is passed later to the duplicate and Desktop7 shortcut checks.
             if (RemoveDesktopShortcuts) CheckIfShortcutToDesktopForRemovalFromManifest(currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Json...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             Analyze_FindJsonFile(ingredients);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing File Filters for recommended file cleanup...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             Analyze_UnneededFiles(_Ingredients, FileFilters);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Registry Filters for recommended registry cleanup...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             Analyze_UnneededRegistry(RegistryFilters);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Uninstallers...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile , 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile , (int)RepackageMsix.TMEventIDs.Analyzer);
             // Uninstallers are examined only when the caller asked to remove them from the
             // package.
             if(RemoveUninstallersFromPackage) AnalyzeUninstallers(currentAppXManifest, ingredients);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Assets...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             _Assets = new Interfaces.IAssets(ingredients, currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing COM Registrations for Short Names...";
             if (bgw!=null && bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             CheckIfComShortNames();
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Manifest Applications...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             Analyze_ManifestApplications(currentAppXManifest);
             // FtaComManApp is only looked up when the manifest has applications. Otherwise it
             // keeps whatever value it had.
@@ -158,45 +158,45 @@ namespace RepackageMsix.Analysis
                 FtaComManApp = IPackage.IPackage.FindManifestApplicationWithPsfFtaCom(currentAppXManifest.IManifestPackage);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing exes: bitness, manifests, dependencies, and heritage...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             Analyzed_Exes();
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Dlls: bitness, manifests, dependencies, and heritage...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             // HaveCopiedDllsAlready is passed through, so the DLL pass can account for DLLs that
             // were already copied.
             Analyze_Dll_Bitness(ingredients, HaveCopiedDllsAlready);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing for 16-bit components...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             Analyzed_16BitExecutables();
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Winmd files: Activatable classes for managed in-process dlls...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             Analyze_Winmd(ingredients, currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Shortcuts...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             Analyze_Shortcuts(currentAppXManifest, AutoFixStartMenuFolders);
             // Duplicate shortcuts are checked right after the main shortcut pass, using the same
             // manifest state.
             Analyze_DuplicateShortcuts(currentAppXManifest, RemoveDesktopShortcuts);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Json against Entrypoints...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             Analyze_PsfJsonToEntrypoints();
             // The VB6 DLL recommendation is removed after the Json entry-point pass, so it cannot
             // stay in the recommended list even if an earlier stage added it.
             RemoveFromThisList(AnalyzedIssueRecommendedList, AnalyzedIssueType.IssueType_VB6DllNeededForCOMRegistrations );
             LastStrings.LastAnalyzeProcessedFile = "Analyzing COM Typelibs...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             // Assignment replaces the typelib list from this run. It does not merge with earlier
             // contents.
             AnalyzedTypelibList = Analyze_Typelibs(ingredients, currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing COM Interfaces...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             // This replaces the list rather than appending to it, so the forward-link pass below
             // only sees interfaces found in this run.
             AnalyzedComInterfaceList = Analyze_ComInterfaces(ingredients, currentAppXManifest);
@@ -232,7 +232,7 @@ namespace RepackageMsix.Analysis
             Analyze_MissingComRecordRegistrations(currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Registry FTA Shell\\Ex...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             List<AnalyzedFtaShellCommandIssue> AnalyzedVerbsList = new List<AnalyzedFtaShellCommandIssue>();
             List<Interfaces.RegistryEntryPoint> AnalyzedRegistryDefaultsList = new List<Interfaces.RegistryEntryPoint>();
             // Both lists are filled here. AnalyzedRegistryDefaultsList is then consumed by the
@@ -277,7 +277,7 @@ namespace RepackageMsix.Analysis
             }
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Registry FTA RegisteredApplications";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             // The list is cleared before it is filled, so repeated population cannot duplicate
             // entries. An issue is raised only when at least one incorrect default is found.
             AnalyzedFtaShellInCorrectlySetDefaultList.Clear();
@@ -291,48 +291,48 @@ namespace RepackageMsix.Analysis
             }
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Registry FTA Shell Extensions...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             Analyze_FTA_ShellEx_Manifest_Application(currentAppXManifest);
             Analyze_FTA_ShellEx_Manifest_Package(currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing FTA Registry Shell Extensions Context Menu versus Manifest...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             Analyze_ShellEx_vs_RegistryContextMenu();
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Property Metadata Handlers...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             Analyze_Property_MetadataHandler();
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Control Panel Applets...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             Analyze_ControlPanelApplets(ingredients, currentAppXManifest, AutoFixCPAs);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Protocol Handlers...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             Analyze_Protocols(ingredients, currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing fonts...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             Analyze_Fonts(ingredients, currentAppXManifest, AutoFixFonts);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Environment Variables...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             Analyze_Env();
             LastStrings.LastAnalyzeProcessedFile = "Analyzing AppPaths...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             Analyze_AppPaths(currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Dlls path...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             Analyze_DllPaths(currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Services...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             Analyze_Services(currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing embedded appx/msix files in package...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             Analyze_MSIXAPPX_FilesDetectedInPackage(ingredients);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing ETW Manifests...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
@@ -342,7 +342,7 @@ namespace RepackageMsix.Analysis
             Analyze_Firewall( AutoAddFirewallRules, AutoRemoveFirewallRules );
             LastStrings.LastAnalyzeProcessedFile = "Analyzing VCRuntimes...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             // VC runtime analysis runs only when the runtime file list is empty at this point. A
             // non-empty list is left as it is and is not re-analyzed.
             if (AnalyzedVC_RuntimeFileList.Count == 0)
@@ -351,30 +351,30 @@ namespace RepackageMsix.Analysis
             }
             LastStrings.LastAnalyzeProcessedFile = "Analyzing DotNet Runtime Dependencies...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             // .NET dependency analysis is skipped when there are no ingredients at all.
             if (ingredients.IngredientList.Count > 0) Analyze_DotNetDependencies(ingredients);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Squirrel...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             Analyze_Squirrel(currentJson); 
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Electron...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             Analyze_Electron(currentJson);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Java...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
             Analyzed_Java();
             LastStrings.LastAnalyzeProcessedFile = "Analyzing if PsfNeeded...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             // The PSF need and PSF debug level checks both read currentJson, which is assumed to
             // be in its final state after the Squirrel and Electron passes above.
             Analyze_NeedPsf(currentAppXManifest, currentJson);
             Analyze_PsfDebugLevel(currentJson);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Splash Screens...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             Analyze_SplashScreens(currentAppXManifest, AddSplashFileName);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Exe Elevation from manifests...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
@@ -417,26 +417,26 @@ namespace RepackageMsix.Analysis
             }
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Schemas...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             Analyzed_Schemas(currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Registration-free COM...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Internal AppInstaller presense...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             Analyze_InternalAppInstaller(currentAppXManifest, currentInternalAppInstaller);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing WriteRedirection...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             Analyze_NeedFor_ModifiableApp_MutablePackageDirectories(currentAppXManifest);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing InstallationLocationVirtualization...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             Analyze_NeedFor_ILV(currentAppXManifest, AutoOverrideIlv);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing WriteVirtualization...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
-            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, 4);
+            RepackageMsix.DumpToEventlog(90, LastStrings.LastAnalyzeProcessedFile, (int)RepackageMsix.TMEventIDs.Analyzer);
             Analyze_NeedFor_WriteVirtualizations(currentAppXManifest, AutoFixFileSystemWriteVirtualization, AutoFixRegistryWriteVirtualization);
             LastStrings.LastAnalyzeProcessedFile = "Analyzing Missing Files...";
             if (bgw != null) bgw.ReportProgress((int)(_percent_start + _percentPerStep * _progressStep++) / 100);
@@ -484,7 +484,7 @@ namespace RepackageMsix.Analysis
             // again.
             if (OutputReport != null && OutputReport.AnalysisReportFileName != null && !OutputReport.InitialDocumentCreated)
                 Analyze_OutputReport(OutputReport, IsProductLicensed );
-            RepackageMsix.DumpToEventlog(90, "End Analysis.", 4);
+            RepackageMsix.DumpToEventlog(90, "End Analysis.", (int)RepackageMsix.TMEventIDs.Analyzer);
             LastStrings.LastAnalyzeProcessedFile = "Analyze complete.";
             // The final report uses _percent_end directly rather than the step counter, so the bar
             // always finishes at end, however many steps were actually reported.

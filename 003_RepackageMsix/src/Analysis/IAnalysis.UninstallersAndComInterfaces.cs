@@ -383,7 +383,7 @@ namespace RepackageMsix.Analysis
                }
                catch (Exception ex)
                {
-                  RepackageMsix.DumpToEventlog(90, ex.Message, 1);
+                  RepackageMsix.DumpToEventlog(90, ex.Message, (int)RepackageMsix.TMEventIDs.GeneralError);
                   ZalsaTia_PROVIDER.EventWriteAnalysisGeneralException(_Current_AppXManifest.IManifestPackage.man_Identity.Name, "Analyzing PsfJson generated an exception", ex.Message);
                }
             }
