@@ -24,7 +24,7 @@ namespace ZalsaTia.UserControls
             // log, so the view can still be shown.
             if (Current_RepackageMsix == null || Current_RepackageMsix.analysis == null)
             {
-                RepackageMsix.RepackageMsix.DumpToEventlog(RepackageMsix.RepackageMsix.logtype.Default, "Display Phase: UCEntryExePoints called with NULL analysis.", 1);
+                RepackageMsix.RepackageMsix.DumpToEventlog(RepackageMsix.RepackageMsix.logtype.Default, "Display Phase: UCEntryExePoints called with NULL analysis.", (int)RepackageMsix.RepackageMsix.TMEventIDs.GeneralError);
                 EntryPointOverView.Items.Clear();
             }
             else

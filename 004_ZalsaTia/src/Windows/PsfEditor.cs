@@ -846,13 +846,13 @@ namespace ZalsaTia.Windows
                     {
                         // A missing source file is only logged, and the method returns an empty
                         // string.
-                        RepackageMsix.RepackageMsix.DumpToEventlog(1, @"ZalsaTia failure applying missing Psf Component: " + SourceFilename, 1);
+                        RepackageMsix.RepackageMsix.DumpToEventlog(1, @"ZalsaTia failure applying missing Psf Component: " + SourceFilename, (int)RepackageMsix.RepackageMsix.TMEventIDs.GeneralError);
                     }
                 }
             }
             catch (Exception err)
             {
-                RepackageMsix.RepackageMsix.DumpToEventlog(1, @"ZalsaTia Exception applying Psf Component: " + err.Message, 1);
+                RepackageMsix.RepackageMsix.DumpToEventlog(1, @"ZalsaTia Exception applying Psf Component: " + err.Message, (int)RepackageMsix.RepackageMsix.TMEventIDs.GeneralError);
             }
 
             return res;
