@@ -85,7 +85,6 @@ namespace RepackageMsix.Interfaces
             }
         }
 
-        ///////////////////////// Step 7 //////////// for the xml file /////////////
         public bool IsPossibleToSupport
         {
             get
