@@ -26,7 +26,7 @@ namespace PsfJson
         /// </summary>
         public JConfig jconfig;
 
-        public PsfJsonVersion JasonVersion;
+        public PsfJsonVersion JsonVersion;
 
         /// <summary>
         /// Set by the first read problem and then left alone, so it points at the earliest bad
@@ -67,7 +67,7 @@ namespace PsfJson
         // Description: Default constructor.
         public PsfJson()
         {
-            JasonVersion = PsfJsonVersion.Latest;
+            JsonVersion = PsfJsonVersion.Latest;
             // AddFrame also sets OrigFile to the serialized empty frame, so OrigFile is never null
             // straight after construction.
             AddFrame();
@@ -75,7 +75,7 @@ namespace PsfJson
 
         public PsfJson(PsfJsonVersion version)
         {
-            JasonVersion = version;
+            JsonVersion = version;
             AddFrame();
         }
 
@@ -1166,7 +1166,7 @@ namespace PsfJson
                                 // Does... checks, then fails for that process.
                                 if (reader.TokenType == Newtonsoft.Json.JsonToken.StartArray)
                                 {
-                                    e.fixups = ReadShims(reader);
+                                    e.fixups = ReadFixups(reader);
                                 }
                                 break;
                             default:
@@ -1190,7 +1190,7 @@ namespace PsfJson
         }
 
         // ----------------
-        private List<JConfigFixup> ReadShims(JsonTextReader reader)
+        private List<JConfigFixup> ReadFixups(JsonTextReader reader)
         {
             List<JConfigFixup> list = new List<JConfigFixup>();
 
