@@ -672,8 +672,8 @@ namespace PsfJson
                             // ReadApplication consumes up to and including the element's closing
                             // brace, so the next Read here sees the next element or the end of the
                             // array.
-                            JConfig_Application shim = ReadApplication(reader);
-                            list.Add(shim);
+                            JConfig_Application app = ReadApplication(reader);
+                            list.Add(app);
                             break;
                         case Newtonsoft.Json.JsonToken.EndArray:
                             return list;
@@ -690,7 +690,7 @@ namespace PsfJson
         // ----------------
         private JConfig_Application ReadApplication(JsonTextReader reader)
         {
-            JConfig_Application shim = new JConfig_Application(null);
+            JConfig_Application app = new JConfig_Application(null);
             while (reader.Read())
             {
                 Newtonsoft.Json.JsonToken tokenType = reader.TokenType;
@@ -705,82 +705,82 @@ namespace PsfJson
                                 reader.Read();
                                 if (reader.TokenType == Newtonsoft.Json.JsonToken.String)
                                 {
-                                    shim.id = reader.Value as string;
+                                    app.id = reader.Value as string;
                                 }
                                 break;
                             case "waitForDebugger":
                                 reader.Read();
                                 if (reader.TokenType == Newtonsoft.Json.JsonToken.Boolean)
                                 {
-                                    shim.waitForDebugger = Convert.ToBoolean(reader.Value);
+                                    app.waitForDebugger = Convert.ToBoolean(reader.Value);
                                 }
                                 else if (reader.TokenType == Newtonsoft.Json.JsonToken.String)
                                 {
-                                    shim.waitForDebugger = Convert.ToBoolean(reader.Value as string);
+                                    app.waitForDebugger = Convert.ToBoolean(reader.Value as string);
                                 }
                                 break;
                             case "executable":
                                 reader.Read();
                                 if (reader.TokenType == Newtonsoft.Json.JsonToken.String)
                                 {
-                                    shim.executable = reader.Value as string;
+                                    app.executable = reader.Value as string;
                                     // applicationPath always mirrors executable as read.
                                     // FindApplicationByApplicationPath depends on this.
-                                    shim.applicationPath = shim.executable;
+                                    app.applicationPath = app.executable;
                                 }
                                 break;
                             case "arguments":
                                 reader.Read();
                                 if (reader.TokenType == Newtonsoft.Json.JsonToken.String)
                                 {
-                                    shim.arguments = reader.Value as string;
+                                    app.arguments = reader.Value as string;
                                 }
                                 break;
                             case "workingDirectory":
                                 reader.Read();
                                 if (reader.TokenType == Newtonsoft.Json.JsonToken.String)
                                 {
-                                    shim.workingdirectory = reader.Value as string;
+                                    app.workingdirectory = reader.Value as string;
                                 }
                                 break;
                             case "preventMultipleInstances":
                                 reader.Read();
                                 if (reader.TokenType == Newtonsoft.Json.JsonToken.Boolean)
                                 {
-                                    shim.preventMultipleInstances = Convert.ToBoolean(reader.Value);
+                                    app.preventMultipleInstances = Convert.ToBoolean(reader.Value);
                                 }
                                 else if (reader.TokenType == Newtonsoft.Json.JsonToken.String)
                                 {
-                                    shim.preventMultipleInstances = Convert.ToBoolean(reader.Value as string);
+                                    app.preventMultipleInstances = Convert.ToBoolean(reader.Value as string);
                                 }
                                 break;
                             case "terminateChildren":
                                 reader.Read();
                                 if (reader.TokenType == Newtonsoft.Json.JsonToken.Boolean)
                                 {
-                                    shim.terminateChildren = Convert.ToBoolean(reader.Value);
+                                    app.terminateChildren = Convert.ToBoolean(reader.Value);
                                 }
                                 else if (reader.TokenType == Newtonsoft.Json.JsonToken.String)
                                 {
-                                    shim.terminateChildren = Convert.ToBoolean(reader.Value as string);
+                                    app.terminateChildren = Convert.ToBoolean(reader.Value as string);
                                 }
                                 break;
                             case "stopOnScriptError":
                                 reader.Read();
                                 if (reader.TokenType == Newtonsoft.Json.JsonToken.Boolean)
                                 {
-                                    shim.stopOnScriptError = Convert.ToBoolean(reader.Value);
+                                    app.stopOnScriptError = Convert.ToBoolean(reader.Value);
                                 }
                                 else if (reader.TokenType == Newtonsoft.Json.JsonToken.String)
                                 {
-                                    shim.stopOnScriptError = Convert.ToBoolean(reader.Value as string);
+                                    app.stopOnScriptError = Convert.ToBoolean(reader.Value as string);
                                 }
                                 break;
                             case "scriptExecutionMode":
                                 reader.Read();
                                 if (reader.TokenType == Newtonsoft.Json.JsonToken.String)
                                 {
-                                    shim.scriptExecutionMode = reader.Value as string;
+                                    app.scriptExecutionMode = reader.Value as string;
                                 }
                                 break;
                             case "monitor":
@@ -789,32 +789,32 @@ namespace PsfJson
                                 {
                                     // The sub-readers are entered with the reader already on the
                                     // opening brace. Their StartObject case skips that token.
-                                    shim.monitor = ReadMonitor(reader);
+                                    app.monitor = ReadMonitor(reader);
                                 }
                                 break;
                             case "startScript":
                                 reader.Read();
                                 if (reader.TokenType == Newtonsoft.Json.JsonToken.StartObject)
                                 {
-                                    shim.startScript = ReadStartScript(reader);
+                                    app.startScript = ReadStartScript(reader);
                                 }
                                 break;
                             case "endScript":
                                 reader.Read();
                                 if (reader.TokenType == Newtonsoft.Json.JsonToken.StartObject)
                                 {
-                                    shim.endScript = ReadEndScript(reader);
+                                    app.endScript = ReadEndScript(reader);
                                 }
                                 break;
                             case "hasShellVerbs":
                                 reader.Read();
                                 if (reader.TokenType == Newtonsoft.Json.JsonToken.Boolean)
                                 {
-                                    shim.hasShellVerbs = Convert.ToBoolean(reader.Value);
+                                    app.hasShellVerbs = Convert.ToBoolean(reader.Value);
                                 }
                                 else if (reader.TokenType == Newtonsoft.Json.JsonToken.String)
                                 {
-                                    shim.hasShellVerbs = Convert.ToBoolean(reader.Value as string);
+                                    app.hasShellVerbs = Convert.ToBoolean(reader.Value as string);
                                 }
                                 break;
                             default:
@@ -824,7 +824,7 @@ namespace PsfJson
                         }
                         break;
                     case Newtonsoft.Json.JsonToken.EndObject:
-                        return shim;
+                        return app;
                         break;
                     default:
                         if (readErrorInfo == null)
@@ -832,7 +832,7 @@ namespace PsfJson
                         break;
                 }
             }
-            return shim;
+            return app;
         }
 
         // ----------------
@@ -1121,8 +1121,8 @@ namespace PsfJson
                     switch (tokenType)
                     {
                         case Newtonsoft.Json.JsonToken.StartObject: // start of the elements
-                            JConfig_Process shim = ReadProcess(reader);
-                            list.Add(shim);
+                            JConfig_Process process = ReadProcess(reader);
+                            list.Add(process);
                             break;
                         case Newtonsoft.Json.JsonToken.EndArray:
                             return list;
@@ -1141,7 +1141,7 @@ namespace PsfJson
         // ----------------
         private JConfig_Process ReadProcess(JsonTextReader reader)
         {
-            JConfig_Process e = new JConfig_Process();
+            JConfig_Process process = new JConfig_Process();
             while (reader.Read())
             {
                 Newtonsoft.Json.JsonToken tokenType = reader.TokenType;
@@ -1156,7 +1156,7 @@ namespace PsfJson
                                 reader.Read();
                                 if (reader.TokenType == Newtonsoft.Json.JsonToken.String)
                                 {
-                                    e.executable = reader.Value as string;
+                                    process.executable = reader.Value as string;
                                 }
                                 break;
                             case "fixups":
@@ -1166,7 +1166,7 @@ namespace PsfJson
                                 // Does... checks, then fails for that process.
                                 if (reader.TokenType == Newtonsoft.Json.JsonToken.StartArray)
                                 {
-                                    e.fixups = ReadFixups(reader);
+                                    process.fixups = ReadFixups(reader);
                                 }
                                 break;
                             default:
@@ -1177,7 +1177,7 @@ namespace PsfJson
                         break;
 
                     case Newtonsoft.Json.JsonToken.EndObject:
-                        return e;
+                        return process;
                         break;
 
                     default:
@@ -1186,7 +1186,7 @@ namespace PsfJson
                         break;
                 }
             }
-            return e;
+            return process;
         }
 
         // ----------------
@@ -1201,8 +1201,8 @@ namespace PsfJson
                 switch (tokenType)
                 {
                     case Newtonsoft.Json.JsonToken.StartObject: // start of the elements
-                        JConfigFixup shim = ReadFixup(reader);
-                        list.Add(shim);
+                        JConfigFixup fixup = ReadFixup(reader);
+                        list.Add(fixup);
                         break;
                     case Newtonsoft.Json.JsonToken.EndArray:
                         return list;
@@ -1707,10 +1707,10 @@ namespace PsfJson
                 switch (tokenType)
                 {
                     case Newtonsoft.Json.JsonToken.StartObject:
-                        JConfig_KnownFolders packRelData = ReadKnownFoldersReference(reader);
-                        if (packRelData != null)
+                        JConfig_KnownFolders knownFolder = ReadKnownFoldersReference(reader);
+                        if (knownFolder != null)
                         {
-                            list.Add(packRelData);
+                            list.Add(knownFolder);
                         }
                         break;
                     case Newtonsoft.Json.JsonToken.EndArray:
@@ -2075,10 +2075,10 @@ namespace PsfJson
                 {
                     case Newtonsoft.Json.JsonToken.StartObject:
                         // start of a name and mode pair
-                        JConfig_FixupConfig_MfrOverrideLocalMapping packRelData = ReadMfrOverrideMapping(reader);
-                        if (packRelData != null)
+                        JConfig_FixupConfig_MfrOverrideLocalMapping localMapping = ReadMfrOverrideMapping(reader);
+                        if (localMapping != null)
                         {
-                            list.Add(packRelData);
+                            list.Add(localMapping);
                         }
                         break;
                     case Newtonsoft.Json.JsonToken.EndArray:
@@ -2109,10 +2109,10 @@ namespace PsfJson
                 {
                     case Newtonsoft.Json.JsonToken.StartObject:
                         // start of a name and mode pair
-                        JConfig_FixupConfig_MfrOverrideTraditionalMapping packRelData = ReadMfrTraditionalMapping(reader);
-                        if (packRelData != null)
+                        JConfig_FixupConfig_MfrOverrideTraditionalMapping traditionalMapping = ReadMfrTraditionalMapping(reader);
+                        if (traditionalMapping != null)
                         {
-                            list.Add(packRelData);
+                            list.Add(traditionalMapping);
                         }
                         break;
                     case Newtonsoft.Json.JsonToken.EndArray:
@@ -2284,10 +2284,10 @@ namespace PsfJson
                 {
                     case Newtonsoft.Json.JsonToken.StartObject:
                         // start of a dll mapping
-                        JConfig_FixupConfig_DllMapping packRelData = ReadDynDll(reader);
-                        if (packRelData != null)
+                        JConfig_FixupConfig_DllMapping dllMapping = ReadDynDll(reader);
+                        if (dllMapping != null)
                         {
-                            list.Add(packRelData);
+                            list.Add(dllMapping);
                         }
                         break;
                     case Newtonsoft.Json.JsonToken.EndArray:
