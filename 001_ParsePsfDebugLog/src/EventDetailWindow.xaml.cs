@@ -35,17 +35,17 @@ namespace ParsePsfDebugLog
             }
         }
 
-        private void Button_FindTextClick3(object sender, RoutedEventArgs e)
+        private void Button_FindTextClick(object sender, RoutedEventArgs e)
         {
-            if (SearchStringTB3.Text.Length > 0)
+            if (SearchStringTB.Text.Length > 0)
             {
-                if (!SearchStringTB3.Text.Equals(RememberedSearch))
+                if (!SearchStringTB.Text.Equals(RememberedSearch))
                 {
                     foreach (TextBlock tb in TheSP.Children)
                     {
                         // Ordinal, case-sensitive match; lines that no longer match lose their
                         // highlight.
-                        if (tb.Text.Contains(SearchStringTB3.Text))
+                        if (tb.Text.Contains(SearchStringTB.Text))
                             tb.Background = YellowBrush;
                         else
                             tb.Background = null;
@@ -62,7 +62,7 @@ namespace ParsePsfDebugLog
                 }
 
             }
-            RememberedSearch = SearchStringTB3.Text;
+            RememberedSearch = SearchStringTB.Text;
         }
 
         private void UpdateTheLabel(EventLines eventLines)

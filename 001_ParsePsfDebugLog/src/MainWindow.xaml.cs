@@ -52,9 +52,9 @@ namespace ParsePsfDebugLog
                 backgroundWorker = new BackgroundWorker();
                 backgroundWorker.WorkerSupportsCancellation = false;
                 backgroundWorker.WorkerReportsProgress = true;
-                backgroundWorker.DoWork += new DoWorkEventHandler(backgroundWorker_DoWork);
-                backgroundWorker.ProgressChanged += new ProgressChangedEventHandler(backgroundWorker_ProgressChanged);
-                backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(backgroundWorker_RunWorkerCompleted);
+                backgroundWorker.DoWork += new DoWorkEventHandler(loadWorker_DoWork);
+                backgroundWorker.ProgressChanged += new ProgressChangedEventHandler(loadWorker_ProgressChanged);
+                backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(loadWorker_RunWorkerCompleted);
 
                 ProcessingProgressBar.Maximum = 100;
                 ProcessingProgressBar.Value = 0;
@@ -66,7 +66,7 @@ namespace ParsePsfDebugLog
 
         }
 
-        private void backgroundWorker_DoWork(object sender, DoWorkEventArgs e)
+        private void loadWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             BackgroundWorker worker = sender as BackgroundWorker;
 
@@ -76,18 +76,18 @@ namespace ParsePsfDebugLog
             { Thread.CurrentThread.Name = "Processing Thread"; }
 
             string temp = (string)e.Argument;
-            ProcessFile2(temp, worker);
+            ProcessFile(temp, worker);
         }
 
-        private void backgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
+        private void loadWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-            // ProcessFile2 reports hundredths of a percent (0 to 10,000), so dividing by 100 fits
+            // ProcessFile reports hundredths of a percent (0 to 10,000), so dividing by 100 fits
             // the bar's Maximum of 100; e.g. 4500 shows as 45.
             double temp = ((double)e.ProgressPercentage) / 100.0;
             ProcessingProgressBar.Value = temp;
         }
 
-        private void backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        private void loadWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             if (e.Error != null)
                 MessageBox.Show(e.Error.Message);
@@ -100,7 +100,7 @@ namespace ParsePsfDebugLog
             SearchLabel.Visibility = Visibility.Visible;
             SearchStringTB.Visibility = Visibility.Visible;
             SearchButton.Visibility = Visibility.Visible;
-            ProcessingProgressBar2.Visibility = Visibility.Hidden;
+            SearchProgressBar.Visibility = Visibility.Hidden;
 
             backgroundWorker = null;
         }
@@ -146,13 +146,13 @@ namespace ParsePsfDebugLog
                         backgroundWorker = new BackgroundWorker();
                         backgroundWorker.WorkerSupportsCancellation = false;
                         backgroundWorker.WorkerReportsProgress = true;
-                        backgroundWorker.DoWork += new DoWorkEventHandler(backgroundWorker2_DoWork);
-                        backgroundWorker.ProgressChanged += new ProgressChangedEventHandler(backgroundWorker2_ProgressChanged);
-                        backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(backgroundWorker2_RunWorkerCompleted);
+                        backgroundWorker.DoWork += new DoWorkEventHandler(searchWorker_DoWork);
+                        backgroundWorker.ProgressChanged += new ProgressChangedEventHandler(searchWorker_ProgressChanged);
+                        backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(searchWorker_RunWorkerCompleted);
 
-                        ProcessingProgressBar2.Maximum = 100;
-                        ProcessingProgressBar2.Value = 0;
-                        ProcessingProgressBar2.Visibility = Visibility.Visible;
+                        SearchProgressBar.Maximum = 100;
+                        SearchProgressBar.Value = 0;
+                        SearchProgressBar.Visibility = Visibility.Visible;
 
                         backgroundWorker.RunWorkerAsync(SearchStringTB.Text);
                     }
@@ -168,7 +168,7 @@ namespace ParsePsfDebugLog
             }
         }
 
-        private void backgroundWorker2_DoWork(object sender, DoWorkEventArgs e)
+        private void searchWorker_DoWork(object sender, DoWorkEventArgs e)
         {
 
             BackgroundWorker worker = sender as BackgroundWorker;
@@ -180,16 +180,16 @@ namespace ParsePsfDebugLog
             TheDisplayClass.SearchFor(temp, worker);
         }
 
-        private void backgroundWorker2_ProgressChanged(object sender, ProgressChangedEventArgs e)
+        private void searchWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             // SearchFor reports whole percents, so no scaling is needed here.
-            ProcessingProgressBar2.Value = (double)e.ProgressPercentage;
+            SearchProgressBar.Value = (double)e.ProgressPercentage;
         }
 
-        private void backgroundWorker2_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        private void searchWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
 
-            ProcessingProgressBar2.Value = 100;
+            SearchProgressBar.Value = 100;
 
             // Must be set after the search, since SearchFor clears RememberedSearch first; a
             // repeat Find with this text then steps instead of re-searching.
@@ -199,7 +199,7 @@ namespace ParsePsfDebugLog
             SearchCount.Visibility = Visibility.Visible;
             DetailsListView.Items.Refresh();
 
-            ProcessingProgressBar2.Visibility = Visibility.Hidden;
+            SearchProgressBar.Visibility = Visibility.Hidden;
             backgroundWorker = null;
         }
 
@@ -255,7 +255,7 @@ namespace ParsePsfDebugLog
         /// <summary>
         /// Clears earlier results, then adds each valid line to its process and event.
         /// </summary>
-        private void ProcessFile2(string FilePath, BackgroundWorker worker) // Holds ProcessLines (PID) | EventLines (ThreadIDs) | LineEntries
+        private void ProcessFile(string FilePath, BackgroundWorker worker) // Holds ProcessLines (PID) | EventLines (ThreadIDs) | LineEntries
         {
             TheDisplayClass.Clear();
 

@@ -17,10 +17,10 @@ namespace ParsePsfDebugLog
             UpdateTheLabel(_ProcessLines);
 
             // Create a UC for each Event
-            foreach (EventLines event1 in _ProcessLines.EventLinesList)
+            foreach (EventLines eventLines in _ProcessLines.EventLinesList)
             {
                 // All event controls are created up front, one per EventLines, in list order.
-                UC_EventLines uc_EventLines = new UC_EventLines(event1);
+                UC_EventLines uc_EventLines = new UC_EventLines(eventLines);
                 EventDetailsSP.Children.Add(uc_EventLines);
             }
 
@@ -32,19 +32,19 @@ namespace ParsePsfDebugLog
             TheLabel.Content = $"Process ID: {processLines.PID.ToString()}";
         }
 
-        private void Button_FindTextClick2(object sender, RoutedEventArgs e)
+        private void Button_FindTextClick(object sender, RoutedEventArgs e)
         {
-            if (SearchStringTB2.Text.Length > 0)
+            if (SearchStringTB.Text.Length > 0)
             {
                 int i = 0;
                 // These are the same EventLines objects the main window's search marks, so this
                 // replaces their flags.
-                foreach (EventLines ucel in _ProcessLines.EventLinesList)
+                foreach (EventLines eventLines in _ProcessLines.EventLinesList)
                 {
-                    ucel.HighlightForSearch = false;
-                    if (ucel.SearchFor(SearchStringTB2.Text))
+                    eventLines.HighlightForSearch = false;
+                    if (eventLines.SearchFor(SearchStringTB.Text))
                     {
-                        ucel.HighlightForSearch = true;
+                        eventLines.HighlightForSearch = true;
                         i++;
                     }
                 }
@@ -55,13 +55,13 @@ namespace ParsePsfDebugLog
                     uc.Refresh();
                 }
 
-                SearchCount2.Content = i.ToString() + " found.";
-                SearchCount2.Visibility = Visibility.Visible;
+                SearchCount.Content = i.ToString() + " found.";
+                SearchCount.Visibility = Visibility.Visible;
             }
             else
             {
                 // Empty text only hides the count; existing highlights stay.
-                SearchCount2.Visibility = Visibility.Collapsed;
+                SearchCount.Visibility = Visibility.Collapsed;
             }
         }
     }

@@ -11,8 +11,8 @@ namespace ParsePsfDebugLog
     {
         public EventLines _EventLines { get; set; }
 
-        public SolidColorBrush GetSearchBackground2 { get { return _EventLines.GetSearchBackground; } }
-        public string GetSearch2 { get { return _EventLines.HighlightForSearch.ToString(); } }
+        public SolidColorBrush GetSearchBackground { get { return _EventLines.GetSearchBackground; } }
+        public string GetSearch { get { return _EventLines.HighlightForSearch.ToString(); } }
 
         // Get App colors
         private SolidColorBrush YellowBrush = App.Current.Resources["YellowBrush"] as SolidColorBrush;
