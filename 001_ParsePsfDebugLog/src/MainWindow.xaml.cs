@@ -75,16 +75,14 @@ namespace ParsePsfDebugLog
             if (Thread.CurrentThread.Name == null || Thread.CurrentThread.Name.Length == 0)
             { Thread.CurrentThread.Name = "Processing Thread"; }
 
-            string temp = (string)e.Argument;
-            ProcessFile(temp, worker);
+            ProcessFile((string)e.Argument, worker);
         }
 
         private void loadWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             // ProcessFile reports hundredths of a percent (0 to 10,000), so dividing by 100 fits
             // the bar's Maximum of 100; e.g. 4500 shows as 45.
-            double temp = ((double)e.ProgressPercentage) / 100.0;
-            ProcessingProgressBar.Value = temp;
+            ProcessingProgressBar.Value = e.ProgressPercentage / 100.0;
         }
 
         private void loadWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -176,14 +174,13 @@ namespace ParsePsfDebugLog
             if (Thread.CurrentThread.Name == null || Thread.CurrentThread.Name.Length == 0)
             { Thread.CurrentThread.Name = "Search Thread"; }
 
-            string temp = (string)e.Argument;
-            TheDisplayClass.SearchFor(temp, worker);
+            TheDisplayClass.SearchFor((string)e.Argument, worker);
         }
 
         private void searchWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             // SearchFor reports whole percents, so no scaling is needed here.
-            SearchProgressBar.Value = (double)e.ProgressPercentage;
+            SearchProgressBar.Value = e.ProgressPercentage;
         }
 
         private void searchWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -400,8 +397,7 @@ namespace ParsePsfDebugLog
                     // Progress bar load
                     if (worker != null && (cnt % iDiv) == 0)
                     {
-                        double prog = (double)((cnt*100) / totCount);
-                        worker.ReportProgress((int)prog);
+                        worker.ReportProgress((cnt*100) / totCount);
                     }
                     cnt++;
                 }

@@ -62,11 +62,10 @@ namespace ParsePsfDebugLog
         /// </summary>
         private void Button_DetailsClick(object sender, RoutedEventArgs e)
         {
-            SolidColorBrush colr = TransparentBrush;
             // Unmarks every sibling so only the opened event shows the selection color.
             foreach (UC_EventLines ucel in (this.Parent as VirtualizingStackPanel).Children)
             {
-                ucel.Background = colr;
+                ucel.Background = TransparentBrush;
             }
 
             this.Background = BlueishBrush;
