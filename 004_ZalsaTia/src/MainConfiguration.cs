@@ -88,7 +88,7 @@ namespace ZalsaTia
         /// <summary>
         /// Persisted through DebugLevel as a plain int, so existing members must keep their values.
         /// </summary>
-        public enum DebugLevels : int { NotInitialized = -1, None = 0, Limted = 1, Standard = 10, Everything = 100 };
+        public enum DebugLevels : int { NotInitialized = -1, None = 0, Limited = 1, Standard = 10, Everything = 100 };
         public bool HaveSeenAnalysisHelp;
         /// <summary>
         /// Persisted through DefaultCompression as a plain int, so existing members must keep their

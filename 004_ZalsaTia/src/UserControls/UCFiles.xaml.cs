@@ -58,7 +58,7 @@ namespace ZalsaTia.UserControls
         /// <summary>
         /// 1-based index of the hit currently selected, or -1 before any jump has been made.
         /// </summary>
-        private int Hightlight_JumpedToNum = -1;
+        private int Highlight_JumpedToNum = -1;
 
 
 
@@ -1390,7 +1390,7 @@ namespace ZalsaTia.UserControls
                     this.Highlight_FileContents = this.CM_FileContents.IsChecked;
                     this.Highlight_NumFound = this.RecursiveApplySearch(this.tviPackageNode);
                     this.ExpandFoundItems(this.tviPackageNode);
-                    this.Hightlight_JumpedToNum = -1;
+                    this.Highlight_JumpedToNum = -1;
                     if (PlusMinus > 0)
                     {
                         this.JumpToFoundItem(1);
@@ -1402,34 +1402,34 @@ namespace ZalsaTia.UserControls
                 }
                 else
                 {
-                    int dest = this.Hightlight_JumpedToNum;
+                    int dest = this.Highlight_JumpedToNum;
                     if (PlusMinus > 0)
                     {
-                        if (this.Highlight_NumFound >= this.Hightlight_JumpedToNum + PlusMinus)
+                        if (this.Highlight_NumFound >= this.Highlight_JumpedToNum + PlusMinus)
                         {
-                            dest = this.Hightlight_JumpedToNum + PlusMinus;
+                            dest = this.Highlight_JumpedToNum + PlusMinus;
                         }
                         else
                         {
                             // Wrap forward: current + 1 - count gives 1 after the last hit.
-                            dest = this.Hightlight_JumpedToNum + PlusMinus - this.Highlight_NumFound;
+                            dest = this.Highlight_JumpedToNum + PlusMinus - this.Highlight_NumFound;
                         }
                     }
                     else if (PlusMinus < 0)
                     {
-                        if (this.Hightlight_JumpedToNum + PlusMinus > 0)
+                        if (this.Highlight_JumpedToNum + PlusMinus > 0)
                         {
-                            dest = this.Hightlight_JumpedToNum + PlusMinus;
+                            dest = this.Highlight_JumpedToNum + PlusMinus;
                         }
                         else
                         {
                             // Wrap backward: count - 1 + current gives count when current is 1.
                             // When current is -1, for example after a search with no hits, this
                             // gives a negative number.
-                            dest = this.Highlight_NumFound + PlusMinus + this.Hightlight_JumpedToNum;
+                            dest = this.Highlight_NumFound + PlusMinus + this.Highlight_JumpedToNum;
                         }
                     }
-                    this.Hightlight_JumpedToNum = dest;
+                    this.Highlight_JumpedToNum = dest;
                     this.JumpToFoundItem(dest);
                 }
                 if (this.Highlight_NumFound == 1)
@@ -1438,7 +1438,7 @@ namespace ZalsaTia.UserControls
                 } 
                 else if (this.Highlight_NumFound > 0)
                 {
-                    this.FilterResults.Text = this.Hightlight_JumpedToNum.ToString() + " of " + this.Highlight_NumFound.ToString() + " matched items.";
+                    this.FilterResults.Text = this.Highlight_JumpedToNum.ToString() + " of " + this.Highlight_NumFound.ToString() + " matched items.";
                 }
                 else if (this.Highlight_String.Length > 0)
                 {
@@ -1562,7 +1562,7 @@ namespace ZalsaTia.UserControls
             if (founditem <= this.Highlight_NumFound)
             {
                 this.JumpToFind(this.tviPackageNode, founditem, 0);
-                this.Hightlight_JumpedToNum = founditem;
+                this.Highlight_JumpedToNum = founditem;
             };
         }
         /// <summary>

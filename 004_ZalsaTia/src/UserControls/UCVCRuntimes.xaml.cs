@@ -24,7 +24,7 @@ namespace ZalsaTia.UserControls
             // analysis are required.
             EntryPointVCRuntimeOverView.ItemsSource = Current_RepackageMsix.analysis.AnalyzedVC_RuntimeFileList;
             // Must run after InitializeComponent, because it sets the Replace All button.
-            AnyReplacemenents();
+            AnyReplacements();
         }
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace ZalsaTia.UserControls
         /// Replace All is enabled only when at least one runtime file has a version name, so an
         /// empty list leaves it disabled.
         /// </summary>
-        private void AnyReplacemenents()
+        private void AnyReplacements()
         {
             int ReplacementCount = 0;
 

@@ -13,7 +13,7 @@ namespace ZalsaTia.UserControls
         private System.Windows.Media.ImageSource ImageSourceValueItemDword;
         private System.Windows.Media.ImageSource ImageSourceValueItemString;
         private System.Windows.Media.SolidColorBrush ColorHighlight = System.Windows.Application.Current.Resources["FinderResultBrush"] as System.Windows.Media.SolidColorBrush;
-        private System.Windows.Media.SolidColorBrush ColorForgroundExtraInformational = System.Windows.Application.Current.Resources["UnSelectedTabBackgroundBrush"] as System.Windows.Media.SolidColorBrush;
+        private System.Windows.Media.SolidColorBrush ColorForegroundExtraInformational = System.Windows.Application.Current.Resources["UnSelectedTabBackgroundBrush"] as System.Windows.Media.SolidColorBrush;
         private System.Windows.Media.FontFamily UseFontFamily = new System.Windows.Media.FontFamily("Microsoft Sans Serif");
         private double UseFontSize = 10;
         private double ItemFontSize = 12;
@@ -25,7 +25,7 @@ namespace ZalsaTia.UserControls
         private bool Highlight_Values = true;
         private bool Highlight_MatchCase = false;
         private int Highlight_NumFound = 0;
-        private int Hightlight_JumpedToNum = -1;
+        private int Highlight_JumpedToNum = -1;
 
         public UCRegistry(MainConfiguration mainConfiguration, RepackageMsix.VRegClass vreg)
         {
@@ -139,7 +139,7 @@ namespace ZalsaTia.UserControls
                 tx_acl.Margin = new System.Windows.Thickness(10, 0, 0, 0);
                 tx_acl.FontSize = UseFontSize;
                 tx_acl.FontFamily = UseFontFamily;
-                tx_acl.Foreground = ColorForgroundExtraInformational;
+                tx_acl.Foreground = ColorForegroundExtraInformational;
                 _ = sp.Children.Add(tx_acl);
             }
             tvi.Header = sp;
@@ -1385,7 +1385,7 @@ namespace ZalsaTia.UserControls
                     ExpandFoundItems(Tvi_Registry);
                     // Reset so the numbering starts again for the new result set before the first
                     // jump.
-                    Hightlight_JumpedToNum = -1;
+                    Highlight_JumpedToNum = -1;
                     if (PlusMinus > 0)
                     {
                         JumpToFoundItem(1);
@@ -1397,34 +1397,34 @@ namespace ZalsaTia.UserControls
                 }
                 else
                 {
-                    int jump = Hightlight_JumpedToNum;
+                    int jump = Highlight_JumpedToNum;
                     if (PlusMinus > 0)
                     {
                         // Forward step with wrap. For example, with 5 matches, current 5 and step
                         // +1, the result is 5+1-5 = 1.
-                        if (Highlight_NumFound >= Hightlight_JumpedToNum + PlusMinus)
+                        if (Highlight_NumFound >= Highlight_JumpedToNum + PlusMinus)
                         {
-                            jump = Hightlight_JumpedToNum + PlusMinus;
+                            jump = Highlight_JumpedToNum + PlusMinus;
                         }
                         else
                         {
-                            jump = Hightlight_JumpedToNum + PlusMinus - Highlight_NumFound;
+                            jump = Highlight_JumpedToNum + PlusMinus - Highlight_NumFound;
                         }
                     }
                     else if (PlusMinus < 0)
                     {
                         // Backward step with wrap. For example, with 5 matches, current 1 and step
                         // -1, the result is 5-1+1 = 5.
-                        if (Hightlight_JumpedToNum + PlusMinus > 0)
+                        if (Highlight_JumpedToNum + PlusMinus > 0)
                         {
-                            jump = Hightlight_JumpedToNum + PlusMinus;
+                            jump = Highlight_JumpedToNum + PlusMinus;
                         }
                         else
                         {
-                            jump = Highlight_NumFound + PlusMinus + Hightlight_JumpedToNum;
+                            jump = Highlight_NumFound + PlusMinus + Highlight_JumpedToNum;
                         }
                     }
-                    Hightlight_JumpedToNum = jump;
+                    Highlight_JumpedToNum = jump;
                     JumpToFoundItem(jump);
                 }
                 // With no matches the counter still shows "0 matched items." The result text is
@@ -1435,7 +1435,7 @@ namespace ZalsaTia.UserControls
                 }
                 else if (Highlight_NumFound > 0)
                 {
-                    FilterResults.Text = Hightlight_JumpedToNum.ToString() + " of " + Highlight_NumFound.ToString() + " matched items.";
+                    FilterResults.Text = Highlight_JumpedToNum.ToString() + " of " + Highlight_NumFound.ToString() + " matched items.";
                 }
                 else if (Highlight_String.Length > 0)
                 {
@@ -1579,7 +1579,7 @@ namespace ZalsaTia.UserControls
             if (founditem <= Highlight_NumFound)
             {
                 _ = JumpToFind(Tvi_Registry, founditem, 0);
-                Hightlight_JumpedToNum = founditem;
+                Highlight_JumpedToNum = founditem;
             }
         }
 

@@ -597,7 +597,7 @@ namespace ZalsaTia.Windows
 
 
 
-        private void SetInitialVisibilitieAndEnables()
+        private void SetInitialVisibilitiesAndEnables()
         {
             Grid_StartScript.Visibility = Visibility.Collapsed; // Keep the scripts collapsed and hidden until needed
             Grid_EndScript.Visibility = Visibility.Collapsed;

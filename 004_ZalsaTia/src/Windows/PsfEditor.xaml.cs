@@ -33,7 +33,7 @@ namespace ZalsaTia.Windows
         public PsfEditor(RepackageMsix.RepackageMsix Current_RepackageMsix, bool UseDebug, bool CfgDoNotChangePackageMinVersion, bool CfgDoNotAddVCRuntimes, bool CfgAutoDisableShortcutsToDesktop)
         {
             InitializeComponent();
-            SetInitialVisibilitieAndEnables();
+            SetInitialVisibilitiesAndEnables();
             // The settings passed in are stored after SetInitialValues, so they take the place of
             // any values it gave these fields.
             SetInitialValues();
