@@ -532,11 +532,11 @@ namespace ZalsaTia
 
         private void RemoveFromVCRuntimesDisplay(string packagePath)
         {
-            foreach (AnalyzedVC_RuntimeFile avcfr in Current_RepackageMsix.analysis.AnalyzedVC_RuntimeFileList)
+            foreach (AnalyzedVC_RuntimeFile avcrf in Current_RepackageMsix.analysis.AnalyzedVC_RuntimeFileList)
             {
-                if (avcfr.GetPackageFilePath.Equals(packagePath))
+                if (avcrf.GetPackageFilePath.Equals(packagePath))
                 {
-                    avcfr.WasRemovedFromPackage = true;
+                    avcrf.WasRemovedFromPackage = true;
                     return;
                 }
             }

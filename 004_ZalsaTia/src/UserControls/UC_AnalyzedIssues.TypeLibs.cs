@@ -38,7 +38,7 @@ namespace ZalsaTia.UserControls
             if (!boundItem.IssueFixed && boundItem.AnalyzedTypeLibList.Count > 0)
             {
                 // All detail lines for this run are filed under this one fixes-applied entry.
-                var e2 = Current_RepackageMsix.analysis.AnalysisReport_AddToFixesApplied("ComTypelibAntiDisregaurdation", $"The following COM Typlib entries were added");
+                var fixNode = Current_RepackageMsix.analysis.AnalysisReport_AddToFixesApplied("ComTypelibAntiDisregaurdation", $"The following COM Typlib entries were added");
                 foreach (AnalyzedComTypelib analyzedComTypelib in boundItem.AnalyzedTypeLibList)
                 {
                     if (analyzedComTypelib.GetIsFixable)
@@ -51,8 +51,8 @@ namespace ZalsaTia.UserControls
                         {
                             // Registry-relative paths must become VFS-relative before the
                             // ingredient lookup, because ingredients are indexed by package name.
-                            string desimption = StaticClass.ConvertRegistryRelativeToVFSRelativeFilePath(analyzedComTypelib.Win32Path);
-                            var a = Current_RepackageMsix.ingredients.FindIngredientByPackageName(desimption);
+                            string destination = StaticClass.ConvertRegistryRelativeToVFSRelativeFilePath(analyzedComTypelib.Win32Path);
+                            var a = Current_RepackageMsix.ingredients.FindIngredientByPackageName(destination);
                             if (a != null) // if the destination file is present
                             {
                                 fileIsPresentInMsix = true;
@@ -60,8 +60,8 @@ namespace ZalsaTia.UserControls
                         }
                         else if (analyzedComTypelib.Win64Path != null)
                         {
-                            string desimption = StaticClass.ConvertRegistryRelativeToVFSRelativeFilePath(analyzedComTypelib.Win64Path);
-                            var a = Current_RepackageMsix.ingredients.FindIngredientByPackageName(desimption);
+                            string destination = StaticClass.ConvertRegistryRelativeToVFSRelativeFilePath(analyzedComTypelib.Win64Path);
+                            var a = Current_RepackageMsix.ingredients.FindIngredientByPackageName(destination);
                             if (a != null)
                             {
                                 fileIsPresentInMsix = true;
@@ -75,7 +75,7 @@ namespace ZalsaTia.UserControls
                             if (Current_RepackageMsix.appxmanifest.IManifestPackage.man_PackageExtensions == null)
                             {
                                 Current_RepackageMsix.appxmanifest.IManifestPackage.man_PackageExtensions = new PackageExtensions(null);   // make it
-                                Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(e2, "AppXManifest", "Added Package Extensions element to the AppXManifest.");
+                                Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(fixNode, "AppXManifest", "Added Package Extensions element to the AppXManifest.");
                             }
 
                             RepackageMsix.IPackage.Com.PackageExtension packageExtension = null;
@@ -98,7 +98,7 @@ namespace ZalsaTia.UserControls
                                     Category = "windows.comInterface"
                                 };
                                 Current_RepackageMsix.appxmanifest.IManifestPackage.man_PackageExtensions.ExtensionList_Com.Add(packageExtension);
-                                Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(e2, "AppXManifest", "Added Com Extension for comInterface to the AppXManifest.");
+                                Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(fixNode, "AppXManifest", "Added Com Extension for comInterface to the AppXManifest.");
                                 AddedSchemaVersionReference = true;
                             }
 
@@ -108,7 +108,7 @@ namespace ZalsaTia.UserControls
                             {
                                 AddedSchemaVersionReference = true; 
                                 packageExtension.ComInterfaces.Add(new RepackageMsix.IPackage.Com.ComInterface(null));
-                                Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(e2, "AppXManifest", "Added Com.ComInterface to the AppXManifest.");
+                                Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(fixNode, "AppXManifest", "Added Com.ComInterface to the AppXManifest.");
                             }
 
                             // Any added type library needs the COM namespace, so this flag is set
@@ -150,7 +150,7 @@ namespace ZalsaTia.UserControls
                             // The insert is ordered, so the list keeps its sort order whatever
                             // order the issues arrive in.
                             packageExtension.ComInterfaces[0].SortedAddToTypeLibList(typeLib);
-                            Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(e2, "AppXManifest", $"Added Com.TypeLib {typeLib.Id} to the AppXManifest.");
+                            Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(fixNode, "AppXManifest", $"Added Com.TypeLib {typeLib.Id} to the AppXManifest.");
 
                             FindRemoveTypeLibCommentFromExtension(Current_RepackageMsix.appxmanifest, typeLib.Id);
                             // RemoveCommentWithThisTypeLibGuid expects a GUID without braces, so
