@@ -34,116 +34,116 @@ namespace ZalsaTia.Windows
             {
 
                 //32 bit debug
-                string x_0 = InjectToSystemX86(psfNames.Msvcp140d_Name, psfNames.SourceMsvcp140d__32);
+                string injectedMsvcp140_32 = InjectToSystemX86(psfNames.Msvcp140d_Name, psfNames.SourceMsvcp140d__32);
                 // A null or empty result means nothing was injected, so no FileInjection node is
                 // written. The same rule holds for every check like this one below.
-                if ((x_0 != null) && (x_0.Length > 0))
+                if ((injectedMsvcp140_32 != null) && (injectedMsvcp140_32.Length > 0))
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
                                     detailElementName: "FileInjection",
-                                    fixDetail: x_0
+                                    fixDetail: injectedMsvcp140_32
                                     );
                 }
 
-                string x_6 = InjectToSystemX86(psfNames.Msvcp140_1d_Name, psfNames.SourceMsvcp140_1d__32);
-                if ((x_6 != null) && (x_6.Length > 0))
+                string injectedMsvcp140_1_32 = InjectToSystemX86(psfNames.Msvcp140_1d_Name, psfNames.SourceMsvcp140_1d__32);
+                if ((injectedMsvcp140_1_32 != null) && (injectedMsvcp140_1_32.Length > 0))
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
                                     detailElementName: "FileInjection",
-                                    fixDetail: x_6
+                                    fixDetail: injectedMsvcp140_1_32
                                     );
                 }
 
-                string x_8 = InjectToSystemX86(psfNames.Msvcp140_2d_Name, psfNames.SourceMsvcp140_2d__32);
-                if ((x_8 != null) && (x_8.Length > 0))
+                string injectedMsvcp140_2_32 = InjectToSystemX86(psfNames.Msvcp140_2d_Name, psfNames.SourceMsvcp140_2d__32);
+                if ((injectedMsvcp140_2_32 != null) && (injectedMsvcp140_2_32.Length > 0))
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
                                     detailElementName: "FileInjection",
-                                    fixDetail: x_8
+                                    fixDetail: injectedMsvcp140_2_32
                                     );
                 }
 
-                string x_2 = InjectToSystemX86(psfNames.Vcruntime140d_Name, psfNames.SourceVcruntime140d__32);
-                if ((x_2 != null) && (x_2.Length > 0))
+                string injectedVcruntime140_32 = InjectToSystemX86(psfNames.Vcruntime140d_Name, psfNames.SourceVcruntime140d__32);
+                if ((injectedVcruntime140_32 != null) && (injectedVcruntime140_32.Length > 0))
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
                                     detailElementName: "FileInjection",
-                                    fixDetail: x_2
+                                    fixDetail: injectedVcruntime140_32
                                     );
                 }
 
-                string x_4 = InjectToSystemX86(psfNames.Ucrtbased_Name, psfNames.SourceUcrtbased__32);
-                if ((x_4 != null) && (x_4.Length > 0))
+                string injectedUcrtbase_32 = InjectToSystemX86(psfNames.Ucrtbased_Name, psfNames.SourceUcrtbased__32);
+                if ((injectedUcrtbase_32 != null) && (injectedUcrtbase_32.Length > 0))
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
                                     detailElementName: "FileInjection",
-                                    fixDetail: x_4
+                                    fixDetail: injectedUcrtbase_32
                                     );
                 }
 
                 //64 bit debug
-                string x_1 = InjectToSystemX64(psfNames.Msvcp140d_Name, psfNames.SourceMsvcp140d__64);
-                if ((x_1 != null) && (x_1.Length > 0))
+                string injectedMsvcp140_64 = InjectToSystemX64(psfNames.Msvcp140d_Name, psfNames.SourceMsvcp140d__64);
+                if ((injectedMsvcp140_64 != null) && (injectedMsvcp140_64.Length > 0))
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
                                     detailElementName: "FileInjection",
-                                    fixDetail: x_1
+                                    fixDetail: injectedMsvcp140_64
                                     );
                 }
 
-                string x_7 = InjectToSystemX64(psfNames.Msvcp140_1d_Name, psfNames.SourceMsvcp140_1d__64);
-                if ((x_7 != null) && (x_7.Length > 0))
+                string injectedMsvcp140_1_64 = InjectToSystemX64(psfNames.Msvcp140_1d_Name, psfNames.SourceMsvcp140_1d__64);
+                if ((injectedMsvcp140_1_64 != null) && (injectedMsvcp140_1_64.Length > 0))
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
                                     detailElementName: "FileInjection",
-                                    fixDetail: x_7
+                                    fixDetail: injectedMsvcp140_1_64
                                     );
                 }
 
-                string x_9 = InjectToSystemX64(psfNames.Msvcp140_2d_Name, psfNames.SourceMsvcp140_2d__64);
-                if ((x_9 != null) && (x_9.Length > 0))
+                string injectedMsvcp140_2_64 = InjectToSystemX64(psfNames.Msvcp140_2d_Name, psfNames.SourceMsvcp140_2d__64);
+                if ((injectedMsvcp140_2_64 != null) && (injectedMsvcp140_2_64.Length > 0))
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
                                     detailElementName: "FileInjection",
-                                    fixDetail: x_9
+                                    fixDetail: injectedMsvcp140_2_64
                                     );
                 }
 
-                string x_3 = InjectToSystemX64(psfNames.Vcruntime140d_Name, psfNames.SourceVcruntime140d__64);
-                if ((x_3 != null) && (x_3.Length > 0))
+                string injectedVcruntime140_64 = InjectToSystemX64(psfNames.Vcruntime140d_Name, psfNames.SourceVcruntime140d__64);
+                if ((injectedVcruntime140_64 != null) && (injectedVcruntime140_64.Length > 0))
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
                                     detailElementName: "FileInjection",
-                                    fixDetail: x_3
+                                    fixDetail: injectedVcruntime140_64
                                     );
                 }
 
-                string x_10 = InjectToSystemX64(psfNames.Vcruntime140_1d_Name, psfNames.SourceVcruntime140_1d__64);
-                if ((x_10 != null) && (x_10.Length > 0))
+                string injectedVcruntime140_1_64 = InjectToSystemX64(psfNames.Vcruntime140_1d_Name, psfNames.SourceVcruntime140_1d__64);
+                if ((injectedVcruntime140_1_64 != null) && (injectedVcruntime140_1_64.Length > 0))
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
                                     detailElementName: "FileInjection",
-                                    fixDetail: x_10
+                                    fixDetail: injectedVcruntime140_1_64
                                     );
                 }
 
-                string x_5 = InjectToSystemX64(psfNames.Ucrtbased_Name, psfNames.SourceUcrtbased__64);
-                if ((x_5 != null) && (x_5.Length > 0))
+                string injectedUcrtbase_64 = InjectToSystemX64(psfNames.Ucrtbased_Name, psfNames.SourceUcrtbased__64);
+                if ((injectedUcrtbase_64 != null) && (injectedUcrtbase_64.Length > 0))
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
                                     detailElementName: "FileInjection",
-                                    fixDetail: x_5
+                                    fixDetail: injectedUcrtbase_64
                                     );
                 }
 
@@ -157,97 +157,97 @@ namespace ZalsaTia.Windows
             {
 
                 //32 bit release
-                string x_0 = InjectToSystemX86(psfNames.Msvcp140_Name, psfNames.SourceMsvcp140__32);
-                if ((x_0 != null) && (x_0.Length > 0))
+                string injectedMsvcp140_32 = InjectToSystemX86(psfNames.Msvcp140_Name, psfNames.SourceMsvcp140__32);
+                if ((injectedMsvcp140_32 != null) && (injectedMsvcp140_32.Length > 0))
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
                                     detailElementName: "FileInjection",
-                                    fixDetail: x_0
+                                    fixDetail: injectedMsvcp140_32
                                     );
                 }
 
-                string x_6 = InjectToSystemX86(psfNames.Msvcp140_1_Name, psfNames.SourceMsvcp140_1__32);
-                if ((x_6 != null) && (x_6.Length > 0))
+                string injectedMsvcp140_1_32 = InjectToSystemX86(psfNames.Msvcp140_1_Name, psfNames.SourceMsvcp140_1__32);
+                if ((injectedMsvcp140_1_32 != null) && (injectedMsvcp140_1_32.Length > 0))
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
                                     detailElementName: "FileInjection",
-                                    fixDetail: x_6
+                                    fixDetail: injectedMsvcp140_1_32
                                     );
                 }
 
-                string x_8 = InjectToSystemX86(psfNames.Msvcp140_2_Name, psfNames.SourceMsvcp140_2__32);
-                if ((x_8 != null) && (x_8.Length > 0))
+                string injectedMsvcp140_2_32 = InjectToSystemX86(psfNames.Msvcp140_2_Name, psfNames.SourceMsvcp140_2__32);
+                if ((injectedMsvcp140_2_32 != null) && (injectedMsvcp140_2_32.Length > 0))
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
                                     detailElementName: "FileInjection",
-                                    fixDetail: x_8
+                                    fixDetail: injectedMsvcp140_2_32
                                     );
                 }
 
-                string x_2 = InjectToSystemX86(psfNames.Vcruntime140_Name, psfNames.SourceVcruntime140__32);
-                if ((x_2 != null) && (x_2.Length > 0))
+                string injectedVcruntime140_32 = InjectToSystemX86(psfNames.Vcruntime140_Name, psfNames.SourceVcruntime140__32);
+                if ((injectedVcruntime140_32 != null) && (injectedVcruntime140_32.Length > 0))
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
                                     detailElementName: "FileInjection",
-                                    fixDetail: x_2
+                                    fixDetail: injectedVcruntime140_32
                                     );
                 }
 
 
                 //64 bit release
-                string x_1 = InjectToSystemX64(psfNames.Msvcp140_Name, psfNames.SourceMsvcp140__64);
-                if ((x_1 != null) && (x_1.Length > 0))
+                string injectedMsvcp140_64 = InjectToSystemX64(psfNames.Msvcp140_Name, psfNames.SourceMsvcp140__64);
+                if ((injectedMsvcp140_64 != null) && (injectedMsvcp140_64.Length > 0))
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
                                     detailElementName: "FileInjection",
-                                    fixDetail: x_1
+                                    fixDetail: injectedMsvcp140_64
                                     );
                 }
 
-                string x_7 = InjectToSystemX64(psfNames.Msvcp140_1_Name, psfNames.SourceMsvcp140_1__64);
-                if ((x_7 != null) && (x_7.Length > 0))
+                string injectedMsvcp140_1_64 = InjectToSystemX64(psfNames.Msvcp140_1_Name, psfNames.SourceMsvcp140_1__64);
+                if ((injectedMsvcp140_1_64 != null) && (injectedMsvcp140_1_64.Length > 0))
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
                                     detailElementName: "FileInjection",
-                                    fixDetail: x_7
+                                    fixDetail: injectedMsvcp140_1_64
                                     );
                 }
 
-                string x_9 = InjectToSystemX64(psfNames.Msvcp140_2_Name, psfNames.SourceMsvcp140_2__64);
-                if ((x_9 != null) && (x_9.Length > 0))
+                string injectedMsvcp140_2_64 = InjectToSystemX64(psfNames.Msvcp140_2_Name, psfNames.SourceMsvcp140_2__64);
+                if ((injectedMsvcp140_2_64 != null) && (injectedMsvcp140_2_64.Length > 0))
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
                                     detailElementName: "FileInjection",
-                                    fixDetail: x_9
+                                    fixDetail: injectedMsvcp140_2_64
                                     );
                 }
 
-                string x_3 = InjectToSystemX64(psfNames.Vcruntime140_Name, psfNames.SourceVcruntime140__64);
-                if ((x_3 != null) && (x_3.Length > 0))
+                string injectedVcruntime140_64 = InjectToSystemX64(psfNames.Vcruntime140_Name, psfNames.SourceVcruntime140__64);
+                if ((injectedVcruntime140_64 != null) && (injectedVcruntime140_64.Length > 0))
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
                                     detailElementName: "FileInjection",
-                                    fixDetail: x_3
+                                    fixDetail: injectedVcruntime140_64
                                     );
                 }
 
                 // This is the only 64-bit-only runtime in the release set; the 32-bit block above
                 // has no counterpart for it.
-                string x_10 = InjectToSystemX64(psfNames.Vcruntime140_1_Name, psfNames.SourceVcruntime140_1__64);
-                if ((x_10 != null) && (x_10.Length > 0))
+                string injectedVcruntime140_1_64 = InjectToSystemX64(psfNames.Vcruntime140_1_Name, psfNames.SourceVcruntime140_1__64);
+                if ((injectedVcruntime140_1_64 != null) && (injectedVcruntime140_1_64.Length > 0))
                 {
                     _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                     el_Fix: el_Fix,
                                     detailElementName: "FileInjection",
-                                    fixDetail: x_10
+                                    fixDetail: injectedVcruntime140_1_64
                                     );
                 }
 
@@ -263,112 +263,112 @@ namespace ZalsaTia.Windows
         /// </summary>
         void ApplyTraceFriends(XmlElement el_Fix)
         {
-            string name1 = "KernelTraceControl.dll";
-            string name2 = "KernelTraceControl.Win61.dll";
-            string name3 = "Microsoft.Diagnostics.FastSerialization.dll";
-            string name4 = "Microsoft.Diagnostics.Tracing.TraceEvent.dll";
-            string name5 = "msdia140.dll";
-            string name6 = "OsExtensions.dll";
+            string kernelTraceControlName = "KernelTraceControl.dll";
+            string kernelTraceControlWin61Name = "KernelTraceControl.Win61.dll";
+            string fastSerializationName = "Microsoft.Diagnostics.FastSerialization.dll";
+            string traceEventName = "Microsoft.Diagnostics.Tracing.TraceEvent.dll";
+            string msdia140Name = "msdia140.dll";
+            string osExtensionsName = "OsExtensions.dll";
 
-            string kernelTraceControl_32 = FormPsfSourceFilename(ExecutingAssemblyFolder, _UseDebug, "win32\\" + name1);
-            string kernelTraceControl_64 = FormPsfSourceFilename(ExecutingAssemblyFolder, _UseDebug, "amd64\\" + name1);
-            string kernelTraceControlWin61_32 = FormPsfSourceFilename(ExecutingAssemblyFolder, _UseDebug, "win32\\" + name2);
-            // The 64-bit source for name2 is built from this folder prefix, unlike the "amd64\\"
+            string kernelTraceControl_32 = FormPsfSourceFilename(ExecutingAssemblyFolder, _UseDebug, "win32\\" + kernelTraceControlName);
+            string kernelTraceControl_64 = FormPsfSourceFilename(ExecutingAssemblyFolder, _UseDebug, "amd64\\" + kernelTraceControlName);
+            string kernelTraceControlWin61_32 = FormPsfSourceFilename(ExecutingAssemblyFolder, _UseDebug, "win32\\" + kernelTraceControlWin61Name);
+            // The 64-bit source for kernelTraceControlWin61Name is built from this folder prefix, unlike the "amd64\\"
             // prefix used for the other 64-bit files.
-            string kernelTraceControlWin61_64 = FormPsfSourceFilename(ExecutingAssemblyFolder, _UseDebug, "amd642\\" + name2);
-            string microsoftDiagnosticsFastSerialization_32 = FormPsfSourceFilename(ExecutingAssemblyFolder, _UseDebug, "win32\\" + name3);
-            // name3, name4 and name6 come only from the 32-bit folder. Below they go through
+            string kernelTraceControlWin61_64 = FormPsfSourceFilename(ExecutingAssemblyFolder, _UseDebug, "amd642\\" + kernelTraceControlWin61Name);
+            string microsoftDiagnosticsFastSerialization_32 = FormPsfSourceFilename(ExecutingAssemblyFolder, _UseDebug, "win32\\" + fastSerializationName);
+            // fastSerializationName, traceEventName and osExtensionsName come only from the 32-bit folder. Below they go through
             // InjectThis rather than a bitness-specific injector.
-            string microsoftDiagnosticsTracingTraceEvent_32 = FormPsfSourceFilename(ExecutingAssemblyFolder, _UseDebug, "win32\\" + name4);
-            string msdia140_32 = FormPsfSourceFilename(ExecutingAssemblyFolder, _UseDebug, "win32\\" + name5);
-            string msdia140_64 = FormPsfSourceFilename(ExecutingAssemblyFolder, _UseDebug, "amd64\\" + name5);
-            string osExtensions_32 = FormPsfSourceFilename(ExecutingAssemblyFolder, _UseDebug, "win32\\" + name6);
+            string microsoftDiagnosticsTracingTraceEvent_32 = FormPsfSourceFilename(ExecutingAssemblyFolder, _UseDebug, "win32\\" + traceEventName);
+            string msdia140_32 = FormPsfSourceFilename(ExecutingAssemblyFolder, _UseDebug, "win32\\" + msdia140Name);
+            string msdia140_64 = FormPsfSourceFilename(ExecutingAssemblyFolder, _UseDebug, "amd64\\" + msdia140Name);
+            string osExtensions_32 = FormPsfSourceFilename(ExecutingAssemblyFolder, _UseDebug, "win32\\" + osExtensionsName);
 
             //32
-            string x_0 = InjectToSystemX86(name1, kernelTraceControl_32);
-            if ((x_0 != null) && (x_0.Length > 0))
+            string injectedKernelTraceControl_32 = InjectToSystemX86(kernelTraceControlName, kernelTraceControl_32);
+            if ((injectedKernelTraceControl_32 != null) && (injectedKernelTraceControl_32.Length > 0))
             {
                 _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                 el_Fix: el_Fix,
                                 detailElementName: "FileInjection",
-                                fixDetail: x_0
+                                fixDetail: injectedKernelTraceControl_32
                                 );
             }
 
             //64
-            string x_1 = InjectToSystemX64(name1, kernelTraceControl_64);
-            if ((x_1 != null) && (x_1.Length > 0))
+            string injectedKernelTraceControl_64 = InjectToSystemX64(kernelTraceControlName, kernelTraceControl_64);
+            if ((injectedKernelTraceControl_64 != null) && (injectedKernelTraceControl_64.Length > 0))
             {
                 _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                 el_Fix: el_Fix,
                                 detailElementName: "FileInjection",
-                                fixDetail: x_1
+                                fixDetail: injectedKernelTraceControl_64
                                 );
             }
 
             //32
-            string x_2 = InjectToSystemX86(name2, kernelTraceControlWin61_32);
-            if ((x_2 != null) && (x_2.Length > 0))
+            string injectedKernelTraceControlWin61_32 = InjectToSystemX86(kernelTraceControlWin61Name, kernelTraceControlWin61_32);
+            if ((injectedKernelTraceControlWin61_32 != null) && (injectedKernelTraceControlWin61_32.Length > 0))
             {
                 _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                 el_Fix: el_Fix,
                                 detailElementName: "FileInjection",
-                                fixDetail: x_2
+                                fixDetail: injectedKernelTraceControlWin61_32
                                 );
             }
 
             //32
-            string x_3 = InjectThis(name3, microsoftDiagnosticsFastSerialization_32);
-            if ((x_3 != null) && (x_3.Length > 0))
+            string injectedFastSerialization_32 = InjectThis(fastSerializationName, microsoftDiagnosticsFastSerialization_32);
+            if ((injectedFastSerialization_32 != null) && (injectedFastSerialization_32.Length > 0))
             {
                 _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                 el_Fix: el_Fix,
                                 detailElementName: "FileInjection",
-                                fixDetail: x_3
+                                fixDetail: injectedFastSerialization_32
                                 );
             }
 
             //32
-            string x_4 = InjectThis(name4, microsoftDiagnosticsTracingTraceEvent_32);
-            if ((x_4 != null) && (x_4.Length > 0))
+            string injectedTraceEvent_32 = InjectThis(traceEventName, microsoftDiagnosticsTracingTraceEvent_32);
+            if ((injectedTraceEvent_32 != null) && (injectedTraceEvent_32.Length > 0))
             {
                 _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                 el_Fix: el_Fix,
                                 detailElementName: "FileInjection",
-                                fixDetail: x_4
+                                fixDetail: injectedTraceEvent_32
                                 );
             }
 
             //32
-            string x_5 = InjectToSystemX86(name5, msdia140_32);
-            if ((x_5 != null) && (x_5.Length > 0))
+            string injectedMsdia140_32 = InjectToSystemX86(msdia140Name, msdia140_32);
+            if ((injectedMsdia140_32 != null) && (injectedMsdia140_32.Length > 0))
             {
                 _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                 el_Fix: el_Fix,
                                 detailElementName: "FileInjection",
-                                fixDetail: x_5
+                                fixDetail: injectedMsdia140_32
                                 );
             }
 
             //64
-            string x_6 = InjectToSystemX64(name5, msdia140_64);
-            if ((x_6 != null) && (x_6.Length > 0))
+            string injectedMsdia140_64 = InjectToSystemX64(msdia140Name, msdia140_64);
+            if ((injectedMsdia140_64 != null) && (injectedMsdia140_64.Length > 0))
             {
                 _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                 el_Fix: el_Fix,
                                 detailElementName: "FileInjection",
-                                fixDetail: x_6
+                                fixDetail: injectedMsdia140_64
                                 );
             }
 
             //32
-            string x_7 = InjectThis(name6, osExtensions_32);
-            if ((x_7 != null) && (x_7.Length > 0))
+            string injectedOsExtensions_32 = InjectThis(osExtensionsName, osExtensions_32);
+            if ((injectedOsExtensions_32 != null) && (injectedOsExtensions_32.Length > 0))
             {
                 _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(
                                 el_Fix: el_Fix,
                                 detailElementName: "FileInjection",
-                                fixDetail: x_7
+                                fixDetail: injectedOsExtensions_32
                                 );
             }
 
@@ -891,48 +891,48 @@ namespace ZalsaTia.Windows
             if (UC_RegLegacyConfigInstance.ConfigItems.Count == 0)
             {
                 //HKLM - 32 - AttachReadOnly
-                RegLegacyItem item1 = new RegLegacyItem();
-                item1.type = JConfig_FixupConfig_RegLegacyFixups_Types.remediation;
-                item1.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.HKLM;
-                item1.pattern = ".*";
-                item1.access = JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.AttachReadOnly;
-                UC_RegLegacyConfigInstance.ConfigItems.Add(item1);
+                RegLegacyItem hklmAttachReadOnly = new RegLegacyItem();
+                hklmAttachReadOnly.type = JConfig_FixupConfig_RegLegacyFixups_Types.remediation;
+                hklmAttachReadOnly.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.HKLM;
+                hklmAttachReadOnly.pattern = ".*";
+                hklmAttachReadOnly.access = JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.AttachReadOnly;
+                UC_RegLegacyConfigInstance.ConfigItems.Add(hklmAttachReadOnly);
 
                 //HKLM - 32 - Redirect (use this to get permissions set right on the external registry hives)
-                RegLegacyItem item2 = new RegLegacyItem();
-                item2.type = JConfig_FixupConfig_RegLegacyFixups_Types.remediation;
-                item2.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.HKLM;
-                item2.pattern = ".*";
-                item2.access = JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.Redirect;
-                UC_RegLegacyConfigInstance.ConfigItems.Add(item2);
+                RegLegacyItem hklmRedirect = new RegLegacyItem();
+                hklmRedirect.type = JConfig_FixupConfig_RegLegacyFixups_Types.remediation;
+                hklmRedirect.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.HKLM;
+                hklmRedirect.pattern = ".*";
+                hklmRedirect.access = JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.Redirect;
+                UC_RegLegacyConfigInstance.ConfigItems.Add(hklmRedirect);
 
                 //HKCU - 64 - AttachReadWrite
-                RegLegacyItem item3 = new RegLegacyItem();
-                item3.type = JConfig_FixupConfig_RegLegacyFixups_Types.remediation;
-                item3.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.HKCU;
-                item3.pattern = ".*";
-                item3.access = JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.AttachReadWrite;
-                UC_RegLegacyConfigInstance.ConfigItems.Add(item3);
+                RegLegacyItem hkcuAttachReadWrite = new RegLegacyItem();
+                hkcuAttachReadWrite.type = JConfig_FixupConfig_RegLegacyFixups_Types.remediation;
+                hkcuAttachReadWrite.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.HKCU;
+                hkcuAttachReadWrite.pattern = ".*";
+                hkcuAttachReadWrite.access = JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.AttachReadWrite;
+                UC_RegLegacyConfigInstance.ConfigItems.Add(hkcuAttachReadWrite);
 
                 //HKCU - 64 - Merge
-                RegLegacyItem item4 = new RegLegacyItem();
-                item4.type = JConfig_FixupConfig_RegLegacyFixups_Types.remediation;
-                item4.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.HKCU;
-                item4.pattern = ".*";
-                item4.access = JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.Merge;
-                UC_RegLegacyConfigInstance.ConfigItems.Add(item4);
+                RegLegacyItem hkcuMerge = new RegLegacyItem();
+                hkcuMerge.type = JConfig_FixupConfig_RegLegacyFixups_Types.remediation;
+                hkcuMerge.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.HKCU;
+                hkcuMerge.pattern = ".*";
+                hkcuMerge.access = JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.Merge;
+                UC_RegLegacyConfigInstance.ConfigItems.Add(hkcuMerge);
 
                 //On Windows versions prior to Windows 10, version 1809/17763,
                 //PSF needs to inject some special code to make our registry redirect
                 //work when the PSF code itself is not in the package.
-                RegLegacyItem item5 = new RegLegacyItem();
+                RegLegacyItem hklmThreadIdJunction = new RegLegacyItem();
                 // This entry is typed as an exclusion rather than a remediation, and it uses the
                 // InsertCallingThreadIdJunction access.
-                item5.type = JConfig_FixupConfig_RegLegacyFixups_Types.exclusion;
-                item5.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.HKLM;
-                item5.pattern = ".*";
-                item5.access = JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.InsertCallingThreadIdJunction;
-                UC_RegLegacyConfigInstance.ConfigItems.Add(item5);
+                hklmThreadIdJunction.type = JConfig_FixupConfig_RegLegacyFixups_Types.exclusion;
+                hklmThreadIdJunction.hive = JConfig_FixupConfig_RegLegacyFixups_Remediation_Hives.HKLM;
+                hklmThreadIdJunction.pattern = ".*";
+                hklmThreadIdJunction.access = JConfig_FixupConfig_RegLegacyFixups_Remediation_Accesses.InsertCallingThreadIdJunction;
+                UC_RegLegacyConfigInstance.ConfigItems.Add(hklmThreadIdJunction);
 
                 UC_RegLegacyConfigInstance.ViewRefresh();
             }
