@@ -282,15 +282,15 @@ namespace ZalsaTia.Windows
                                     }
                                     // The runtime and run-dll pairs are always injected for a new
                                     // launcher. The fixup DLLs below depend on the checkboxes.
-                                    string res1 = InjectThis(thisPsf.RuntimeName32, thisPsf.SourceRuntime32);
-                                    if (res1 != null && res1.Length > 0)
+                                    string injectedRuntime32 = InjectThis(thisPsf.RuntimeName32, thisPsf.SourceRuntime32);
+                                    if (injectedRuntime32 != null && injectedRuntime32.Length > 0)
                                     {
-                                        _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res1);
+                                        _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedRuntime32);
                                     }
-                                    string res2 = InjectThis(thisPsf.RuntimeName64, thisPsf.SourceRuntime64);
-                                    if (res2 != null && res2.Length > 0)
+                                    string injectedRuntime64 = InjectThis(thisPsf.RuntimeName64, thisPsf.SourceRuntime64);
+                                    if (injectedRuntime64 != null && injectedRuntime64.Length > 0)
                                     {
-                                        _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res2);
+                                        _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedRuntime64);
                                     }
                                     if (_UseDebug)
                                     {
@@ -298,38 +298,38 @@ namespace ZalsaTia.Windows
                                         // swapping "dll" for "pdb" in both names. This Replace
                                         // changes every occurrence of "dll" in the string, not
                                         // only the extension.
-                                        string res3 = InjectThis(thisPsf.RuntimeName32.Replace("dll", "pdb"), thisPsf.SourceRuntime32.Replace("dll", "pdb"));
-                                        if (res3 != null && res3.Length > 0)
+                                        string injectedRuntimePdb32 = InjectThis(thisPsf.RuntimeName32.Replace("dll", "pdb"), thisPsf.SourceRuntime32.Replace("dll", "pdb"));
+                                        if (injectedRuntimePdb32 != null && injectedRuntimePdb32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res3);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedRuntimePdb32);
                                         }
-                                        string res4 = InjectThis(thisPsf.RuntimeName64.Replace("dll", "pdb"), thisPsf.SourceRuntime64.Replace("dll", "pdb"));
-                                        if (res4 != null && res4.Length > 0)
+                                        string injectedRuntimePdb64 = InjectThis(thisPsf.RuntimeName64.Replace("dll", "pdb"), thisPsf.SourceRuntime64.Replace("dll", "pdb"));
+                                        if (injectedRuntimePdb64 != null && injectedRuntimePdb64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res4);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedRuntimePdb64);
                                         }
                                     }
-                                    string res3a = InjectThis(thisPsf.RunDllName32, thisPsf.SourceRunDll32);
-                                    if (res3a != null && res3a.Length > 0)
+                                    string injectedRunDll32 = InjectThis(thisPsf.RunDllName32, thisPsf.SourceRunDll32);
+                                    if (injectedRunDll32 != null && injectedRunDll32.Length > 0)
                                     {
-                                        _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res3a);
+                                        _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedRunDll32);
                                     }
-                                    string res3b = InjectThis(thisPsf.RunDllName64, thisPsf.SourceRunDll64);
-                                    if (res3b != null && res3b.Length > 0)
+                                    string injectedRunDll64 = InjectThis(thisPsf.RunDllName64, thisPsf.SourceRunDll64);
+                                    if (injectedRunDll64 != null && injectedRunDll64.Length > 0)
                                     {
-                                        _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res3b);
+                                        _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedRunDll64);
                                     }
                                     if (InjectTrace.IsChecked == true)
                                     {
-                                        string res5 = InjectThis(thisPsf.TraceName32, thisPsf.SourceTrace32);
-                                        if (res5 != null && res5.Length > 0)
+                                        string injected32 = InjectThis(thisPsf.TraceName32, thisPsf.SourceTrace32);
+                                        if (injected32 != null && injected32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res5);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected32);
                                         }
-                                        string res6 = InjectThis(thisPsf.TraceName64, thisPsf.SourceTrace64);
-                                        if (res6 != null && res6.Length > 0)
+                                        string injected64 = InjectThis(thisPsf.TraceName64, thisPsf.SourceTrace64);
+                                        if (injected64 != null && injected64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res6);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected64);
                                         }
                                         weUsedTrace = true;
                                     }
@@ -338,15 +338,15 @@ namespace ZalsaTia.Windows
                                     // man_Capabilities is created here if it is missing.
                                     if (InjectTrace.IsChecked == true && InjectMonitor.IsChecked == true)
                                     {
-                                        string res5 = InjectThis(thisPsf.MonitorName32, thisPsf.SourceMonitor32);
-                                        if (res5 != null && res5.Length > 0)
+                                        string injected32 = InjectThis(thisPsf.MonitorName32, thisPsf.SourceMonitor32);
+                                        if (injected32 != null && injected32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res5);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected32);
                                         }
-                                        string res6 = InjectThis(thisPsf.MonitorName64, thisPsf.SourceMonitor64);
-                                        if (res6 != null && res6.Length > 0)
+                                        string injected64 = InjectThis(thisPsf.MonitorName64, thisPsf.SourceMonitor64);
+                                        if (injected64 != null && injected64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res6);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected64);
                                         }
                                         // weUsedRuntime marks that the runtime libraries are
                                         // needed, and ApplyMsvcpVcr below is run only when it is
@@ -367,156 +367,156 @@ namespace ZalsaTia.Windows
                                     }
                                     if (InjectFileRedirection.IsChecked == true)
                                     {
-                                        string res5 = InjectThis(thisPsf.FrfName32, thisPsf.SourceFrf32);
-                                        if (res5 != null && res5.Length > 0)
+                                        string injected32 = InjectThis(thisPsf.FrfName32, thisPsf.SourceFrf32);
+                                        if (injected32 != null && injected32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res5);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected32);
                                         }
-                                        string res6 = InjectThis(thisPsf.FrfName64, thisPsf.SourceFrf64);
-                                        if (res6 != null && res6.Length > 0)
+                                        string injected64 = InjectThis(thisPsf.FrfName64, thisPsf.SourceFrf64);
+                                        if (injected64 != null && injected64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res6);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected64);
                                         }
                                         weUsedRuntime = true;
                                         if (_UseDebug)
                                         {
-                                            string res7 = InjectThis(thisPsf.FrfName32.Replace("dll", "pdb"), thisPsf.SourceFrf32.Replace("dll", "pdb"));
-                                            if (res7 != null && res7.Length > 0)
+                                            string injectedPdb32 = InjectThis(thisPsf.FrfName32.Replace("dll", "pdb"), thisPsf.SourceFrf32.Replace("dll", "pdb"));
+                                            if (injectedPdb32 != null && injectedPdb32.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res7);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb32);
                                             }
-                                            string res8 = InjectThis(thisPsf.FrfName64.Replace("dll", "pdb"), thisPsf.SourceFrf64.Replace("dll", "pdb"));
-                                            if (res8 != null && res8.Length > 0)
+                                            string injectedPdb64 = InjectThis(thisPsf.FrfName64.Replace("dll", "pdb"), thisPsf.SourceFrf64.Replace("dll", "pdb"));
+                                            if (injectedPdb64 != null && injectedPdb64.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res8);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb64);
                                             }
                                         }
                                     }
                                     if (InjectMFR.IsChecked == true)
                                     {
-                                        string res5 = InjectThis(thisPsf.MfrName32, thisPsf.SourceMfr32);
-                                        if (res5 != null && res5.Length > 0)
+                                        string injected32 = InjectThis(thisPsf.MfrName32, thisPsf.SourceMfr32);
+                                        if (injected32 != null && injected32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res5);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected32);
                                         }
-                                        string res6 = InjectThis(thisPsf.MfrName64, thisPsf.SourceMfr64);
-                                        if (res6 != null && res6.Length > 0)
+                                        string injected64 = InjectThis(thisPsf.MfrName64, thisPsf.SourceMfr64);
+                                        if (injected64 != null && injected64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res6);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected64);
                                         }
                                         weUsedRuntime = true;
                                         if (_UseDebug)
                                         {
-                                            string res7 = InjectThis(thisPsf.MfrName32.Replace("dll", "pdb"), thisPsf.SourceMfr32.Replace("dll", "pdb"));
-                                            if (res7 != null && res7.Length > 0)
+                                            string injectedPdb32 = InjectThis(thisPsf.MfrName32.Replace("dll", "pdb"), thisPsf.SourceMfr32.Replace("dll", "pdb"));
+                                            if (injectedPdb32 != null && injectedPdb32.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res7);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb32);
                                             }
-                                            string res8 = InjectThis(thisPsf.MfrName64.Replace("dll", "pdb"), thisPsf.SourceMfr64.Replace("dll", "pdb"));
-                                            if (res8 != null && res8.Length > 0)
+                                            string injectedPdb64 = InjectThis(thisPsf.MfrName64.Replace("dll", "pdb"), thisPsf.SourceMfr64.Replace("dll", "pdb"));
+                                            if (injectedPdb64 != null && injectedPdb64.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res8);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb64);
                                             }
                                         }
                                     }
                                     if (InjectDynamicLibrary.IsChecked == true)
                                     {
-                                        string res5 = InjectThis(thisPsf.DynDllName32, thisPsf.SourceDynDll32);
-                                        if (res5 != null && res5.Length > 0)
+                                        string injected32 = InjectThis(thisPsf.DynDllName32, thisPsf.SourceDynDll32);
+                                        if (injected32 != null && injected32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res5);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected32);
                                         }
-                                        string res6 = InjectThis(thisPsf.DynDllName64, thisPsf.SourceDynDll64);
-                                        if (res6 != null && res6.Length > 0)
+                                        string injected64 = InjectThis(thisPsf.DynDllName64, thisPsf.SourceDynDll64);
+                                        if (injected64 != null && injected64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res6);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected64);
                                         }
                                         if (_UseDebug)
                                         {
-                                            string res7 = InjectThis(thisPsf.DynDllName32.Replace("dll", "pdb"), thisPsf.SourceDynDll32.Replace("dll", "pdb"));
-                                            if (res7 != null && res7.Length > 0)
+                                            string injectedPdb32 = InjectThis(thisPsf.DynDllName32.Replace("dll", "pdb"), thisPsf.SourceDynDll32.Replace("dll", "pdb"));
+                                            if (injectedPdb32 != null && injectedPdb32.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res7);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb32);
                                             }
-                                            string res8 = InjectThis(thisPsf.DynDllName64.Replace("dll", "pdb"), thisPsf.SourceDynDll64.Replace("dll", "pdb"));
-                                            if (res8 != null && res8.Length > 0)
+                                            string injectedPdb64 = InjectThis(thisPsf.DynDllName64.Replace("dll", "pdb"), thisPsf.SourceDynDll64.Replace("dll", "pdb"));
+                                            if (injectedPdb64 != null && injectedPdb64.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res8);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb64);
                                             }
                                         }
                                     }
                                     if (InjectRegLegacy.IsChecked == true)
                                     {
-                                        string res5 = InjectThis(thisPsf.RegLegacyName32, thisPsf.SourceRegLegacy32);
-                                        if (res5 != null && res5.Length > 0)
+                                        string injected32 = InjectThis(thisPsf.RegLegacyName32, thisPsf.SourceRegLegacy32);
+                                        if (injected32 != null && injected32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res5);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected32);
                                         }
-                                        string res6 = InjectThis(thisPsf.RegLegacyName64, thisPsf.SourceRegLegacy64);
-                                        if (res6 != null && res6.Length > 0)
+                                        string injected64 = InjectThis(thisPsf.RegLegacyName64, thisPsf.SourceRegLegacy64);
+                                        if (injected64 != null && injected64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res6);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected64);
                                         }
                                         weUsedRuntime = true;
                                         if (_UseDebug)
                                         {
-                                            string res7 = InjectThis(thisPsf.RegLegacyName32.Replace("dll", "pdb"), thisPsf.SourceRegLegacy32.Replace("dll", "pdb"));
-                                            if (res7 != null && res7.Length > 0)
+                                            string injectedPdb32 = InjectThis(thisPsf.RegLegacyName32.Replace("dll", "pdb"), thisPsf.SourceRegLegacy32.Replace("dll", "pdb"));
+                                            if (injectedPdb32 != null && injectedPdb32.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res7);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb32);
                                             }
-                                            string res8 = InjectThis(thisPsf.RegLegacyName64.Replace("dll", "pdb"), thisPsf.SourceRegLegacy64.Replace("dll", "pdb"));
-                                            if (res8 != null && res8.Length > 0)
+                                            string injectedPdb64 = InjectThis(thisPsf.RegLegacyName64.Replace("dll", "pdb"), thisPsf.SourceRegLegacy64.Replace("dll", "pdb"));
+                                            if (injectedPdb64 != null && injectedPdb64.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res8);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb64);
                                             }
                                         }
                                     }
                                     if (InjectEnvVar.IsChecked == true)
                                     {
-                                        string res5 = InjectThis(thisPsf.EnvVarName32, thisPsf.SourceEnvVar32);
-                                        if (res5 != null && res5.Length > 0)
+                                        string injected32 = InjectThis(thisPsf.EnvVarName32, thisPsf.SourceEnvVar32);
+                                        if (injected32 != null && injected32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res5);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected32);
                                         }
-                                        string res6 = InjectThis(thisPsf.EnvVarName64, thisPsf.SourceEnvVar64);
-                                        if (res6 != null && res6.Length > 0)
+                                        string injected64 = InjectThis(thisPsf.EnvVarName64, thisPsf.SourceEnvVar64);
+                                        if (injected64 != null && injected64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res6);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected64);
                                         }
                                         if (_UseDebug)
                                         {
-                                            string res7 = InjectThis(thisPsf.EnvVarName32.Replace("dll", "pdb"), thisPsf.SourceEnvVar32.Replace("dll", "pdb"));
-                                            if (res7 != null && res7.Length > 0)
+                                            string injectedPdb32 = InjectThis(thisPsf.EnvVarName32.Replace("dll", "pdb"), thisPsf.SourceEnvVar32.Replace("dll", "pdb"));
+                                            if (injectedPdb32 != null && injectedPdb32.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res7);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb32);
                                             }
-                                            string res8 = InjectThis(thisPsf.EnvVarName64.Replace("dll", "pdb"), thisPsf.SourceEnvVar64.Replace("dll", "pdb"));
-                                            if (res8 != null && res8.Length > 0)
+                                            string injectedPdb64 = InjectThis(thisPsf.EnvVarName64.Replace("dll", "pdb"), thisPsf.SourceEnvVar64.Replace("dll", "pdb"));
+                                            if (injectedPdb64 != null && injectedPdb64.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res8);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb64);
                                             }
                                         }
                                     }
                                     if (InjectWaitForDebugger.IsChecked == true)
                                     {
-                                        string res5 = InjectThis(thisPsf.WaitName32, thisPsf.SourceWait32);
-                                        if (res5 != null && res5.Length > 0)
+                                        string injected32 = InjectThis(thisPsf.WaitName32, thisPsf.SourceWait32);
+                                        if (injected32 != null && injected32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res5);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected32);
                                         }
-                                        string res6 = InjectThis(thisPsf.WaitName64, thisPsf.SourceWait64);
-                                        if (res6 != null && res6.Length > 0)
+                                        string injected64 = InjectThis(thisPsf.WaitName64, thisPsf.SourceWait64);
+                                        if (injected64 != null && injected64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res6);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected64);
                                         }
                                     }
                                     if (InjectScripts.IsChecked == true)
                                     {
-                                        string res5 = InjectThis(thisPsf.ScriptWrapperName, thisPsf.SourceScriptWrapper);
-                                        if (res5 != null && res5.Length > 0)
+                                        string injectedScriptWrapper = InjectThis(thisPsf.ScriptWrapperName, thisPsf.SourceScriptWrapper);
+                                        if (injectedScriptWrapper != null && injectedScriptWrapper.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res5);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedScriptWrapper);
                                         }
                                     }
                                     // The runtime and trace helpers are added after all fixups, so
@@ -906,64 +906,64 @@ namespace ZalsaTia.Windows
                                             _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", result);
                                         }
                                     }
-                                    string res1 = InjectThis(thisPsf.RuntimeName32, thisPsf.SourceRuntime32);
-                                    if (res1 != null && res1.Length > 0)
+                                    string injectedRuntime32 = InjectThis(thisPsf.RuntimeName32, thisPsf.SourceRuntime32);
+                                    if (injectedRuntime32 != null && injectedRuntime32.Length > 0)
                                     {
-                                        _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res1);
+                                        _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedRuntime32);
                                     }
-                                    string res2 = InjectThis(thisPsf.RuntimeName64, thisPsf.SourceRuntime64);
-                                    if (res2 != null && res2.Length > 0)
+                                    string injectedRuntime64 = InjectThis(thisPsf.RuntimeName64, thisPsf.SourceRuntime64);
+                                    if (injectedRuntime64 != null && injectedRuntime64.Length > 0)
                                     {
-                                        _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res2);
+                                        _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedRuntime64);
                                     }
                                     if (_UseDebug)
                                     {
-                                        string res3 = InjectThis(thisPsf.RuntimeName32.Replace("dll", "pdb"), thisPsf.SourceRuntime32.Replace("dll", "pdb"));
-                                        if (res3 != null && res3.Length > 0)
+                                        string injectedRuntimePdb32 = InjectThis(thisPsf.RuntimeName32.Replace("dll", "pdb"), thisPsf.SourceRuntime32.Replace("dll", "pdb"));
+                                        if (injectedRuntimePdb32 != null && injectedRuntimePdb32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res3);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedRuntimePdb32);
                                         }
-                                        string res4 = InjectThis(thisPsf.RuntimeName64.Replace("dll", "pdb"), thisPsf.SourceRuntime64.Replace("dll", "pdb"));
-                                        if (res4 != null && res4.Length > 0)
+                                        string injectedRuntimePdb64 = InjectThis(thisPsf.RuntimeName64.Replace("dll", "pdb"), thisPsf.SourceRuntime64.Replace("dll", "pdb"));
+                                        if (injectedRuntimePdb64 != null && injectedRuntimePdb64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res4);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedRuntimePdb64);
                                         }
                                     }
-                                    string res3a = InjectThis(thisPsf.RunDllName32, thisPsf.SourceRunDll32);
-                                    if (res3a != null && res3a.Length > 0)
+                                    string injectedRunDll32 = InjectThis(thisPsf.RunDllName32, thisPsf.SourceRunDll32);
+                                    if (injectedRunDll32 != null && injectedRunDll32.Length > 0)
                                     {
-                                        _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res3a);
+                                        _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedRunDll32);
                                     }
-                                    string res3b = InjectThis(thisPsf.RunDllName64, thisPsf.SourceRunDll64);
-                                    if (res3b != null && res3b.Length > 0)
+                                    string injectedRunDll64 = InjectThis(thisPsf.RunDllName64, thisPsf.SourceRunDll64);
+                                    if (injectedRunDll64 != null && injectedRunDll64.Length > 0)
                                     {
-                                        _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res3b);
+                                        _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedRunDll64);
                                     }
                                     if (InjectTrace.IsChecked == true)
                                     {
-                                        string res5 = InjectThis(thisPsf.TraceName32, thisPsf.SourceTrace32);
-                                        if (res5 != null && res5.Length > 0)
+                                        string injected32 = InjectThis(thisPsf.TraceName32, thisPsf.SourceTrace32);
+                                        if (injected32 != null && injected32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res5);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected32);
                                         }
-                                        string res6 = InjectThis(thisPsf.TraceName64, thisPsf.SourceTrace64);
-                                        if (res6 != null && res6.Length > 0)
+                                        string injected64 = InjectThis(thisPsf.TraceName64, thisPsf.SourceTrace64);
+                                        if (injected64 != null && injected64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res6);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected64);
                                         }
                                         weUsedTrace = true;
                                     }
                                     if (InjectTrace.IsChecked == true && InjectMonitor.IsChecked == true)
                                     {
-                                        string res5 = InjectThis(thisPsf.MonitorName32, thisPsf.SourceMonitor32);
-                                        if (res5 != null && res5.Length > 0)
+                                        string injected32 = InjectThis(thisPsf.MonitorName32, thisPsf.SourceMonitor32);
+                                        if (injected32 != null && injected32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res5);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected32);
                                         }
-                                        string res6 = InjectThis(thisPsf.MonitorName64, thisPsf.SourceMonitor64);
-                                        if (res6 != null && res6.Length > 0)
+                                        string injected64 = InjectThis(thisPsf.MonitorName64, thisPsf.SourceMonitor64);
+                                        if (injected64 != null && injected64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res6);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected64);
                                         }
                                         weUsedRuntime = true;
                                         if (_Current_RepackageMsix.appxmanifest.IManifestPackage.man_Capabilities == null)
@@ -980,156 +980,156 @@ namespace ZalsaTia.Windows
                                     }
                                     if (InjectFileRedirection.IsChecked == true)
                                     {
-                                        string res5 = InjectThis(thisPsf.FrfName32, thisPsf.SourceFrf32);
-                                        if (res5 != null && res5.Length > 0)
+                                        string injected32 = InjectThis(thisPsf.FrfName32, thisPsf.SourceFrf32);
+                                        if (injected32 != null && injected32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res5);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected32);
                                         }
-                                        string res6 = InjectThis(thisPsf.FrfName64, thisPsf.SourceFrf64);
-                                        if (res6 != null && res6.Length > 0)
+                                        string injected64 = InjectThis(thisPsf.FrfName64, thisPsf.SourceFrf64);
+                                        if (injected64 != null && injected64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res6);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected64);
                                         }
                                         weUsedRuntime = true;
                                         if (_UseDebug)
                                         {
-                                            string res7 = InjectThis(thisPsf.FrfName32.Replace("dll", "pdb"), thisPsf.SourceFrf32.Replace("dll", "pdb"));
-                                            if (res7 != null && res7.Length > 0)
+                                            string injectedPdb32 = InjectThis(thisPsf.FrfName32.Replace("dll", "pdb"), thisPsf.SourceFrf32.Replace("dll", "pdb"));
+                                            if (injectedPdb32 != null && injectedPdb32.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res7);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb32);
                                             }
-                                            string res8 = InjectThis(thisPsf.FrfName64.Replace("dll", "pdb"), thisPsf.SourceFrf64.Replace("dll", "pdb"));
-                                            if (res8 != null && res8.Length > 0)
+                                            string injectedPdb64 = InjectThis(thisPsf.FrfName64.Replace("dll", "pdb"), thisPsf.SourceFrf64.Replace("dll", "pdb"));
+                                            if (injectedPdb64 != null && injectedPdb64.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res8);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb64);
                                             }
                                         }
                                     }
                                     if (InjectMFR.IsChecked == true)
                                     {
-                                        string res5 = InjectThis(thisPsf.MfrName32, thisPsf.SourceMfr32);
-                                        if (res5 != null && res5.Length > 0)
+                                        string injected32 = InjectThis(thisPsf.MfrName32, thisPsf.SourceMfr32);
+                                        if (injected32 != null && injected32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res5);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected32);
                                         }
-                                        string res6 = InjectThis(thisPsf.MfrName64, thisPsf.SourceMfr64);
-                                        if (res6 != null && res6.Length > 0)
+                                        string injected64 = InjectThis(thisPsf.MfrName64, thisPsf.SourceMfr64);
+                                        if (injected64 != null && injected64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res6);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected64);
                                         }
                                         weUsedRuntime = true;
                                         if (_UseDebug)
                                         {
-                                            string res7 = InjectThis(thisPsf.MfrName32.Replace("dll", "pdb"), thisPsf.SourceMfr32.Replace("dll", "pdb"));
-                                            if (res7 != null && res7.Length > 0)
+                                            string injectedPdb32 = InjectThis(thisPsf.MfrName32.Replace("dll", "pdb"), thisPsf.SourceMfr32.Replace("dll", "pdb"));
+                                            if (injectedPdb32 != null && injectedPdb32.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res7);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb32);
                                             }
-                                            string res8 = InjectThis(thisPsf.MfrName64.Replace("dll", "pdb"), thisPsf.SourceMfr64.Replace("dll", "pdb"));
-                                            if (res8 != null && res8.Length > 0)
+                                            string injectedPdb64 = InjectThis(thisPsf.MfrName64.Replace("dll", "pdb"), thisPsf.SourceMfr64.Replace("dll", "pdb"));
+                                            if (injectedPdb64 != null && injectedPdb64.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res8);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb64);
                                             }
                                         }
                                     }
                                     if (InjectDynamicLibrary.IsChecked == true)
                                     {
-                                        string res5 = InjectThis(thisPsf.DynDllName32, thisPsf.SourceDynDll32);
-                                        if (res5 != null && res5.Length > 0)
+                                        string injected32 = InjectThis(thisPsf.DynDllName32, thisPsf.SourceDynDll32);
+                                        if (injected32 != null && injected32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res5);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected32);
                                         }
-                                        string res6 = InjectThis(thisPsf.DynDllName64, thisPsf.SourceDynDll64);
-                                        if (res6 != null && res6.Length > 0)
+                                        string injected64 = InjectThis(thisPsf.DynDllName64, thisPsf.SourceDynDll64);
+                                        if (injected64 != null && injected64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res6);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected64);
                                         }
                                         if (_UseDebug)
                                         {
-                                            string res7 = InjectThis(thisPsf.DynDllName32.Replace("dll", "pdb"), thisPsf.SourceDynDll32.Replace("dll", "pdb"));
-                                            if (res7 != null && res7.Length > 0)
+                                            string injectedPdb32 = InjectThis(thisPsf.DynDllName32.Replace("dll", "pdb"), thisPsf.SourceDynDll32.Replace("dll", "pdb"));
+                                            if (injectedPdb32 != null && injectedPdb32.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res7);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb32);
                                             }
-                                            string res8 = InjectThis(thisPsf.DynDllName64.Replace("dll", "pdb"), thisPsf.SourceDynDll64.Replace("dll", "pdb"));
-                                            if (res8 != null && res8.Length > 0)
+                                            string injectedPdb64 = InjectThis(thisPsf.DynDllName64.Replace("dll", "pdb"), thisPsf.SourceDynDll64.Replace("dll", "pdb"));
+                                            if (injectedPdb64 != null && injectedPdb64.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res8);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb64);
                                             }
                                         }
                                     }
                                     if (InjectRegLegacy.IsChecked == true)
                                     {
-                                        string res5 = InjectThis(thisPsf.RegLegacyName32, thisPsf.SourceRegLegacy32);
-                                        if (res5 != null && res5.Length > 0)
+                                        string injected32 = InjectThis(thisPsf.RegLegacyName32, thisPsf.SourceRegLegacy32);
+                                        if (injected32 != null && injected32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res5);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected32);
                                         }
-                                        string res6 = InjectThis(thisPsf.RegLegacyName64, thisPsf.SourceRegLegacy64);
-                                        if (res6 != null && res6.Length > 0)
+                                        string injected64 = InjectThis(thisPsf.RegLegacyName64, thisPsf.SourceRegLegacy64);
+                                        if (injected64 != null && injected64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res6);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected64);
                                         }
                                         weUsedRuntime = true;
                                         if (_UseDebug)
                                         {
-                                            string res7 = InjectThis(thisPsf.RegLegacyName32.Replace("dll", "pdb"), thisPsf.SourceRegLegacy32.Replace("dll", "pdb"));
-                                            if (res7 != null && res7.Length > 0)
+                                            string injectedPdb32 = InjectThis(thisPsf.RegLegacyName32.Replace("dll", "pdb"), thisPsf.SourceRegLegacy32.Replace("dll", "pdb"));
+                                            if (injectedPdb32 != null && injectedPdb32.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res7);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb32);
                                             }
-                                            string res8 = InjectThis(thisPsf.RegLegacyName64.Replace("dll", "pdb"), thisPsf.SourceRegLegacy64.Replace("dll", "pdb"));
-                                            if (res8 != null && res8.Length > 0)
+                                            string injectedPdb64 = InjectThis(thisPsf.RegLegacyName64.Replace("dll", "pdb"), thisPsf.SourceRegLegacy64.Replace("dll", "pdb"));
+                                            if (injectedPdb64 != null && injectedPdb64.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res8);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb64);
                                             }
                                         }
                                     }
                                     if (InjectEnvVar.IsChecked == true)
                                     {
-                                        string res5 = InjectThis(thisPsf.EnvVarName32, thisPsf.SourceEnvVar32);
-                                        if (res5 != null && res5.Length > 0)
+                                        string injected32 = InjectThis(thisPsf.EnvVarName32, thisPsf.SourceEnvVar32);
+                                        if (injected32 != null && injected32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res5);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected32);
                                         }
-                                        string res6 = InjectThis(thisPsf.EnvVarName64, thisPsf.SourceEnvVar64);
-                                        if (res6 != null && res6.Length > 0)
+                                        string injected64 = InjectThis(thisPsf.EnvVarName64, thisPsf.SourceEnvVar64);
+                                        if (injected64 != null && injected64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res6);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected64);
                                         }
                                         if (_UseDebug)
                                         {
-                                            string res7 = InjectThis(thisPsf.EnvVarName32.Replace("dll", "pdb"), thisPsf.SourceEnvVar32.Replace("dll", "pdb"));
-                                            if (res7 != null && res7.Length > 0)
+                                            string injectedPdb32 = InjectThis(thisPsf.EnvVarName32.Replace("dll", "pdb"), thisPsf.SourceEnvVar32.Replace("dll", "pdb"));
+                                            if (injectedPdb32 != null && injectedPdb32.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res7);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb32);
                                             }
-                                            string res8 = InjectThis(thisPsf.EnvVarName64.Replace("dll", "pdb"), thisPsf.SourceEnvVar64.Replace("dll", "pdb"));
-                                            if (res8 != null && res8.Length > 0)
+                                            string injectedPdb64 = InjectThis(thisPsf.EnvVarName64.Replace("dll", "pdb"), thisPsf.SourceEnvVar64.Replace("dll", "pdb"));
+                                            if (injectedPdb64 != null && injectedPdb64.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res8);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb64);
                                             }
                                         }
                                     }
                                     if (InjectWaitForDebugger.IsChecked == true)
                                     {
-                                        string res5 = InjectThis(thisPsf.WaitName32, thisPsf.SourceWait32);
-                                        if (res5 != null && res5.Length > 0)
+                                        string injected32 = InjectThis(thisPsf.WaitName32, thisPsf.SourceWait32);
+                                        if (injected32 != null && injected32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res5);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected32);
                                         }
-                                        string res6 = InjectThis(thisPsf.WaitName64, thisPsf.SourceWait64);
-                                        if (res6 != null && res6.Length > 0)
+                                        string injected64 = InjectThis(thisPsf.WaitName64, thisPsf.SourceWait64);
+                                        if (injected64 != null && injected64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res6);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected64);
                                         }
                                     }
                                     if (InjectScripts.IsChecked == true)
                                     {
-                                        string res5 = InjectThis(thisPsf.ScriptWrapperName, thisPsf.SourceScriptWrapper);
-                                        if (res5 != null && res5.Length > 0)
+                                        string injectedScriptWrapper = InjectThis(thisPsf.ScriptWrapperName, thisPsf.SourceScriptWrapper);
+                                        if (injectedScriptWrapper != null && injectedScriptWrapper.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res5);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedScriptWrapper);
                                         }
                                     }
                                     if (weUsedRuntime)
@@ -1487,15 +1487,15 @@ namespace ZalsaTia.Windows
                                             }
                                         }
                                     }
-                                    string res1 = InjectThis(thisPsf.RuntimeName32, thisPsf.SourceRuntime32);
-                                    if (res1 != null && res1.Length > 0)
+                                    string injectedRuntime32 = InjectThis(thisPsf.RuntimeName32, thisPsf.SourceRuntime32);
+                                    if (injectedRuntime32 != null && injectedRuntime32.Length > 0)
                                     {
-                                        _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res1);
+                                        _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedRuntime32);
                                     }
-                                    string res2 = InjectThis(thisPsf.RuntimeName64, thisPsf.SourceRuntime64);
-                                    if (res2 != null && res2.Length > 0)
+                                    string injectedRuntime64 = InjectThis(thisPsf.RuntimeName64, thisPsf.SourceRuntime64);
+                                    if (injectedRuntime64 != null && injectedRuntime64.Length > 0)
                                     {
-                                        _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res2);
+                                        _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedRuntime64);
                                         // The product version of the injected 64-bit runtime is
                                         // recorded as PsfVersion. This only happens when
                                         // InjectThis reported an addition and the ingredient can
@@ -1512,15 +1512,15 @@ namespace ZalsaTia.Windows
                                     }
                                     if (_UseDebug)
                                     {
-                                        string res3 = InjectThis(thisPsf.RuntimeName32.Replace("dll", "pdb"), thisPsf.SourceRuntime32.Replace("dll", "pdb"));
-                                        if (res3 != null && res3.Length > 0)
+                                        string injectedRuntimePdb32 = InjectThis(thisPsf.RuntimeName32.Replace("dll", "pdb"), thisPsf.SourceRuntime32.Replace("dll", "pdb"));
+                                        if (injectedRuntimePdb32 != null && injectedRuntimePdb32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res3);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedRuntimePdb32);
                                         }
-                                        string res4 = InjectThis(thisPsf.RuntimeName64.Replace("dll", "pdb"), thisPsf.SourceRuntime64.Replace("dll", "pdb"));
-                                        if (res4 != null && res4.Length > 0)
+                                        string injectedRuntimePdb64 = InjectThis(thisPsf.RuntimeName64.Replace("dll", "pdb"), thisPsf.SourceRuntime64.Replace("dll", "pdb"));
+                                        if (injectedRuntimePdb64 != null && injectedRuntimePdb64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res4);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedRuntimePdb64);
                                         }
                                     }
                                     // The run-dll pair is only added here when the analysis saw
@@ -1529,42 +1529,42 @@ namespace ZalsaTia.Windows
                                     if (_Current_RepackageMsix.analysis.MixedBitnessDetected)
                                     {
                                         //we need to inject the 32-bit version as well
-                                        string res3 = InjectThis(thisPsf.RunDllName64, thisPsf.SourceRunDll64);
-                                        if (res3 != null && res3.Length > 0)
+                                        string injectedRunDll64 = InjectThis(thisPsf.RunDllName64, thisPsf.SourceRunDll64);
+                                        if (injectedRunDll64 != null && injectedRunDll64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res3);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedRunDll64);
                                         }
-                                        string res4 = InjectThis(thisPsf.RunDllName32, thisPsf.SourceRunDll32);
-                                        if (res4 != null && res4.Length > 0)
+                                        string injectedRunDll32 = InjectThis(thisPsf.RunDllName32, thisPsf.SourceRunDll32);
+                                        if (injectedRunDll32 != null && injectedRunDll32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res4);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedRunDll32);
                                         }
                                     }
                                     if (InjectTrace.IsChecked == true)
                                     {
-                                        string res5 = InjectThis(thisPsf.TraceName32, thisPsf.SourceTrace32);
-                                        if (res5 != null && res5.Length > 0)
+                                        string injected32 = InjectThis(thisPsf.TraceName32, thisPsf.SourceTrace32);
+                                        if (injected32 != null && injected32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res5);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected32);
                                         }
-                                        string res6 = InjectThis(thisPsf.TraceName64, thisPsf.SourceTrace64);
-                                        if (res6 != null && res6.Length > 0)
+                                        string injected64 = InjectThis(thisPsf.TraceName64, thisPsf.SourceTrace64);
+                                        if (injected64 != null && injected64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res6);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected64);
                                         }
                                         weUsedTrace1 = true;
                                     }
                                     if (InjectTrace.IsChecked == true && InjectMonitor.IsChecked == true)
                                     {
-                                        string res5 = InjectThis(thisPsf.MonitorName32, thisPsf.SourceMonitor32);
-                                        if (res5 != null && res5.Length > 0)
+                                        string injected32 = InjectThis(thisPsf.MonitorName32, thisPsf.SourceMonitor32);
+                                        if (injected32 != null && injected32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res5);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected32);
                                         }
-                                        string res6 = InjectThis(thisPsf.MonitorName64, thisPsf.SourceMonitor64);
-                                        if (res6 != null && res6.Length > 0)
+                                        string injected64 = InjectThis(thisPsf.MonitorName64, thisPsf.SourceMonitor64);
+                                        if (injected64 != null && injected64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res6);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected64);
                                         }
                                         weUsedRuntime1 = true;
                                         if (_Current_RepackageMsix.appxmanifest.IManifestPackage.man_Capabilities == null)
@@ -1581,156 +1581,156 @@ namespace ZalsaTia.Windows
                                     }
                                     if (InjectFileRedirection.IsChecked == true)
                                     {
-                                        string res5 = InjectThis(thisPsf.FrfName32, thisPsf.SourceFrf32);
-                                        if (res5 != null && res5.Length > 0)
+                                        string injected32 = InjectThis(thisPsf.FrfName32, thisPsf.SourceFrf32);
+                                        if (injected32 != null && injected32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res5);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected32);
                                         }
-                                        string res6 = InjectThis(thisPsf.FrfName64, thisPsf.SourceFrf64);
-                                        if (res6 != null && res6.Length > 0)
+                                        string injected64 = InjectThis(thisPsf.FrfName64, thisPsf.SourceFrf64);
+                                        if (injected64 != null && injected64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res6);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected64);
                                         }
                                         weUsedRuntime1 = true;
                                         if (_UseDebug)
                                         {
-                                            string res7 = InjectThis(thisPsf.FrfName32.Replace("dll", "pdb"), thisPsf.SourceFrf32.Replace("dll", "pdb"));
-                                            if (res7 != null && res7.Length > 0)
+                                            string injectedPdb32 = InjectThis(thisPsf.FrfName32.Replace("dll", "pdb"), thisPsf.SourceFrf32.Replace("dll", "pdb"));
+                                            if (injectedPdb32 != null && injectedPdb32.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res7);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb32);
                                             }
-                                            string res8 = InjectThis(thisPsf.FrfName64.Replace("dll", "pdb"), thisPsf.SourceFrf64.Replace("dll", "pdb"));
-                                            if (res8 != null && res8.Length > 0)
+                                            string injectedPdb64 = InjectThis(thisPsf.FrfName64.Replace("dll", "pdb"), thisPsf.SourceFrf64.Replace("dll", "pdb"));
+                                            if (injectedPdb64 != null && injectedPdb64.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res8);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb64);
                                             }
                                         }
                                     }
                                     if (InjectMFR.IsChecked == true)
                                     {
-                                        string res5 = InjectThis(thisPsf.MfrName32, thisPsf.SourceMfr32);
-                                        if (res5 != null && res5.Length > 0)
+                                        string injected32 = InjectThis(thisPsf.MfrName32, thisPsf.SourceMfr32);
+                                        if (injected32 != null && injected32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res5);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected32);
                                         }
-                                        string res6 = InjectThis(thisPsf.MfrName64, thisPsf.SourceMfr64);
-                                        if (res6 != null && res6.Length > 0)
+                                        string injected64 = InjectThis(thisPsf.MfrName64, thisPsf.SourceMfr64);
+                                        if (injected64 != null && injected64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res6);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected64);
                                         }
                                         weUsedRuntime1 = true;
                                         if (_UseDebug)
                                         {
-                                            string res7 = InjectThis(thisPsf.MfrName32.Replace("dll", "pdb"), thisPsf.SourceMfr32.Replace("dll", "pdb"));
-                                            if (res7 != null && res7.Length > 0)
+                                            string injectedPdb32 = InjectThis(thisPsf.MfrName32.Replace("dll", "pdb"), thisPsf.SourceMfr32.Replace("dll", "pdb"));
+                                            if (injectedPdb32 != null && injectedPdb32.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res7);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb32);
                                             }
-                                            string res8 = InjectThis(thisPsf.MfrName64.Replace("dll", "pdb"), thisPsf.SourceMfr64.Replace("dll", "pdb"));
-                                            if (res8 != null && res8.Length > 0)
+                                            string injectedPdb64 = InjectThis(thisPsf.MfrName64.Replace("dll", "pdb"), thisPsf.SourceMfr64.Replace("dll", "pdb"));
+                                            if (injectedPdb64 != null && injectedPdb64.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res8);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb64);
                                             }
                                         }
                                     }
                                     if (InjectDynamicLibrary.IsChecked == true)
                                     {
-                                        string res5 = InjectThis(thisPsf.DynDllName32, thisPsf.SourceDynDll32);
-                                        if (res5 != null && res5.Length > 0)
+                                        string injected32 = InjectThis(thisPsf.DynDllName32, thisPsf.SourceDynDll32);
+                                        if (injected32 != null && injected32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res5);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected32);
                                         }
-                                        string res6 = InjectThis(thisPsf.DynDllName64, thisPsf.SourceDynDll64);
-                                        if (res6 != null && res6.Length > 0)
+                                        string injected64 = InjectThis(thisPsf.DynDllName64, thisPsf.SourceDynDll64);
+                                        if (injected64 != null && injected64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res6);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected64);
                                         }
                                         if (_UseDebug)
                                         {
-                                            string res7 = InjectThis(thisPsf.DynDllName32.Replace("dll", "pdb"), thisPsf.SourceDynDll32.Replace("dll", "pdb"));
-                                            if (res7 != null && res7.Length > 0)
+                                            string injectedPdb32 = InjectThis(thisPsf.DynDllName32.Replace("dll", "pdb"), thisPsf.SourceDynDll32.Replace("dll", "pdb"));
+                                            if (injectedPdb32 != null && injectedPdb32.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res7);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb32);
                                             }
-                                            string res8 = InjectThis(thisPsf.DynDllName64.Replace("dll", "pdb"), thisPsf.SourceDynDll64.Replace("dll", "pdb"));
-                                            if (res8 != null && res8.Length > 0)
+                                            string injectedPdb64 = InjectThis(thisPsf.DynDllName64.Replace("dll", "pdb"), thisPsf.SourceDynDll64.Replace("dll", "pdb"));
+                                            if (injectedPdb64 != null && injectedPdb64.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res8);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb64);
                                             }
                                         }
                                     }
                                     if (InjectRegLegacy.IsChecked == true)
                                     {
-                                        string res5 = InjectThis(thisPsf.RegLegacyName32, thisPsf.SourceRegLegacy32);
-                                        if (res5 != null && res5.Length > 0)
+                                        string injected32 = InjectThis(thisPsf.RegLegacyName32, thisPsf.SourceRegLegacy32);
+                                        if (injected32 != null && injected32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res5);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected32);
                                         }
-                                        string res6 = InjectThis(thisPsf.RegLegacyName64, thisPsf.SourceRegLegacy64);
-                                        if (res6 != null && res6.Length > 0)
+                                        string injected64 = InjectThis(thisPsf.RegLegacyName64, thisPsf.SourceRegLegacy64);
+                                        if (injected64 != null && injected64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res6);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected64);
                                         }
                                         weUsedRuntime1 = true;
                                         if (_UseDebug)
                                         {
-                                            string res7 = InjectThis(thisPsf.RegLegacyName32.Replace("dll", "pdb"), thisPsf.SourceRegLegacy32.Replace("dll", "pdb"));
-                                            if (res7 != null && res7.Length > 0)
+                                            string injectedPdb32 = InjectThis(thisPsf.RegLegacyName32.Replace("dll", "pdb"), thisPsf.SourceRegLegacy32.Replace("dll", "pdb"));
+                                            if (injectedPdb32 != null && injectedPdb32.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res7);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb32);
                                             }
-                                            string res8 = InjectThis(thisPsf.RegLegacyName64.Replace("dll", "pdb"), thisPsf.SourceRegLegacy64.Replace("dll", "pdb"));
-                                            if (res8 != null && res8.Length > 0)
+                                            string injectedPdb64 = InjectThis(thisPsf.RegLegacyName64.Replace("dll", "pdb"), thisPsf.SourceRegLegacy64.Replace("dll", "pdb"));
+                                            if (injectedPdb64 != null && injectedPdb64.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res8);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb64);
                                             }
                                         }
                                     }
                                     if (InjectEnvVar.IsChecked == true)
                                     {
-                                        string res5 = InjectThis(thisPsf.EnvVarName32, thisPsf.SourceEnvVar32);
-                                        if (res5 != null && res5.Length > 0)
+                                        string injected32 = InjectThis(thisPsf.EnvVarName32, thisPsf.SourceEnvVar32);
+                                        if (injected32 != null && injected32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res5);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected32);
                                         }
-                                        string res6 = InjectThis(thisPsf.EnvVarName64, thisPsf.SourceEnvVar64);
-                                        if (res6 != null && res6.Length > 0)
+                                        string injected64 = InjectThis(thisPsf.EnvVarName64, thisPsf.SourceEnvVar64);
+                                        if (injected64 != null && injected64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res6);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected64);
                                         }
                                         if (_UseDebug)
                                         {
-                                            string res7 = InjectThis(thisPsf.EnvVarName32.Replace("dll", "pdb"), thisPsf.SourceEnvVar32.Replace("dll", "pdb"));
-                                            if (res7 != null && res7.Length > 0)
+                                            string injectedPdb32 = InjectThis(thisPsf.EnvVarName32.Replace("dll", "pdb"), thisPsf.SourceEnvVar32.Replace("dll", "pdb"));
+                                            if (injectedPdb32 != null && injectedPdb32.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res7);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb32);
                                             }
-                                            string res8 = InjectThis(thisPsf.EnvVarName64.Replace("dll", "pdb"), thisPsf.SourceEnvVar64.Replace("dll", "pdb"));
-                                            if (res8 != null && res8.Length > 0)
+                                            string injectedPdb64 = InjectThis(thisPsf.EnvVarName64.Replace("dll", "pdb"), thisPsf.SourceEnvVar64.Replace("dll", "pdb"));
+                                            if (injectedPdb64 != null && injectedPdb64.Length > 0)
                                             {
-                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res8);
+                                                _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedPdb64);
                                             }
                                         }
                                     }
                                     if (InjectWaitForDebugger.IsChecked == true)
                                     {
-                                        string res5 = InjectThis(thisPsf.WaitName32, thisPsf.SourceWait32);
-                                        if (res5 != null && res5.Length > 0)
+                                        string injected32 = InjectThis(thisPsf.WaitName32, thisPsf.SourceWait32);
+                                        if (injected32 != null && injected32.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res5);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected32);
                                         }
-                                        string res6 = InjectThis(thisPsf.WaitName64, thisPsf.SourceWait64);
-                                        if (res6 != null && res6.Length > 0)
+                                        string injected64 = InjectThis(thisPsf.WaitName64, thisPsf.SourceWait64);
+                                        if (injected64 != null && injected64.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res6);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injected64);
                                         }
                                     }
                                     if (InjectScripts.IsChecked == true)
                                     {
-                                        string res5 = InjectThis(thisPsf.ScriptWrapperName, thisPsf.SourceScriptWrapper);
-                                        if (res5 != null && res5.Length > 0)
+                                        string injectedScriptWrapper = InjectThis(thisPsf.ScriptWrapperName, thisPsf.SourceScriptWrapper);
+                                        if (injectedScriptWrapper != null && injectedScriptWrapper.Length > 0)
                                         {
-                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", res5);
+                                            _Current_RepackageMsix.analysis.AnalysisReport_AddToFixDetail(El_p, "FileInjection", injectedScriptWrapper);
                                         }
                                     }
                                     if (weUsedRuntime1)
