@@ -185,7 +185,7 @@ namespace ZalsaTia.Windows
         /// </summary>
         private UIElement ProcessDiffModel(DiffPaneModel ssdp)
         {
-            int itmp = 0;
+            int row = 0;
 
             Border outer = new Border();
             ScrollViewer osv = new ScrollViewer();
@@ -227,10 +227,10 @@ namespace ZalsaTia.Windows
                 bord.Margin = Z_Margin;
                 lbi.Content = bord;
                 lb.Items.Add(lbi);
-                itmp++;
+                row++;
                 // Raises CurrMaxRows whenever this pane has counted more lines than the current
                 // value.
-                if (itmp > CurrMaxRows)
+                if (row > CurrMaxRows)
                 {
                     CurrMaxRows++;
                 }
@@ -369,7 +369,7 @@ namespace ZalsaTia.Windows
             if (newText != null)
             {
 
-                int itmp = 0;
+                int row = 0;
                 foreach (DiffPiece dp in newText.Lines)
                 {
                     Path myPath = new Path();
@@ -396,8 +396,8 @@ namespace ZalsaTia.Windows
                             break;
                     }
 
-                    Point p1 = new Point(0, itmp);
-                    Point p2 = new Point(0.5, itmp);
+                    Point p1 = new Point(0, row);
+                    Point p2 = new Point(0.5, row);
 
                     PathGeometry pg = new PathGeometry();
                     PathFigure pf = new PathFigure() { StartPoint = p1, IsClosed = false };
@@ -414,13 +414,13 @@ namespace ZalsaTia.Windows
 
                     c.Children.Add(myPath);
 
-                    itmp++;
+                    row++;
                 }
             }
 
             if (oldText != null)
             {
-                int itmp = 0;
+                int row = 0;
                 foreach (DiffPiece dp in oldText.Lines)
                 {
                     Path myPath = new Path();
@@ -445,8 +445,8 @@ namespace ZalsaTia.Windows
                             break;
                     }
 
-                    Point p1 = new Point(0.5, itmp);
-                    Point p2 = new Point(1, itmp);
+                    Point p1 = new Point(0.5, row);
+                    Point p2 = new Point(1, row);
 
                     PathGeometry pg = new PathGeometry();
                     PathFigure pf = new PathFigure() { StartPoint = p1, IsClosed = false };
@@ -461,7 +461,7 @@ namespace ZalsaTia.Windows
 
                     c.Children.Add(myPath);
 
-                    itmp++;
+                    row++;
                 }
 
             }
