@@ -120,9 +120,9 @@ namespace ZalsaTia
                 {
                     // Each value is read in its own try, so one bad value does not stop the rest;
                     // on failure the current value is kept unless the catch resets it.
-                    try { bool a = Convert.ToBoolean(ZalsaTia.GetValue("ClearTempOnExit", ClearTempOnExit)); ClearTempOnExit = a; }
+                    try { ClearTempOnExit = Convert.ToBoolean(ZalsaTia.GetValue("ClearTempOnExit", ClearTempOnExit)); }
                     catch { }
-                    try { int a = Convert.ToInt32(ZalsaTia.GetValue("DefaultCompression", DefaultCompression)); DefaultCompression = a; }
+                    try { DefaultCompression = Convert.ToInt32(ZalsaTia.GetValue("DefaultCompression", DefaultCompression)); }
                     catch { }
                     // Negative stored values are ignored, so a stored -1 leaves DebugLevel as it
                     // was.
@@ -135,37 +135,37 @@ namespace ZalsaTia
                     catch { AddSplashFileName = ""; }
 
 
-                    try { bool b = Convert.ToBoolean(ZalsaTia.GetValue("CfgRemoveUninstallersFromPackage", CfgRemoveUninstallersFromPackage)); CfgRemoveUninstallersFromPackage = b; }
+                    try { CfgRemoveUninstallersFromPackage = Convert.ToBoolean(ZalsaTia.GetValue("CfgRemoveUninstallersFromPackage", CfgRemoveUninstallersFromPackage)); }
                     catch { }
-                    try { bool b = Convert.ToBoolean(ZalsaTia.GetValue("CfgUseLnkFoldersInStartMenu", CfgUseLnkFoldersInStartMenu)); CfgUseLnkFoldersInStartMenu = b; }
+                    try { CfgUseLnkFoldersInStartMenu = Convert.ToBoolean(ZalsaTia.GetValue("CfgUseLnkFoldersInStartMenu", CfgUseLnkFoldersInStartMenu)); }
                     catch { }
-                    try { bool b = Convert.ToBoolean(ZalsaTia.GetValue("CfgAllowPackageToHaveShortcutsToDesktop", CfgAllowPackageToHaveShortcutsToDesktop)); CfgAllowPackageToHaveShortcutsToDesktop = b; }
+                    try { CfgAllowPackageToHaveShortcutsToDesktop = Convert.ToBoolean(ZalsaTia.GetValue("CfgAllowPackageToHaveShortcutsToDesktop", CfgAllowPackageToHaveShortcutsToDesktop)); }
                     catch { }
-                    try { bool b = Convert.ToBoolean(ZalsaTia.GetValue("CfgAlwaysUseDesktop7Shortcuts", CfgAlwaysUseDesktop7Shortcuts)); CfgAlwaysUseDesktop7Shortcuts = b; }
+                    try { CfgAlwaysUseDesktop7Shortcuts = Convert.ToBoolean(ZalsaTia.GetValue("CfgAlwaysUseDesktop7Shortcuts", CfgAlwaysUseDesktop7Shortcuts)); }
                     catch { }
                     // The stored name is CfgUseCpaFix, matching the write step. No default is
                     // passed: when the value is missing, GetValue returns null,
                     // Convert.ToBoolean(null) gives false, and the option is turned off.
-                    try { bool b = Convert.ToBoolean(ZalsaTia.GetValue("CfgUseCpaFix")); CfgUseControlPanelAppletsFix = b; }
+                    try { CfgUseControlPanelAppletsFix = Convert.ToBoolean(ZalsaTia.GetValue("CfgUseCpaFix")); }
                     catch { }
-                    try { bool b = Convert.ToBoolean(ZalsaTia.GetValue("CfgUseVcFix", CfgUseVcFix)); CfgUseVcFix = b; }
+                    try { CfgUseVcFix = Convert.ToBoolean(ZalsaTia.GetValue("CfgUseVcFix", CfgUseVcFix)); }
                     catch { }
 
                     // No default is passed, so a missing value reads as false, and needToApply
                     // becomes true whenever this read succeeds, even when the value is missing.
-                    try { bool b = Convert.ToBoolean(ZalsaTia.GetValue("CfgDoNotChangePackageMinVersion")); CfgDoNotChangePackageMinVersion = b; needToApply = true; }
+                    try { CfgDoNotChangePackageMinVersion = Convert.ToBoolean(ZalsaTia.GetValue("CfgDoNotChangePackageMinVersion")); needToApply = true; }
                     catch { }
                     // No default is passed, so a missing value reads as false, which is the same
                     // as the initializer.
-                    try { bool b = Convert.ToBoolean(ZalsaTia.GetValue("CfgDoNotUseILV")); CfgDoNotUseILV = b; }
+                    try { CfgDoNotUseILV = Convert.ToBoolean(ZalsaTia.GetValue("CfgDoNotUseILV")); }
                     catch { }
                     // The stored name drops the Cfg prefix, matching the write step. The null
                     // check keeps the default of true when the value is missing.
-                    try { var a = ZalsaTia.GetValue("FixAllFontsAsRecommended"); if (a != null) { bool b = Convert.ToBoolean(a); CfgFixAllFontsAsRecommended = b; } }
+                    try { var a = ZalsaTia.GetValue("FixAllFontsAsRecommended"); if (a != null) { CfgFixAllFontsAsRecommended = Convert.ToBoolean(a); } }
                     catch { }
-                    try { var a = ZalsaTia.GetValue("CfgFixOrRemoveFirewallRules"); if (a != null) { bool b = Convert.ToBoolean(a); CfgFixOrRemoveFirewallRules = b; } }
+                    try { var a = ZalsaTia.GetValue("CfgFixOrRemoveFirewallRules"); if (a != null) { CfgFixOrRemoveFirewallRules = Convert.ToBoolean(a); } }
                     catch { }
-                    try { bool a = Convert.ToBoolean(ZalsaTia.GetValue("BrandPackageOnSave", BrandPackageOnSave)); BrandPackageOnSave = a; }
+                    try { BrandPackageOnSave = Convert.ToBoolean(ZalsaTia.GetValue("BrandPackageOnSave", BrandPackageOnSave)); }
                     catch { }
                     // A read failure resets to a sample name rather than to the initializer value.
                     try { BrandPackageCompanyName = Convert.ToString(ZalsaTia.GetValue("BrandPackageCompanyName", BrandPackageCompanyName)); }
@@ -179,20 +179,20 @@ namespace ZalsaTia
                     try { BrandPackageDisclaimerUrl = Convert.ToString(ZalsaTia.GetValue("BrandPackageDisclaimerUrl", BrandPackageDisclaimerUrl)); }
                     catch { BrandPackageDisclaimerUrl = "https://termly.io/resources/articles/disclaimer-examples/"; }
                     // needToApply is set only when a stored value exists and converts.
-                    try { var a = ZalsaTia.GetValue("AutoUpdateVersionOnSave"); if (a != null) { bool b = Convert.ToBoolean(a); AutoUpdateVersionOnSave = b; needToApply = true; } }
+                    try { var a = ZalsaTia.GetValue("AutoUpdateVersionOnSave"); if (a != null) { AutoUpdateVersionOnSave = Convert.ToBoolean(a); needToApply = true; } }
                     catch { }
-                    try { bool b = Convert.ToBoolean(ZalsaTia.GetValue("UpdatePackagePublisherBeforeSave", UpdatePackagePublisherBeforeSave)); UpdatePackagePublisherBeforeSave = b; }
+                    try { UpdatePackagePublisherBeforeSave = Convert.ToBoolean(ZalsaTia.GetValue("UpdatePackagePublisherBeforeSave", UpdatePackagePublisherBeforeSave)); }
                     catch { }
-                    try { bool b = Convert.ToBoolean(ZalsaTia.GetValue("KeepPackageVersionFieldLastAsZero", KeepPackageVersionFieldLastAsZero)); KeepPackageVersionFieldLastAsZero = b; }
+                    try { KeepPackageVersionFieldLastAsZero = Convert.ToBoolean(ZalsaTia.GetValue("KeepPackageVersionFieldLastAsZero", KeepPackageVersionFieldLastAsZero)); }
                     catch { }
-                    try { bool b = Convert.ToBoolean(ZalsaTia.GetValue("CfgCreateAnalysisReport", CfgCreateAnalysisReport)); CfgCreateAnalysisReport = b; }
+                    try { CfgCreateAnalysisReport = Convert.ToBoolean(ZalsaTia.GetValue("CfgCreateAnalysisReport", CfgCreateAnalysisReport)); }
                     catch { }
-                    try { bool a = Convert.ToBoolean(ZalsaTia.GetValue("SignPackageOnSave", SignPackageOnSave)); SignPackageOnSave = a; }
+                    try { SignPackageOnSave = Convert.ToBoolean(ZalsaTia.GetValue("SignPackageOnSave", SignPackageOnSave)); }
                     catch { }
                     // An unconvertible value falls back to 0, which is SigningMethods.SignTool.
                     try { SigningMethod = Convert.ToInt32(ZalsaTia.GetValue("SigningMethod", SigningMethod)); }
                     catch { SigningMethod = 0; }
-                    try { bool a = Convert.ToBoolean(ZalsaTia.GetValue("SignShowWindow", SignShowWindow)); SignShowWindow = a; }
+                    try { SignShowWindow = Convert.ToBoolean(ZalsaTia.GetValue("SignShowWindow", SignShowWindow)); }
                     catch { SignShowWindow = false; }
 
                     // The registry names for the signing settings (CertificateFileName, Timestamp,
@@ -275,7 +275,7 @@ namespace ZalsaTia
                     catch { }
 
 
-                    try { bool a = Convert.ToBoolean(ZalsaTia.GetValue("HaveSeenAnalysisHelp", HaveSeenAnalysisHelp)); HaveSeenAnalysisHelp = a; }
+                    try { HaveSeenAnalysisHelp = Convert.ToBoolean(ZalsaTia.GetValue("HaveSeenAnalysisHelp", HaveSeenAnalysisHelp)); }
                     catch { }
 
 
@@ -488,14 +488,12 @@ namespace ZalsaTia
             ZalsaTia.SetValue("CertificateFileName", SignToolCertificateFileName);
             // Only the encrypted form is written. ReadToolConfigurationFromRegistry decrypts it
             // with the same code key.
-            var pw = SimpleStringEncryption.Encrypt(SignToolCertificatePassword, code);
-            ZalsaTia.SetValue("CertificatePassword", pw);
+            ZalsaTia.SetValue("CertificatePassword", SimpleStringEncryption.Encrypt(SignToolCertificatePassword, code));
             ZalsaTia.SetValue("Timestamp", SignToolTimestamp);
 
             ZalsaTia.SetValue("KeyLockerCertificateSubjectName", KeyLockerCertificateSubjectName);
             // Stored encrypted with the same key as the certificate password.
-            var klkp = SimpleStringEncryption.Encrypt(KeyLockerKeyPair, code);
-            ZalsaTia.SetValue("KeyLockerKeyPair", klkp);
+            ZalsaTia.SetValue("KeyLockerKeyPair", SimpleStringEncryption.Encrypt(KeyLockerKeyPair, code));
 
             ZalsaTia.SetValue("CertificateTokenThumbprint", SignToolTokenThumbprint);
             ZalsaTia.SetValue("CertificateTokenSubject", SignToolTokenSubject);

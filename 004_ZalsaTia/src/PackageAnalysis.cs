@@ -119,10 +119,7 @@ namespace ZalsaTia
         /// </summary>
         public void RunAllAnalyzers(System.ComponentModel.BackgroundWorker worker)
         {
-            double StepAmount = 0;
-
-            StepAmount = 10000;
-            if (worker != null) worker.ReportProgress((int)StepAmount);
+            if (worker != null) worker.ReportProgress(10000);
         }
     }
 }

@@ -171,9 +171,7 @@ namespace ZalsaTia.Windows
             // lines the bar keeps its default background.
             if (model.NewText.Lines.Count > 0)
             {
-                Brush btmp = MakeScrollbarBrush(model.NewText, model.OldText);
-
-                CompSbVert.Background = btmp;
+                CompSbVert.Background = MakeScrollbarBrush(model.NewText, model.OldText);
             }
 
         }
@@ -283,8 +281,7 @@ namespace ZalsaTia.Windows
             switch (piece.Type)
             {
                 case ChangeType.Unchanged:
-                    TextBlock txb = new TextBlock { Text = piece.Text, FontSize = TextSize };
-                    return txb;
+                    return new TextBlock { Text = piece.Text, FontSize = TextSize };
                 case ChangeType.Modified:
                     StackPanel sp = new StackPanel();
                     sp.Orientation = Orientation.Horizontal;

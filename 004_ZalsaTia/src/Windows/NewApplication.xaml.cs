@@ -916,14 +916,12 @@ namespace ZalsaTia.Windows
 								{
 									return null;
 								}
-								string s = GetProgramFromFirstShellApp(progidkey);
-								return s;
+								return GetProgramFromFirstShellApp(progidkey);
 							}
 						}
 						else
 						{
-							string s = GetProgramFromFirstShellApp(pathkey);
-							return s;
+							return GetProgramFromFirstShellApp(pathkey);
 						}
 					}
 				}
@@ -978,8 +976,7 @@ namespace ZalsaTia.Windows
 									int closingQuote = ShellFullPathApp.IndexOf('\"', 1);
 									if (closingQuote > 0)
 									{
-										string CompletePath = ShellFullPathApp.Substring(1, closingQuote - 1);
-										return CompletePath;
+										return ShellFullPathApp.Substring(1, closingQuote - 1);
 									}
 								}
 								else
@@ -1064,7 +1061,7 @@ namespace ZalsaTia.Windows
 			// A scale of 400 makes every tile four times its nominal size: 150x150 gives 600x600,
 			// 44x44 gives 176x176, and 310x150 gives 1240x600. The integer maths multiplies before
 			// dividing, so nothing is truncated to zero.
-			Bitmap b = UCApplications.ResizeImageMemoryBMP(bitmap, 0, 0, bitmap.Width, bitmap.Height, (int)width * scale / 100, (int)height * scale / 100);
+			Bitmap b = UCApplications.ResizeImageMemoryBMP(bitmap, 0, 0, bitmap.Width, bitmap.Height, width * scale / 100, height * scale / 100);
 
 			// The naming rule matches SavePngToPng, so both the icon path and the PNG path produce
 			// identical asset names for the manifest.
