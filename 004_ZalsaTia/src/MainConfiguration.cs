@@ -22,7 +22,7 @@ namespace ZalsaTia
         /// Starts as DebugLevels.NotInitialized (-1); the read step only replaces it with a stored
         /// value of zero or more.
         /// </summary>
-        public int DebugLevel { get; set; } = -1;
+        public int DebugLevel { get; set; } = (int)DebugLevels.NotInitialized;
         public string BrandPackageCompanyName { get; set; } = "";
         public string BrandPackageDisclaimerLabel { get; set; } = "Disclaimer";
         public string BrandPackageDisclaimerUrl { get; set; } = "https://termly.io/resources/articles/disclaimer-examples/";
@@ -191,7 +191,7 @@ namespace ZalsaTia
                     catch { }
                     // An unconvertible value falls back to 0, which is SigningMethods.SignTool.
                     try { SigningMethod = Convert.ToInt32(ZalsaTia.GetValue("SigningMethod", SigningMethod)); }
-                    catch { SigningMethod = 0; }
+                    catch { SigningMethod = (int)SigningMethods.SignTool; }
                     try { SignShowWindow = Convert.ToBoolean(ZalsaTia.GetValue("SignShowWindow", SignShowWindow)); }
                     catch { SignShowWindow = false; }
 

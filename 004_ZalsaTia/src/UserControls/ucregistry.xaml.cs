@@ -704,7 +704,7 @@ namespace ZalsaTia.UserControls
                         uint datatype = 0;
                         if (ParentKey.IsOverride || ri.GetOverride)
                         {
-                            datatype |= 0x40000;
+                            datatype |= (uint)RepackageMsix.VREG_VALUETYPES.ParentKeyIsOverrideLocal;
                         }
 
                         RepackageMsix.VRegItem NewItem = VReg.M_AddOrUpdateItem(NewKey, "@", datatype, StaticClass.Reg_StringToDataArray(""), 4);
@@ -922,10 +922,10 @@ namespace ZalsaTia.UserControls
                 }
                 if (DefaultItem != null)
                 {
-                    // 0xFFFBFFFF is the complement of 0x40000, so this clears only that bit. The
+                    // The complement of ParentKeyIsOverrideLocal (0x40000) clears only that bit. The
                     // message below reads IsOverride afterwards and so depends on the model
                     // updating it.
-                    DefaultItem.DataType = ThisKey.IsOverride ? DefaultItem.DataType & 0xFFFBFFFF : DefaultItem.DataType | 0x40000;
+                    DefaultItem.DataType = ThisKey.IsOverride ? DefaultItem.DataType & ~(uint)RepackageMsix.VREG_VALUETYPES.ParentKeyIsOverrideLocal : DefaultItem.DataType | (uint)RepackageMsix.VREG_VALUETYPES.ParentKeyIsOverrideLocal;
                     _ = VReg.M_AddOrUpdateItem(ThisKey, "@", DefaultItem.DataType, DefaultItem.Data, DefaultItem.DataLen);
                     _ = UpdateTviGraphicsForKey(ThisTVI);
                     ThisTVI.UpdateLayout();
@@ -936,7 +936,7 @@ namespace ZalsaTia.UserControls
                     // A key with no default value gets one created with the override flag, which
                     // is why this branch always reports override.
                     byte[] Data = StaticClass.Reg_StringToDataArray("");
-                    RepackageMsix.VRegItem NewItem = new RepackageMsix.VRegItem("@", 0x40000, Data, (uint)Data.Length, ThisKey);
+                    RepackageMsix.VRegItem NewItem = new RepackageMsix.VRegItem("@", (uint)RepackageMsix.VREG_VALUETYPES.ParentKeyIsOverrideLocal, Data, (uint)Data.Length, ThisKey);
                     _ = VReg.M_AddOrUpdateItem(ThisKey, "@", NewItem.DataType, NewItem.Data, NewItem.DataLen);
                     _ = UpdateTviGraphicsForKey(ThisTVI);
                     ThisTVI.UpdateLayout();
