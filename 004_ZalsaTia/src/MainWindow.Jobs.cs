@@ -399,7 +399,7 @@ namespace ZalsaTia
             ShowIn(EntryPointsServiceHolder, new UCEntryServicePoints(Current_RepackageMsix));
             ShowIn(EntryPointsComClassesHolder, new UC_ComClasses(Current_RepackageMsix));
             ShowIn(EntryPointControlPanelAppletHolder, new UCEntryControlPanelApplets(Current_RepackageMsix));
-            ShowIn(EntryPointsFirewallHolder, new UCPitonFirewallRules(Current_RepackageMsix));
+            ShowIn(EntryPointsFirewallHolder, new UCEntryFirewallRules(Current_RepackageMsix));
             ShowIn(EntryPointsEtwHolder, new UCEntryEtwPoints(Current_RepackageMsix));
         }
 
@@ -461,7 +461,7 @@ namespace ZalsaTia
             }
         }
 
-        private void TabPitons_Selected(object sender, RoutedEventArgs e)
+        private void TabEntryPoints_Selected(object sender, RoutedEventArgs e)
         {
             // The sub-tabs refresh themselves when selected; the whole tab is drawn only when empty.
             if (IsOwnSelection(sender, e) && EntryPointsExeHolder.Children.Count == 0)
@@ -470,7 +470,7 @@ namespace ZalsaTia
             }
         }
 
-        private void TabPitons_Exe_Selected(object sender, RoutedEventArgs e)
+        private void TabEntryPoints_Exe_Selected(object sender, RoutedEventArgs e)
         {
             if (IsOwnSelection(sender, e))
             {
@@ -478,7 +478,7 @@ namespace ZalsaTia
             }
         }
 
-        private void TabPitons_Shell_Selected(object sender, RoutedEventArgs e)
+        private void TabEntryPoints_Shell_Selected(object sender, RoutedEventArgs e)
         {
             if (IsOwnSelection(sender, e))
             {
@@ -486,7 +486,7 @@ namespace ZalsaTia
             }
         }
 
-        private void TabPitons_Dll_Selected(object sender, RoutedEventArgs e)
+        private void TabEntryPoints_Dll_Selected(object sender, RoutedEventArgs e)
         {
             if (IsOwnSelection(sender, e))
             {
@@ -494,7 +494,7 @@ namespace ZalsaTia
             }
         }
 
-        private void TabPitons_Protocol_Selected(object sender, RoutedEventArgs e)
+        private void TabEntryPoints_Protocol_Selected(object sender, RoutedEventArgs e)
         {
             if (IsOwnSelection(sender, e))
             {
@@ -502,7 +502,7 @@ namespace ZalsaTia
             }
         }
 
-        private void TabPitons_Service_Selected(object sender, RoutedEventArgs e)
+        private void TabEntryPoints_Service_Selected(object sender, RoutedEventArgs e)
         {
             if (IsOwnSelection(sender, e))
             {
@@ -510,7 +510,7 @@ namespace ZalsaTia
             }
         }
 
-        private void TabPitons_ComClasses_Selected(object sender, RoutedEventArgs e)
+        private void TabEntryPoints_ComClasses_Selected(object sender, RoutedEventArgs e)
         {
             if (IsOwnSelection(sender, e))
             {
@@ -518,7 +518,7 @@ namespace ZalsaTia
             }
         }
 
-        private void TabPitons_ControlPanelApplet_Selected(object sender, RoutedEventArgs e)
+        private void TabEntryPoints_ControlPanelApplet_Selected(object sender, RoutedEventArgs e)
         {
             if (IsOwnSelection(sender, e))
             {
@@ -526,15 +526,15 @@ namespace ZalsaTia
             }
         }
 
-        private void TabPitons_Firewall_Selected(object sender, RoutedEventArgs e)
+        private void TabEntryPoints_Firewall_Selected(object sender, RoutedEventArgs e)
         {
             if (IsOwnSelection(sender, e))
             {
-                ShowIn(EntryPointsFirewallHolder, new UCPitonFirewallRules(Current_RepackageMsix));
+                ShowIn(EntryPointsFirewallHolder, new UCEntryFirewallRules(Current_RepackageMsix));
             }
         }
 
-        private void TabPitons_Etw_Selected(object sender, RoutedEventArgs e)
+        private void TabEntryPoints_Etw_Selected(object sender, RoutedEventArgs e)
         {
             if (IsOwnSelection(sender, e))
             {
