@@ -192,7 +192,7 @@ namespace ZalsaTia
             NotifyConfigurationChanged();
         }
 
-        private void CFG_Generic_PassordBox_NotifyChange(object sender, RoutedEventArgs e)
+        private void CFG_Generic_PasswordBox_NotifyChange(object sender, RoutedEventArgs e)
         {
             NotifyConfigurationChanged();
         }

@@ -322,11 +322,11 @@ namespace ZalsaTia
                 // The click handler edits the first package integrity entry and clears it on indeterminate.
                 if (pkg.man_Properties.Uap10_PackageIntegrity == null || pkg.man_Properties.Uap10_PackageIntegrity.Count == 0)
                 {
-                    DisplayProperty_PackageIntegrityContentEnforement.IsChecked = null;
+                    DisplayProperty_PackageIntegrityContentEnforcement.IsChecked = null;
                 }
                 else
                 {
-                    DisplayProperty_PackageIntegrityContentEnforement.IsChecked = pkg.man_Properties.Uap10_PackageIntegrity[0].Enforcement == "on";
+                    DisplayProperty_PackageIntegrityContentEnforcement.IsChecked = pkg.man_Properties.Uap10_PackageIntegrity[0].Enforcement == "on";
                 }
             }
             // The version fields show the first Windows.Desktop target device family; without one they are empty.

@@ -243,7 +243,7 @@ namespace ZalsaTia
             this.Current_RepackageMsix.appxmanifest.IManifestPackage.man_Properties.Uap10_AllowExternalContent = forCheckEvent;
         }
 
-        private void DisplayProperty_PackageIntegrityContentEnforement_Click(object sender, RoutedEventArgs e)
+        private void DisplayProperty_PackageIntegrityContentEnforcement_Click(object sender, RoutedEventArgs e)
         {
             // There is no try here either, so this handler also needs a loaded package with
             // properties.
