@@ -1157,7 +1157,7 @@ namespace ZalsaTia.UserControls
         /// Merge parent, and an Override folder may not have Merge child folders. Empty folders are
         /// refused.
         /// </summary>
-        private void MI_Pelucidity_Click(object sender, RoutedEventArgs e)
+        private void MI_ToggleMergeOverride_Click(object sender, RoutedEventArgs e)
         {
             try
             {

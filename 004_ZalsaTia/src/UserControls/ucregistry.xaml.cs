@@ -884,7 +884,7 @@ namespace ZalsaTia.UserControls
         /// value. An override key cannot become merge under an override parent. A merge key cannot
         /// become override while any child is merge.
         /// </summary>
-        private void MI_Pelucidity_Click(object sender, System.Windows.RoutedEventArgs e)
+        private void MI_ToggleMergeOverride_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             try
             {
