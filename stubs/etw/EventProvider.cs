@@ -1,6 +1,6 @@
 // Stands in for System.Diagnostics.Eventing.EventProvider and EventDescriptor (System.Core on
 // Windows, ETW). Mono has no System.Diagnostics.Eventing, so the generated ZalsaTia_PROVIDER
-// (003_RepackageMsix/src/ZalsaTia/EtwManifest_PROVIDER.cs) cannot load there. Compiled into
+// (RepackageMsix/src/ZalsaTia/EtwManifest_PROVIDER.cs) cannot load there. Compiled into
 // RepackageMsix only on builds off Windows; the C# compiler then takes this source type over
 // System.Core's (warning CS0436), so the Windows build keeps the real ETW provider. (A separate
 // stand-in assembly would not do: the compiled type reference names System.Core.)

@@ -1,5 +1,5 @@
 // Stands in for Offreg.dll (the Windows offline registry library) off Windows, for the calls
-// VRegClass (003_RepackageMsix/src/VRegClass.cs) makes. It reads and writes real registry hive
+// VRegClass (RepackageMsix/src/VRegClass.cs) makes. It reads and writes real registry hive
 // (regf) files such as a package's Registry.dat: OROpenHive loads the whole hive into a key tree,
 // the key calls work on that tree, ORSaveHive writes it back as a regf 1.5 file.
 // Reached from the DllImport("Offreg.dll") with no dllmap: Mono finds libOffreg.so, which

@@ -1,5 +1,5 @@
 // Stands in for the IWshRuntimeLibrary COM interop (Windows Script Host Object Model, wshom.ocx),
-// of which 003 uses only WshShell.CreateShortcut on a .url file and IWshURLShortcut.TargetPath
+// of which RepackageMsix uses only WshShell.CreateShortcut on a .url file and IWshURLShortcut.TargetPath
 // (StaticClass.ReadUrlFile, called from Interfaces/UrlFile.cs). Compiled into RepackageMsix.
 // It reads the .url file as the shell does: TargetPath is the URL= of its [InternetShortcut] section.
 using System;
