@@ -190,7 +190,7 @@ namespace ZalsaTia {
             this.CFG_RecommendationSensitivityLabel = ((System.Windows.Controls.Label)(target));
             return;
             case 38:
-            this.CFG_AddDfependentVCRuntimesIfPsfUsed_SP = ((System.Windows.Controls.StackPanel)(target));
+            this.CFG_AddDependentVCRuntimesIfPsfUsed_SP = ((System.Windows.Controls.StackPanel)(target));
             return;
             case 39:
             this.CFG_AddDependentVCRuntimesIfPsfUsed_Slider = ((System.Windows.Controls.Slider)(target));
@@ -484,7 +484,7 @@ namespace ZalsaTia {
             this.Comp_TrustTim = ((System.Windows.Controls.ComboBoxItem)(target));
             return;
             case 96:
-            this.CFG_SignigOptionsLabel = ((System.Windows.Controls.Label)(target));
+            this.CFG_SigningOptionsLabel = ((System.Windows.Controls.Label)(target));
             return;
             case 97:
             this.CFG_SignPackageOnSave_SP = ((System.Windows.Controls.StackPanel)(target));
@@ -586,7 +586,7 @@ namespace ZalsaTia {
             this.CFG_SignToolCertificatePassword = ((System.Windows.Controls.PasswordBox)(target));
             
             #line 1749 "..\..\MainWindow.xaml"
-            this.CFG_SignToolCertificatePassword.PasswordChanged += new System.Windows.RoutedEventHandler(this.CFG_Generic_PassordBox_NotifyChange);
+            this.CFG_SignToolCertificatePassword.PasswordChanged += new System.Windows.RoutedEventHandler(this.CFG_Generic_PasswordBox_NotifyChange);
             
             #line default
             #line hidden
@@ -1142,7 +1142,7 @@ namespace ZalsaTia {
             this.ScrollViewer_TabProperties = ((System.Windows.Controls.ScrollViewer)(target));
             return;
             case 239:
-            this.Label_PackageIdentiry = ((System.Windows.Controls.Label)(target));
+            this.Label_PackageIdentity = ((System.Windows.Controls.Label)(target));
             return;
             case 240:
             this.DisplayIdentity_PackageName = ((System.Windows.Controls.TextBox)(target));
@@ -1304,10 +1304,10 @@ namespace ZalsaTia {
             #line hidden
             return;
             case 263:
-            this.DisplayProperty_PackageIntegrityContentEnforement = ((System.Windows.Controls.CheckBox)(target));
+            this.DisplayProperty_PackageIntegrityContentEnforcement = ((System.Windows.Controls.CheckBox)(target));
             
             #line 2792 "..\..\MainWindow.xaml"
-            this.DisplayProperty_PackageIntegrityContentEnforement.Click += new System.Windows.RoutedEventHandler(this.DisplayProperty_PackageIntegrityContentEnforement_Click);
+            this.DisplayProperty_PackageIntegrityContentEnforcement.Click += new System.Windows.RoutedEventHandler(this.DisplayProperty_PackageIntegrityContentEnforcement_Click);
             
             #line default
             #line hidden
@@ -1406,7 +1406,7 @@ namespace ZalsaTia {
             #line hidden
             return;
             case 283:
-            this.CapsDecs_ButtonImmage = ((System.Windows.Controls.Image)(target));
+            this.CapsDecs_ButtonImage = ((System.Windows.Controls.Image)(target));
             return;
             case 284:
             this.TabControl_CapsDecs = ((System.Windows.Controls.TabControl)(target));
@@ -1622,7 +1622,7 @@ namespace ZalsaTia {
             this.TabEntryPoints = ((System.Windows.Controls.TabItem)(target));
             
             #line 3783 "..\..\MainWindow.xaml"
-            this.TabEntryPoints.AddHandler(System.Windows.Controls.Primitives.Selector.SelectedEvent, new System.Windows.RoutedEventHandler(this.TabPitons_Selected));
+            this.TabEntryPoints.AddHandler(System.Windows.Controls.Primitives.Selector.SelectedEvent, new System.Windows.RoutedEventHandler(this.TabEntryPoints_Selected));
             
             #line default
             #line hidden
@@ -1655,7 +1655,7 @@ namespace ZalsaTia {
             this.SubTab_EntryPoints_Exe = ((System.Windows.Controls.TabItem)(target));
             
             #line 3828 "..\..\MainWindow.xaml"
-            this.SubTab_EntryPoints_Exe.AddHandler(System.Windows.Controls.Primitives.Selector.SelectedEvent, new System.Windows.RoutedEventHandler(this.TabPitons_Exe_Selected));
+            this.SubTab_EntryPoints_Exe.AddHandler(System.Windows.Controls.Primitives.Selector.SelectedEvent, new System.Windows.RoutedEventHandler(this.TabEntryPoints_Exe_Selected));
             
             #line default
             #line hidden
@@ -1667,7 +1667,7 @@ namespace ZalsaTia {
             this.SubTab_EntryPoints_Shell = ((System.Windows.Controls.TabItem)(target));
             
             #line 3919 "..\..\MainWindow.xaml"
-            this.SubTab_EntryPoints_Shell.AddHandler(System.Windows.Controls.Primitives.Selector.SelectedEvent, new System.Windows.RoutedEventHandler(this.TabPitons_Shell_Selected));
+            this.SubTab_EntryPoints_Shell.AddHandler(System.Windows.Controls.Primitives.Selector.SelectedEvent, new System.Windows.RoutedEventHandler(this.TabEntryPoints_Shell_Selected));
             
             #line default
             #line hidden
@@ -1679,7 +1679,7 @@ namespace ZalsaTia {
             this.SubTab_EntryPoints_Dll = ((System.Windows.Controls.TabItem)(target));
             
             #line 4022 "..\..\MainWindow.xaml"
-            this.SubTab_EntryPoints_Dll.AddHandler(System.Windows.Controls.Primitives.Selector.SelectedEvent, new System.Windows.RoutedEventHandler(this.TabPitons_Dll_Selected));
+            this.SubTab_EntryPoints_Dll.AddHandler(System.Windows.Controls.Primitives.Selector.SelectedEvent, new System.Windows.RoutedEventHandler(this.TabEntryPoints_Dll_Selected));
             
             #line default
             #line hidden
@@ -1694,7 +1694,7 @@ namespace ZalsaTia {
             this.SubTab_EntryPoints_Protocol = ((System.Windows.Controls.TabItem)(target));
             
             #line 4125 "..\..\MainWindow.xaml"
-            this.SubTab_EntryPoints_Protocol.AddHandler(System.Windows.Controls.Primitives.Selector.SelectedEvent, new System.Windows.RoutedEventHandler(this.TabPitons_Protocol_Selected));
+            this.SubTab_EntryPoints_Protocol.AddHandler(System.Windows.Controls.Primitives.Selector.SelectedEvent, new System.Windows.RoutedEventHandler(this.TabEntryPoints_Protocol_Selected));
             
             #line default
             #line hidden
@@ -1709,7 +1709,7 @@ namespace ZalsaTia {
             this.SubTab_EntryPoints_Service = ((System.Windows.Controls.TabItem)(target));
             
             #line 4206 "..\..\MainWindow.xaml"
-            this.SubTab_EntryPoints_Service.AddHandler(System.Windows.Controls.Primitives.Selector.SelectedEvent, new System.Windows.RoutedEventHandler(this.TabPitons_Service_Selected));
+            this.SubTab_EntryPoints_Service.AddHandler(System.Windows.Controls.Primitives.Selector.SelectedEvent, new System.Windows.RoutedEventHandler(this.TabEntryPoints_Service_Selected));
             
             #line default
             #line hidden
@@ -1724,7 +1724,7 @@ namespace ZalsaTia {
             this.SubTab_EntryPoints_ComClasses = ((System.Windows.Controls.TabItem)(target));
             
             #line 4363 "..\..\MainWindow.xaml"
-            this.SubTab_EntryPoints_ComClasses.AddHandler(System.Windows.Controls.Primitives.Selector.SelectedEvent, new System.Windows.RoutedEventHandler(this.TabPitons_ComClasses_Selected));
+            this.SubTab_EntryPoints_ComClasses.AddHandler(System.Windows.Controls.Primitives.Selector.SelectedEvent, new System.Windows.RoutedEventHandler(this.TabEntryPoints_ComClasses_Selected));
             
             #line default
             #line hidden
@@ -1739,7 +1739,7 @@ namespace ZalsaTia {
             this.SubTab_EntryPoints_ControlPanelApplet = ((System.Windows.Controls.TabItem)(target));
             
             #line 4470 "..\..\MainWindow.xaml"
-            this.SubTab_EntryPoints_ControlPanelApplet.AddHandler(System.Windows.Controls.Primitives.Selector.SelectedEvent, new System.Windows.RoutedEventHandler(this.TabPitons_ControlPanelApplet_Selected));
+            this.SubTab_EntryPoints_ControlPanelApplet.AddHandler(System.Windows.Controls.Primitives.Selector.SelectedEvent, new System.Windows.RoutedEventHandler(this.TabEntryPoints_ControlPanelApplet_Selected));
             
             #line default
             #line hidden
@@ -1748,10 +1748,10 @@ namespace ZalsaTia {
             this.EntryPointControlPanelAppletHolder = ((System.Windows.Controls.Grid)(target));
             return;
             case 366:
-            this.SubTab_Pitons_Firewall = ((System.Windows.Controls.TabItem)(target));
+            this.SubTab_EntryPoints_Firewall = ((System.Windows.Controls.TabItem)(target));
             
             #line 4536 "..\..\MainWindow.xaml"
-            this.SubTab_Pitons_Firewall.AddHandler(System.Windows.Controls.Primitives.Selector.SelectedEvent, new System.Windows.RoutedEventHandler(this.TabPitons_Firewall_Selected));
+            this.SubTab_EntryPoints_Firewall.AddHandler(System.Windows.Controls.Primitives.Selector.SelectedEvent, new System.Windows.RoutedEventHandler(this.TabEntryPoints_Firewall_Selected));
             
             #line default
             #line hidden
@@ -1766,7 +1766,7 @@ namespace ZalsaTia {
             this.SubTab_EntryPoints_Etw = ((System.Windows.Controls.TabItem)(target));
             
             #line 4612 "..\..\MainWindow.xaml"
-            this.SubTab_EntryPoints_Etw.AddHandler(System.Windows.Controls.Primitives.Selector.SelectedEvent, new System.Windows.RoutedEventHandler(this.TabPitons_Etw_Selected));
+            this.SubTab_EntryPoints_Etw.AddHandler(System.Windows.Controls.Primitives.Selector.SelectedEvent, new System.Windows.RoutedEventHandler(this.TabEntryPoints_Etw_Selected));
             
             #line default
             #line hidden
