@@ -186,21 +186,15 @@ namespace RepackageMsix.IPackage.Com
         /// </summary>
         public bool HasFilePathDefinition(string filePath)
         {
-            if (filePath != null)
+            foreach (var es in this.ExeServers.Concat(this.Com3_ExeServers))
             {
-                foreach (var es in this.ExeServers.Concat(this.Com3_ExeServers))
-                {
-                    if (filePath.Equals(es.Executable, StringComparison.OrdinalIgnoreCase))
-                        return true;
-                }
-                foreach (var ss in this.SurrogateServers.Concat(this.Com3_SurrogateServers))
-                {
-                    foreach (var sc in ss.Classes)
-                    {
-                        if (filePath.Equals(sc.Path, StringComparison.OrdinalIgnoreCase))
-                            return true;
-                    }
-                }
+                if (es.HasFilePathDefinition(filePath))
+                    return true;
+            }
+            foreach (var ss in this.SurrogateServers.Concat(this.Com3_SurrogateServers))
+            {
+                if (ss.HasFilePathDefinition(filePath))
+                    return true;
             }
             return false;
         }
