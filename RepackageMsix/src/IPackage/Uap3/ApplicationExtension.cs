@@ -327,33 +327,34 @@ namespace RepackageMsix.IPackage.Uap3
         {
             foreach (Uap.FileTypeAssociation foundFTA in Uap_FileTypeAssociationList)
             {
-                if (foundFTA.Desktop2_ThumbnailHandler != null)
-                {
-                    if (foundFTA.Name.ToLower().Equals(fta.ToLower())) { return true; }
-                    if (fta.StartsWith(".") && foundFTA.Name.ToLower().Equals(fta.Substring(1).ToLower())) { return true; }
-                    if (foundFTA.SupportedFileTypesList != null)
-                    {
-                        foreach (Uap.FileType ft in foundFTA.SupportedFileTypesList.FileTypes) { if (ft.FileTypeValue.ToLower().Equals(fta.ToLower())) { return true; } }
-                    }
-                }
+                if (ThumbnailHandlerMatches(foundFTA, fta)) { return true; }
             }
             foreach (FileTypeAssociation foundFTA in Uap3_FileTypeAssociationList)
             {
-                if (foundFTA.BaseUAP_FileAssociation.Desktop2_ThumbnailHandler != null)
+                if (ThumbnailHandlerMatches(foundFTA.BaseUAP_FileAssociation, fta)) { return true; }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Whether the uap association declares a thumbnail handler and names 'fta'.
+        /// </summary>
+        private static bool ThumbnailHandlerMatches(Uap.FileTypeAssociation foundFTA, string fta)
+        {
+            if (foundFTA.Desktop2_ThumbnailHandler != null)
+            {
+                // The match ignores case, and only associations that declare a thumbnail
+                // handler are considered. An fta of null throws.
+                if (foundFTA.Name.ToLower().Equals(fta.ToLower())) { return true; }
+                // A leading dot is stripped for the name check, so ".txt" matches an
+                // association named "txt"; the file type values below are compared with the
+                // dot kept.
+                if (fta.StartsWith(".") && foundFTA.Name.ToLower().Equals(fta.Substring(1).ToLower())) { return true; }
+                if (foundFTA.SupportedFileTypesList != null)
                 {
-                    // The match ignores case, and only associations that declare a thumbnail
-                    // handler are considered. An fta of null throws.
-                    if (foundFTA.BaseUAP_FileAssociation.Name.ToLower().Equals(fta.ToLower())) { return true; }
-                    // A leading dot is stripped for the name check, so ".txt" matches an
-                    // association named "txt"; the file type values below are compared with the
-                    // dot kept.
-                    if (fta.StartsWith(".") && foundFTA.BaseUAP_FileAssociation.Name.ToLower().Equals(fta.Substring(1).ToLower())) { return true; }
-                    if (foundFTA.BaseUAP_FileAssociation.SupportedFileTypesList != null)
+                    foreach (Uap.FileType ft in foundFTA.SupportedFileTypesList.FileTypes)
                     {
-                        foreach (Uap.FileType ft in foundFTA.BaseUAP_FileAssociation.SupportedFileTypesList.FileTypes)
-                        {
-                            if (ft.FileTypeValue.ToLower().Equals(fta.ToLower())) { return true; }
-                        }
+                        if (ft.FileTypeValue.ToLower().Equals(fta.ToLower())) { return true; }
                     }
                 }
             }
