@@ -241,27 +241,29 @@ namespace RepackageMsix.IPackage.Uap10
             {
                 string NameMinusNS = Statics.Trim_NS(attribute.Name);
 
-                if (NameMinusNS == "TrustLevel" || NameMinusNS == "RuntimeBehavior")
+                switch (NameMinusNS)
                 {
-                    if (NameMinusNS == "TrustLevel")
-                    {
+                    case "TrustLevel":
                         this.TrustLevel = attribute.Value;
-                    }
-                    else
-                    {
+                        if (!attribute.Value.Equals(this.TrustLevel))
+                        {
+                            this.IsBadEntry = true;
+                            RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, attribute.Name, attribute.Value);
+                        }
+                        break;
+                    case "RuntimeBehavior":
                         this.RuntimeBehavior = attribute.Value;
-                    }
-
-                    if (!attribute.Value.Equals(NameMinusNS == "TrustLevel" ? this.TrustLevel : this.RuntimeBehavior))
-                    {
+                        if (!attribute.Value.Equals(this.RuntimeBehavior))
+                        {
+                            this.IsBadEntry = true;
+                            RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, attribute.Name, attribute.Value);
+                        }
+                        break;
+                    default:
                         this.IsBadEntry = true;
-                        RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, attribute.Name, attribute.Value);
-                    }
-                    continue;
+                        RepackageMsix.DumpManifestEventToEventLog_UnknownAttribute(attribute.Name, attribute.Value, node.Name);
+                        break;
                 }
-
-                this.IsBadEntry = true;
-                RepackageMsix.DumpManifestEventToEventLog_UnknownAttribute(attribute.Name, attribute.Value, node.Name);
             }
 
             foreach (XmlNode subNode in node.ChildNodes)
