@@ -206,6 +206,11 @@ namespace RepackageMsix
         }
         public VRegItem FindSubItem(string name)
         {
+            // An empty name is the default value, which VRegItem stores as "@".
+            if (name.Length == 0)
+            {
+                name = "@";
+            }
             foreach (VRegItem item in this.SubItems)
             {
                 if (item.Name.ToUpper().Equals(name.ToUpper()))

@@ -96,5 +96,17 @@ namespace ZalsaTia.Tests
 
             Assert.Equal(expected, key.DefaultValueString);
         }
+
+        // An empty value name is the key's default value, so it updates the "@" item.
+        [Fact]
+        public void AddOrUpdateSubItem_EmptyName_UpdatesTheDefault()
+        {
+            VRegKey key = new VRegKey("App", 0, null);
+            key.AddOrUpdateSubItem("@", "old");
+            key.AddOrUpdateSubItem("", "new");
+
+            Assert.Single(key.SubItems);
+            Assert.Equal("new", key.DefaultValueString);
+        }
     }
 }
