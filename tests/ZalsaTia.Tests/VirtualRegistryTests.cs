@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using RepackageMsix;
+using RepackageMsix.Analysis;
 using RepackageMsix.Statics;
 using Xunit;
 
@@ -107,6 +108,31 @@ namespace ZalsaTia.Tests
 
             Assert.Single(key.SubItems);
             Assert.Equal("new", key.DefaultValueString);
+        }
+
+        // A replaced proxy GUID goes into the interface's proxy subkeys, never into its link to the related
+        // interface; the old proxy is recorded for the registry lookup, also when it was inherited through the link.
+        [Fact]
+        public void ComInterface_ReplaceProxyGuid_KeepsTheInterfaceLink()
+        {
+            VRegKey interfaces = new VRegKey("Interface", 0, null);
+            VRegKey own = interfaces.AddOrFindSubkey("{11111111-1111-1111-1111-111111111111}", false, false);
+            own.AddOrFindSubkey("ProxyStubClsid32", false, false).AddOrUpdateSubItem("@", "{AAAAAAAA-1111-1111-1111-111111111111}");
+            own.AddOrFindSubkey("AsynchronousInterface", false, false).AddOrUpdateSubItem("@", "{22222222-2222-2222-2222-222222222222}");
+            VRegKey linked = interfaces.AddOrFindSubkey("{33333333-3333-3333-3333-333333333333}", false, false);
+            linked.AddOrFindSubkey("SynchronousInterface", false, false).AddOrUpdateSubItem("@", "{11111111-1111-1111-1111-111111111111}");
+
+            AnalyzedComInterface ownItf = new AnalyzedComInterface(own);
+            ownItf.ReplaceProxyGuid("bbbbbbbb-1111-1111-1111-111111111111");
+            AnalyzedComInterface linkedItf = new AnalyzedComInterface(linked);
+            linkedItf.ReplaceProxyGuid("cccccccc-1111-1111-1111-111111111111");
+
+            Assert.Equal("{22222222-2222-2222-2222-222222222222}", own.FindSubkey("AsynchronousInterface").DefaultValueString);
+            Assert.Equal("{BBBBBBBB-1111-1111-1111-111111111111}".ToLower(), own.FindSubkey("ProxyStubClsid32").DefaultValueString.ToLower());
+            Assert.Equal("aaaaaaaa-1111-1111-1111-111111111111", ownItf.ReplacedProxyClsidWasNoBracketLC);
+            Assert.Equal("{11111111-1111-1111-1111-111111111111}", linked.FindSubkey("SynchronousInterface").DefaultValueString);
+            Assert.Equal("bbbbbbbb-1111-1111-1111-111111111111", linkedItf.ReplacedProxyClsidWasNoBracketLC);
+            Assert.Equal("cccccccc-1111-1111-1111-111111111111", linkedItf.ProxyStubClsid32);
         }
     }
 }

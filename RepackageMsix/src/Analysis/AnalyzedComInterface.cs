@@ -262,9 +262,9 @@ namespace RepackageMsix.Analysis
         public string NeedToReplaceProxyWithThis;
         public string ReplacedProxyClsidWasNoBracketLC;
         /// <summary>
-        /// Writes "{guid}" into every ProxyStubClsid, ProxyStubClsid32 and linked-interface subkey,
-        /// and records the old value without braces and in lower case. The in-memory properties
-        /// keep the GUID without braces, while the registry value gets braces added.
+        /// Writes "{guid}" into every ProxyStubClsid and ProxyStubClsid32 subkey, and records the old
+        /// value without braces and in lower case. The in-memory properties keep the GUID without
+        /// braces, while the registry value gets braces added.
         /// </summary>
         public void ReplaceProxyGuid(string guidNoBrackets)
         {
@@ -287,12 +287,14 @@ namespace RepackageMsix.Analysis
                     else if (subkey.KeyName.Equals("SynchronousInterface", StringComparison.InvariantCultureIgnoreCase) ||
                         subkey.KeyName.Equals("AsynchronousInterface", StringComparison.InvariantCultureIgnoreCase))
                     {
-                        subkey.DefaultValueString = "{" + guidNoBrackets + "}";
-                        // The linked-interface branch also records and overwrites
-                        // ProxyStubClsid32. When several subkeys match, only the last old value
-                        // stays in ReplacedProxyClsidWasNoBracketLC.
-                        ReplacedProxyClsidWasNoBracketLC = StaticClass.Guid_RemoveBracketsLowerCase(ProxyStubClsid32);
-                        ProxyStubClsid32 = guidNoBrackets;
+                        // The link holds the related interface's GUID, so its value stays. A
+                        // ProxyStubClsid32 inherited through the link, when this key has none of
+                        // its own, is replaced in memory only.
+                        if (ProxyStubClsid32 != null && _RegKey.FindSubkey("ProxyStubClsid32") == null)
+                        {
+                            ReplacedProxyClsidWasNoBracketLC = StaticClass.Guid_RemoveBracketsLowerCase(ProxyStubClsid32);
+                            ProxyStubClsid32 = guidNoBrackets;
+                        }
                     }
                 }
             }
