@@ -577,8 +577,8 @@ namespace ZalsaTia.UserControls
 
         /// <summary>
         /// Attached only to the root node and reached by bubbling. It acts on the tree's current
-        /// selection rather than the sender. When the root itself is selected its empty FullName
-        /// reaches RecursiveRemoval.
+        /// selection rather than the sender. The root itself, whose FullName is empty and which
+        /// stands for the whole package, is not removed.
         /// </summary>
         private void OnKeyUp(object sender, KeyEventArgs e)
         {
@@ -588,7 +588,7 @@ namespace ZalsaTia.UserControls
                 {
                    TreeViewItem item = this.TV_ViewVirtualFolders.SelectedItem as TreeViewItem;
                    FilesSystemItemToDisplay fsid = item.DataContext as FilesSystemItemToDisplay;
-                    if (fsid != null)
+                    if ((fsid != null) && (fsid.FullName.Length > 0))
                     {
                         if (this.RecursiveRemoval(fsid))
                         {
