@@ -1028,9 +1028,9 @@ namespace ZalsaTia.UserControls
             }
         }
         /// <summary>
-        /// Removes the ingredients under fsid and then detaches its node from the parent node. A
-        /// top-level item has no backslash, or has one only at index 0, so its node is not detached
-        /// even when removal succeeded. The parent is found by the path up to the last backslash.
+        /// Removes the ingredients under fsid and then detaches its node from the parent node. The
+        /// parent is found by the path up to the last backslash; a top-level item, which has no
+        /// such backslash, is detached from the root node.
         /// </summary>
         internal bool RecursiveRemoval(FilesSystemItemToDisplay fsid)
         {
@@ -1052,6 +1052,12 @@ namespace ZalsaTia.UserControls
                             ZalsaTia_PROVIDER.EventWriteOtherInfo("Debug: Removing displayitem", "returned.");
                             parenttvi.UpdateLayout();
                         }
+                    }
+                    else if (fsid.FullName.Length > 0)
+                    {
+                        // A top-level item sits directly under the root node.
+                        this.tviPackageNode.Items.Remove(tvi);
+                        this.tviPackageNode.UpdateLayout();
                     }
                     else
                     {
