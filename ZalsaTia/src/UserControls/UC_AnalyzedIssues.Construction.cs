@@ -142,13 +142,13 @@ namespace ZalsaTia.UserControls
                 else
                 {
                     // This branch is reached only when the first application has neither visual
-                    // elements form. It still reads logos from that application's uap form.
+                    // elements form, so the logos come from the package Logo property.
                     na.Uap_VisualElementsChoice = new VisualElementsChoice(null);
                     na.Uap_VisualElementsChoice.DisplayName = dn;
                     na.Uap_VisualElementsChoice.Description = "Placeholder for package extensions that must be registered to an application.";
                     na.Uap_VisualElementsChoice.BackgroundColor = "transparent";
-                    na.Uap_VisualElementsChoice.Square150x150Logo = Current_RepackageMsix.appxmanifest.IManifestPackage.man_Applications.ApplicationsList[0].Uap_VisualElementsChoice.Square150x150Logo;
-                    na.Uap_VisualElementsChoice.Square44x44Logo = Current_RepackageMsix.appxmanifest.IManifestPackage.man_Applications.ApplicationsList[0].Uap_VisualElementsChoice.Square44x44Logo;
+                    na.Uap_VisualElementsChoice.Square150x150Logo = Current_RepackageMsix.appxmanifest.IManifestPackage.man_Properties.Logo;
+                    na.Uap_VisualElementsChoice.Square44x44Logo = Current_RepackageMsix.appxmanifest.IManifestPackage.man_Properties.Logo;
                     na.Uap_VisualElementsChoice.AppListEntry = "none";
                 }
             }
