@@ -26,8 +26,8 @@ namespace ZalsaTia.UserControls
         /// <summary>
         /// Adds the Com4 manifest registration for one analysed managed COM class: the server and
         /// class, any implemented categories, the type library at package level, and ProgIds. Each
-        /// change is logged under el_multifix. Returns whether the file is resolved by the default
-        /// extension.
+        /// change is logged under el_multifix. Returns true once the entries of an in-process server
+        /// not tied to an EXE are added; every other server kind returns false.
         /// </summary>
         private bool ProcessManagedComClsidNeedingManifestRegistration(AnalyzedClsid clsidIssue, XmlElement el_multifix)
         {
@@ -428,6 +428,7 @@ namespace ZalsaTia.UserControls
                         RemoveCommentWithThisProgIdName("<ProgId ID=\"" + clsidIssue.versionIndependentProgId);
                     }
                 }
+                fileSufficientlyResolvedViaDefaultExtension = true;
             }
             else if (clsidIssue.isInProcess32 && clsidIssue.isInProcess32WithExe)
             {
