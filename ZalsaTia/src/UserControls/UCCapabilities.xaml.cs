@@ -1058,7 +1058,7 @@ namespace ZalsaTia.UserControls
             this.CapsClassList.Add(new CapsClass()
             {
                 Enabled = false,
-                Name = "inputInjectionBroker",
+                Name = "inputInjectionBrokered",
                 DisplayNameInAppInstaller = "System Input Injection",
                 Description = "The inputInjectionBrokered RESTRICTED capability allows apps to inject various forms of input such as HID, touch, pen, keyboard or mouse into the system programmatically. This capability is typically used for collaboration apps that can take control of the system.\n\nFor a PC, input injection from an app that has this capability will only be received by processes in the same App Container.",
                 SchemaSource = "Restricted"
