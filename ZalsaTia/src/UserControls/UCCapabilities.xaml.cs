@@ -141,9 +141,8 @@ namespace ZalsaTia.UserControls
                     CapsClass cap = (CapsClass)((CheckBox)sender).DataContext;
 
                     // SchemaSource must equal one of these labels exactly as written by the
-                    // Add_Capabilities_* methods. Any other value, including the "Rescap" and
-                    // "Wincap" given to rows created at load, matches no case and leaves the
-                    // manifest unchanged.
+                    // Add_Capabilities_* methods or Add_Capability_Restricted. Any other value
+                    // matches no case and leaves the manifest unchanged.
                     switch (cap.SchemaSource)
                     {
                         // Foundation and UAP entries are only added to their list. Unlike the
@@ -215,6 +214,13 @@ namespace ZalsaTia.UserControls
                             newcap.Name = cap.Name;
                             this.Current_RepackageMsix.appxmanifest.IManifestPackage.man_Capabilities.Capability_Rescap_List.Add(newcap);
                             this.Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddNamespaceIf_Rescap(this.Current_RepackageMsix, true, this.DoNotChangePackageMinVersion);
+                            break;
+                        // Only rows added at load for unknown Wincap names carry this label.
+                        case "Wincap":
+                            RepackageMsix.IPackage.Wincap.Capability wincap_newcap = new RepackageMsix.IPackage.Wincap.Capability(null);
+                            wincap_newcap.Name = cap.Name;
+                            this.Current_RepackageMsix.appxmanifest.IManifestPackage.man_Capabilities.Capability_Wincap_List.Add(wincap_newcap);
+                            this.Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddNamespaceIf_Wincap(this.Current_RepackageMsix, true, this.DoNotChangePackageMinVersion);
                             break;
                         // Foundation_2010, Foundation_2014 and Mobile are recognised but change
                         // nothing. No row in this catalog carries any of these labels.
@@ -370,6 +376,16 @@ namespace ZalsaTia.UserControls
                                 }
                             }
                             break;
+                        case "Wincap":
+                            foreach (RepackageMsix.IPackage.Wincap.Capability c in this.Current_RepackageMsix.appxmanifest.IManifestPackage.man_Capabilities.Capability_Wincap_List)
+                            {
+                                if (c.Name.Equals(cap.Name))
+                                {
+                                    this.Current_RepackageMsix.appxmanifest.IManifestPackage.man_Capabilities.Capability_Wincap_List.Remove(c);
+                                    break;
+                                }
+                            }
+                            break;
                         // Recognised labels with no list to edit, as in CheckBox_Checked.
                         case "Foundation_2010":
                             break;
@@ -504,14 +520,16 @@ namespace ZalsaTia.UserControls
                 }
                 else
                 {
-                    // The new row shows "unknown" and an empty description, and starts unticked.
-                    // Its SchemaSource is "Rescap", not "Restricted".
-                    Add_Capability_Restricted(c.Name, "Rescap");
+                    // The new row shows "unknown" and an empty description, and starts ticked.
+                    // Its SchemaSource is "Restricted", so unticking and ticking it edit
+                    // Capability_Rescap_List like any restricted row.
+                    Add_Capability_Restricted(c.Name, "Restricted");
                 }
             }
 
             // No catalog row is defined for this list. A Wincap name is either matched to another
-            // group's row by name, or added as a new row with SchemaSource "Wincap".
+            // group's row by name, or added as a new ticked row with SchemaSource "Wincap", which
+            // the checkbox handlers map to Capability_Wincap_List.
             foreach (RepackageMsix.IPackage.Wincap.Capability c in this.Current_RepackageMsix.appxmanifest.IManifestPackage.man_Capabilities.Capability_Wincap_List)
             {
                 CapsClass cap = this.FindCapClass(c.Name);
@@ -1899,9 +1917,9 @@ namespace ZalsaTia.UserControls
         }
 
         /// <summary>
-        /// Appends an unticked row for a name the catalog lacks. It is called for both the Rescap
-        /// and the Wincap lists, and schemaSource is stored as given. Rows built here therefore
-        /// carry labels that the checkbox handlers' switches do not list.
+        /// Appends a ticked row for a name the manifest declares but the catalog lacks. It is
+        /// called for both the Rescap and the Wincap lists, and schemaSource is stored as given:
+        /// "Restricted" or "Wincap", both labels the checkbox handlers' switches list.
         /// </summary>
         private void Add_Capability_Restricted(string name, string schemaSource)
         {
@@ -1909,7 +1927,7 @@ namespace ZalsaTia.UserControls
             // the view's sort.
             this.CapsClassList.Add(new CapsClass()
             {
-                Enabled = false,
+                Enabled = true,
                 Name = name,
                 DisplayNameInAppInstaller = "unknown",
                 Description = "",
