@@ -75,9 +75,38 @@ public partial class UC_AppInstallerFile : UserControl
         this.UpdateDisplay();
     }
 
+    /// <summary>
+    /// Reads hand edits in the displayed text into the in-memory installer file, then writes that
+    /// to the package. Edited text that does not read back as a valid installer file is not saved,
+    /// and the user is told so.
+    /// </summary>
     private void SaveEdits_Click(object sender, RoutedEventArgs e)
     {
-        _currentpkg.internalAppInstaller.WriteToIngredient(_currentpkg.internalAppInstaller.Ingredient);
+        bool editsValid = true;
+        string unedited;
+        _currentpkg.internalAppInstaller.WriteToXmlString(out unedited);
+        if (Display.Text.Equals(unedited) == false)
+        {
+            // The reader takes a file path, so the text goes through a temporary file. It is
+            // written as UTF-16 to match the encoding its XML declaration names.
+            string editsFile = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllText(editsFile, Display.Text, System.Text.Encoding.Unicode);
+            RepackageMsix.IAppInstaller.IAppInstaller edited = new RepackageMsix.IAppInstaller.IAppInstaller();
+            editsValid = edited.ReadXml(editsFile);
+            System.IO.File.Delete(editsFile);
+            if (editsValid)
+            {
+                _currentpkg.internalAppInstaller.iAppInstaller = edited;
+            }
+        }
+        if (editsValid)
+        {
+            _currentpkg.internalAppInstaller.WriteToIngredient(_currentpkg.internalAppInstaller.Ingredient);
+        }
+        else
+        {
+            MessageBox.Show("The edited text is not a valid app installer file, so it was not saved.");
+        }
     }
 
     private void UserControl_SizeChanged(object sender, SizeChangedEventArgs e)
