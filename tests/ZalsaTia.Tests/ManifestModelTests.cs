@@ -165,7 +165,7 @@ namespace ZalsaTia.Tests
             string file = Path.Combine(dir, "AppxBundleManifest.xml");
             File.WriteAllText(file,
                 "<?xml version=\"1.0\" encoding=\"utf-8\"?>" +
-                "<Bundle xmlns=\"http://schemas.microsoft.com/appx/2013/bundle\" SchemaVersion=\"1.0\">" +
+                "<Bundle xmlns=\"http://schemas.microsoft.com/appx/2013/bundle\" xmlns:b4=\"http://schemas.microsoft.com/appx/2018/bundle\" SchemaVersion=\"1.0\">" +
                 "<Identity Name=\"Contoso.Model\" Publisher=\"CN=Contoso\" Version=\"1.0.0.0\" />" +
                 "<Packages><Package Type=\"application\" Version=\"1.0.0.0\" Architecture=\"x64\" FileName=\"Model_x64.msix\" Offset=\"60\" Size=\"1000\">" +
                 "<Resources><Resource Language=\"en-us\" /></Resources></Package></Packages></Bundle>");
@@ -178,6 +178,9 @@ namespace ZalsaTia.Tests
             Assert.DoesNotContain("Issue detected", back.Log);
             Assert.Contains("FileName=\"Model_x64.msix\"", back.CurrentBundleManifestToString());
             Assert.Contains("SchemaVersion=\"1.0\"", back.CurrentBundleManifestToString());
+            // b4 is declared but was not ignorable, so it stays required.
+            Assert.Contains("xmlns:b4=", back.CurrentBundleManifestToString());
+            Assert.DoesNotContain("IgnorableNamespaces=\"b4\"", back.CurrentBundleManifestToString());
         }
 
         // Packages in a prefixed 2017 or 2018 namespace are written with prefixed Resources children.
@@ -257,6 +260,20 @@ namespace ZalsaTia.Tests
                 "<com5:DataFormat FormatName=\"Rich Text Format\" AspectFlag=\"1\" MediumFlag=\"1\" Direction=\"Get\" /></r>");
 
             Assert.False(new RepackageMsix.IPackage.Com5.DataFormat(node).IsBadEntry);
+        }
+
+        // The written IgnorableNamespaces is the list read, so the declared but required com prefix stays required.
+        [Fact]
+        public void AppxManifest_ReadWrite_KeepsTheIgnorableNamespacesRead()
+        {
+            string dir = TempDir();
+            string written = Path.Combine(dir, "Written.xml");
+            Assert.True(ReadManifest(dir, "1.0.0.0").WriteToManifest(written, new RepackageMsix.AppXManifestSchema()));
+
+            RepackageMsix.IPackage.IPackage back = Read(written, dir);
+            Assert.Equal("desktop rescap uap", back.IgnorableNameSpaces);
+            Assert.Equal("http://schemas.microsoft.com/appx/manifest/com/windows10", back.NameSpaceDefinitions.FindUrl("com"));
+            Assert.Single(back.man_PackageExtensions.ExtensionList_Com);
         }
 
         // Identity values are checked against the schema's types as they are read; a rejected one marks the entry bad.

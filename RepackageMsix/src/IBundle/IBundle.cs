@@ -2,6 +2,7 @@ using RepackageMsix.IBundle.Build;
 using RepackageMsix.Statics;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml;
 using System.Xml.Schema;
 
@@ -331,12 +332,15 @@ namespace RepackageMsix.IBundle
                 XmlAttribute ignorableNamespaces;
                 ignorableNamespaces = retVal.CreateAttribute("IgnorableNamespaces");
                 ignorableNamespaces.Value = "";
-                // The list is built from every declared prefix in NameSpaceDefinitions, not from
-                // the IgnorableNameSpaces read in. The default namespace adds an empty key.
+                // Only a declared prefix that the IgnorableNameSpaces read in (or added since) lists
+                // is written, so a prefix the source required stays required.
                 foreach (NameSpace ns in NameSpaceDefinitions.Namespaces)
                 {
-                    if (ignorableNamespaces.Value.Length > 0) ignorableNamespaces.Value += " ";
-                    ignorableNamespaces.Value += ns.Key;
+                    if (IgnorableNameSpaces != null && IgnorableNameSpaces.Split(' ').Contains(ns.Key))
+                    {
+                        if (ignorableNamespaces.Value.Length > 0) ignorableNamespaces.Value += " ";
+                        ignorableNamespaces.Value += ns.Key;
+                    }
                 }
                 root.Attributes.Append(ignorableNamespaces);
 

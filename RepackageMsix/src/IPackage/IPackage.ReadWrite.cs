@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Xml;
 using RepackageMsix.IPackage.Com;
 using RepackageMsix.IPackage.Foundation;
@@ -366,17 +367,20 @@ namespace RepackageMsix.IPackage
                     }
                 }
 
-                // Every known namespace key goes into IgnorableNamespaces, not the list read from
-                // the source. The default namespace's empty key adds an extra space.
+                // Only a declared prefix that the source listed as ignorable, or that was added as
+                // ignorable since, is written as one, so a prefix the source required stays required.
                 XmlAttribute atm = doc.CreateAttribute("IgnorableNamespaces");
                 atm.Value = "";
                 foreach (NameSpace myspace in this.NameSpaceDefinitions.Namespaces)
                 {
-                    if (atm.Value.Length > 0)
+                    if (this.IgnorableNameSpaces != null && this.IgnorableNameSpaces.Split(' ').Contains(myspace.Key))
                     {
-                        atm.Value += " ";
+                        if (atm.Value.Length > 0)
+                        {
+                            atm.Value += " ";
+                        }
+                        atm.Value += myspace.Key;
                     }
-                    atm.Value += myspace.Key;
                 }
                 root.Attributes.Append(atm);
 
