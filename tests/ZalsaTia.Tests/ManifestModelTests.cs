@@ -276,6 +276,21 @@ namespace ZalsaTia.Tests
             Assert.Single(back.man_PackageExtensions.ExtensionList_Com);
         }
 
+        // A uap15 Capabilities element keeps its device capabilities when written out and when cloned.
+        [Fact]
+        public void Uap15Capabilities_DeviceCapability_IsWrittenAndCloned()
+        {
+            XmlNode node = FirstChild("<r xmlns:uap15=\"http://schemas.microsoft.com/appx/manifest/uap/windows10/15\">" +
+                "<uap15:Capabilities><Capability Name=\"internetClient\" /><DeviceCapability Name=\"serialcommunication\"><Device Id=\"any\" /></DeviceCapability></uap15:Capabilities></r>");
+            RepackageMsix.IPackage.Uap15.Capabilities capabilities = new RepackageMsix.IPackage.Uap15.Capabilities(node);
+
+            foreach (RepackageMsix.IPackage.Uap15.Capabilities written in new[] { capabilities, capabilities.DeepClone() })
+            {
+                XmlNode back = written.CreateNode(new XmlDocument(), new RepackageMsix.IPackage.NameSpaces());
+                Assert.Contains("<DeviceCapability Name=\"serialcommunication\"><Device Id=\"any\" /></DeviceCapability>", back.OuterXml);
+            }
+        }
+
         // Identity values are checked against the schema's types as they are read; a rejected one marks the entry bad.
         [Theory]
         [InlineData("Contoso.Model", "CN=Contoso, O=Contoso", "65535.0.0.1", "x64", false)]

@@ -8,8 +8,8 @@ namespace RepackageMsix.IPackage.Uap15
 {
     using IPackage = global::RepackageMsix.IPackage;
     /// <summary>
-    /// Uap15 Capabilities element holding Capability and CustomCapability children; unlike
-    /// ApplicationExtension, children flagged bad are still kept.
+    /// Uap15 Capabilities element holding Capability, CustomCapability and DeviceCapability
+    /// children; unlike ApplicationExtension, children flagged bad are still kept.
     /// </summary>
     public class Capabilities
     {
@@ -17,6 +17,7 @@ namespace RepackageMsix.IPackage.Uap15
         public List<string> XmlCommentList { get; set; } = new List<string>();
         public List<IPackage.Foundation.Capability> CapabilityChoiceList { get; set; } = new List<Foundation.Capability>();
         public List<IPackage.Uap4.CustomCapability> CustomCapabilityChoiceList { get; set; } = new List<Uap4.CustomCapability>();
+        public List<IPackage.Foundation.DeviceCapability> DeviceCapabilityChoiceList { get; set; } = new List<Foundation.DeviceCapability>();
 
         public Capabilities(XmlNode? node)
         {
@@ -32,6 +33,7 @@ namespace RepackageMsix.IPackage.Uap15
             XmlCommentList.Clear();
             CapabilityChoiceList.Clear();
             CustomCapabilityChoiceList.Clear();
+            DeviceCapabilityChoiceList.Clear();
         }
         public Capabilities DeepClone()
         {
@@ -48,6 +50,12 @@ namespace RepackageMsix.IPackage.Uap15
             foreach (IPackage.Uap4.CustomCapability element in  CustomCapabilityChoiceList)
             {
                 nodeMaster.CustomCapabilityChoiceList.Add (element.DeepClone());
+            }
+            // DeviceCapability has no DeepClone, so each copy is read back from its own written element.
+            XmlDocument cloneDoc = new XmlDocument();
+            foreach (IPackage.Foundation.DeviceCapability element in DeviceCapabilityChoiceList)
+            {
+                nodeMaster.DeviceCapabilityChoiceList.Add(new Foundation.DeviceCapability(element.CreateNode(cloneDoc, new NameSpaces())));
             }
             return (nodeMaster);
         }
@@ -72,6 +80,11 @@ namespace RepackageMsix.IPackage.Uap15
                 topNode.AppendChild(childNode);
             }
             foreach(Uap4.CustomCapability element in CustomCapabilityChoiceList)
+            {
+                XmlNode? childNode = element.CreateNode(WriteManifestDoc, NameSpaceDefinitions);
+                topNode.AppendChild(childNode);
+            }
+            foreach(Foundation.DeviceCapability element in DeviceCapabilityChoiceList)
             {
                 XmlNode? childNode = element.CreateNode(WriteManifestDoc, NameSpaceDefinitions);
                 topNode.AppendChild(childNode);
@@ -112,9 +125,10 @@ namespace RepackageMsix.IPackage.Uap15
                             CustomCapabilityChoiceList.Add(tmp2);
                             if (tmp2.IsBadEntry == true) IsBadEntry = true;
                             break;
-                        // DeviceCapability elements are dropped without a log entry, so they are
-                        // not written back out.
                         case ("DeviceCapability"):
+                            IPackage.Foundation.DeviceCapability tmp3 = new Foundation.DeviceCapability(element);
+                            DeviceCapabilityChoiceList.Add(tmp3);
+                            if (tmp3.IsBadEntry == true) IsBadEntry = true;
                             break;
                         // Unknown children are logged but, unlike the other failures, do not mark
                         // the entry bad.
