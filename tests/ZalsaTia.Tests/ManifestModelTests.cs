@@ -291,6 +291,27 @@ namespace ZalsaTia.Tests
             }
         }
 
+        // The desktop7 path rules hold for the whole value, not for one matching run in it.
+        [Theory]
+        [InlineData(@"C:\Program Files\Contoso\cache.db", true)]
+        [InlineData(@"%LocalAppData%\Contoso\*.tmp", true)]
+        [InlineData("Contoso/logs/", true)]
+        [InlineData(@"Contoso\logs.", false)]
+        [InlineData(@"Contoso\..\cache.db", false)]
+        [InlineData(@"Contoso\logs/cache.db", false)]
+        public void Desktop7ShadowCopyExcludeFile_Validate_AppliesToTheWholePath(string file, bool good)
+        {
+            Assert.Equal(good, RepackageMsix.IPackage.Desktop7.Statics.Validate_ShadowCopyExcludeFile_String(file));
+        }
+
+        [Theory]
+        [InlineData(@"C:\Contoso\*.log", true)]
+        [InlineData("Contoso<1>.log", false)]
+        public void Desktop7FileNameCharSet_Validate_AppliesToEveryCharacter(string file, bool good)
+        {
+            Assert.Equal(good, RepackageMsix.IPackage.Desktop7.Statics.Validate_FileNameCharSetAndColonAndStar_String(file));
+        }
+
         // Identity values are checked against the schema's types as they are read; a rejected one marks the entry bad.
         [Theory]
         [InlineData("Contoso.Model", "CN=Contoso, O=Contoso", "65535.0.0.1", "x64", false)]

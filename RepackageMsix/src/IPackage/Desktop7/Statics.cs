@@ -10,13 +10,13 @@ namespace RepackageMsix.IPackage.Desktop7
     {
         /// <summary>
         /// Returns false for null or empty input before any pattern is applied. Otherwise the value
-        /// passes when the pattern finds at least one matching run in it.
+        /// passes only when every character is in the pattern's set.
         /// </summary>
         public static bool Validate_FileNameCharSetAndColonAndStar_String(string test)
         {
             if (!GeneralTypes.Statics.Validate_NonEmpty_String(test))
                 return false;
-            Regex r = new Regex(@"[^<>""%\|\?\x01-\x1f]+");
+            Regex r = new Regex(@"^[^<>""%\|\?\x01-\x1f]+$");
             if (r.IsMatch(test))
                 return true;
             else
@@ -25,7 +25,7 @@ namespace RepackageMsix.IPackage.Desktop7
 
         /// <summary>
         /// Accepts a value written with either backslash or forward-slash separators. Each
-        /// separator style has its own pattern, and the value passes if either one matches.
+        /// separator style has its own pattern, and the value passes if either one matches it whole.
         /// </summary>
         public static bool Validate_ShadowCopyExcludeFile_String(string test)
         {
@@ -33,8 +33,8 @@ namespace RepackageMsix.IPackage.Desktop7
                 return false;
             // Each segment must end in a character other than a dot or a slash, and one trailing
             // separator is allowed.
-            string pattern = @"([^/\\]*[^./\\]+)(\\[^/\\]*[^./\\]+)*(\\?)";
-            string pattern2 = @"([^/\\]*[^./\\]+)(/[^/\\]*[^./\\]+)*(/?)";
+            string pattern = @"^([^/\\]*[^./\\]+)(\\[^/\\]*[^./\\]+)*(\\?)$";
+            string pattern2 = @"^([^/\\]*[^./\\]+)(/[^/\\]*[^./\\]+)*(/?)$";
             Regex r = new Regex(pattern);
             Regex r2 = new Regex(pattern2);
             if (r.IsMatch(test) || r2.IsMatch(test))
