@@ -312,6 +312,21 @@ namespace ZalsaTia.Tests
             Assert.Equal(good, RepackageMsix.IPackage.Desktop7.Statics.Validate_FileNameCharSetAndColonAndStar_String(file));
         }
 
+        private const string ComNs = " xmlns:com=\"http://schemas.microsoft.com/appx/manifest/com/windows10\" xmlns:com3=\"http://schemas.microsoft.com/appx/manifest/com/windows10/3\"";
+
+        [Fact]
+        public void ComTreatAsClass_DeepClone_KeepsBaseClassAndComments()
+        {
+            XmlNode node = FirstChild("<r" + ComNs + "><com:TreatAsClass Id=\"51111111-2222-3333-4444-555555555555\" DisplayName=\"Model\" TreatAs=\"61111111-2222-3333-4444-555555555555\"><!-- Contoso note --></com:TreatAsClass></r>");
+            RepackageMsix.IPackage.Com.TreatAsClass source = new RepackageMsix.IPackage.Com.TreatAsClass(node);
+            Assert.False(source.IsBadEntry);
+
+            RepackageMsix.IPackage.Com.TreatAsClass clone = source.DeepClone();
+            Assert.Equal("51111111-2222-3333-4444-555555555555", clone.BaseClass.Id);
+            Assert.Equal("Model", clone.BaseClass.DisplayName);
+            Assert.Equal(source.XmlCommentList, clone.XmlCommentList);
+        }
+
         // Identity values are checked against the schema's types as they are read; a rejected one marks the entry bad.
         [Theory]
         [InlineData("Contoso.Model", "CN=Contoso, O=Contoso", "65535.0.0.1", "x64", false)]

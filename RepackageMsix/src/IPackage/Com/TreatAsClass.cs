@@ -94,9 +94,8 @@ namespace RepackageMsix.IPackage.Com
         //-------------------------------------
         public TreatAsClass DeepClone ()
         {
-            // Only the two GUID strings are copied; BaseClass and the comment list are not carried
-            // into the clone, and since the node is null the clone's BaseClass comes from a null
-            // node.
+            // The two GUID strings, the comments and a copy of BaseClass are carried into the
+            // clone; the BaseClass copy replaces the empty one built from the null node.
             TreatAsClass newOne = new TreatAsClass (null);
 
             if (this._TreatAs != null) {
@@ -105,6 +104,14 @@ namespace RepackageMsix.IPackage.Com
 
             if (this._AutoConvertTo != null) {
                 newOne.AutoConvertTo = (string)this._AutoConvertTo.Clone ();
+            }
+
+            foreach (string aComment in XmlCommentList) {
+                newOne.XmlCommentList.Add (aComment);
+            }
+
+            if (this.BaseClass != null) {
+                newOne.BaseClass = this.BaseClass.DeepClone ();
             }
 
             return newOne;
