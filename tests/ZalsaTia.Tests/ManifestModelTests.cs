@@ -327,6 +327,18 @@ namespace ZalsaTia.Tests
             Assert.Equal(source.XmlCommentList, clone.XmlCommentList);
         }
 
+        [Fact]
+        public void ComServerTreatAsClass_WriteAndReadBack_KeepsTheClass()
+        {
+            XmlNode node = FirstChild("<r" + ComNs + "><com:ComServer><com:TreatAsClass Id=\"51111111-2222-3333-4444-555555555555\" DisplayName=\"Model\" TreatAs=\"61111111-2222-3333-4444-555555555555\" /></com:ComServer></r>");
+            RepackageMsix.IPackage.Com.ComServer server = new RepackageMsix.IPackage.Com.ComServer(node);
+            Assert.False(server.IsBadEntry);
+
+            RepackageMsix.IPackage.Com.ComServer back = new RepackageMsix.IPackage.Com.ComServer(server.CreateNode(new XmlDocument(), new RepackageMsix.IPackage.NameSpaces()));
+            Assert.False(back.IsBadEntry);
+            Assert.Equal("51111111-2222-3333-4444-555555555555", Assert.Single(back.TreatAsClasses).BaseClass.Id);
+        }
+
         // Identity values are checked against the schema's types as they are read; a rejected one marks the entry bad.
         [Theory]
         [InlineData("Contoso.Model", "CN=Contoso, O=Contoso", "65535.0.0.1", "x64", false)]

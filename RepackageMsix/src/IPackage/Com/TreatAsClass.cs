@@ -124,22 +124,8 @@ namespace RepackageMsix.IPackage.Com
         // use output its XML to the raw text to set the namespace on the output.
         public XmlNode CreateNode (XmlDocument WriteManifestDoc, NameSpaces NameSpaceDefinitions, NameSpace Node_Ns)
         {
-            // The element takes the caller's namespace, while the BaseClass child below is written
-            // in the com3 namespace.
+            // The element takes the caller's namespace.
             XmlNode theNode = WriteManifestDoc.CreateNode (XmlNodeType.Element, Node_Ns.Key, "TreatAsClass", Node_Ns.Value);
-
-            // Namespaces have to be added to the NameSpaceDefinitions
-            // otherwise the attribute name spaces ARE set but all the parent
-            // xmlns:parent_nsname is NOT SET and is not correct.
-
-            NameSpace Attribute_ns = NameSpaceDefinitions.FindByUrl (IPackage.Com3.DeclareNameSpace.uri);
-
-            // Registers com3 on first use so the root can later declare xmlns:com3; the lookup is
-            // repeated to fetch the entry just added.
-            if (Attribute_ns == null) {
-                NameSpaceDefinitions.AddToList ("com3", IPackage.Com3.DeclareNameSpace.uri);
-                Attribute_ns = NameSpaceDefinitions.FindByUrl (IPackage.Com3.DeclareNameSpace.uri);
-            }
 
             if (TreatAs != null) {
                 XmlAttribute NewNameValueXmlAttributeObj = WriteManifestDoc.CreateAttribute ("TreatAs");
@@ -153,17 +139,23 @@ namespace RepackageMsix.IPackage.Com
                 theNode.Attributes.Append (NewNameValueXmlAttributeObj);
             }
 
-            if (BaseClass != null) {
-                XmlNode TheResult = BaseClass.CreateNode (WriteManifestDoc, NameSpaceDefinitions, "BaseClass", Attribute_ns);
+            // The base class values are attributes of this same element, where the reader takes
+            // them from; TreatAsClass has no child elements.
+            if (BaseClass != null && BaseClass.Id != null) {
+                XmlAttribute NewNameValueXmlAttributeObj = WriteManifestDoc.CreateAttribute ("Id");
+                NewNameValueXmlAttributeObj.Value = BaseClass.Id;
+                theNode.Attributes.Append (NewNameValueXmlAttributeObj);
+            }
 
-                // This appends the new node to the 'parent' one.
-                theNode.AppendChild (TheResult);
+            if (BaseClass != null && BaseClass.DisplayName != null) {
+                XmlAttribute NewNameValueXmlAttributeObj = WriteManifestDoc.CreateAttribute ("DisplayName");
+                NewNameValueXmlAttributeObj.Value = BaseClass.DisplayName;
+                theNode.Attributes.Append (NewNameValueXmlAttributeObj);
             }
 
             //--------
             if (XmlCommentList != null) {
-                // Comments are written after the attributes and the BaseClass child, so their
-                // position relative to other children in the source is not kept.
+                // Comments are written after the attributes, as the element's only children.
                 foreach (string aComment in XmlCommentList) {
                     XmlComment newComment = WriteManifestDoc.CreateComment (aComment);
 
