@@ -339,6 +339,16 @@ namespace ZalsaTia.Tests
             Assert.Equal("51111111-2222-3333-4444-555555555555", Assert.Single(back.TreatAsClasses).BaseClass.Id);
         }
 
+        [Fact]
+        public void Com3ServiceServer_ReadCom3Class_KeepsIt()
+        {
+            XmlNode node = FirstChild("<r" + ComNs + "><com3:ServiceServer ServiceName=\"ModelService\"><com3:Class Executable=\"Service.exe\" /></com3:ServiceServer></r>");
+            RepackageMsix.IPackage.Com3.ServiceServer server = new RepackageMsix.IPackage.Com3.ServiceServer(node);
+
+            Assert.False(server.IsBadEntry);
+            Assert.Equal("Service.exe", Assert.Single(server.ClassList).Executable);
+        }
+
         // Identity values are checked against the schema's types as they are read; a rejected one marks the entry bad.
         [Theory]
         [InlineData("Contoso.Model", "CN=Contoso, O=Contoso", "65535.0.0.1", "x64", false)]

@@ -1207,16 +1207,8 @@ namespace RepackageMsix.IPackage.Com3
                             break;
                         case "Class":
                             {
-                                // A Class child carrying the literal "com3:" prefix is skipped
-                                // entirely: it is neither parsed, stored nor flagged, so it is
-                                // dropped when the manifest is written again. Only Class children
-                                // under another prefix, or none, are read as Com.ExeServer
-                                // entries.
-                                if (subNode.Name.StartsWith("com3:"))
-                                {
-                                    break;
-                                }
-
+                                // Every Class child is read as a Com.ExeServer entry, including
+                                // the com3 ones CreateNode writes.
                                 Com.ExeServer newClassElement = new Com.ExeServer(subNode);
                                 if (newClassElement.IsBadEntry == true)
                                 {
