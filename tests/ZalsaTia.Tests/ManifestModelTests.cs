@@ -349,6 +349,18 @@ namespace ZalsaTia.Tests
             Assert.Equal("Service.exe", Assert.Single(server.ClassList).Executable);
         }
 
+        private const string Desktop6Ns = " xmlns:desktop6=\"http://schemas.microsoft.com/appx/manifest/desktop/windows10/6\"";
+
+        [Fact]
+        public void Desktop6BinaryData_ReadWrite_KeepsTheBase64Text()
+        {
+            RepackageMsix.IPackage.Desktop6.BinaryData data = new RepackageMsix.IPackage.Desktop6.BinaryData(FirstChild("<r" + Desktop6Ns + "><desktop6:BinaryData File=\"Data.bin\">AQIDBA==</desktop6:BinaryData></r>"));
+            Assert.False(data.IsBadEntry);
+
+            XmlNode written = data.DeepClone().CreateNode(new XmlDocument(), new RepackageMsix.IPackage.NameSpaces());
+            Assert.Equal("AQIDBA==", written.InnerText);
+        }
+
         // Identity values are checked against the schema's types as they are read; a rejected one marks the entry bad.
         [Theory]
         [InlineData("Contoso.Model", "CN=Contoso, O=Contoso", "65535.0.0.1", "x64", false)]

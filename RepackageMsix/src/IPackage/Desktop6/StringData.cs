@@ -318,6 +318,10 @@ Manual
                     _File = value;
             }
         }
+
+        // The base64 text content of the element.
+        public string Value { get; set; }
+
         public BinaryData(System.Xml.XmlNode node)
         {
             Clear();
@@ -330,12 +334,14 @@ Manual
             IsBadEntry = false;
             XmlCommentList.Clear();
             File = null;
+            Value = null;
         }
 
         public BinaryData DeepClone()
         {
             BinaryData tmp = new BinaryData(null);
             if (_File != null) tmp.File = (string)_File.Clone();
+            tmp.Value = Value;
             return tmp;
         }
 
@@ -356,6 +362,8 @@ Manual
                 Att_File.Value = File;
                 BinaryDataNode.Attributes.Append(Att_File);
             }
+            if (Value != null)
+                BinaryDataNode.InnerText = Value;
             return BinaryDataNode;
         }
 
@@ -396,12 +404,16 @@ Manual
             {
                 try
                 {
-                    // Only comments are allowed as children; any element child is reported as
-                    // unknown and marks the entry bad.
+                    // Comments and the text content are allowed as children; any element child
+                    // is reported as unknown and marks the entry bad.
                     switch (GeneralTypes.Statics.Trim_NS(child.Name))
                     {
                         case "#comment":
                             XmlCommentList.Add(global::RepackageMsix.Statics.StaticClass.FormatComment(child.InnerText));
+                            break;
+
+                        case "#text":
+                            Value = child.InnerText;
                             break;
 
                         default:
