@@ -361,6 +361,12 @@ namespace ZalsaTia.Tests
             Assert.Equal("AQIDBA==", written.InnerText);
         }
 
+        [Fact]
+        public void Desktop6BinaryData_ReadWithoutFile_IsGood()
+        {
+            Assert.False(new RepackageMsix.IPackage.Desktop6.BinaryData(FirstChild("<r" + Desktop6Ns + "><desktop6:BinaryData /></r>")).IsBadEntry);
+        }
+
         // Identity values are checked against the schema's types as they are read; a rejected one marks the entry bad.
         [Theory]
         [InlineData("Contoso.Model", "CN=Contoso, O=Contoso", "65535.0.0.1", "x64", false)]

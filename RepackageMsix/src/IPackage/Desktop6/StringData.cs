@@ -437,9 +437,7 @@ Manual
         }
         private bool VerifyRequirements()
         {
-            // File is treated as required here, so an element without an accepted File attribute
-            // is always flagged bad.
-            if (File == null) return false;
+            // File is optional in the schema, so nothing is required here.
             return true;
         }
     }
