@@ -367,6 +367,18 @@ namespace ZalsaTia.Tests
             Assert.False(new RepackageMsix.IPackage.Desktop6.BinaryData(FirstChild("<r" + Desktop6Ns + "><desktop6:BinaryData /></r>")).IsBadEntry);
         }
 
+        [Fact]
+        public void Uap2WebAccountProvider_DeepClone_KeepsManagedUrls()
+        {
+            XmlNode node = FirstChild("<r xmlns:uap2=\"http://schemas.microsoft.com/appx/manifest/uap/windows10/2\"><uap2:WebAccountProvider Url=\"https://login.example.com\" BackgroundEntryPoint=\"Model.Task\">" +
+                "<uap2:ManagedUrls><uap2:Url>https://login.example.com/a</uap2:Url></uap2:ManagedUrls></uap2:WebAccountProvider></r>");
+            RepackageMsix.IPackage.Uap2.WebAccountProvider provider = new RepackageMsix.IPackage.Uap2.WebAccountProvider(node);
+            Assert.False(provider.IsBadEntry);
+
+            RepackageMsix.IPackage.Uap2.WebAccountProvider clone = provider.DeepClone();
+            Assert.Equal("https://login.example.com/a", Assert.Single(Assert.Single(clone.ManagedUrlsList).UrlList).Value);
+        }
+
         // Identity values are checked against the schema's types as they are read; a rejected one marks the entry bad.
         [Theory]
         [InlineData("Contoso.Model", "CN=Contoso, O=Contoso", "65535.0.0.1", "x64", false)]

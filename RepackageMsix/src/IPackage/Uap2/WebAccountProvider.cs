@@ -119,8 +119,8 @@ namespace RepackageMsix.IPackage.Uap2
 
 		public WebAccountProvider DeepClone()
 		{
-			// Only the five string attributes are copied. Comments, the bad-entry flag and
-			// ManagedUrlsList are not carried into the clone.
+			// The five string attributes and a copy of each ManagedUrls child are carried into
+			// the clone. Comments and the bad-entry flag are not.
 			WebAccountProvider Clone = new Uap2.WebAccountProvider(null);
 
 			if (_Url != null)
@@ -137,6 +137,9 @@ namespace RepackageMsix.IPackage.Uap2
 
 			if (_Square44x44Logo != null)
 			{ Clone.Square44x44Logo = (string)_Square44x44Logo.Clone(); }
+
+			foreach (ManagedUrls ManagedUrlsItem in ManagedUrlsList)
+			{ Clone.ManagedUrlsList.Add(ManagedUrlsItem.DeepClone()); }
 
 			return Clone;
 		}
