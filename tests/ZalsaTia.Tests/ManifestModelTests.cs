@@ -379,6 +379,20 @@ namespace ZalsaTia.Tests
             Assert.Equal("https://login.example.com/a", Assert.Single(Assert.Single(clone.ManagedUrlsList).UrlList).Value);
         }
 
+        [Fact]
+        public void Uap4MediaEncodingProperties_WriteAndReadBack_KeepsOutputTypes()
+        {
+            const string Uap4Ns = " xmlns:uap4=\"http://schemas.microsoft.com/appx/manifest/uap/windows10/4\"";
+            XmlNode node = FirstChild("<r" + Uap4Ns + "><uap4:MediaEncodingProperties><uap4:InputTypes><uap4:InputType SubType=\"H264\" /></uap4:InputTypes>" +
+                "<uap4:OutputTypes><uap4:OutputType SubType=\"NV12\" /></uap4:OutputTypes></uap4:MediaEncodingProperties></r>");
+            RepackageMsix.IPackage.Uap4.MediaEncodingProperties properties = new RepackageMsix.IPackage.Uap4.MediaEncodingProperties(node);
+            Assert.False(properties.IsBadEntry);
+
+            RepackageMsix.IPackage.Uap4.MediaEncodingProperties back = new RepackageMsix.IPackage.Uap4.MediaEncodingProperties(properties.CreateNode(new XmlDocument(), new RepackageMsix.IPackage.NameSpaces()));
+            Assert.False(back.IsBadEntry);
+            Assert.Equal("NV12", Assert.Single(back.MediaCodecsOutputsElement.OutputTypeList).SubType);
+        }
+
         // Identity values are checked against the schema's types as they are read; a rejected one marks the entry bad.
         [Theory]
         [InlineData("Contoso.Model", "CN=Contoso, O=Contoso", "65535.0.0.1", "x64", false)]

@@ -83,7 +83,7 @@ namespace RepackageMsix.IPackage.Uap4
 				ns = NameSpaceDefinitions.FindByUrl(DeclareNameSpace.uri);
 			}
 
-			XmlNode node = WriteManifestDoc.CreateNode(XmlNodeType.Element, ns.Key, "MediaCodecsOutputs", ns.Value);
+			XmlNode node = WriteManifestDoc.CreateNode(XmlNodeType.Element, ns.Key, "OutputTypes", ns.Value);
 
 
 			// Outputs come before comments in the written element.
