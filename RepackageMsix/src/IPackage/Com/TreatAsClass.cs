@@ -124,8 +124,14 @@ namespace RepackageMsix.IPackage.Com
         // use output its XML to the raw text to set the namespace on the output.
         public XmlNode CreateNode (XmlDocument WriteManifestDoc, NameSpaces NameSpaceDefinitions, NameSpace Node_Ns)
         {
-            // The element takes the caller's namespace.
-            XmlNode theNode = WriteManifestDoc.CreateNode (XmlNodeType.Element, Node_Ns.Key, "TreatAsClass", Node_Ns.Value);
+            // The element takes the caller's namespace. The base class writes it with its Id and
+            // DisplayName, which the reader takes from this same element's attributes.
+            XmlNode theNode;
+            if (BaseClass != null) {
+                theNode = BaseClass.CreateNode (WriteManifestDoc, NameSpaceDefinitions, "TreatAsClass", Node_Ns);
+            } else {
+                theNode = WriteManifestDoc.CreateNode (XmlNodeType.Element, Node_Ns.Key, "TreatAsClass", Node_Ns.Value);
+            }
 
             if (TreatAs != null) {
                 XmlAttribute NewNameValueXmlAttributeObj = WriteManifestDoc.CreateAttribute ("TreatAs");
@@ -136,20 +142,6 @@ namespace RepackageMsix.IPackage.Com
             if (AutoConvertTo != null) {
                 XmlAttribute NewNameValueXmlAttributeObj = WriteManifestDoc.CreateAttribute ("AutoConvertTo");
                 NewNameValueXmlAttributeObj.Value = AutoConvertTo;
-                theNode.Attributes.Append (NewNameValueXmlAttributeObj);
-            }
-
-            // The base class values are attributes of this same element, where the reader takes
-            // them from; TreatAsClass has no child elements.
-            if (BaseClass != null && BaseClass.Id != null) {
-                XmlAttribute NewNameValueXmlAttributeObj = WriteManifestDoc.CreateAttribute ("Id");
-                NewNameValueXmlAttributeObj.Value = BaseClass.Id;
-                theNode.Attributes.Append (NewNameValueXmlAttributeObj);
-            }
-
-            if (BaseClass != null && BaseClass.DisplayName != null) {
-                XmlAttribute NewNameValueXmlAttributeObj = WriteManifestDoc.CreateAttribute ("DisplayName");
-                NewNameValueXmlAttributeObj.Value = BaseClass.DisplayName;
                 theNode.Attributes.Append (NewNameValueXmlAttributeObj);
             }
 
