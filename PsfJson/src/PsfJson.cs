@@ -3132,10 +3132,8 @@ namespace PsfJson
                                     writer.WriteValue(xFixup.dll);
                                 }
                                 // The config block is chosen by the same case-insensitive
-                                // substring tests, in the same order, as ReadFixup. A Trace or
-                                // FileRedirection fixup read without a config gets an empty one;
-                                // for the others the matching config member must be non-null or
-                                // this throws and ends the write.
+                                // substring tests, in the same order, as ReadFixup. A fixup read
+                                // without a config is written with an empty one.
                                 if (xFixup.dll.ToUpper().Contains("TRACEFIXUP"))
                                 {
                                     writer.WritePropertyName("config");
@@ -3373,10 +3371,10 @@ namespace PsfJson
                                     writer.WritePropertyName("ilvAware");
                                     // ilvAware and overrideCOW are always written, as JSON null
                                     // when unset.
-                                    writer.WriteValue(xFixup.config.mfr.ilvAware);
+                                    writer.WriteValue(xFixup.config?.mfr?.ilvAware);
                                     writer.WritePropertyName("overrideCOW");
-                                    writer.WriteValue(xFixup.config.mfr.overrideCow);
-                                    if (xFixup.config.mfr.overrideLocalRedirectionsList != null && xFixup.config.mfr.overrideLocalRedirectionsList.Count > 0)
+                                    writer.WriteValue(xFixup.config?.mfr?.overrideCow);
+                                    if (xFixup.config?.mfr?.overrideLocalRedirectionsList != null && xFixup.config.mfr.overrideLocalRedirectionsList.Count > 0)
                                     {
                                         writer.WritePropertyName("overrideLocalRedirections");
                                         writer.WriteStartArray();
@@ -3392,7 +3390,7 @@ namespace PsfJson
                                         writer.WriteEndArray();
                                     }
 
-                                    if (xFixup.config.mfr.overrideTraditionalRedirectionsList != null && xFixup.config.mfr.overrideTraditionalRedirectionsList.Count > 0)
+                                    if (xFixup.config?.mfr?.overrideTraditionalRedirectionsList != null && xFixup.config.mfr.overrideTraditionalRedirectionsList.Count > 0)
                                     {
                                         writer.WritePropertyName("overrideTraditionalRedirections");
                                         writer.WriteStartArray();
@@ -3414,8 +3412,8 @@ namespace PsfJson
                                     writer.WritePropertyName("config");
                                     writer.WriteStartObject();
                                     writer.WritePropertyName("forcePackageDllUse");
-                                    writer.WriteValue(xFixup.config.dynlib.forcePackageDllUse);
-                                    if (xFixup.config.dynlib.mappings != null && xFixup.config.dynlib.mappings.Count > 0)
+                                    writer.WriteValue(xFixup.config?.dynlib?.forcePackageDllUse == true);
+                                    if (xFixup.config?.dynlib?.mappings != null && xFixup.config.dynlib.mappings.Count > 0)
                                     {
                                         writer.WritePropertyName("relativeDllPaths");
                                         writer.WriteStartArray();
@@ -3454,7 +3452,7 @@ namespace PsfJson
                                     writer.WritePropertyName("remediation");
                                     writer.WriteStartArray();
 
-                                    if (xFixup.config.reglegacy.remediations != null && xFixup.config.reglegacy.remediations.Count > 0)
+                                    if (xFixup.config?.reglegacy?.remediations != null && xFixup.config.reglegacy.remediations.Count > 0)
                                     {
                                         foreach (JConfig_FixupConfig_RegLegacyFixups_Remediation item in xFixup.config.reglegacy.remediations)
                                         {
@@ -3536,7 +3534,7 @@ namespace PsfJson
                                     writer.WritePropertyName("envVars");
                                     writer.WriteStartArray();
 
-                                    foreach (JConfig_FixupConfig_EnvVarFixups_Remediation item in xFixup.config.envvar.remediations)
+                                    foreach (JConfig_FixupConfig_EnvVarFixups_Remediation item in xFixup.config?.envvar?.remediations ?? new List<JConfig_FixupConfig_EnvVarFixups_Remediation>())
                                     {
                                         writer.WriteStartObject();
                                         writer.WritePropertyName("name");

@@ -47,6 +47,8 @@ namespace ZalsaTia.Tests
                 psf.AddApplication(new JConfig_Application(null) { id = "Third", executable = "third.exe" });
                 JConfig_Process third = new JConfig_Process() { executable = "third" };
                 third.fixups.Add(new JConfigFixup() { dll = "WaitForDebuggerFixup.dll" });
+                // A fixup added without its config block is written with an empty one.
+                third.fixups.Add(new JConfigFixup() { dll = "MFRFixup.dll" });
                 psf.AddProcess(third);
                 // Pack writes a config back to OrigFile when the package's own copy is not used.
                 Assert.True(psf.WriteFile(psf.OrigFile));
@@ -61,6 +63,7 @@ namespace ZalsaTia.Tests
                 Assert.Equal(151, back.jconfig.processes[1].fixups[0].config.reglegacy.remediations[1].updateVersion);
                 Assert.True(back.DoesJsonHaveJavaBlocker());
                 Assert.Equal("third", back.FindProcessByPattern("third", true).executable);
+                Assert.Contains(back.jconfig.processes[2].fixups, f => f.dll == "MFRFixup.dll");
             }
             finally
             {
