@@ -262,6 +262,20 @@ namespace ZalsaTia.Tests
             Assert.False(new RepackageMsix.IPackage.Com5.DataFormat(node).IsBadEntry);
         }
 
+        [Fact]
+        public void Com5InProcessServerClass_ImplementedCategories_AreWrittenAndCloned()
+        {
+            XmlNode node = FirstChild("<r xmlns:com5=\"http://schemas.microsoft.com/appx/manifest/com/windows10/5\"><com5:Class Id=\"51111111-2222-3333-4444-555555555555\" ThreadingModel=\"Both\">" +
+                "<com5:ImplementedCategories><com5:ImplementedCategory Id=\"61111111-2222-3333-4444-555555555555\" /></com5:ImplementedCategories></com5:Class></r>");
+            RepackageMsix.IPackage.Com5.InProcessServerClass source = new RepackageMsix.IPackage.Com5.InProcessServerClass(node);
+            Assert.False(source.IsBadEntry);
+
+            foreach (RepackageMsix.IPackage.Com5.InProcessServerClass written in new[] { source, source.DeepClone() })
+            {
+                Assert.Contains("ImplementedCategory Id=\"61111111-2222-3333-4444-555555555555\"", written.CreateNode(new XmlDocument(), new RepackageMsix.IPackage.NameSpaces(), "Class").OuterXml);
+            }
+        }
+
         // The written IgnorableNamespaces is the list read, so the declared but required com prefix stays required.
         [Fact]
         public void AppxManifest_ReadWrite_KeepsTheIgnorableNamespacesRead()

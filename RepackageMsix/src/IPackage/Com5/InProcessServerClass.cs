@@ -151,7 +151,7 @@ namespace RepackageMsix.IPackage.Com5
         /// <summary>
         /// Passing null to the constructor skips XML reading and gives an empty object. Values are
         /// copied back through the setters, so they pass validation a second time.
-        /// ImplementedCategoriesList, XmlCommentList and IsBadEntry are not copied.
+        /// XmlCommentList and IsBadEntry are not copied.
         /// </summary>
         public InProcessServerClass DeepClone()
         {
@@ -166,6 +166,7 @@ namespace RepackageMsix.IPackage.Com5
             // Nullable bool is a value type, so assignment already copies it.
             rObject.InsertableObject = _InsertableObject;
             if (_ShortDisplayName is not null) rObject.ShortDisplayName = (string)_ShortDisplayName.Clone();
+            foreach (ImplementedCategories w in ImplementedCategoriesList) { rObject.ImplementedCategoriesList.Add(w.DeepClone()); }
             foreach (Conversion w in ConversionList) { rObject.ConversionList.Add(w.DeepClone()); }
             foreach (DataFormats w in DataFormatsList) { rObject.DataFormatsList.Add(w.DeepClone()); }
             foreach (MiscStatus w in MiscStatusList) { rObject.MiscStatusList.Add(w.DeepClone()); }
@@ -200,6 +201,7 @@ namespace RepackageMsix.IPackage.Com5
             InsertableObject = null;
             ShortDisplayName = null;
 
+            ImplementedCategoriesList.Clear();
             ConversionList.Clear();
             DataFormatsList.Clear();
             MiscStatusList.Clear();
@@ -268,6 +270,8 @@ namespace RepackageMsix.IPackage.Com5
                 xxA.Value = ShortDisplayName; xNodeN.Attributes.Append(xxA);
             }
 
+            foreach (ImplementedCategories v in ImplementedCategoriesList)
+            { System.Xml.XmlNode? y = v.CreateNode(WriteManifestDoc, NameSpaceDefinitions); xNodeN.AppendChild(y); }
             foreach (Conversion v in ConversionList)
             { System.Xml.XmlNode? y = v.CreateNode(WriteManifestDoc, NameSpaceDefinitions); xNodeN.AppendChild(y); }
             foreach (DataFormats v in DataFormatsList)
@@ -558,8 +562,25 @@ namespace RepackageMsix.IPackage.Com5
                                 }
                             }
                             break;
-                        // Unknown children, including ImplementedCategories, are only logged. They
-                        // do not set IsBadEntry and are lost on write.
+                        case "ImplementedCategories":
+                            {
+                                ImplementedCategories vd = new(n);
+                                if (vd.IsBadEntry)
+                                {
+                                    IsBadEntry = true;
+                                    RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, n.Name, n.InnerXml);
+                                    break;
+                                }
+                                if (ImplementedCategoriesList.Count < 4_000) ImplementedCategoriesList.Add(vd);
+                                else
+                                {
+                                    IsBadEntry = true;
+                                    RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, n.Name, "Too many entries");
+                                }
+                            }
+                            break;
+                        // Unknown children are only logged. They do not set IsBadEntry and are lost
+                        // on write.
                         default:
                             RepackageMsix.DumpManifestEventToEventLog_UnknownElement(node.Name, n.Name);
                             break;
