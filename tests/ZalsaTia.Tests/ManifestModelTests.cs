@@ -342,6 +342,19 @@ namespace ZalsaTia.Tests
         }
 
         [Fact]
+        public void ComTypeLibVersion_DeepClone_KeepsPathsAndComments()
+        {
+            XmlNode node = FirstChild("<r" + ComNs + "><com:Version VersionNumber=\"1.0\" LocaleId=\"0\" LibraryFlag=\"0\"><com:Win32Path Path=\"a.tlb\" /><com:Win64Path Path=\"b.tlb\" /><!-- Contoso note --></com:Version></r>");
+            RepackageMsix.IPackage.Com.ComTypeLibVersion source = new RepackageMsix.IPackage.Com.ComTypeLibVersion(node);
+            Assert.False(source.IsBadEntry);
+
+            RepackageMsix.IPackage.Com.ComTypeLibVersion clone = source.DeepClone();
+            Assert.Equal("a.tlb", clone.Win32Path.Path);
+            Assert.Equal("b.tlb", clone.Win64Path.Path);
+            Assert.Equal(source.XmlCommentList, clone.XmlCommentList);
+        }
+
+        [Fact]
         public void ComServerTreatAsClass_WriteAndReadBack_KeepsTheClass()
         {
             XmlNode node = FirstChild("<r" + ComNs + "><com:ComServer><com:TreatAsClass Id=\"51111111-2222-3333-4444-555555555555\" DisplayName=\"Model\" TreatAs=\"61111111-2222-3333-4444-555555555555\" /></com:ComServer></r>");

@@ -771,6 +771,18 @@ namespace RepackageMsix.IPackage.Com
             {
                 it.DisplayName = (string)this._DisplayName.Clone();
             }
+            if (this.Win32Path != null)
+            {
+                it.Win32Path = this.Win32Path.DeepClone();
+            }
+            if (this.Win64Path != null)
+            {
+                it.Win64Path = this.Win64Path.DeepClone();
+            }
+            foreach (string comment in this.XmlCommentList)
+            {
+                it.XmlCommentList.Add(comment);
+            }
             return it;
         }
 
