@@ -395,6 +395,18 @@ namespace ZalsaTia.Tests
         }
 
         [Fact]
+        public void Desktop6StringData_ValuesWithAmpersand_WriteAndReadBack()
+        {
+            RepackageMsix.IPackage.Desktop6.StringData data = new RepackageMsix.IPackage.Desktop6.StringData(FirstChild("<r" + Desktop6Ns + "><desktop6:StringData>" +
+                "<desktop6:DataItem Value=\"Contoso &amp; &lt;Sons&gt;\" /><desktop6:DataItem>Fabrikam &amp; Co</desktop6:DataItem></desktop6:StringData></r>"));
+            Assert.False(data.IsBadEntry);
+
+            RepackageMsix.IPackage.Desktop6.StringData back = new RepackageMsix.IPackage.Desktop6.StringData(data.CreateNode(new XmlDocument(), new RepackageMsix.IPackage.NameSpaces()));
+            Assert.False(back.IsBadEntry);
+            Assert.Equal(new[] { "Contoso & <Sons>", "Fabrikam & Co" }, back.DataItems.ConvertAll(item => item.Value));
+        }
+
+        [Fact]
         public void Uap2WebAccountProvider_DeepClone_KeepsManagedUrls()
         {
             XmlNode node = FirstChild("<r xmlns:uap2=\"http://schemas.microsoft.com/appx/manifest/uap/windows10/2\"><uap2:WebAccountProvider Url=\"https://login.example.com\" BackgroundEntryPoint=\"Model.Task\">" +

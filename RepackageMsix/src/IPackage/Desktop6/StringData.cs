@@ -59,10 +59,11 @@ namespace RepackageMsix.IPackage.Desktop6
             foreach (DataItem item in DataItems)
             {
                 System.Xml.XmlNode DataItemNode = WriteManifestDoc.CreateNode(System.Xml.XmlNodeType.Element, nsd.Key, "DataItem", nsd.Value);
-                // Value is assigned as InnerXml, so it is parsed as markup: text that is not
-                // well-formed XML throws here, and element content read in through InnerXml is
-                // written back unchanged.
-                DataItemNode.InnerXml = item.Value;
+                // Value is plain text and is written as the Value attribute, even when it was read
+                // from the element's text.
+                System.Xml.XmlAttribute Att_Value = WriteManifestDoc.CreateAttribute("Value");
+                Att_Value.Value = item.Value;
+                DataItemNode.Attributes.Append(Att_Value);
                 StringDataNode.AppendChild(DataItemNode);
             }
             return StringDataNode;
@@ -163,7 +164,7 @@ namespace RepackageMsix.IPackage.Desktop6
 
     /// <summary>
     /// One DataItem whose Value comes from a Value attribute or, failing that, from the element's
-    /// inner markup; a missing Value makes the entry bad.
+    /// text; a missing Value makes the entry bad.
     /// </summary>
     public class DataItem
     {
@@ -248,13 +249,14 @@ namespace RepackageMsix.IPackage.Desktop6
                 if (node.ChildNodes != null)
                     if (node.ChildNodes.Count > 0)
                     {
-                        // The Value attribute takes precedence; the inner markup is used only when
+                        // The Value attribute takes precedence; the element text is used only when
                         // no accepted attribute value was stored, so a rejected attribute still
-                        // falls back to the element content.
-                        Value = node.InnerXml;
-                        // Equality fails only when the setter rejected the inner markup and Value
+                        // falls back to the element content. InnerText decodes entities, so the
+                        // value is plain text like an attribute value.
+                        Value = node.InnerText;
+                        // Equality fails only when the setter rejected the element text and Value
                         // stayed null, which then also trips the requirement check below.
-                        if (node.InnerXml.Equals(Value) == false)
+                        if (node.InnerText.Equals(Value) == false)
                         {
                             IsBadEntry = true;
                             RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, "Value", node.InnerXml);
@@ -270,7 +272,7 @@ namespace RepackageMsix.IPackage.Desktop6
 
         }
         /// <summary>
-        /// Value is required: the item is bad when neither the attribute nor the inner markup
+        /// Value is required: the item is bad when neither the attribute nor the element text
         /// supplied an accepted value.
         /// </summary>
         private bool VerifyRequirements()
