@@ -491,8 +491,7 @@ Manual
             }
 
             System.Xml.XmlNode LevelDataNode = WriteManifestDoc.CreateNode(System.Xml.XmlNodeType.Element, nsd.Key, "LevelData", nsd.Value);
-            // Value is written back as an attribute even when it was read from the element's inner
-            // markup.
+            // Value is written back as an attribute even when it was read from the element's text.
             if (Value != null)
             {
                 System.Xml.XmlAttribute Att_Value = WriteManifestDoc.CreateAttribute("Value");
@@ -531,14 +530,14 @@ Manual
                     RepackageMsix.DumpManifestEventToEventLog_Exception(ex, node.Name);
                 }
             }
-            // Falls back to the inner markup only when no Value attribute was present.
+            // Falls back to the element text only when no Value attribute was present.
             if (Value == null)
             {
                 if (node.ChildNodes != null)
                     if (node.ChildNodes.Count > 0)
                     {
-                        Value = node.InnerXml;
-                        if (node.InnerXml.Equals(Value) == false)
+                        Value = node.InnerText;
+                        if (node.InnerText.Equals(Value) == false)
                         {
                             IsBadEntry = true;
                             RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, "Value", node.InnerXml);
@@ -610,8 +609,8 @@ Manual
             }
 
             System.Xml.XmlNode KeywordAnyDataNode = WriteManifestDoc.CreateNode(System.Xml.XmlNodeType.Element, nsd.Key, "KeywordAnyData", nsd.Value);
-            // A value read from inner markup is written back as a Value attribute, so the output
-            // shape can differ from the input.
+            // A value read from the element's text is written back as a Value attribute, so the
+            // output shape can differ from the input.
             if (Value != null)
             {
                 System.Xml.XmlAttribute Att_Value = WriteManifestDoc.CreateAttribute("Value");
@@ -650,15 +649,15 @@ Manual
                     RepackageMsix.DumpManifestEventToEventLog_Exception(ex, node.Name);
                 }
             }
-            // Value from the attribute wins; inner markup is used only when the attribute is
+            // Value from the attribute wins; the element text is used only when the attribute is
             // absent.
             if (Value == null)
             {
                 if (node.ChildNodes != null)
                     if (node.ChildNodes.Count > 0)
                     {
-                        Value = node.InnerXml;
-                        if (node.InnerXml.Equals(Value) == false)
+                        Value = node.InnerText;
+                        if (node.InnerText.Equals(Value) == false)
                         {
                             IsBadEntry = true;
                             RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, "Value", node.InnerXml);
@@ -728,7 +727,7 @@ Manual
             }
 
             System.Xml.XmlNode KeywordAllDataNode = WriteManifestDoc.CreateNode(System.Xml.XmlNodeType.Element, nsd.Key, "KeywordAllData", nsd.Value);
-            // A value taken from inner markup is emitted as the Value attribute.
+            // A value taken from the element's text is emitted as the Value attribute.
             if (Value != null)
             {
                 System.Xml.XmlAttribute Att_Value = WriteManifestDoc.CreateAttribute("Value");
@@ -768,15 +767,15 @@ Manual
                     RepackageMsix.DumpManifestEventToEventLog_Exception(ex, node.Name);
                 }
             }
-            // Value from the attribute wins; inner markup is used only when the attribute is
+            // Value from the attribute wins; the element text is used only when the attribute is
             // absent.
             if (Value == null)
             {
                 if (node.ChildNodes != null)
                     if (node.ChildNodes.Count > 0)
                     {
-                        Value = node.InnerXml;
-                        if (node.InnerXml.Equals(Value) == false)
+                        Value = node.InnerText;
+                        if (node.InnerText.Equals(Value) == false)
                         {
                             IsBadEntry = true;
                             RepackageMsix.DumpManifestEventToEventLog_BadValue(node.Name, "Value", node.InnerXml);
