@@ -59,11 +59,9 @@ namespace RepackageMsix.IPackage.Desktop6
             foreach (DataItem item in DataItems)
             {
                 System.Xml.XmlNode DataItemNode = WriteManifestDoc.CreateNode(System.Xml.XmlNodeType.Element, nsd.Key, "DataItem", nsd.Value);
-                // Value is plain text and is written as the Value attribute, even when it was read
-                // from the element's text.
-                System.Xml.XmlAttribute Att_Value = WriteManifestDoc.CreateAttribute("Value");
-                Att_Value.Value = item.Value;
-                DataItemNode.Attributes.Append(Att_Value);
+                // Value is plain text and is written as the element's text, even when it was read
+                // from the Value attribute.
+                DataItemNode.InnerText = item.Value;
                 StringDataNode.AppendChild(DataItemNode);
             }
             return StringDataNode;
