@@ -814,11 +814,12 @@ namespace ZalsaTia.UserControls
 
             // The namespace calls run on every path, including the ones that return false. Each
             // call is passed its own flag, plus the setting that may forbid changing the package's
-            // minimum version. The Com5 and Desktop7 flags are never set to true in this method.
+            // minimum version. The Com5 flag is never set to true in this method; the Desktop7
+            // flag is set by the ProgId paths above.
             this.Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddNamespaceIf_Com(this.Current_RepackageMsix, needsNameSpaceA13, this.MainConfigOperationalRequests.CfgDoNotChangePackageMinVersion);
             this.Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddNamespaceIf_Com4(this.Current_RepackageMsix, inprocServer32Required, this.MainConfigOperationalRequests.CfgDoNotChangePackageMinVersion);
             this.Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddNamespaceIf_Com5(this.Current_RepackageMsix, inprocServer32ModifiedRequired, this.MainConfigOperationalRequests.CfgDoNotChangePackageMinVersion);
-            this.Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddNamespaceIf_Desktop7(this.Current_RepackageMsix, clsidModifiedRequired, this.MainConfigOperationalRequests.CfgDoNotChangePackageMinVersion);
+            this.Current_RepackageMsix.appxmanifest.IManifestPackage.NameSpaceDefinitions.AddNamespaceIf_Desktop7(this.Current_RepackageMsix, needsNameSpaceD7, this.MainConfigOperationalRequests.CfgDoNotChangePackageMinVersion);
 
             if (needsNameSpaceD7)
             {
