@@ -404,10 +404,10 @@ namespace ZalsaTia.UserControls
                     else if (i.PackageName.StartsWith("VFS\\Profile\\AppData\\Local", StringComparison.OrdinalIgnoreCase))
                     {
                         string badPrefix = i.PackageName.Substring(0, "VFS\\Profile\\AppData\\Local".Length);
-                        if (Fix_VFSMapping_FileBased(i, badPrefix, @"VFS\AppData\Local"))
+                        if (Fix_VFSMapping_FileBased(i, badPrefix, @"VFS\Local AppData"))
                         {
                             ret = true;
-                            Message += "Changed file mapping from " + badPrefix + @" to VFS\AppData\Local." + "\r\n";
+                            Message += "Changed file mapping from " + badPrefix + @" to VFS\Local AppData." + "\r\n";
                         }
                     }
                 }
