@@ -279,17 +279,17 @@ namespace ZalsaTia.UserControls
                                             applicationToUse.Extensions = new ApplicationExtensions(null);
                                         }
 
-                                        // Precondition: the manifest path must contain a
-                                        // backslash, or Substring(0, -1) throws. For example
+                                        // The folder part keeps its closing backslash, and a
+                                        // manifest at the package root has none. For example
                                         // "VFS\\ProgramFilesX64\\App\\app.manifest" gives
-                                        // "VFS\\ProgramFilesX64\\App", and the DLL name is then
+                                        // "VFS\\ProgramFilesX64\\App\\", and the DLL name is then
                                         // appended to it.
-                                        string fileReferenceWithoutName = component_Manifest.PackageRelativeFilename.Substring(0, component_Manifest.PackageRelativeFilename.LastIndexOf("\\"));
+                                        string fileReferenceWithoutName = component_Manifest.PackageRelativeFilename.Substring(0, component_Manifest.PackageRelativeFilename.LastIndexOf("\\") + 1);
                                         string threadingModel = "STA";
                                         if
                                         (
                                             applicationToUse.Extensions
-                                                .AddComSurrogateServerIfUnique(assemblyFileComClass.name, assemblyFileComClass.clsid.Substring(1, assemblyFileComClass.clsid.Length - 2).ToLower(), fileReferenceWithoutName + "\\" + assemblyFile.Name, threadingModel, null, null, "RegistrationFreeCom Surrogate Fixup")
+                                                .AddComSurrogateServerIfUnique(assemblyFileComClass.name, assemblyFileComClass.clsid.Substring(1, assemblyFileComClass.clsid.Length - 2).ToLower(), fileReferenceWithoutName + assemblyFile.Name, threadingModel, null, null, "RegistrationFreeCom Surrogate Fixup")
                                         )
                                         {
                                             // Only surrogates that were actually added, rather
