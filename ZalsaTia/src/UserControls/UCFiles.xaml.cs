@@ -672,6 +672,8 @@ namespace ZalsaTia.UserControls
                             // children and so it is kept out of the merge/override change.
                             TreeViewItem newtvi = this.CreateTviFolderEntry(newFullName, NewLongName, fsid.IsOpaque, true);
                             tvi.Items.Add(newtvi);
+                            // The parent now holds a folder, so RecursiveRemoval walks into it.
+                            fsid.IsEmpty = false;
                             this.Files_Info.Text = "Subfolder " + newFullName + " created.";
                         }
                     }
