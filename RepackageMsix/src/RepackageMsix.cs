@@ -1791,11 +1791,11 @@ namespace RepackageMsix
         }
 
         /// <summary>
-        /// Decodes %XX escapes in a path. Known single bytes map through the table. Two or three
-        /// consecutive escapes are decoded as UTF-8, and for three, only the first resulting char
-        /// is kept. Any other value uses the default code page. Text that is not valid hex is
-        /// copied as is, and any unexpected error returns the input unchanged. For example, "a%20b"
-        /// becomes "a b".
+        /// Decodes %XX escapes in a path. Known single bytes map through the table. Two consecutive
+        /// escapes, or three after a lead byte of 0xE0 or above, are decoded as UTF-8; for three,
+        /// only the first char is kept. Any other value uses the default code page. Text that is
+        /// not valid hex is copied as is, and any unexpected error returns the input unchanged. For
+        /// example, "a%20b" becomes "a b".
         /// </summary>
         private string ReplacementUTF8Decode(string input)
         {
@@ -1832,7 +1832,9 @@ namespace RepackageMsix
                                         try
                                         {
                                             int i2 = System.Convert.ToInt32(s2, 16);
-                                            if ((input.Length > idx + 8) && (input[idx + 6] == '%'))
+                                            // A lead byte below 0xE0 starts a two-byte sequence, so a
+                                            // third escape after it is left for the next character.
+                                            if ((i >= 0xE0) && (input.Length > idx + 8) && (input[idx + 6] == '%'))
                                             {
                                                 int i3 = System.Convert.ToInt32(input.Substring(idx + 7, 2), 16);
                                                 byte[] bytes = { (byte)i, (byte)i2, (byte)i3 };

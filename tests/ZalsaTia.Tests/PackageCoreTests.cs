@@ -59,6 +59,21 @@ namespace ZalsaTia.Tests
             Assert.Equal("Core", package.psfJson.jconfig.applications[0].id);
         }
 
+        // A two-byte escape followed by another escape keeps both characters in the unpacked name.
+        [Fact]
+        public void UnPack2_EncodedName_TwoByteCharacterThenSpace_KeepsBoth()
+        {
+            string dir = ManifestModelTests.TempDir();
+            string source = WritePackage(dir);
+            using (ZipArchive zip = ZipFile.Open(source, ZipArchiveMode.Update))
+            {
+                zip.CreateEntry("Caf%C3%A9%20Menu.txt").Open().Dispose();
+            }
+            RepackageMsix.RepackageMsix package = Open(source);
+
+            Assert.NotNull(package.FindIngredient_ByPackageName("Caf\u00e9 Menu.txt"));
+        }
+
         [Fact]
         public void Analyze_Package_ListsIssues_AndWritesTheReportIntoThePackage()
         {
