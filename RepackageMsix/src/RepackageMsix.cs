@@ -935,10 +935,11 @@ namespace RepackageMsix
                     }
                     repackProcess.Start();
 
-                    // stdout is read fully before stderr. If the tool wrote enough to stderr to
-                    // fill that pipe while stdout was still open, the two could block each other.
+                    // stderr is read in the background while stdout is read here, so a tool that
+                    // fills the stderr pipe while stdout is still open does not block.
+                    System.Threading.Tasks.Task<string> errorRead = repackProcess.StandardError.ReadToEndAsync();
                     string standardOutput = repackProcess.StandardOutput.ReadToEnd();
-                    string errorOutput = repackProcess.StandardError.ReadToEnd();
+                    string errorOutput = errorRead.Result;
                     repackProcess.WaitForExit();
                     if (standardOutput.Length > 0)
                     {
