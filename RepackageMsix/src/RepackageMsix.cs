@@ -1116,8 +1116,11 @@ namespace RepackageMsix
                     DebugSaveLog += "\n" + imageProcess.StartInfo.FileName + " " + imageProcess.StartInfo.Arguments + "\n";
                     DumpToEventlog(80, imageProcess.StartInfo.FileName + " " + imageProcess.StartInfo.Arguments, (int)TMEventIDs.GeneralInfo);
                     imageProcess.Start();
+                    // stderr is read in the background while stdout is read here, so a tool that
+                    // fills the stderr pipe while stdout is still open does not block.
+                    System.Threading.Tasks.Task<string> errorRead = imageProcess.StandardError.ReadToEndAsync();
                     string standardOutput = imageProcess.StandardOutput.ReadToEnd();
-                    string errorOutput = imageProcess.StandardError.ReadToEnd();
+                    string errorOutput = errorRead.Result;
                     imageProcess.WaitForExit();
                     if (standardOutput.Length > 0)
                     {
