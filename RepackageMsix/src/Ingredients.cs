@@ -208,8 +208,8 @@ namespace RepackageMsix
 
         /// <summary>
         /// Same path building as CopyIngredientToNewFolder, but it moves the backing file and
-        /// updates this ingredient in place. Unlike the copy, an empty newPackageFolder still gives
-        /// a leading "\\" in the package path.
+        /// updates this ingredient in place. As in the copy, an empty newPackageFolder puts the
+        /// file at the package root, with no leading "\\".
         /// </summary>
         public bool MoveIngredientToNewFolder(Ingredient ing2Move, string newPackageFolder, string newSourceFolder)
         {
@@ -220,9 +220,12 @@ namespace RepackageMsix
                     finalslash = -1;
 
                 string new_pfolder = newPackageFolder;
-                if (!newPackageFolder.EndsWith("\\"))
+                if (newPackageFolder!="")
                 {
-                    new_pfolder += "\\";
+                    if (!newPackageFolder.EndsWith("\\"))
+                    {
+                        new_pfolder += "\\";
+                    }
                 }
                 new_pfolder += ing2Move.PackageName.Substring(finalslash + 1);
 

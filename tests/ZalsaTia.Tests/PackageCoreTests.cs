@@ -217,5 +217,20 @@ namespace ZalsaTia.Tests
 
             Assert.Equal("VFS\\ProgramFilesX86\\Contoso App\\CoreServer.dll", RepackageMsix.Statics.StaticClass.ReplaceShortnameIfCanFindLongName2(shortPath, ingredients));
         }
+
+        // A file moved to an empty package folder sits at the package root and is found by its bare name.
+        [Fact]
+        public void MoveIngredientToNewFolder_EmptyPackageFolder_IsFoundAtTheRoot()
+        {
+            string dir = ManifestModelTests.TempDir();
+            string source = Path.Combine(dir, "Notes.txt");
+            File.WriteAllText(source, "notes");
+            RepackageMsix.Ingredients ingredients = new RepackageMsix.Ingredients(dir);
+            RepackageMsix.Ingredient notes = new RepackageMsix.Ingredient(source, "VFS\\ProgramFilesX64\\Core\\Notes.txt");
+            ingredients.AddToList(notes);
+
+            Assert.True(ingredients.MoveIngredientToNewFolder(notes, "", Path.Combine(dir, "Moved")));
+            Assert.Same(notes, ingredients.FindIngredientByPackageName("Notes.txt"));
+        }
     }
 }
