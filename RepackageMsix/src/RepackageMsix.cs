@@ -287,8 +287,14 @@ namespace RepackageMsix
                 else
                 {
                     // PackageName is the path relative to the unpacked root, for example
-                    // "VFS\ProgramFilesX64\App" plus "\tool.exe".
-                    retVal = new Ingredient(destination, relativedestinationfolder + "\\" + destinationfilename);
+                    // "VFS\ProgramFilesX64\App" plus "\tool.exe". An empty folder puts the file
+                    // at the package root, with no leading backslash.
+                    string packageName = destinationfilename;
+                    if (relativedestinationfolder != "")
+                    {
+                        packageName = relativedestinationfolder + "\\" + destinationfilename;
+                    }
+                    retVal = new Ingredient(destination, packageName);
                     retVal.UncompressedSize = afile.Length;
                     ingredients.AddToList(retVal);
                     if (retVal.PackageName.StartsWith("Root"))
