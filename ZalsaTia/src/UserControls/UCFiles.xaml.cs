@@ -712,10 +712,9 @@ namespace ZalsaTia.UserControls
                                     // one yields the whole string.
                                     string shortfilename = filename.Substring(filename.LastIndexOf('\\') + 1);
                                     RepackageMsix.Ingredient newIngredient = this.Current_RepackageMsix.AddAFileToPackage2(filename, fsid.FullName, shortfilename);
-                                    // The node path is always FullName + "\" + name. At the root,
-                                    // whose FullName is empty, this gives "\name", which differs
-                                    // from a top-level name as built in CreateDisplay.
-                                    TreeViewItem newtvi = this.CreateTviFileEntry(fsid.FullName + "\\" + shortfilename, shortfilename, newIngredient.UncompressedSize, false,"");
+                                    // The node path is the ingredient's package name: FullName +
+                                    // "\" + name, or the name alone at the root, as in CreateDisplay.
+                                    TreeViewItem newtvi = this.CreateTviFileEntry(newIngredient.PackageName, shortfilename, newIngredient.UncompressedSize, false,"");
                                     if (newtvi != null)
                                     {
                                         tvi.Items.Add(newtvi);
